@@ -1,0 +1,109 @@
+using System;
+using System.ComponentModel.Design;
+using System.Drawing.Design;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Telrarex.UI;
+using Telrarex.Utility;
+
+namespace Telrarex.Entities
+{
+  /// <summary>
+  /// Hatch name tables for pickers; each list has separator rows.
+  /// </summary>
+  public static class HatchesCL
+  {
+    /// <summary>
+    /// Index 0 and index 9 are separator rows, not patterns; AR-B816C has no enum value.
+    /// </summary>
+    public static String[] GOSTHatches = {
+    "-- ANSI 2.432 -----------------",
+    "ANSI31",
+    "ANSI32",
+    "ANSI34",
+    "ANSI37",
+    "DOTS",
+    "NET",
+    "SOLID",
+    "ANGLE",
+    "-- ArcAD 1.153.015 -----------------",
+    "AR-CONC",
+    "AR-SAND",
+    "AR-HBONE",
+    "EARTH",
+    "GOST_GROUND",
+    "GRAVEL",
+    "AR-B816",
+    "AR-B816C",
+  };
+
+    /// <summary>
+    /// Maps a pattern to its row in GOSTHatches, skipping both separators.
+    /// </summary>
+    public static int GOSTIndex(HatchPattern ht)
+    {
+      // Enum order is Ansi31..ArB816 but indexes jump from 8 to 9 over no gap, so ArConc at 9 hits
+      // the separator row in GOSTHatches.
+      switch (ht)
+      {
+        case HatchPattern.Ansi31:
+          return (1);
+        case HatchPattern.Ansi32:
+          return (2);
+        case HatchPattern.Ansi34:
+          return (3);
+        case HatchPattern.Ansi37:
+          return (4);
+        case HatchPattern.Dots:
+          return (5);
+        case HatchPattern.Net:
+          return (6);
+        case HatchPattern.Solid:
+          return (7);
+        case HatchPattern.Angle:
+          return (8);
+        case HatchPattern.ArConc:
+          return (9);
+        case HatchPattern.ArSand:
+          return (10);
+        case HatchPattern.ArHbone:
+          return (11);
+        case HatchPattern.Earth:
+          return (12);
+        case HatchPattern.GOSTGround:
+          return (13);
+        case HatchPattern.Gravel:
+          return (14);
+        case HatchPattern.ArB816:
+          return (15);
+        // Unknown values fall back to index 6, the NET row.
+        default:
+          return (6);
+      }
+    }
+
+    /// <summary>
+    /// Display labels; the +N notes give the index each label is meant to pair with.
+    /// </summary>
+    public static String[] HatchesUserString = {
+    "нет",//+0
+    "герметизация (ANSI31)",//+1
+    "теплоизоляция (ANSI32)",//+2
+    "обсыпка-перемычка (ANSI34)",//+3
+    "отсутствие (ANSI37)",//+4
+    "точки (DOTS)",//+5
+    "сетка (NET)",//+6
+    "сплошной (SOLID)",//+7
+    "полоски под 45 (ANGLE)",//+8
+    "-- ArcAD 1.153.015 ------------ ",
+    "бетон (AR-CONC)",//+9
+    "песок (AR-SAND)",//+10
+    "бетонный блок (AR-HBONE)",//+11
+    "земля -- штыковая лопата (EARTH)",//+12
+    "земля -- ANSI38 (gost_ground)",//+13
+    "грунт (gravel)",//+14
+      "сетка арматуры (AR-B816) -- требуется масштабирование по высоте в 8-10 раз"//+15  
+  };
+  }
+}
