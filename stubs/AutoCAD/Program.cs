@@ -3,9 +3,7 @@ namespace Autodesk.AutoCAD
 {
     internal static class HostProgram
     {
-        private static int Main(string[] args)
-        {
-            return 0;
-        }
+        [System.STAThread]
+        private static int Main(string[] args) => Host.RunProgram(args);
     }
 }

@@ -40,10 +40,6 @@ namespace Telrarex.Commands
         // коды для вставки соединителей на аксонометрии
         private static ArrowHeadType[] _cachedArrowHeadType = new ArrowHeadType[] { ArrowHeadType.HalfArrow, ArrowHeadType.HalfArrow, ArrowHeadType.HalfArrow, ArrowHeadType.HalfArrow, ArrowHeadType.HalfArrow, ArrowHeadType.HalfArrow };
 
-        private static FormatForm form = null;
-
-        private static int _fragmentMarkNumber = 1;
-
         private static OptionsForm _optionsForm = null;
 
         private static PaletteSet _PS = null;

@@ -17,10 +17,6 @@ namespace Telrarex.Commands
 {
 	public partial class SibCommands
 	{
-		static Telrarex.UI.BasicInscriptionForm RegisterTableForm;
-        static Telrarex.UI.BasicInscriptionForm BasicInscriptionForm;
-        static Telrarex.UI.AboutForm _aboutForm;
-
         public static void TableRecognition()
         {
             TableRecognitionEngine recognizer = new TableRecognitionEngine();

@@ -9,7 +9,6 @@ namespace Telrarex.Entities
     using Autodesk.AutoCAD.Geometry;
     using Autodesk.AutoCAD.Runtime;
 
-    using SPDSApp.StandardObjects.Entities;
 
     using Telrarex.Common;
     using Telrarex.DrawEntityHelpers;

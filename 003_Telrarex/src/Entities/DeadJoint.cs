@@ -478,14 +478,14 @@ namespace Telrarex.Entities
         #endregion
 
         #region Свойства
-        [XProperty(DxfCode.ExtendedDataInteger32, 0)]
+        [XProperty((short)DxfCode.ExtendedDataInteger32, 0)]
         private int Version
         {
             get { return m_version; }
             set { m_version = value; }
         }
         
-        [XProperty(DxfCode.ExtendedDataInteger32, Telrarex.Entities.ArrowHeadType.HalfArrow)]
+        [XProperty((short)DxfCode.ExtendedDataInteger32, Telrarex.Entities.ArrowHeadType.HalfArrow)]
         public ArrowHeadType ArrowHeadType
         {
             get
@@ -500,14 +500,14 @@ namespace Telrarex.Entities
             }
         }
 
-		[XProperty(DxfCode.ExtendedDataInteger32, DeadJointType.Welding)]
+		[XProperty((short)DxfCode.ExtendedDataInteger32, DeadJointType.Welding)]
         public DeadJointType JointType
         {
             get { return m_jointType; }
             set { m_jointType = value; }
         }
 
-        [XProperty(DxfCode.ExtendedDataInteger32, 0)]
+        [XProperty((short)DxfCode.ExtendedDataInteger32, 0)]
         private int NonTextFields
         {
             // The non-text options are packed into one integer for XData. Whether the entity is a

@@ -15,16 +15,4 @@ namespace Telrarex.Entities
     string NodeName { get; set; }
     PositionalMarkForm MarkForm { get; set; }
   }
-
-  /// <summary>
-  /// WithoutBorder is the default value.
-  /// </summary>
-  public enum PositionalMarkForm
-  {
-    WithoutBorder,
-    Circle,
-    SemiCircle,
-    Square,
-    Diamond
-  }
 }

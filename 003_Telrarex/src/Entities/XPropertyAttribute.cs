@@ -1,6 +1,6 @@
 using System;
 
-namespace Telrarex.Entities
+namespace Telrarex
 {
     /// <summary>
     /// One per property; a subclass overriding the property still reports it.

@@ -32,7 +32,7 @@ namespace Telrarex.Styles
 
         [SibCategory("Global")]
         [Editor(typeof(LineWeightEditor), typeof(UITypeEditor))]
-        [TypeConverter(typeof(LineWeightConverter))]
+        [TypeConverter(typeof(UI.LineWeightConverter))]
         [SibDisplayName("ExternalLineWeight")]
 		public LineWeight ExternalLineWeight {
 			get {
@@ -45,7 +45,7 @@ namespace Telrarex.Styles
 
         [SibCategory("Global")]
         [Editor(typeof(LineWeightEditor), typeof(UITypeEditor))]
-        [TypeConverter(typeof(LineWeightConverter))]
+        [TypeConverter(typeof(UI.LineWeightConverter))]
         [SibDisplayName("InternalLineWeight")]
 		public LineWeight InternalLineWeight {
 			get {

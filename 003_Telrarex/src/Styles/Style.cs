@@ -545,7 +545,7 @@ namespace Telrarex.Styles
 
 		[SibCategory("Overridable")]
 		[SibDisplayName("Color")]
-		[TypeConverter(typeof(ColorConverter))]
+		[TypeConverter(typeof(UI.ColorConverter))]
 		[Editor(typeof(ColorEditor), typeof(UITypeEditor))]
 		public Color Color
 		{

@@ -11,13 +11,6 @@ using Telrarex.Reactors;
 
 namespace Telrarex.UI
 {
-    /// <summary>
-    /// Events handler for selected styles change
-    /// </summary>
-    /// <param name="doc">The active document</param>
-    /// <param name="styles">Selected styles</param>
-    internal delegate void StylesDelegate(Autodesk.AutoCAD.ApplicationServices.Document doc, StylesDictionary styles);
-
     internal static class StyleSelector
     {
         /// <summary>
