@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 
 using Telrarex.Entities;
-using Telrarex.Utilities;
 
 namespace Telrarex.Commands
 {
@@ -23,10 +22,10 @@ namespace Telrarex.Commands
             /// </summary>
             protected override bool WorldDraw(WorldDraw draw)
             {
-                // Knuckle masking draws one break line while the second point is picked (step 0),
+                // Inner masking draws one break line while the second point is picked (step 0),
                 // then a parallelogram once the skew point is known. Every other masking type
                 // draws a closed rectangle of four linear break lines.
-                if (_maskingType == BreakingMaskingType.Knuckle)
+                if (_maskingType == BreakingMaskingType.Inner)
                 {
                     if (_step == 0)
                     {

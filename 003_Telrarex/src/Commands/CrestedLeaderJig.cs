@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-using Telrarex.Utilities;
 using Telrarex.Entities;
 
 namespace Telrarex.Commands

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-using Telrarex.Utilities;
 using Telrarex.Entities;
 using Telrarex.UI;
 

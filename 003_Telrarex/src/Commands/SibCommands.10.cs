@@ -12,7 +12,6 @@ using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 
 using Telrarex.Entities;
-using Telrarex.Groups;
 using Telrarex.Common;
 using Telrarex.Styles;
 using Telrarex.Proxies;
@@ -25,6 +24,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Start the command and create sample of grid plan.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibPolarGridPlan", "sibPolarGridPlan_id", CommandFlags.Modal)]
         public static void CreatePolarGridPlan()
         {
             // Builds a polar grid plan from dialog data: an anonymous block holding axes and
@@ -230,6 +230,7 @@ namespace Telrarex.Commands
         }
 
 
+        [CommandMethod("TELRAREX", "sibPositionalLeader", "sibPositionalLeader_id", CommandFlags.Modal)]
         public static void CreatePositionalLeader()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -349,12 +350,14 @@ namespace Telrarex.Commands
 
         public static void ConvertPositionalLeader()
         {
+            ConvertSDDCLeader();
         }
 
 
         /// <summary>
         /// Start the command and create sample of flat positional mark.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibPositionalMark", "sibPositionalMark_id", CommandFlags.Modal)]
         public static void CreatePositionalMark()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -444,6 +447,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Start the command and create palette with properties of objects..
         /// </summary>
+        [CommandMethod("TELRAREX", "sibProperties", "sibProperties_id", CommandFlags.Modal)]
         public static void PropertyGrid()
         {
             try
@@ -595,6 +599,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Start the command and create sample of revision mark..
         /// </summary>
+        [CommandMethod("TELRAREX", "sibRevisionMark", "sibRevisionMark_id", CommandFlags.Modal)]
         public static void CreateRevisionMark()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;

@@ -12,13 +12,9 @@ using System.Windows.Forms;
 
 using Telrarex.Entities;
 using Telrarex.Helpers;
-using Telrarex.Helpers.DesignationManager;
 using Telrarex.Styles;
-using Telrarex.Windows.Controls.View;
 
-using Telrarex.Common.Extensions;
 
-using Telrarex.Extensions;
 using Telrarex.Properties;
 
 namespace Telrarex.Commands
@@ -30,6 +26,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает сечение по контуру или по введенным точкам.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibSection", "sibSection_id", CommandFlags.Modal)]
         public static void CreateSection()
         {
             Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -306,6 +303,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Маркеры измерений разделенной оси
         /// </summary>
+        [CommandMethod("TELRAREX", "sibSAOrientationMarkerEdit", "sibSAOrientationMarkerEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void EditAxisOrientationMarkerSelection()
         {
             Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -493,6 +491,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Метод редактирования свойств выноски разделенной осевой линии
         /// </summary>
+        [CommandMethod("TELRAREX", "sibSAEdit", "sibSAEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void EditAxisSelection()
         {
             Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;

@@ -21,6 +21,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает выносную ось (линейная или радиальная)
         /// </summary>
+        [CommandMethod("TELRAREX", "sibSeparateAxis", "sibSeparateAxis_id", CommandFlags.Modal)]
         public static void CreateSeparateAxis()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
@@ -119,6 +120,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает экспликацию основной надписи
         /// </summary>
+        [CommandMethod("TELRAREX", "sibTechnicalNotes", "sibTechnicalNotes_id", CommandFlags.Modal)]
         public static void CreateSpecifications()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
@@ -195,6 +197,7 @@ namespace Telrarex.Commands
             TextHintsForm.ShowModeless();
         }
 
+        [CommandMethod("TELRAREX", "sibEditDictionary", "sibEditDictionary_id", CommandFlags.Modal)]
         public static void EditUserDictionary()
         {
             var dlg = new DictionaryForm();
@@ -351,6 +354,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает выноску изменения Multi-Leader Object
         /// </summary>
+        [CommandMethod("TELRAREX", "sibStageLeader", "sibStageLeader_id", CommandFlags.Modal)]
         public static void CreateStageLeader()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
@@ -483,6 +487,7 @@ namespace Telrarex.Commands
 
         public static void ConvertStageLeader()
         {
+            ConvertSDDCLeader();
         }
 
         #endregion
@@ -490,6 +495,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Удаляет неиспользуемые стили
         /// </summary>
+        [CommandMethod("TELRAREX", "sibPurgeStyles", "sibPurgeStyles_id", CommandFlags.Modal)]
         public static void PurgeStyles()
         {
             if (StyleManager.Instance != null)
@@ -499,6 +505,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Показ формы таблицы стилей
         /// </summary>
+        [CommandMethod("TELRAREX", "sibStyles", "sibStyles_id", CommandFlags.Modal)]
         public static void StylesForm()
         {
             try
@@ -522,6 +529,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает вид (Изометрия или сечение)
         /// </summary>
+        [CommandMethod("TELRAREX", "sibView", "sibView_id", CommandFlags.Modal)]
         public static void CreateView()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;
@@ -643,6 +651,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создает метку вида\разреза (прямоугольную или стрелку сечения)
         /// </summary>
+        [CommandMethod("TELRAREX", "sibViewLabel", "sibViewLabel_id", CommandFlags.Modal)]
         public static void CreateViewLabel()
         {
             var doc = Application.DocumentManager.MdiActiveDocument;

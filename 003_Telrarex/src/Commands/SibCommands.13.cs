@@ -29,6 +29,7 @@ namespace Telrarex.Commands
         /// gives "L" plus "1B", "1P" or "BP", Tee and Butt give "T1B" or "B1B", and Angular gives
         /// "AB" or "AN".
         /// </summary>
+        [CommandMethod("TELRAREX", "sibWeldAssembly", "sibWeldAssembly_id", CommandFlags.Modal)]
         public static void CreateWeldAssembly()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -316,6 +317,7 @@ namespace Telrarex.Commands
         /// and turned into weld joints. The loop switches between these two modes through keywords
         /// until the user exits.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibWeldJoint", "sibWeldJoint_id", CommandFlags.Modal)]
         public static void CreateWeldJoint()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -580,6 +582,7 @@ namespace Telrarex.Commands
         /// Draws weld legs between pairs of picked edges, over and over until a pick is cancelled
         /// or fails. Any error ends the whole command.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibWeldLeg", "sibWeldLeg_id", CommandFlags.Modal)]
         public static void CreateWeldLeg()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -672,12 +675,14 @@ namespace Telrarex.Commands
         #endregion
 
         #region Other commands
+        [CommandMethod("TELRAREX", "sibToggleOverrule", "sibToggleOverrule_id", CommandFlags.Modal)]
         public static void ToggleOverrule()
         {
             Overrule.Overruling = !Overrule.Overruling;
             Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n*** Overrule is now " + Overrule.Overruling + " ***\n");
             Application.DocumentManager.MdiActiveDocument.Editor.Regen();
         }
+        [CommandMethod("TELRAREX", "sibNotImplementedYet", "sibNotImplementedYet_id", CommandFlags.Modal)]
         public static void NotImplementedYet()
         {
             Application.ShowAlertDialog("This command is not implemented yet.");

@@ -4,8 +4,6 @@ namespace Telrarex.Commands
     using Telrarex.Entities;
     using Telrarex.UI;
     using Telrarex.Common;
-    using Telrarex.ResStrings;
-    using Telrarex.Layouts;
     using Telrarex.Styles;
 
     using Autodesk.AutoCAD.Runtime;
@@ -14,8 +12,6 @@ namespace Telrarex.Commands
     using Autodesk.AutoCAD.EditorInput;
     using Autodesk.AutoCAD.Geometry;
 	using Autodesk.AutoCAD.GraphicsInterface;
-    using Telrarex.Model;
-    using Telrarex.Messages;
 
     partial class SibCommands
 	{

@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
-using Telrarex.Geometry.Primitives;
 using Telrarex.Entities;
 using Telrarex.Helpers;
 using Telrarex.Styles;
@@ -606,6 +605,7 @@ namespace Telrarex.Commands
         [CommandMethod("SIB", "SIBCLEADER-", "SIBCLEADER-", CommandFlags.UsePickSet)]
         public static void ConvertChainLeader()
         {
+            ConvertSDDCLeader();
         }
         #endregion Draw ChainLeader
 

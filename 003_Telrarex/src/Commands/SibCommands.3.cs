@@ -11,13 +11,7 @@ using Telrarex.Styles;
 using Telrarex.Properties;
 using Telrarex.Entities;
 using Telrarex.Common;
-using Telrarex.Constats;
-using Telrarex.Functions.Export;
-using Telrarex.Functions.Attributes;
 using Telrarex.UI;
-using SPDSConstNamespace;
-using Telrarex.Bricks.Kronsht;
-using StatisticsFromDB;
 
 namespace Telrarex.Commands
 {
@@ -28,6 +22,7 @@ namespace Telrarex.Commands
         /// the user drag its arrows, appends it to the current space and opens its text and style
         /// editing. Cancel at any prompt ends the command.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibCrestedLeader", "sibCrestedLeader_id", CommandFlags.Modal)]
         public static void CreateCrestedLeader()
         {
             Document activeDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -216,12 +211,14 @@ namespace Telrarex.Commands
 
         public static void ConvertCrestedLeader()
         {
+            ConvertSDDCLeader();
         }
 
         /// <summary>
         /// Places a single weld or joint symbol: pick the joint type, drag the jig, then confirm
         /// the fields in the form. Cancelling at any step aborts the transaction.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibDeadJoint", "sibDeadJoint_id", CommandFlags.Modal)]
         public static void CreateDeadJoint()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -327,6 +324,7 @@ namespace Telrarex.Commands
         /// Opens the form for the first weld or joint symbol in the pickfirst selection; for any
         /// other wrapped or plain entity, the properties palette is opened instead.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibDeadJointEdit", "sibDeadJointEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void EditDeadJoint()
         {
             Editor acEd = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
@@ -383,6 +381,7 @@ namespace Telrarex.Commands
         /// Repeats slope-mark placement on curves until the entity prompt is not OK or the style
         /// dialog is cancelled.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibDipMark", "sibDipMark_id", CommandFlags.Modal)]
         public static void CreateDipKey()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -459,6 +458,7 @@ namespace Telrarex.Commands
         /// Adds end markers to a chosen polyline; the markers are stored on the polyline itself, so
         /// no new entity is created.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibEndMarker", "sibEndMarker_id", CommandFlags.Modal)]
         public static void CreateEndMarker()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -518,6 +518,7 @@ namespace Telrarex.Commands
         /// Same flow as EditDeadJoint: only the first end marker in the selection is edited, and a
         /// selection without one opens the properties palette.
         /// </summary>
+        [CommandMethod("TELRAREX", "sibEndMarkerEdit", "sibEndMarkerEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void EditEndMarker()
         {
             Editor acEd = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;

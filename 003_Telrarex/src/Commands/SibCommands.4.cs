@@ -15,8 +15,6 @@ using Autodesk.AutoCAD.Runtime;
 
 using Telrarex.Entities;
 using Telrarex.Properties;
-using Telrarex.Geometry;
-using Telrarex.SelectionFilters;
 using Telrarex.Styles;
 using Telrarex.UI;
 
@@ -37,6 +35,7 @@ namespace Telrarex.Commands
     /// </summary>
     private static int _fragmentMarkNumber;
 
+    [CommandMethod("TELRAREX", "sibFormat", "sibFormat_id", CommandFlags.Modal)]
     public static void CreateFormat()
     {
       Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -302,6 +301,7 @@ namespace Telrarex.Commands
     }
 
     #region CreateFragmentMark
+    [CommandMethod("TELRAREX", "sibFragmentMark", "sibFragmentMark_id", CommandFlags.Modal)]
     public static void CreateFragmentMark()
     {
       Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -438,6 +438,7 @@ namespace Telrarex.Commands
     #region ConvertFragmentMark
     public static void ConvertFragmentMark()
     {
+        ConvertSDDCLeader();
     }
     #endregion
 

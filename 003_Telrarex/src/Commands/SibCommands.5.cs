@@ -6,11 +6,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Geometry;
-using Telrarex.Spds;
 using System.Data;
 using System.Xml.Serialization;
-using Telrarex.Utils;
-using Telrarex.Managers;
 using Telrarex;
 using Telrarex.Styles;
 using Telrarex.UI;
@@ -19,7 +16,7 @@ namespace Telrarex.Commands
 {
     public partial class SibCommands
     {
-        [CommandMethod("SPDS", "!HoleFilling", CommandFlags.Modal | CommandFlags.UsePickSet, null, 0, 0, SPDSRoles.User)]
+        [CommandMethod("TELRAREX", "sibHoleFilling", "sibHoleFilling_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void CreateHoleFilling()
         {
             string prompt;
@@ -283,7 +280,7 @@ namespace Telrarex.Commands
             } while (status == PromptStatus.OK || status == PromptStatus.Keyword);
         }
 
-        [CommandMethod("SPDS", "!CreateLevelMark", CommandFlags.Modal | CommandFlags.UsePickSet, null, 0, 0, SPDSRoles.User)]
+        [CommandMethod("TELRAREX", "sibLevelMark", "sibLevelMark_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void CreateLevelMark()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -531,7 +528,7 @@ namespace Telrarex.Commands
             }
         }
 
-        [CommandMethod("SPDS", "CreateLevelMarkOnPlan", CommandFlags.Modal | CommandFlags.UsePickSet, null, 0, 0, SPDSRoles.User)]
+        [CommandMethod("TELRAREX", "sibLevelMarkOnPlan", "sibLevelMarkOnPlan_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void CreateLevelMarkOnPlan()
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;

@@ -10,12 +10,9 @@ using AcRx = Autodesk.AutoCAD.Runtime;
 using AcCm = Autodesk.AutoCAD.Colors;
 
 using Telrarex;
-using Telrarex.DataManipulation;
 using Telrarex.Entities;
-using Telrarex.Forms;
 using Telrarex.Styles;
 using Autodesk.AutoCAD.DatabaseServices;
-using SPDSControls;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -31,6 +28,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создать линию построения
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibLineConstructionMark", "sibLineConstructionMark_id", AcRx.CommandFlags.Modal)]
         public static void CreateLineConstructionMark()
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -109,6 +107,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создание выноски
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibNodalLeader", "sibNodalLeader_id", AcRx.CommandFlags.Modal)]
         public static void CreateNLeader()
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -254,6 +253,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создание секущей выноски
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibNodalSecantLeader", "sibNodalSecantLeader_id", AcRx.CommandFlags.Modal)]
         public static void CreateNSLeader()
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -390,6 +390,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Создать знак узла
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibNodeMark", "sibNodeMark_id", AcRx.CommandFlags.Modal)]
         public static void CreateNodeMark()
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
@@ -450,6 +451,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Открыть форму настроек
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibOptions", "sibOptions_id", AcRx.CommandFlags.Modal)]
         public static void OptionsForm()
         {
             try
@@ -474,6 +476,7 @@ namespace Telrarex.Commands
         /// <summary>
         /// Редактирование свойств выбранной оси
         /// </summary>
+        [AcRx.CommandMethod("TELRAREX", "sibOGPOrientationMarkerEdit", "sibOGPOrientationMarkerEdit_id", AcRx.CommandFlags.Modal | AcRx.CommandFlags.UsePickSet)]
         public static void EditOGPOrientationMarkerSelection()
         {
             Editor ed = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;

@@ -12,6 +12,7 @@ namespace Telrarex.Commands
 {
     public partial class SibCommands
     {
+        [Autodesk.AutoCAD.Runtime.CommandMethod("TELRAREX", "sibOGPEdit", "sibOGPEdit_id", Autodesk.AutoCAD.Runtime.CommandFlags.Modal | Autodesk.AutoCAD.Runtime.CommandFlags.UsePickSet)]
         public static void EditOGPAxis()
         {
             Editor editor = Application.DocumentManager.MdiActiveDocument.Editor;

@@ -19,6 +19,7 @@ namespace Telrarex.Commands
 {	
 	public partial class SibCommands
 	{
+		[CommandMethod("TELRAREX", "sibOrthogonalGridPlan", "sibOrthogonalGridPlan_id", CommandFlags.Modal)]
 		public static void CreateOrthogonalGridPlan()
 		{
 			var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
@@ -301,6 +302,7 @@ namespace Telrarex.Commands
             }
         }
 
+        [CommandMethod("TELRAREX", "sibPGPOrientationMarkerEdit", "sibPGPOrientationMarkerEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
         public static void EditPGPOrientationMarkerSelection()
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;

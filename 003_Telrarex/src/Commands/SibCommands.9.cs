@@ -17,6 +17,7 @@ namespace Telrarex.Commands {
 		/// Редактирует оси ПСО.
 		/// </summary>
 		[CommandMethod("SPDS_EditPolarAxis")]
+		[CommandMethod("TELRAREX", "sibPGPEdit", "sibPGPEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
 		public static void EditPGPAxis()
 		{
 			Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;

@@ -11,12 +11,12 @@ using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using Telrarex.UI.FloatingUI_InscriptionTable;
 
 namespace Telrarex.Commands
 {
 	public partial class SibCommands
 	{
+        [Autodesk.AutoCAD.Runtime.CommandMethod("TELRAREX", "sibToTable", "sibToTable_id", Autodesk.AutoCAD.Runtime.CommandFlags.Modal)]
         public static void TableRecognition()
         {
             TableRecognitionEngine recognizer = new TableRecognitionEngine();
@@ -110,6 +110,7 @@ namespace Telrarex.Commands
             }
         }
 
+		[Autodesk.AutoCAD.Runtime.CommandMethod("TELRAREX", "sibAbout", "sibAbout_id", Autodesk.AutoCAD.Runtime.CommandFlags.Modal)]
 		public static void AboutForm()
 		{
 			try
@@ -132,6 +133,7 @@ namespace Telrarex.Commands
 		}
 
 
+        [Autodesk.AutoCAD.Runtime.CommandMethod("TELRAREX", "sibAreaMark", "sibAreaMark_id", Autodesk.AutoCAD.Runtime.CommandFlags.Modal)]
         public static void CreateAreaMark()
         {
             // Get the current document and database

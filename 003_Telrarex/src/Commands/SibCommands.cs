@@ -11,10 +11,7 @@ using System.IO;
 
 using Telrarex.UI;
 using Telrarex.Entities;
-using Telrarex.Rules;
 using Telrarex.Styles;
-using Telrarex.Utility;
-using Telrarex.Geometry;
 
 using acApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using acRtm = Autodesk.AutoCAD.Runtime;
@@ -130,6 +127,7 @@ namespace Telrarex.Commands
 		///--------------------------------------
 		/// Associate leader to (dimension or text)
 
+		[acRtm.CommandMethod("TELRAREX", "sibAssoc", "sibAssoc_id", acRtm.CommandFlags.Modal)]
 		public static void AssociateLeader()
 		{
 			// The previous flag is restored after the try block. The empty catch lets the restore
@@ -165,6 +163,7 @@ namespace Telrarex.Commands
 		}
 
 		/// <summary> Function for placing basic inscirption into drawing</summary>
+		[acRtm.CommandMethod("TELRAREX", "sibBasicInscription", "sibBasicInscription_id", acRtm.CommandFlags.Modal)]
 		public static void CreateBasicInscription()
 		{
 			//Set document & database
@@ -348,6 +347,7 @@ namespace Telrarex.Commands
 		}
 
 		/// <summary> Function for placing register table into drawing</summary>
+		[acRtm.CommandMethod("TELRAREX", "sibRegisterTable", "sibRegisterTable_id", acRtm.CommandFlags.Modal)]
 		public static void InsertRegisterTable()
 		{
 			acApi.Document acDoc = acApi.Core.Application.DocumentManager.MdiActiveDocument;

@@ -11,7 +11,6 @@ namespace Telrarex.Entities
 
 
     using Telrarex.Common;
-    using Telrarex.DrawEntityHelpers;
     using Telrarex.GripPoints;
     using Telrarex.Helpers;
 

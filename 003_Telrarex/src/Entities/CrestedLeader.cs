@@ -7,13 +7,11 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Telrarex.Common;
-using Telrarex.Entities.Interfaces;
 using Telrarex.GripPoints;
 using Telrarex.Helpers;
 using Telrarex.Properties;
 using Telrarex.Styles;
 using Telrarex.UI;
-using Telrarex.Wrappers;
 
 using TransactionManager = Autodesk.AutoCAD.DatabaseServices.TransactionManager;
 

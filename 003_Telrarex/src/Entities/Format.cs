@@ -11,8 +11,6 @@ using Telrarex.Commands;
 using Telrarex.Common;
 using Telrarex.GripPoints;
 using Telrarex.Helpers;
-using Telrarex.Initialization;
-using Telrarex.Propertys;
 using Telrarex.Properties;
 using Telrarex.Styles;
 

@@ -5,7 +5,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Telrarex.UI;
-using Telrarex.Utility;
 
 namespace Telrarex.Entities
 {

@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Telrarex.UI;
-using Telrarex.Utility;
 
 namespace Telrarex.Entities
 {

@@ -6,14 +6,10 @@ using Telrarex.UI;
 namespace Telrarex.Entities
 {
   /// <summary>
-  /// Orthogonal grid adds a maximum step and an angle snap step in degrees.
+  /// Orthogonal grid style: the members of IGridPlanStyle only.
   /// </summary>
   public interface IOrthogonalGridPlanStyle : IGridPlanStyle, IStyle
   {
-    //максимальный шаг осей при расчете чертежа
-    double MaxAxesStep { get; set; }
-    //шаг кратности углов в градусах
-    double AngleEnlargeStep { get; set; }
   }
 
 }

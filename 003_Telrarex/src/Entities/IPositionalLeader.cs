@@ -12,9 +12,8 @@ namespace Telrarex.Entities
   public interface IPositionalLeader : ITextualLeader
   {
     //свойства стандартные для выноски позиционного номера
-    string NodeName { get; set; }
-    string SheetNumber { get; set; }
-    string NodeAddress { get; set; }
+    string MainText { get; set; }
+    string SecondaryText { get; set; }
     //размер завершающей стрелки
     double ArrowHeadSize { get; set; }
   }

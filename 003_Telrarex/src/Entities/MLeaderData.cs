@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Telrarex.Common;
-using Telrarex.Exceptions;
-using Telrarex.SpdsApp;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 

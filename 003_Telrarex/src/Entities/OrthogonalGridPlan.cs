@@ -10,7 +10,6 @@ using AppException = Autodesk.AutoCAD.Runtime.Exception;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Telrarex.Common;
 using Telrarex.Styles;
-using Telrarex.TagValueSet;
 using Telrarex.GripPoints;
 
 namespace Telrarex.Entities

@@ -15,8 +15,6 @@ using Telrarex.Styles;
 using Telrarex.UI;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using MathUtils = Telrarex.Utils.MathUtils;
-using SplitType = Telrarex.Helpers.TextBlockHelper.SplitType;
 
 namespace Telrarex.Entities
 {

@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.ApplicationServices;
-using Telrarex.GUI;
 using static Telrarex.Commands.SibCommands;
 using Telrarex.Helpers;
 using Telrarex.Common;

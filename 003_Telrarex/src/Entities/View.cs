@@ -6,10 +6,8 @@ using System.Diagnostics;
 using Telrarex.Helpers;
 using Telrarex.GripPoints;
 using Autodesk.AutoCAD.Colors;
-using Telrarex.Drawing.Jigs;
 using System.Windows.Forms;
 using Telrarex.Styles;
-using Telrarex.Markup;
 
 namespace Telrarex.Entities
 {

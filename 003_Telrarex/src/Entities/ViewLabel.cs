@@ -2,10 +2,8 @@ using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using SPDSLocalCommon;
 using Telrarex.Common;
 using Telrarex.Helpers;
-using Telrarex.Entities.Scaling;
 using Telrarex.GripPoints;
 using Telrarex.Styles;
 

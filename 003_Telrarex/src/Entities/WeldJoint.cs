@@ -5,10 +5,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Telrarex.GripPoints;
-using Telrarex.Extensions;
 using Telrarex.Common;
 using Telrarex.Helpers;
-using Telrarex.Editors;
 
 namespace Telrarex.Entities
 {

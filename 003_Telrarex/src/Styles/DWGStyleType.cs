@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 
-using Telrarex.Std;
 
 namespace Telrarex.Styles
 {

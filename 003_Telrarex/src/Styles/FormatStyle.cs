@@ -4,8 +4,6 @@ using System.Drawing.Design;
 using System.ComponentModel;
 
 using Telrarex.Entities;
-using Telrarex.Geometry;
-using Telrarex.Platform;
 using Telrarex.UI;
 
 using Autodesk.AutoCAD.DatabaseServices;

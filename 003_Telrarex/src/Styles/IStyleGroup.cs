@@ -6,11 +6,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Geometry;
 
 using Telrarex.Monikers;
-using MObject = Telrarex.Monikers.Object;
-using Telrarex.Std;
 using AcAp = Autodesk.AutoCAD.ApplicationServices;
-using SibU = Telrarex.Utility.SibUtility;
-using Telrarex.Utility;
 
 namespace Telrarex.Styles
 {

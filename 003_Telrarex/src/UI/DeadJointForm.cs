@@ -10,7 +10,6 @@ using Intellect = Telrarex.Common.TechnicalDictionary.TechnicalDictionary;
 using IntellectView = Telrarex.Common.TechnicalDictionary.TechnicalDictionaryView;
 using Node = Telrarex.Common.TechnicalDictionary.Node;
 using NodeType = Telrarex.Common.TechnicalDictionary.NodeType;
-using Telrarex.Preferences;
 
 namespace Telrarex.UI
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Telrarex.Common;
 using Telrarex.Common.TechnicalDictionary;
 using System.ComponentModel;
-using Telrarex.Common.TechnicalDictionary.Xml;
 using System.Linq;
 
 

@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.DatabaseServices;
-using Telrarex.NET;
 using System;
 using System.ComponentModel;
 using System.Drawing;

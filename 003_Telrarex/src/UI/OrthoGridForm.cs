@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Telrarex.Commands;
 using Telrarex.Entities;
 using Telrarex.Properties;
-using Telrarex.UI.GridPlanUI.UIConfiguration;
 using Telrarex.UI.GridViewModel;
 
 namespace Telrarex.UI

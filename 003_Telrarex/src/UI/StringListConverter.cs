@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using Telrarex.Entities;
 using Telrarex.Styles;
 using System.ComponentModel;
-using Telrarex.Forms;
-using Telrarex.Styles.Annotations;
-using Telrarex.Styles.AEC;
-using Telrarex.Styles.AutoCAD;
-using Telrarex.Styles.Arch;
-using Telrarex.Styles.EL;
-using Telrarex.Styles.Mus;
-using Telrarex.Styles.SS;
 
 namespace Telrarex.UI
 {

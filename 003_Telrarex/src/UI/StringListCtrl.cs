@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using SC = System.ComponentModel;
-using swc = System.Windows.Controls;
 using System.Security.Permissions;
 using System.Collections.Generic;
 using Telrarex.Entities;

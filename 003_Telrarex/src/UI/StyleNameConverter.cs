@@ -2,7 +2,6 @@ using D = System.Data;
 using dbg =System.Diagnostics;
 using sysw = System.Windows;
 using SC = System.ComponentModel;
-using swc = System.Windows.Controls;
 using ss = System.Security;
 using ssp = System.Security.Permissions;
 using System.Collections.Generic;

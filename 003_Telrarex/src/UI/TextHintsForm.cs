@@ -1,12 +1,8 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Telrarex.Common;
-using Telrarex.Common.AutoCAD;
-using Telrarex.Common.GeometricOperations;
 using Telrarex.Common.TechnicalDictionary;
 using Telrarex.Entities;
 using Telrarex.Properties;
-using Telrarex.Queries;
-using Telrarex.Queries.Styles;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -34,13 +34,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static class Application
     {
         static readonly DocumentCollection documents = new DocumentCollection();
+        // Variables kept by the session; those of the drawing (CANNOSCALE, DIMSCALE, ...) are read from the active database.
         static readonly Dictionary<string, object> sysvars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
-            ["CMDNAMES"] = "", ["ANNOALLVISIBLE"] = (short)1, ["CANNOSCALE"] = "1:1", ["CANNOSCALEVALUE"] = 1.0,
-            ["BLOCKEDITLOCK"] = (short)0, ["VPMAXIMIZEDSTATE"] = (short)0, ["DIMSCALE"] = 1.0, ["LTSCALE"] = 1.0,
-            ["CLAYER"] = "0", ["TEXTSTYLE"] = "Standard", ["DIMSTYLE"] = "Standard", ["TILEMODE"] = (short)1,
-            ["OSMODE"] = (short)0, ["ORTHOMODE"] = (short)0, ["LWDISPLAY"] = (short)0, ["PICKFIRST"] = (short)1,
-            ["MEASUREMENT"] = (short)1, ["INSUNITS"] = (short)4, ["DWGNAME"] = "Drawing1.dwg", ["CMDACTIVE"] = (short)0,
+            ["CMDNAMES"] = "", ["CMDACTIVE"] = (short)0, ["BLOCKEDITLOCK"] = (short)0, ["VPMAXIMIZEDSTATE"] = (short)0,
+            ["OSMODE"] = (short)0, ["ORTHOMODE"] = (short)0, ["PICKFIRST"] = (short)1,
         };
         static readonly List<(Runtime.RXClass Class, ContextMenuExtension Menu)> menus = new List<(Runtime.RXClass, ContextMenuExtension)>();
 
@@ -50,16 +48,45 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public static object GetSystemVariable(string name)
         {
+            var db = documents.MdiActiveDocument?.Database;
+            if (db != null)
+                switch (name.ToUpperInvariant())
+                {
+                    case "CANNOSCALE": return db.Cannoscale?.Name ?? "";
+                    case "CANNOSCALEVALUE": return db.Cannoscale?.Scale ?? 1.0;
+                    case "DIMSCALE": return db.Dimscale;
+                    case "LTSCALE": return db.Ltscale;
+                    case "ANNOALLVISIBLE": return (short)(db.AnnoAllVisible ? 1 : 0);
+                    case "TILEMODE": return (short)(db.TileMode ? 1 : 0);
+                    case "DWGNAME": return System.IO.Path.GetFileName(documents.MdiActiveDocument.Name);
+                }
             if (sysvars.TryGetValue(name, out var v)) return v;
             throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable " + name);
         }
 
         public static void SetSystemVariable(string name, object value)
         {
-            sysvars.TryGetValue(name, out var old);
-            sysvars[name] = value;
-            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant(), !Equals(old, value)));
+            var old = GetSystemVariable(name);
+            var db = documents.MdiActiveDocument?.Database;
+            switch (name.ToUpperInvariant())
+            {
+                case "CMDNAMES": case "CMDACTIVE": case "CANNOSCALEVALUE": case "DWGNAME":
+                    throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name + " is read-only");
+                case "CANNOSCALE":
+                    db.Cannoscale = db.ObjectContextManager.GetContextCollection("ACDB_ANNOTATIONSCALES").GetContext(Convert.ToString(value)) as DatabaseServices.AnnotationScale
+                        ?? throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown annotation scale " + value);
+                    break;
+                case "DIMSCALE": db.Dimscale = Convert.ToDouble(value); break;
+                case "LTSCALE": db.Ltscale = Convert.ToDouble(value); break;
+                case "ANNOALLVISIBLE": db.AnnoAllVisible = Convert.ToInt32(value) != 0; break;
+                case "TILEMODE": db.TileMode = Convert.ToInt32(value) != 0; break;
+                default: sysvars[name] = value; break;
+            }
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant(), !Equals(old, GetSystemVariable(name))));
         }
+
+        /// <summary>The host's own (read-only) variables, set without notification.</summary>
+        internal static void SetHostVariable(string name, object value) => sysvars[name] = value;
 
         public static void ShowAlertDialog(string message) => Host.WriteLine("** " + message);
 

@@ -9,7 +9,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
-    public delegate void DocumentLockModeWillChangeEventHandler(object sender, DocumentLockModeWillChangeEventArgs e);
 
     public class DocumentCollectionEventArgs : EventArgs
     {
@@ -37,8 +36,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public int Count => docs.Count;
         public IEnumerator GetEnumerator() => docs.GetEnumerator();
 
-        public event DocumentCollectionEventHandler DocumentCreated, DocumentToBeDestroyed, DocumentDestroyed, DocumentActivated, DocumentToBeDeactivated;
-        public event DocumentLockModeWillChangeEventHandler DocumentLockModeWillChange;
+        public event DocumentCollectionEventHandler DocumentCreated, DocumentToBeDestroyed, DocumentActivated, DocumentToBeDeactivated;
 
         internal void Add(Document doc)
         {
@@ -62,10 +60,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
             docs.Remove(doc);
             if (MdiActiveDocument == doc) Activate(docs.Count > 0 ? docs[docs.Count - 1] : null);
-            DocumentDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
         }
-
-        internal void RaiseLockModeWillChange(DocumentLockModeWillChangeEventArgs e) => DocumentLockModeWillChange?.Invoke(this, e);
     }
 
     public sealed class Document
@@ -80,18 +75,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Editor Editor { get; }
         public string Name { get; internal set; }
         public Hashtable UserData { get; } = new Hashtable();
-        internal int Locks { get; set; }
         public string CommandInProgress { get; internal set; } = "";
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
 
         public event CommandEventHandler CommandWillStart, CommandEnded, CommandCancelled, CommandFailed;
         public event EventHandler ImpliedSelectionChanged;
 
-        public DocumentLock LockDocument()
-        {
-            Application.DocumentManager.RaiseLockModeWillChange(new DocumentLockModeWillChangeEventArgs(this, CommandInProgress));
-            return new DocumentLock(this);
-        }
+        /// <summary>The stand-in runs one command at a time on one thread, so the lock only marks the scope.</summary>
+        public DocumentLock LockDocument() => new DocumentLock();
 
         /// <summary>Queues the text as further command-line input: a space or a line break ends one input, ESC cancels.</summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) => Host.Queue(command);
@@ -105,8 +96,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public sealed class DocumentLock : IDisposable
     {
-        Document doc;
-        internal DocumentLock(Document doc) { this.doc = doc; doc.Locks++; }
-        public void Dispose() { if (doc != null) doc.Locks--; doc = null; }
+        internal DocumentLock() { }
+        public void Dispose() { }
     }
 }

@@ -61,13 +61,13 @@ namespace Autodesk.AutoCAD.Geometry
             var z = normal.GetNormal(); var x = z.GetPerpendicularVector().GetNormal();
             return FromAxes(Point3d.Origin, x, z.CrossProduct(x), z);
         }
-        public static Matrix3d PlaneToWorld(Plane plane)
+        public static Matrix3d PlaneToWorld(PlanarEntity plane)
         {
             plane.GetAxes(out var o, out var u, out var v);
             return FromAxes(o, u, v, plane.Normal);
         }
         public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
-        public static Matrix3d WorldToPlane(Plane plane) => PlaneToWorld(plane).Inverse();
+        public static Matrix3d WorldToPlane(PlanarEntity plane) => PlaneToWorld(plane).Inverse();
 
         public static Matrix3d operator *(Matrix3d a, Matrix3d b)
         {

@@ -8,7 +8,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double EqualVector { get; }
         public double EqualPoint { get; }
         /// <summary>The host's default tolerance: 1e-12 for vectors, 1e-10 for points.</summary>
-        public static Tolerance Global { get; set; } = new Tolerance(1e-12, 1e-10);
+        public static Tolerance Global { get; } = new Tolerance(1e-12, 1e-10);
         public override string ToString() => "(" + EqualVector + "," + EqualPoint + ")";
     }
 }

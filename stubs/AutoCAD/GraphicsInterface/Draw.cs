@@ -25,6 +25,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public double Size { get; internal set; }
         public Vector3d Normal { get; internal set; }
         public short ColorIndex { get; internal set; }
+        public EntityColor Color { get; internal set; }
         public FillType FillType { get; internal set; }
         public ObjectId Layer { get; internal set; }
         public ObjectId LineType { get; internal set; }
@@ -39,7 +40,8 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             foreach (var p in Points) sb.Append(' ').Append(F(p));
             if (Kind == "circle" || Kind == "arc") sb.Append(" r=").Append(F(Size));
             if (Kind == "text") sb.Append(" h=").Append(F(Size)).Append(" \"").Append(Text).Append('"');
-            sb.Append(" color=").Append(ColorIndex);
+            var c = Color;
+            sb.Append(" color=").Append(c.IsByColor ? c.Red + "," + c.Green + "," + c.Blue : c.IsByLayer ? "bylayer" : c.IsByBlock ? "byblock" : ColorIndex.ToString(CultureInfo.InvariantCulture));
             if (FillType == FillType.FillAlways) sb.Append(" filled");
             return sb.ToString();
         }
@@ -97,7 +99,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             Primitives.Add(new DrawnPrimitive
             {
                 Kind = kind, Points = pts.Select(p => p.TransformBy(m)).ToArray(), Text = text, Size = scale,
-                Normal = (normal ?? Vector3d.ZAxis).TransformBy(m), ColorIndex = Traits.Color, FillType = Traits.FillType,
+                Normal = (normal ?? Vector3d.ZAxis).TransformBy(m), ColorIndex = Traits.Color, Color = Traits.TrueColor, FillType = Traits.FillType,
                 Layer = Traits.Layer, LineType = Traits.LineType, SelectionMarker = Traits.SelectionMarker.ToInt64()
             });
         }
@@ -284,7 +286,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         private short _color = 7;
         private EntityColor _trueColor = new EntityColor(ColorMethod.ByAci, 7);
 
-        public short Color { get => _color; set { _color = value; _trueColor = new EntityColor(ColorMethod.ByAci, value); } }
+        public short Color { get => _color; set { _color = value; _trueColor = new EntityColor(value == 256 ? ColorMethod.ByLayer : value == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci, value); } }
         public EntityColor TrueColor { get => _trueColor; set { _trueColor = value; _color = value.ColorIndex; } }
         public ObjectId Layer { get; set; }
         public ObjectId LineType { get; set; }
@@ -313,9 +315,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         /// <summary>Takes the entity's own display properties, as the host does before drawing it.</summary>
         public void SetupForEntity(Entity entity)
         {
-            Color = entity.ColorIndex;
-            if (entity.EntityColor.ColorMethod != ColorMethod.ByAci && entity.EntityColor.ColorMethod != ColorMethod.ByLayer && entity.EntityColor.ColorMethod != ColorMethod.ByBlock)
-                TrueColor = entity.EntityColor;
+            TrueColor = entity.EntityColor;
             Layer = entity.LayerId;
             LineType = entity.LinetypeId;
             LineTypeScale = entity.LinetypeScale;

@@ -29,6 +29,7 @@ namespace Autodesk.AutoCAD
         public static void Load(Assembly assembly)
         {
             if (!loaded.Add(assembly)) return;
+            if (ActiveDocument == null) NewDrawing();
             Type[] types;
             try { types = assembly.GetTypes(); }
             catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

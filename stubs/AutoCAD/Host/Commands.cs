@@ -191,6 +191,24 @@ namespace Autodesk.AutoCAD
             }
         }
 
+        /// <summary>
+        /// A right click on a selected entity: the object context menus registered for its class (or a base class) pop up and
+        /// the item with the given text is clicked. False when no such item is offered.
+        /// </summary>
+        public static bool ClickContextMenu(ObjectId entity, string itemText)
+        {
+            var cls = Runtime.RXObject.GetClass(EntityType(entity));
+            ActiveDocument.Editor.SetImpliedSelection(new[] { entity });
+            foreach (var (rx, menu) in Application.ObjectContextMenus.ToList())
+            {
+                if (!cls.IsDerivedFrom(rx)) continue;
+                menu.OnPopup();
+                var item = menu.MenuItems.FirstOrDefault(i => i.Visible && i.Enabled && i.Text == itemText);
+                if (item != null) { item.PerformClick(); FlushQueue(); return true; }
+            }
+            return false;
+        }
+
         /// <summary>SELECT: makes the selection the implied (pickfirst) selection.</summary>
         static void Select()
         {

@@ -126,6 +126,15 @@ namespace Autodesk.AutoCAD
             return doc;
         }
 
+        /// <summary>Closes the active drawing (DocumentToBeDestroyed is raised); the last one opened before it becomes active.</summary>
+        public static void CloseDrawing()
+        {
+            var doc = ActiveDocument;
+            if (doc == null) return;
+            Application.DocumentManager.Close(doc);
+            doc.Database.Dispose();
+        }
+
         /// <summary>Runs the commands of the script (one input per line) on the active drawing (a new one when none is open) and returns what was printed.</summary>
         public static string Run(string script)
         {
@@ -166,8 +175,8 @@ namespace Autodesk.AutoCAD
             running.Push(name);
             bool outer = running.Count == 1;
             if (outer) cancelled = false;
-            Application.SetSystemVariable("CMDNAMES", string.Join("'", running.Reverse()));
-            Application.SetSystemVariable("CMDACTIVE", (short)1);
+            Application.SetHostVariable("CMDNAMES", string.Join("'", running.Reverse()));
+            Application.SetHostVariable("CMDACTIVE", (short)1);
             doc.CommandInProgress = name;
             doc.OnCommandWillStart(name);
             bool failed = false;
@@ -182,8 +191,8 @@ namespace Autodesk.AutoCAD
             finally
             {
                 running.Pop();
-                Application.SetSystemVariable("CMDNAMES", string.Join("'", running.Reverse()));
-                Application.SetSystemVariable("CMDACTIVE", (short)(running.Count > 0 ? 1 : 0));
+                Application.SetHostVariable("CMDNAMES", string.Join("'", running.Reverse()));
+                Application.SetHostVariable("CMDACTIVE", (short)(running.Count > 0 ? 1 : 0));
                 doc.CommandInProgress = running.Count > 0 ? running.Peek() : "";
             }
             if (failed) doc.OnCommandFailed(name);
@@ -206,6 +215,7 @@ namespace Autodesk.AutoCAD
             NewDrawing();
             Load(args[0]);
             RunLoop();
+            while (ActiveDocument != null) CloseDrawing();
             Terminate();
             Console.Out.Flush();
             return 0;

@@ -107,7 +107,7 @@ namespace Autodesk.AutoCAD.Runtime
         OK = 0, NotImplementedYet = 3, NotApplicable = 4, InvalidInput = 5, AmbiguousOutput = 7, OutOfMemory = 8,
         BufferTooSmall = 9, InvalidOpenState = 10, EntityInInactiveLayout = 11, DuplicateKey = 12, InvalidKey = 13,
         InvalidIndex = 14, DuplicateIndex = 15, NotInDatabase = 16, NotInBlock = 17, NotThatKindOfClass = 19,
-        InvalidExtents = 20, NotOpenForRead = 21, NotOpenForWrite = 22, NotOpenForNotify = 23, WasErased = 24,
+        InvalidExtents = 20, InvalidData = 25, NotOpenForRead = 21, NotOpenForWrite = 22, NotOpenForNotify = 23, WasErased = 24,
         WasOpenForRead = 26, WasOpenForWrite = 27, InvalidDxfCode = 30, InvalidResBuf = 31, BadDxfSequence = 32,
         FilerError = 33, VertexAfterFace = 34, InvalidFaceVertexIndex = 35, InvalidMeshVertexIndex = 36,
         OtherObjectsBusy = 37, MustFirstAddBlockToDb = 38, CannotNestBlockDefs = 39, DwgRecoveredOK = 40,

@@ -53,7 +53,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Name => Block?.Name ?? "";
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
 
-        internal BlockTableRecord Block => _block.IsNull || _block.IsErased ? null : _block.GetObject(OpenMode.ForRead) as BlockTableRecord;
+        internal BlockTableRecord Block => _block.IsNull || _block.IsErased ? null : Entity.Peek(_block) as BlockTableRecord;
 
         public Matrix3d BlockTransform
         {
@@ -90,13 +90,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var b = Block;
             if (b == null) yield break;
             foreach (ObjectId id in b)
-                if (id.GetObject(OpenMode.ForRead) is Entity e && !(e is AttributeDefinition)) yield return e;
+                if (Entity.Peek(id) is Entity e && !(e is AttributeDefinition)) yield return e;
         }
 
         private IEnumerable<AttributeReference> Attributes()
         {
             foreach (var id in _attributes)
-                if (!id.IsNull && !id.IsErased && id.GetObject(OpenMode.ForRead) is AttributeReference a) yield return a;
+                if (!id.IsNull && !id.IsErased && Entity.Peek(id) is AttributeReference a) yield return a;
         }
 
         internal override IEnumerable<Seg> Pieces()

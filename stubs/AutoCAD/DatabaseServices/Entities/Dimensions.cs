@@ -43,7 +43,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool UsingDefaultTextPosition => !_textSet;
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
         public ObjectId DimensionStyle { get => _style; set { AssertWriteEnabled(); _style = value; } }
-        public string DimensionStyleName => _style.IsNull ? "" : ((_style.GetObject(OpenMode.ForRead) as SymbolTableRecord)?.Name ?? "");
+        public string DimensionStyleName => _style.IsNull ? "" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "");
         public string DimensionText { get => _text; set { AssertWriteEnabled(); _text = value ?? ""; } }
         public double Dimscale { get => _dimscale; set { AssertWriteEnabled(); _dimscale = value; } }
         public double Dimtxt { get => _textHeight; set { AssertWriteEnabled(); _textHeight = value; } }

@@ -58,10 +58,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockId => OwnerId;
         public string BlockName => NameOf(OwnerId, "");
 
+        /// <summary>The object of an id as the stand-in holds it (no open, no transaction); null for null or removed ids.</summary>
+        internal static DBObject Peek(ObjectId id) => id.Entry == null || id.Entry.Removed ? null : id.Entry.Object;
+
         private static string NameOf(ObjectId id, string fallback)
         {
             if (id.IsNull) return fallback;
-            try { return (id.GetObject(OpenMode.ForRead) as SymbolTableRecord)?.Name ?? fallback; } catch { return fallback; }
+            try { return (Entity.Peek(id) as SymbolTableRecord)?.Name ?? fallback; } catch { return fallback; }
         }
 
         private ObjectId Lookup(string name, Func<Database, ObjectId> table)
@@ -70,7 +73,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (db == null || string.IsNullOrEmpty(name)) return ObjectId.Null;
             try
             {
-                var t = table(db).GetObject(OpenMode.ForRead) as SymbolTable;
+                var t = Peek(table(db)) as SymbolTable;
                 return t != null && t.Has(name) ? t[name] : ObjectId.Null;
             }
             catch { return ObjectId.Null; }
@@ -183,7 +186,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             sb.Append("                            Space: ").Append(BlockName).Append('\n');
             if (!ObjectId.IsNull) sb.Append("                   Handle = ").Append(Handle).Append('\n');
             SubList(sb);
-            Console.Out.Write(sb.ToString());
+            Host.Write(sb.ToString());
         }
 
         internal static string Pt(Point3d p) => "X=" + DrawnPrimitive.F(p.X) + "  Y=" + DrawnPrimitive.F(p.Y) + "  Z=" + DrawnPrimitive.F(p.Z);

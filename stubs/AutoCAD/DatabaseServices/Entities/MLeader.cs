@@ -319,6 +319,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         #region Plane
         private Vector3d PlaneNormal => _planeX.CrossProduct(_planeY).GetNormal();
+        public Vector3d Normal => PlaneNormal;
 
         /// <summary>Sets the plane; the leader points and the text are projected onto it.</summary>
         public void SetPlane(Plane plane)

@@ -91,7 +91,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
         public string TextString { get => _text; set { AssertWriteEnabled(); _text = value ?? ""; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
-        public string TextStyleName => _style.IsNull ? "Standard" : ((_style.GetObject(OpenMode.ForRead) as SymbolTableRecord)?.Name ?? "Standard");
+        public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
         public TextHorizontalMode HorizontalMode { get => _hmode; set { AssertWriteEnabled(); _hmode = value; } }
         public TextVerticalMode VerticalMode { get => _vmode; set { AssertWriteEnabled(); _vmode = value; } }
         public bool IsMirroredInX { get => _mirrorX; set { AssertWriteEnabled(); _mirrorX = value; } }
@@ -323,7 +323,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get => ActualHeight; set { } }
         public double Width { get => _width; set { AssertWriteEnabled(); _width = value; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
-        public string TextStyleName => _style.IsNull ? "Standard" : ((_style.GetObject(OpenMode.ForRead) as SymbolTableRecord)?.Name ?? "Standard");
+        public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
         public AttachmentPoint Attachment { get => _attach; set { AssertWriteEnabled(); _attach = value; } }
         public LineSpacingStyle LineSpacingStyle { get => _lineStyle; set { AssertWriteEnabled(); _lineStyle = value; } }
         public double LineSpacingFactor { get => _lineFactor; set { AssertWriteEnabled(); _lineFactor = value; } }
