@@ -23,6 +23,7 @@ using Telrarex.Styles;
 using Telrarex.UI;
 
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
+using Exception = System.Exception;
 
 namespace Telrarex
 {

@@ -11,6 +11,7 @@ using Telrarex.Common;
 using Telrarex.Styles;
 using Telrarex.UI;
 using Telrarex.Helpers;
+using TextEditor = Telrarex.Common.TextEditor;
 
 namespace Telrarex.Commands
 {

@@ -100,7 +100,7 @@ namespace Telrarex.Commands
             {
 
                 Entities.WeldAssemblyType wat = Entities.WeldAssembly.GetWeldAssemblyTypeFromInput(inputString);
-                if (wat == Entities.WeldAssemblyType.None)
+                if (wat == Entities.WeldAssemblyType.Wrong)
                 {
                     return;
                 }

@@ -107,7 +107,7 @@ namespace Telrarex.Commands
                 MText text = new MText();
                 text.SetDatabaseDefaults();
                 ml.MText = text;
-                ml.TextAttachmentDirection = TextAttachmentDirection.Horizontal;
+                ml.TextAttachmentDirection = TextAttachmentDirection.AttachmentHorizontal;
                 ml.EnableDogleg = false;
                 ml.EnableLanding = false;
                 ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.LeftLeader);
@@ -431,7 +431,7 @@ namespace Telrarex.Commands
                         ml.MText = mt;
                         ml.TextHeight = 3.5;
                     }
-                    ml.TextAttachmentDirection = TextAttachmentDirection.Horizontal;
+                    ml.TextAttachmentDirection = TextAttachmentDirection.AttachmentHorizontal;
                     ml.EnableDogleg = false;
                     ml.EnableLanding = false;
                     ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.LeftLeader);

@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Telrarex.Entities;
-using Telrarex.Entities.GridPlan;
+using static Telrarex.Entities.GridPlan;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Telrarex.Commands

@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.Geometry;
 using Telrarex.UI;
 using Telrarex.UI.GridViewModel;
 using Telrarex.Entities;
-using Telrarex.Entities.GridPlan;
+using static Telrarex.Entities.GridPlan;
 using Telrarex.Properties;
 using Telrarex.Styles;
 using System.Windows.Forms;

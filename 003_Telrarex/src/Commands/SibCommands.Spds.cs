@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Telrarex.UI;
 using Telrarex.Entities;
 using Telrarex.Properties;
-using Telrarex.Utils;
 
 
 using Autodesk.AutoCAD.ApplicationServices.Core;
@@ -192,7 +191,7 @@ namespace Telrarex.Commands
                 mleader.MText = mtext;
             }
 
-            mleader.TextAttachmentDirection = TextAttachmentDirection.Horizontal;
+            mleader.TextAttachmentDirection = TextAttachmentDirection.AttachmentHorizontal;
             mleader.EnableDogleg = false;
             mleader.EnableLanding = false;
 

@@ -36,7 +36,7 @@ namespace Telrarex.Entities
         public string MainText { get { return Get2TextParts()[0]; } set { Set2TextParts(value, this.SecondaryText); LoadXProp(); AdjustTextLocation(); } }
         public string SecondaryText { get { return Get2TextParts()[1]; } set { Set2TextParts(this.MainText, value); LoadXProp(); AdjustTextLocation(); } }
 
-        private TextBlockHelper GetTextBlockHelper() { return implGetTextBlockHelper(CenteredText: false, MainText, SecondaryText); }
+        private TextBlockHelper GetTextBlockHelper() { return implGetTextBlockHelper(false, MainText, SecondaryText); }
         private double ScaledHorizontalOffset { get { var s = (this.Style as SCStyles.ChainLeaderStyle); return s != null ? (s.HorizontalTextOffset * this._overallScale) : 0d; } }
         private double ScaledVerticalOffset { get { var s = (this.Style as SCStyles.ChainLeaderStyle); return s != null ? (s.VerticalTextOffset * this._overallScale) : 0d; } }
         /// <summary>

@@ -673,7 +673,7 @@ namespace Telrarex.Entities
         {
             base.GetObjectSnapPoints(snapMode, gsSelectionMark, pickPoint, lastPoint, viewTransform, snapPoints, geometryIds);
 
-            if (snapMode == ObjectSnapModes.SnapEndPoint)
+            if (snapMode == ObjectSnapModes.ModeEnd)
             {
                 GeoCache c = RegenGeoCache(false);
                 if(c != null)

@@ -224,8 +224,8 @@ namespace Telrarex.Entities
                 ln.SetDatabaseDefaults();
                 ln.Color = BaseEntity.Color;
                 // With a circulation circle at the corner, the line starts on the circle rather
-                // than at its centre. The protection zone type never shifts it.
-                if (DeadJointType.ProtectionZone != JointType && Circulation)
+                // than at its centre.
+                if (Circulation)
                 {
                     // Example: radius 2, OverallScale 1 and annotation scale 0.5 move the start 4
                     // units along the shelf.
@@ -243,7 +243,7 @@ namespace Telrarex.Entities
                 arrow.TailPoint = ptCornerContent;
                 // The arrow tail is pulled back from the corner by the circle radius for the same
                 // reason, so the arrow ends on the circle.
-                if (DeadJointType.ProtectionZone != JointType && Circulation)
+                if (Circulation)
                 {
                     Vector3d delta = ptArrowHead - ptCornerContent;
                     arrow.TailPoint = arrow.TailPoint + Geo.Normalize(delta) * m_circulationSymbolRadius * _currentScale;
@@ -319,7 +319,7 @@ namespace Telrarex.Entities
                 arrow.ArrowSize = ArrowHeadSize * _currentScale;
                 arrow.HeadPoint = ptArrowHead;
                 arrow.TailPoint = ptCornerContent;
-                if (DeadJointType.ProtectionZone != JointType && Circulation)
+                if (Circulation)
                 {
                     Vector3d delta = ptArrowHead - ptCornerContent;
                     arrow.TailPoint = arrow.TailPoint + Geo.Normalize(delta) * m_circulationSymbolRadius * _currentScale;
@@ -1790,9 +1790,6 @@ namespace Telrarex.Entities
         {
             switch (JointType)
             {
-                case DeadJointType.ProtectionZone:
-                    // ничего не делаем
-                    break;
                 case DeadJointType.Welding:
                     CreateSolderingSymbol(entities, tran);
                     break;
@@ -1820,13 +1817,13 @@ namespace Telrarex.Entities
             {
                 switch (RoughnessSignExternal)
                 {
-                    case RoughnessSign.Surface:
+                    case RoughnessSign.TreatmentIsNotSet:
                         CreateRoughnessSymbol1(entities, tran, /* выноска с наружной стороны */ true);
                         break;
-                    case RoughnessSign.Hot:
+                    case RoughnessSign.RemovalOfALayer:
                         CreateRoughnessSymbol2(entities, tran, /* выноска с наружной стороны */ true);
                         break;
-                    case RoughnessSign.Cold:
+                    case RoughnessSign.NoRemovalOfALayer:
                         CreateRoughnessSymbol3(entities, tran, /* выноска с наружной стороны */ true);
                         break;
                     default:
@@ -1839,13 +1836,13 @@ namespace Telrarex.Entities
             {
                 switch (RoughnessSignInternal)
                 {
-                    case RoughnessSign.Surface:
+                    case RoughnessSign.TreatmentIsNotSet:
                         CreateRoughnessSymbol1(entities, tran, /* выноска с внутренней стороны */ false);
                         break;
-                    case RoughnessSign.Hot:
+                    case RoughnessSign.RemovalOfALayer:
                         CreateRoughnessSymbol2(entities, tran, /* выноска с внутренней стороны */ false);
                         break;
-                    case RoughnessSign.Cold:
+                    case RoughnessSign.NoRemovalOfALayer:
                         CreateRoughnessSymbol3(entities, tran, /* выноска с внутренней стороны */ false);
                         break;
                     default:

@@ -973,6 +973,19 @@ namespace Telrarex.Entities
     #endregion
     #region GripDatas
 
+    /// <summary>
+    /// Grip ids: GetGripPoints sets them, MoveGripPointsAt reads them back.
+    /// </summary>
+    private enum DipKeyGrips
+    {
+      dkgContentsGrip,
+      dkgBaselineGrip,
+      dkgLeaderPresentation,
+      dkgSnappedBaselineGrip,
+      dkgLeaderDirection,
+      dkgPointOnCurve
+    }
+
     class LeaderPresentationGripData : TelrarexTriangleGripData
     {
       public override GripData.ReturnValue OnHotGrip(ObjectId entityId, GripData.Context contextFlags)

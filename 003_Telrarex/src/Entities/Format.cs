@@ -947,6 +947,11 @@ namespace Telrarex.Entities
             }
         }
 
+        /// <summary>
+        /// Grip ids of the format: its only grip moves the insertion point.
+        /// </summary>
+        private enum FormatGripPointId { Origin }
+
         public override void GetGripPoints(GripDataCollection grips, double curViewUnitSize, int gripSize, Vector3d curViewDir, GetGripPointsFlags bitFlags)
         {
             TelrarexGripData gripData = new TelrarexGripData()

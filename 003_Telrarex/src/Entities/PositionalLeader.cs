@@ -281,7 +281,7 @@ namespace Telrarex.Entities
 		#region Grips
 		
 		/// <summary>
-		/// The minus grip removes the leader line at LeaderLineIndex. It returns GetNewGripPoint so
+		/// The minus grip removes the leader line at LeaderLineIndex. It returns GetNewGripPoints so
 		/// that grips are rebuilt with the new indexes.
 		/// </summary>
 		class LeaderRemoveLineGripData : TelrarexAddRemoveGripData
@@ -306,7 +306,7 @@ namespace Telrarex.Entities
                     }
 					tr.Commit();
 				}
-				return GripData.ReturnValue.GetNewGripPoint;
+				return GripData.ReturnValue.GetNewGripPoints;
 			}
 		}
 		
@@ -329,7 +329,7 @@ namespace Telrarex.Entities
 					tr.Commit();
 				}
 				
-				return GripData.ReturnValue.GetNewGripPoint;
+				return GripData.ReturnValue.GetNewGripPoints;
 			}
 		}
 		
@@ -368,7 +368,7 @@ namespace Telrarex.Entities
 					}
 					tr.Commit();
 				}
-				return GripData.ReturnValue.GetNewGripPoint;
+				return GripData.ReturnValue.GetNewGripPoints;
 			}
 		}
 		
@@ -423,7 +423,7 @@ namespace Telrarex.Entities
 					}
 					tr.Commit();
 				}
-				return GripData.ReturnValue.GetNewGripPoint;
+				return GripData.ReturnValue.GetNewGripPoints;
 			}
 		}
 		

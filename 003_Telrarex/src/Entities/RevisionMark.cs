@@ -11,6 +11,7 @@ using Telrarex.GripPoints;
 using Telrarex.Helpers;
 using Telrarex.Properties;
 using Telrarex.Styles;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Telrarex.Entities
 {

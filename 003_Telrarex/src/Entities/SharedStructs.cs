@@ -4,7 +4,7 @@ using Telrarex.UI;
 namespace Telrarex.Entities
 {
   /// <summary>
-  /// Shown by SibEnum2Converter, which maps numeric text to sheet names.
+  /// Shown by SibEnum2Converter with the names of the E_FormatDesignation resource.
   /// </summary>
   [TypeConverter(typeof(SibEnum2Converter))]
   public enum FormatDesignation

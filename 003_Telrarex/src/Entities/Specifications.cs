@@ -7,6 +7,8 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Telrarex.Common;
 using Telrarex.Entities;
 using Telrarex;
+using TextEditor = Autodesk.AutoCAD.DatabaseServices.TextEditor;
+using TextEditorParagraph = Autodesk.AutoCAD.DatabaseServices.TextEditorParagraph;
 
 namespace Telrarex.Entities
 {

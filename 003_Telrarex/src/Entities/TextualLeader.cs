@@ -256,14 +256,14 @@ namespace Telrarex.Entities
                 // Alignments other than Left, Center and Right leave TextLocation unchanged.
                 switch (BaseEntity.TextAlignmentType)
                 {
-                    case TextAlignmentType.Left:
+                    case TextAlignmentType.LeftAlignment:
                         BaseEntity.TextLocation = boundingBox.LeftTop;
                         break;
-                    case TextAlignmentType.Center:
+                    case TextAlignmentType.CenterAlignment:
                         // The midpoint of the top edge is the average of the two top corners.
                         BaseEntity.TextLocation = 0.5 * (boundingBox.LeftTop + boundingBox.RightTop.GetAsVector());
                         break;
-                    case TextAlignmentType.Right:
+                    case TextAlignmentType.RightAlignment:
                         BaseEntity.TextLocation = boundingBox.RightTop;
                         break;
                 }
@@ -440,7 +440,7 @@ namespace Telrarex.Entities
             {
                 // For endpoint snap, the arrow tip of each line (multi-leader) or of the first
                 // line is offered, together with the content position.
-                case ObjectSnapModes.SnapEndpoint:
+                case ObjectSnapModes.ModeEnd:
                     if (this is IMultiLeader)
                     {
                         foreach (var leadLine in GetLeaderLineIndexes())
@@ -458,7 +458,7 @@ namespace Telrarex.Entities
                     }
                     snapPoints.Add(ContentsPosition);
                     break;
-                case ObjectSnapModes.SnapCenter:
+                case ObjectSnapModes.ModeCenter:
                     break;
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
+using SPDSExtProxy;
 using Exception = System.Exception;
 
 namespace Telrarex.Proxies

@@ -20,6 +20,7 @@ using Telrarex.Styles;
 using Telrarex.UI;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Exception = System.Exception;
 
 #endregion
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
+using ColorConverter = Telrarex.UI.ColorConverter;
 
 namespace Telrarex.Styles
 {

@@ -192,7 +192,7 @@ namespace Telrarex.UI
         {
             // The node is created in the dictionary itself. The tree picks it up on the next
             // Children read, after the cache is reset below.
-            Node node = TechnicalDictionary.TechnicalDictionary.Instance.CreateNode(_node, name, NodeType.GenericNode, true);
+            Node node = TechnicalDictionary.Instance.CreateNode(_node, name, NodeType.GenericNode, true);
             DictionaryFolderItem item = new DictionaryFolderItem(node) { Parent = this };
 
             _children = null;
@@ -207,7 +207,7 @@ namespace Telrarex.UI
         {
             // The cache is cleared so that the next Children read reflects the removal.
             _children = null;
-            TechnicalDictionary.TechnicalDictionary.Instance.RemoveNode(item._node);
+            TechnicalDictionary.Instance.RemoveNode(item._node);
 
             OnPropertyChanged("Children");
         }
@@ -302,7 +302,7 @@ namespace Telrarex.UI
                     // Top-level entries are nodes with ParentID 0 that are not text nodes. Unlike
                     // nested folders they are not sorted by name first, so unpositioned ones are
                     // numbered in dictionary order.
-                    _children = (from node in TechnicalDictionary.TechnicalDictionary.Nodes
+                    _children = (from node in TechnicalDictionary.Nodes
                                  where ((node.ParentID == 0) && !(node.Type == NodeType.TextNode))
                                  select new DictionaryFolderItem(node) { Parent = this }).ToList();
 

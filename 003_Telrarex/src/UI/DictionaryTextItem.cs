@@ -108,7 +108,7 @@ namespace Telrarex.UI
                 {
                     // Matches on ParentID against the folder's ID and keeps only TextNode entries,
                     // so subfolders are excluded.
-                    _items = (from node in TechnicalDictionary.TechnicalDictionary.Nodes
+                    _items = (from node in TechnicalDictionary.Nodes
                               where (node.ParentID == _parentNode.ID) && (node.Type == NodeType.TextNode)
                               select new DictionaryTextItem(node)).ToBindingList();
                 }
@@ -133,7 +133,7 @@ namespace Telrarex.UI
         {
             // The node is created in the dictionary first and then wrapped, so the returned item
             // always refers to a stored node.
-            Node node = TechnicalDictionary.TechnicalDictionary.Instance.CreateNode(_parentNode, new NodeText() { DisplayText = displayText, MTextContent = contentText });
+            Node node = TechnicalDictionary.Instance.CreateNode(_parentNode, new NodeText() { DisplayText = displayText, MTextContent = contentText });
 
             DictionaryTextItem item = new DictionaryTextItem(node);
 
@@ -152,7 +152,7 @@ namespace Telrarex.UI
             // dictionary's node collection.
             Items.Remove(item);
 
-            TechnicalDictionary.TechnicalDictionary.Nodes.Remove(item.Node);
+            TechnicalDictionary.Nodes.Remove(item.Node);
         }
         //----------------------------------------------------------------------------------
         #endregion Operations

@@ -7,7 +7,7 @@ using attributesCE = Telrarex.UI.SibConvEnumProps;
 namespace Telrarex.UI
 {
   /// <summary>
-  /// Supplies the display text for SibEnumConverter.
+  /// Display text of an enum value.
   /// </summary>
   public class SibEnumText : Attribute
   {

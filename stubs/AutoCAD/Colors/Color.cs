@@ -33,10 +33,7 @@ namespace Autodesk.AutoCAD.Colors
         public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(value.Red, value.Green, value.Blue);
         public bool IsByLayer => value.IsByLayer;
         public bool IsByBlock => value.IsByBlock;
-        public bool IsByAci => value.IsByAci;
         public bool IsByColor => value.IsByColor;
-        public bool IsForeground => value.IsForeground;
-        public bool IsNone => value.IsNone;
 
         /// <summary>"ByLayer", "ByBlock", "red".."white" for ACI 1 to 7, the index for other ACI colours, "R,G,B" for true colours.</summary>
         public string ColorNameForDisplay

@@ -29,10 +29,7 @@ namespace Autodesk.AutoCAD.Colors
         public int TrueColor => (Red << 16) | (Green << 8) | Blue;
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
-        public bool IsByAci => ColorMethod == ColorMethod.ByAci;
         public bool IsByColor => ColorMethod == ColorMethod.ByColor;
-        public bool IsForeground => ColorMethod == ColorMethod.Foreground;
-        public bool IsNone => ColorMethod == ColorMethod.None;
 
         /// <summary>RGB (0xRRGGBB) of an ACI index in the host's standard palette; 0 and 256 (ByBlock, ByLayer) give white.</summary>
         public static int LookUpRgb(byte colorIndex) => LookUpRgb((short)colorIndex);

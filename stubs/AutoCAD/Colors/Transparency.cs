@@ -16,8 +16,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByAlpha => TransparencyMethod == TransparencyMethod.ByAlpha;
         public bool IsByLayer => TransparencyMethod == TransparencyMethod.ByLayer;
         public bool IsByBlock => TransparencyMethod == TransparencyMethod.ByBlock;
-        public bool IsClear => IsByAlpha && Alpha == 0;
-        public bool IsSolid => IsByAlpha && Alpha == 255;
 
         public static bool operator ==(Transparency a, Transparency b) => a.Equals(b);
         public static bool operator !=(Transparency a, Transparency b) => !a.Equals(b);

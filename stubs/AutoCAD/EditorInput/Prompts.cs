@@ -38,7 +38,7 @@ namespace Autodesk.AutoCAD.EditorInput
             return !showNoDefault && !string.IsNullOrEmpty(Default) ? s + " <" + (items.FirstOrDefault(k => k.GlobalName == Default)?.DisplayName ?? Default) + ">" : s;
         }
 
-        /// <summary>The global name of the keyword the input names (global name after '_', local name, or a unique leading part of one).</summary>
+        /// <summary>The global name of the keyword the input names: global name after '_', local name, its capital letters (the shortcut), or a unique leading part.</summary>
         internal string Match(string input)
         {
             if (string.IsNullOrEmpty(input)) return null;
@@ -50,6 +50,8 @@ namespace Autodesk.AutoCAD.EditorInput
             }
             var exact = live.FirstOrDefault(k => string.Equals(k.LocalName, input, StringComparison.OrdinalIgnoreCase) || string.Equals(k.GlobalName, input, StringComparison.OrdinalIgnoreCase));
             if (exact != null) return exact.GlobalName;
+            var shortcut = live.Where(k => string.Equals(new string(k.LocalName.Where(char.IsUpper).ToArray()), input, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (shortcut.Count == 1) return shortcut[0].GlobalName;
             var part = live.Where(k => k.LocalName.StartsWith(input, StringComparison.OrdinalIgnoreCase)).ToList();
             return part.Count == 1 ? part[0].GlobalName : null;
         }

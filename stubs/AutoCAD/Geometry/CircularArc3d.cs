@@ -18,20 +18,20 @@ namespace Autodesk.AutoCAD.Geometry
         /// <summary>The arc from point1 through point2 to point3.</summary>
         public CircularArc3d(Point3d point1, Point3d point2, Point3d point3) => Set(point1, point2, point3);
 
-        public void Set(Point3d center, Vector3d normal, double radius)
+        private void Set(Point3d center, Vector3d normal, double radius)
         {
             this.center = center; this.normal = normal.GetNormal(); this.radius = radius;
             refVec = this.normal.GetPerpendicularVector().GetNormal();
             startAngle = 0; endAngle = 2 * Math.PI;
         }
-        public void Set(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
+        private void Set(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
         {
             this.center = center; this.normal = normal.GetNormal(); this.radius = radius;
             var r = referenceVector - this.normal * referenceVector.DotProduct(this.normal);
             refVec = r.IsZeroLength() ? this.normal.GetPerpendicularVector().GetNormal() : r.GetNormal();
             SetAngles(startAngle, endAngle);
         }
-        public void Set(Point3d point1, Point3d point2, Point3d point3)
+        private void Set(Point3d point1, Point3d point2, Point3d point3)
         {
             Vector3d a = point1 - point3, b = point2 - point3, axb = a.CrossProduct(b);
             if (axb.IsZeroLength()) throw new ArgumentException("The points are collinear.");
@@ -54,7 +54,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Radius { get => radius; set => radius = value; }
         public double StartAngle => startAngle;
         public double EndAngle => endAngle;
-        public bool IsClosed() => endAngle - startAngle >= 2 * Math.PI - 1e-12;
         public override Point3d StartPoint => EvaluatePoint(startAngle);
         public override Point3d EndPoint => EvaluatePoint(endAngle);
 

@@ -17,11 +17,8 @@ namespace Autodesk.AutoCAD.Geometry
         public virtual Point2d EndPoint => EvaluatePoint(double.IsInfinity(EndParameter) ? 1 : EndParameter);
 
         public double GetParameterOf(Point2d point) => NearestParameter(point);
-        public double GetParameterOf(Point2d point, Tolerance tolerance) => NearestParameter(point);
         public PointOnCurve2d GetClosestPointTo(Point2d point) => new PointOnCurve2d(this, NearestParameter(point));
-        public PointOnCurve2d GetClosestPointTo(Point2d point, Tolerance tolerance) => GetClosestPointTo(point);
         public double GetDistanceTo(Point2d point) => EvaluatePoint(NearestParameter(point)).GetDistanceTo(point);
-        public double GetDistanceTo(Point2d point, Tolerance tolerance) => GetDistanceTo(point);
         public override bool IsOn(Point2d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
 
         public double GetLength(double fromParameter, double toParameter) => GetLength(fromParameter, toParameter, Tolerance.Global.EqualPoint);
@@ -58,9 +55,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override double GetLength(double fromParameter, double toParameter, double tolerance) => Math.Abs(toParameter - fromParameter) * vector.Length;
 
         public bool IsParallelTo(LinearEntity2d line) => vector.IsParallelTo(line.vector);
-        public bool IsPerpendicularTo(LinearEntity2d line) => vector.IsPerpendicularTo(line.vector);
-        public bool IsColinearTo(LinearEntity2d line) =>
-            IsParallelTo(line) && Math.Abs((line.point - point).DotProduct(Direction.GetPerpendicularVector())) <= Tolerance.Global.EqualPoint;
 
         /// <summary>The intersection point, or an empty array when there is none (or the lines overlap).</summary>
         public Point2d[] IntersectWith(LinearEntity2d line) => IntersectWith(line, Tolerance.Global);
@@ -171,7 +165,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double StartAngle => startAngle;
         public double EndAngle => endAngle;
         public bool IsClockWise => clockWise;
-        public bool IsClosed() => endAngle - startAngle >= 2 * Math.PI - 1e-12;
         public override Point2d StartPoint => EvaluatePoint(startAngle);
         public override Point2d EndPoint => EvaluatePoint(endAngle);
 

@@ -18,11 +18,8 @@ namespace Autodesk.AutoCAD.Geometry
         public virtual Point3d EndPoint => EvaluatePoint(double.IsInfinity(EndParameter) ? 1 : EndParameter);
 
         public double GetParameterOf(Point3d point) => NearestParameter(point);
-        public double GetParameterOf(Point3d point, Tolerance tolerance) => NearestParameter(point);
         public PointOnCurve3d GetClosestPointTo(Point3d point) => new PointOnCurve3d(this, NearestParameter(point));
-        public PointOnCurve3d GetClosestPointTo(Point3d point, Tolerance tolerance) => GetClosestPointTo(point);
         public double GetDistanceTo(Point3d point) => EvaluatePoint(NearestParameter(point)).DistanceTo(point);
-        public double GetDistanceTo(Point3d point, Tolerance tolerance) => GetDistanceTo(point);
         public override bool IsOn(Point3d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
 
         public virtual double GetLength(double fromParameter, double toParameter) => GetLength(fromParameter, toParameter, Tolerance.Global.EqualPoint);
@@ -62,14 +59,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public bool IsParallelTo(LinearEntity3d line) => vector.IsParallelTo(line.vector);
         public bool IsParallelTo(LinearEntity3d line, Tolerance tolerance) => vector.IsParallelTo(line.vector, tolerance);
-        public bool IsPerpendicularTo(LinearEntity3d line) => vector.IsPerpendicularTo(line.vector);
-        public bool IsColinearTo(LinearEntity3d line) => IsColinearTo(line, Tolerance.Global);
-        public bool IsColinearTo(LinearEntity3d line, Tolerance tolerance) =>
-            IsParallelTo(line, tolerance) && Line.DistanceTo(line.point) <= tolerance.EqualPoint;
-
-        internal Line3d Line => new Line3d(point, vector);
-        /// <summary>Distance of a point from the unbounded line.</summary>
-        internal double DistanceTo(Point3d p) => (p - point).CrossProduct(vector.GetNormal()).Length;
 
         /// <summary>The intersection point, or an empty array when there is none (or the lines overlap).</summary>
         public Point3d[] IntersectWith(LinearEntity3d line) => IntersectWith(line, Tolerance.Global);
@@ -106,8 +95,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Line3d() { }
         public Line3d(Point3d point, Vector3d vector) { this.point = point; this.vector = vector; }
         public Line3d(Point3d point1, Point3d point2) { point = point1; vector = point2 - point1; }
-        public void Set(Point3d point, Vector3d vector) { this.point = point; this.vector = vector; }
-        public void Set(Point3d point1, Point3d point2) { point = point1; vector = point2 - point1; }
         internal override double StartParameter => double.NegativeInfinity;
         internal override double EndParameter => double.PositiveInfinity;
     }
@@ -126,7 +113,6 @@ namespace Autodesk.AutoCAD.Geometry
         public LineSegment3d() { }
         public LineSegment3d(Point3d point1, Point3d point2) { point = point1; vector = point2 - point1; }
         public LineSegment3d(Point3d point, Vector3d vector) { this.point = point; this.vector = vector; }
-        public void Set(Point3d point1, Point3d point2) { point = point1; vector = point2 - point1; }
         internal override double StartParameter => 0;
         internal override double EndParameter => 1;
         public override Point3d StartPoint => point;

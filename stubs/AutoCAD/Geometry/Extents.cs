@@ -12,14 +12,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d MinPoint { get; private set; }
         public Point3d MaxPoint { get; private set; }
 
-        public void Set(Point3d min, Point3d max) { MinPoint = min; MaxPoint = max; }
         public void AddPoint(Point3d p)
         {
             MinPoint = new Point3d(Math.Min(MinPoint.X, p.X), Math.Min(MinPoint.Y, p.Y), Math.Min(MinPoint.Z, p.Z));
             MaxPoint = new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z));
         }
         public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
-        public void ExpandBy(Vector3d v) { AddPoint(MinPoint + v); AddPoint(MaxPoint + v); }
         /// <summary>The box around the eight transformed corners.</summary>
         public void TransformBy(Matrix3d m)
         {
@@ -48,7 +46,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d MinPoint { get; private set; }
         public Point2d MaxPoint { get; private set; }
 
-        public void Set(Point2d min, Point2d max) { MinPoint = min; MaxPoint = max; }
         public void AddPoint(Point2d p)
         {
             MinPoint = new Point2d(Math.Min(MinPoint.X, p.X), Math.Min(MinPoint.Y, p.Y));

@@ -40,15 +40,6 @@ namespace Autodesk.AutoCAD.Geometry
             r[3] = d.X; r[7] = d.Y; r[11] = d.Z;
             return new Matrix3d(r);
         }
-        public static Matrix3d Mirroring(Plane plane)
-        {
-            var n = plane.Normal.GetNormal(); var p = plane.PointOnPlane;
-            var x = Vector3d.XAxis.Mirror(n); var y = Vector3d.YAxis.Mirror(n); var z = Vector3d.ZAxis.Mirror(n);
-            var o = Point3d.Origin + n * (2 * p.GetAsVector().DotProduct(n));
-            return FromAxes(o, x, y, z);
-        }
-        public static Matrix3d Mirroring(Point3d point) => Scaling(-1, point);
-        public static Matrix3d Mirroring(Line3d line) => Rotation(Math.PI, line.Direction, line.PointOnLine);
 
         /// <summary>Maps the 'from' coordinate system onto the 'to' coordinate system.</summary>
         public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
@@ -87,12 +78,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
         public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
 
-        public Matrix3d Transpose()
-        {
-            var r = new double[16];
-            for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[j * 4 + i] = this[i, j];
-            return new Matrix3d(r);
-        }
 
         public double GetDeterminant()
         {
@@ -147,7 +132,6 @@ namespace Autodesk.AutoCAD.Geometry
             return Math.Max(cs.Xaxis.Length, Math.Max(cs.Yaxis.Length, cs.Zaxis.Length));
         }
 
-        public Vector3d Translation => new Vector3d(this[0, 3], this[1, 3], this[2, 3]);
         public CoordinateSystem3d CoordinateSystem3d => new CoordinateSystem3d(new Point3d(this[0, 3], this[1, 3], this[2, 3]),
             new Vector3d(this[0, 0], this[1, 0], this[2, 0]), new Vector3d(this[0, 1], this[1, 1], this[2, 1]), new Vector3d(this[0, 2], this[1, 2], this[2, 2]));
 

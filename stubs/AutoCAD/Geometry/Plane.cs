@@ -37,8 +37,6 @@ namespace Autodesk.AutoCAD.Geometry
         public bool IsParallelTo(PlanarEntity plane, Tolerance tolerance) => normal.IsParallelTo(plane.normal, tolerance);
         public bool IsParallelTo(LinearEntity3d line) => IsParallelTo(line, Tolerance.Global);
         public bool IsParallelTo(LinearEntity3d line, Tolerance tolerance) => line.Direction.IsPerpendicularTo(normal, tolerance);
-        public bool IsPerpendicularTo(PlanarEntity plane) => normal.IsPerpendicularTo(plane.normal);
-        public bool IsPerpendicularTo(LinearEntity3d line) => line.Direction.IsParallelTo(normal);
         public bool IsCoplanarTo(PlanarEntity plane) => IsCoplanarTo(plane, Tolerance.Global);
         public bool IsCoplanarTo(PlanarEntity plane, Tolerance tolerance) =>
             IsParallelTo(plane, tolerance) && plane.IsOn(origin, tolerance);
@@ -61,8 +59,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Plane(Point3d origin, Vector3d normal) => SetFromNormal(origin, normal);
         public Plane(Point3d origin, Vector3d uAxis, Vector3d vAxis) => SetFromAxes(origin, uAxis, vAxis);
 
-        public void Set(Point3d origin, Vector3d normal) => SetFromNormal(origin, normal);
-        public void Set(Point3d origin, Vector3d uAxis, Vector3d vAxis) => SetFromAxes(origin, uAxis, vAxis);
 
         /// <summary>The line where two planes meet; null for parallel planes.</summary>
         public Line3d IntersectWith(Plane plane) => IntersectWith(plane, Tolerance.Global);

@@ -30,8 +30,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point2d p) => (p - this).Length;
         public Point2d TransformBy(Matrix2d m) => new Point2d(m[0, 0] * X + m[0, 1] * Y + m[0, 2], m[1, 0] * X + m[1, 1] * Y + m[1, 2]);
         public Point2d RotateBy(double angle, Point2d center) => center + (this - center).RotateBy(angle);
-        public Point2d ScaleBy(double s, Point2d center) => center + (this - center) * s;
-        public Point2d Mirror(Line2d line) { var c = line.GetClosestPointTo(this).Point; return c + (c - this); }
 
         public bool IsEqualTo(Point2d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point2d p, Tolerance tol) => GetDistanceTo(p) <= tol.EqualPoint;

@@ -32,8 +32,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Point3d Add(Vector3d v) => this + v;
         public Point3d Subtract(Vector3d v) => this - v;
-        public Point3d MultiplyBy(double s) => this * s;
-        public Point3d DivideBy(double s) => this / s;
         public Vector3d GetVectorTo(Point3d p) => p - this;
         public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
         public double DistanceTo(Point3d p) => (p - this).Length;
@@ -42,14 +40,7 @@ namespace Autodesk.AutoCAD.Geometry
             m[1, 0] * X + m[1, 1] * Y + m[1, 2] * Z + m[1, 3],
             m[2, 0] * X + m[2, 1] * Y + m[2, 2] * Z + m[2, 3]);
         public Point3d RotateBy(double angle, Vector3d axis, Point3d center) => TransformBy(Matrix3d.Rotation(angle, axis, center));
-        public Point3d ScaleBy(double s, Point3d center) => center + (this - center) * s;
         public Point3d Mirror(Plane plane) => plane.Reflect(this);
-        public Point3d OrthoProject(Plane plane) => plane.ClosestPointTo(this);
-        public Point3d Project(Plane plane, Vector3d dir)
-        {
-            var n = plane.Normal; var d = dir.DotProduct(n);
-            return Math.Abs(d) < 1e-300 ? this : this + dir * ((plane.PointOnPlane - this).DotProduct(n) / d);
-        }
 
         /// <summary>Coordinates in the plane's own system (origin and axes of GetCoordinateSystem).</summary>
         public Point2d Convert2d(PlanarEntity plane)

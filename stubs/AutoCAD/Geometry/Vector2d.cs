@@ -44,11 +44,9 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector2d(X * c - Y * s, X * s + Y * c);
         }
         public Vector2d TransformBy(Matrix2d m) => new Vector2d(m[0, 0] * X + m[0, 1] * Y, m[1, 0] * X + m[1, 1] * Y);
-        public Vector2d Mirror(Vector2d line) { var n = line.GetNormal(); return n * (2 * DotProduct(n)) - this; }
 
         public bool IsZeroLength() => IsZeroLength(Tolerance.Global);
         public bool IsZeroLength(Tolerance tol) => Length <= tol.EqualVector;
-        public bool IsUnitLength() => Math.Abs(Length - 1) <= Tolerance.Global.EqualVector;
         public bool IsEqualTo(Vector2d v) => IsEqualTo(v, Tolerance.Global);
         public bool IsEqualTo(Vector2d v, Tolerance tol) => (this - v).Length <= tol.EqualVector;
         public bool IsParallelTo(Vector2d v) => IsParallelTo(v, Tolerance.Global);
@@ -60,12 +58,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public bool IsCodirectionalTo(Vector2d v) => IsCodirectionalTo(v, Tolerance.Global);
         public bool IsCodirectionalTo(Vector2d v, Tolerance tol) => IsParallelTo(v, tol) && DotProduct(v) > 0;
-        public bool IsPerpendicularTo(Vector2d v) => IsPerpendicularTo(v, Tolerance.Global);
-        public bool IsPerpendicularTo(Vector2d v, Tolerance tol)
-        {
-            if (IsZeroLength(tol) || v.IsZeroLength(tol)) return false;
-            return Math.Abs(GetNormal().DotProduct(v.GetNormal())) <= tol.EqualVector;
-        }
 
         public double[] ToArray() => new[] { X, Y };
         public bool Equals(Vector2d v) => this == v;

@@ -37,8 +37,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Vector3d Add(Vector3d v) => this + v;
         public Vector3d Subtract(Vector3d v) => this - v;
-        public Vector3d MultiplyBy(double s) => this * s;
-        public Vector3d DivideBy(double s) => this / s;
         public Vector3d Negate() => -this;
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
@@ -86,8 +84,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public bool IsZeroLength() => IsZeroLength(Tolerance.Global);
         public bool IsZeroLength(Tolerance tol) => Length <= tol.EqualVector;
-        public bool IsUnitLength() => IsUnitLength(Tolerance.Global);
-        public bool IsUnitLength(Tolerance tol) => Math.Abs(Length - 1) <= tol.EqualVector;
         public bool IsEqualTo(Vector3d v) => IsEqualTo(v, Tolerance.Global);
         public bool IsEqualTo(Vector3d v, Tolerance tol) => (this - v).Length <= tol.EqualVector;
         public bool IsParallelTo(Vector3d v) => IsParallelTo(v, Tolerance.Global);

@@ -94,8 +94,18 @@ namespace Autodesk.AutoCAD.Runtime
             }
         }
 
-        public string Name => (_type.Namespace != null && _type.Namespace.StartsWith("Autodesk.AutoCAD") ? "AcDb" : "") + _type.Name;
-        public string DxfName => _type.Name.ToUpperInvariant();
+        /// <summary>The host's class name: AcDbLine for Line, AcDbText for DBText; other types keep their own name.</summary>
+        public string Name
+        {
+            get
+            {
+                string n = _type.Name;
+                if (_type.Namespace == null || !_type.Namespace.StartsWith("Autodesk.AutoCAD")) return n;
+                if (n.Length > 2 && n.StartsWith("DB") && char.IsUpper(n[2])) n = n.Substring(2);
+                return "AcDb" + n;
+            }
+        }
+        public string DxfName => Name.StartsWith("AcDb") ? Name.Substring(4).ToUpperInvariant() : Name.ToUpperInvariant();
         public RXClass MyParent => _type.BaseType != null && typeof(RXObject).IsAssignableFrom(_type.BaseType) ? Of(_type.BaseType) : null;
         public bool IsDerivedFrom(RXClass other) => other != null && other._type.IsAssignableFrom(_type);
         public Type GetRuntimeType() => _type;

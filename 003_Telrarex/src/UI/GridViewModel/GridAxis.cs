@@ -1,4 +1,4 @@
-using Telrarex.Entities.GridPlan;
+using static Telrarex.Entities.GridPlan;
 using static Telrarex.Entities.PolarGridPlan;
 using System;
 using System.ComponentModel;

@@ -306,7 +306,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public string Contents { get => _contents; set { AssertWriteEnabled(); _contents = value ?? ""; } }
         public string Text => TextMetrics.Strip(_contents);
-        public string ContentsRTF => _contents;
         public Point3d Location { get => _location; set { AssertWriteEnabled(); _location = value; } }
         public Vector3d Normal
         {
@@ -320,7 +319,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); _xdir = Matrix3d.PlaneToWorld(_normal).CoordinateSystem3d.Xaxis.RotateBy(value, _normal); }
         }
         public double TextHeight { get => _height; set { AssertWriteEnabled(); _height = value; } }
-        public double Height { get => ActualHeight; set { } }
         public double Width { get => _width; set { AssertWriteEnabled(); _width = value; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
         public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
