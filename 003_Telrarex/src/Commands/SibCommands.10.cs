@@ -54,7 +54,7 @@ namespace Telrarex.Commands
             if (DialogResult.OK != Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(fm))
                 return;
 
-            GridViewModel.GridAxisData axisData = fm.AxisData;
+            UI.GridViewModel.GridAxisData axisData = fm.AxisData;
 
             // Insertion point specified on screen
             if (axisData.InsertionPoint.SpecifyOnScreen)

@@ -110,8 +110,8 @@ namespace Telrarex.Commands
                 ml.TextAttachmentDirection = TextAttachmentDirection.AttachmentHorizontal;
                 ml.EnableDogleg = false;
                 ml.EnableLanding = false;
-                ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.LeftLeader);
-                ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.RightLeader);
+                ml.SetTextAttachmentType(TextAttachmentType.AttachmentTopOfTop, LeaderDirectionType.LeftLeader);
+                ml.SetTextAttachmentType(TextAttachmentType.AttachmentTopOfTop, LeaderDirectionType.RightLeader);
                 // The leader is built in plane coordinates and then moved into world space by the
                 // plane's transform.
                 ml.TransformBy(Matrix3d.PlaneToWorld(plane));
@@ -434,8 +434,8 @@ namespace Telrarex.Commands
                     ml.TextAttachmentDirection = TextAttachmentDirection.AttachmentHorizontal;
                     ml.EnableDogleg = false;
                     ml.EnableLanding = false;
-                    ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.LeftLeader);
-                    ml.SetTextAttachmentType(TextAttachmentType.TopOfTopLine, LeaderDirectionType.RightLeader);
+                    ml.SetTextAttachmentType(TextAttachmentType.AttachmentTopOfTop, LeaderDirectionType.LeftLeader);
+                    ml.SetTextAttachmentType(TextAttachmentType.AttachmentTopOfTop, LeaderDirectionType.RightLeader);
                     ml.DoglegLength = 0.0;
                     // The leader runs from the insertion point to the marker point and then up to
                     // the text point, giving three vertices in that order.

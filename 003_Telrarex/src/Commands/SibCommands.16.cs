@@ -12,7 +12,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Telrarex.Helpers;
 using Autodesk.AutoCAD.Colors;
-using CADProxy;
 using Autodesk.AutoCAD.BoundaryRepresentation;
 
 namespace Telrarex.Commands

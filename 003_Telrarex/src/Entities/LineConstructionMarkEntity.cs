@@ -12,7 +12,7 @@ namespace Telrarex.Entities
 {
     /// <summary>
     /// Construction line mark drawn from a multileader whose first leader line holds the start and
-    /// the end of the line. The texts are centred on the line, or on its extension, DistFromEndLine
+    /// the end of the line as its first two vertices. The texts are centred on the line, or on its extension, DistFromEndLine
     /// beyond the end (in units of OverallScale; negative is back towards the start), the main text
     /// above the line and the secondary text below it, both running along the line. The line is
     /// drawn on under the texts.
@@ -77,9 +77,12 @@ namespace Telrarex.Entities
             get { return BaseEntity.GetFirstVertex(GetFirstLeaderLineIndex()); }
         }
 
+        /// <summary>
+        /// The second vertex; AdjustTextLocation may add a third one.
+        /// </summary>
         private Point3d ptEndLine
         {
-            get { return BaseEntity.GetLastVertex(GetFirstLeaderLineIndex()); }
+            get { return BaseEntity.GetVertex(GetFirstLeaderLineIndex(), 1); }
         }
 
         private Vector3d LineDirection
@@ -178,7 +181,7 @@ namespace Telrarex.Entities
                         BaseEntity.SetFirstVertex(line, ptStartLine + offset);
                         break;
                     case EndGripId:
-                        BaseEntity.SetLastVertex(line, ptEndLine + offset);
+                        BaseEntity.SetVertex(line, 1, ptEndLine + offset);
                         break;
                     case TextGripId:
                         SetDistFromEndLine(TextPoint + offset);

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 using System;
 namespace Telrarex.Helpers
 {
-    internal class PolylineHelper
+    internal static class PolylineHelper
     {
         /// <summary>
         /// Maps a world point into the polyline's plane coordinates. The plane origin is added
@@ -72,7 +72,7 @@ namespace Telrarex.Helpers
         /// segmNum must not exceed the segment count, or GetSegmentType is asked for an index past
         /// the end.
         /// </summary>
-        public static double GetLengthOfSegments(Polyline pline, int segmNum)
+        public static double GetLengthOfSegments(this Polyline pline, int segmNum)
         {
             double length = 0;
             for (int i = 0; i < segmNum; i++)
@@ -212,7 +212,7 @@ namespace Telrarex.Helpers
         /// A closed polyline has one extra segment running from the last vertex back to the first.
         /// An open polyline with n vertices has n-1 segments, which is -1 for an empty one.
         /// </summary>
-        public static int GetSegmentsNumber(Polyline pline)
+        public static int GetSegmentsNumber(this Polyline pline)
         {
             if (pline.Closed)
                 return pline.NumberOfVertices;
@@ -251,7 +251,7 @@ namespace Telrarex.Helpers
         /// segment. Other segment types, such as zero-length ones, are skipped. If none is found,
         /// segment stays null and the returned index equals the segment count.
         /// </summary>
-        public static int GetSegment(Polyline pline, int startIndex, out Curve2d segment)
+        public static int GetSegment(this Polyline pline, int startIndex, out Curve2d segment)
         {
             segment = null;
             for (; startIndex < PolylineHelper.GetSegmentsNumber(pline); startIndex++)
@@ -278,7 +278,7 @@ namespace Telrarex.Helpers
         /// Mirror of GetSegment, searching backwards from the last segment. It returns -1 with a
         /// null segment if no line or arc segment exists.
         /// </summary>
-        public static int GetLastSegment(Polyline pline, out Curve2d segment)
+        public static int GetLastSegment(this Polyline pline, out Curve2d segment)
         {
             segment = null;
             int startIndex = PolylineHelper.GetSegmentsNumber(pline) - 1;
@@ -330,7 +330,7 @@ namespace Telrarex.Helpers
             }
             return new Vector2d();
         }
-        public static Vector2d GetSegmentsOrthoVector(Curve2d curve, bool isStart)
+        public static Vector2d GetSegmentsOrthoVector(this Curve2d curve, bool isStart)
         {
             Vector2d v;
             if (curve is LineSegment2d)
@@ -573,7 +573,7 @@ namespace Telrarex.Helpers
         /// vertex where the offset outline turns, with the bulge of the offset arc that ends there.
         /// null means the offsets do not meet and the caller must build a rounding.
         /// </summary>
-        public static BulgeVertex GetOffsetSegment(Curve2d segment, Curve2d nextSegment, Point2d startPoint, double offset, int curClockwise, int nextClockwise)
+        public static BulgeVertex GetOffsetSegment(this Curve2d segment, Curve2d nextSegment, Point2d startPoint, double offset, int curClockwise, int nextClockwise)
         {
             if (segment is LineSegment2d)
             {

@@ -10,7 +10,6 @@ using Autodesk.AutoCAD.Windows;
 using Telrarex.Entities;
 using Telrarex.Properties;
 using Telrarex.Styles;
-using DocumentManager = Autodesk.AutoCAD.ApplicationServices.DocumentManager;
 
 namespace Telrarex.UI
 {

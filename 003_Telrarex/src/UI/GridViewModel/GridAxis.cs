@@ -277,7 +277,7 @@ namespace Telrarex.UI.GridViewModel
       // MinimalOffset, and also an upper bound when MaximalOffset is set.
       switch (Measure)
       {
-        case OffsetMeasure.Linear:
+        case OffsetMeasure.Length:
             return value >= MinimalOffset;
         default:
           if (Module360(value - MinimalOffset) >= 0)

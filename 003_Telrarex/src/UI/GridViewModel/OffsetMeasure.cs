@@ -3,10 +3,10 @@ namespace Telrarex.UI.GridViewModel
 	public enum OffsetMeasure
 	{
 		/// <summary>
-		/// Numeric is a plain length offset and Angle is an angular one; their values are 0 and 1
+		/// Length is a plain length offset and Angle is an angular one; their values are 0 and 1
 		/// in declaration order.
 		/// </summary>
-		Numeric,
+		Length,
 		Angle
 	}
 }
