@@ -12,6 +12,7 @@ namespace Telrarex.Commands
     using Autodesk.AutoCAD.EditorInput;
     using Autodesk.AutoCAD.Geometry;
 	using Autodesk.AutoCAD.GraphicsInterface;
+    using TextEditor = Telrarex.Common.TextEditor;
 
     partial class SibCommands
 	{

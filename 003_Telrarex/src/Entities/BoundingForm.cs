@@ -1180,7 +1180,7 @@ namespace Telrarex.Entities
 
                 // calculate bulges
                 Vector3d vec = point0 - point00;
-                Vector3d vec2 = point02 - point00;
+                vec2 = point02 - point00;
                 double bulgeV0 = PolylineHelper.GetBulge(vec2, vec, BaseEntity.Normal, -offsetMultiplier);
 
                 vec = point12 - point10;

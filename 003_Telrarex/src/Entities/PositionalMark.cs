@@ -274,9 +274,9 @@ namespace Telrarex.Entities
             var leaderIndexes = BaseEntity.GetLeaderIndexes();
             foreach (var leaderIndex in leaderIndexes)
             {
-                var leaderLines = BaseEntity.GetLeaderLineIndexes(leaderIndex);
+                var leaderLines = BaseEntity.GetLeaderLineIndexes((int)leaderIndex);
                 foreach (var leaderLine in leaderLines)
-                    leaderLineIndexes.Add(leaderLine);
+                    leaderLineIndexes.Add((int)leaderLine);
             }
             return leaderLineIndexes;
         }

@@ -547,7 +547,7 @@ namespace Telrarex.Styles
 		[SibCategory("Overridable")]
 		[SibDisplayName("Color")]
 		[TypeConverter(typeof(UI.ColorConverter))]
-		[Editor(typeof(ColorEditor), typeof(UITypeEditor))]
+		[Editor(typeof(UI.ColorEditor), typeof(UITypeEditor))]
 		public Color Color
 		{
 			get

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.Windows;
 using Telrarex.Entities;
 using Telrarex.Properties;
 using Telrarex.Styles;
+using System.Linq;
 
 namespace Telrarex.UI
 {

@@ -27,10 +27,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         #region Display properties
         public Color Color { get => _color; set { AssertWriteEnabled(); _color = value ?? Color.FromColorIndex(ColorMethod.ByLayer, 256); } }
-        public short ColorIndex
+        public int ColorIndex
         {
             get => _color.ColorIndex;
-            set { AssertWriteEnabled(); _color = Color.FromColorIndex(value == 256 ? ColorMethod.ByLayer : value == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci, value); }
+            set { AssertWriteEnabled(); _color = Color.FromColorIndex(value == 256 ? ColorMethod.ByLayer : value == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci, (short)value); }
         }
         public EntityColor EntityColor => _color.EntityColor;
 

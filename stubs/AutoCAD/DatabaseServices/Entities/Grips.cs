@@ -34,6 +34,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d GripPoint { get; set; }
         public IntPtr AppData { get; set; }
         public bool GizmosEnabled { get; set; }
+        public bool RubberBandLineDisabled { get; set; }
         public bool ForcedPickOn { get; set; }
         public bool DrawAtDragImageGripPoint { get; set; }
         public bool TriggerGrip { get; set; }

@@ -108,6 +108,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumberOfLoops => _loops.Count;
 
         public void AppendLoop(HatchLoop loop) { AssertWriteEnabled(); _loops.Add(loop.Copy()); }
+        /// <summary>A loop from boundary curves: polylines give their vertices and bulges, circles two half arcs, other curves their end points.</summary>
+        public void AppendLoop(HatchLoopTypes loopType, ObjectIdCollection dbObjIds)
+        {
+            var loop = new HatchLoop(loopType | HatchLoopTypes.Polyline);
+            foreach (ObjectId id in dbObjIds)
+            {
+                var e = id.GetObject(OpenMode.ForRead);
+                if (e is Polyline pl)
+                    for (int i = 0; i < pl.NumberOfVertices; i++) loop.Polyline.Add(new BulgeVertex(pl.GetPoint2dAt(i), pl.GetBulgeAt(i)));
+                else if (e is Circle c)
+                {
+                    loop.Polyline.Add(new BulgeVertex(new Point2d(c.Center.X - c.Radius, c.Center.Y), 1));
+                    loop.Polyline.Add(new BulgeVertex(new Point2d(c.Center.X + c.Radius, c.Center.Y), 1));
+                }
+                else if (e is Curve cv)
+                {
+                    loop.Polyline.Add(new BulgeVertex(new Point2d(cv.StartPoint.X, cv.StartPoint.Y), 0));
+                    loop.Polyline.Add(new BulgeVertex(new Point2d(cv.EndPoint.X, cv.EndPoint.Y), 0));
+                }
+            }
+            AppendLoop(loop);
+        }
         public void InsertLoopAt(int index, HatchLoop loop) { AssertWriteEnabled(); _loops.Insert(index, loop.Copy()); }
         public HatchLoop GetLoopAt(int loopIndex) => _loops[loopIndex].Copy();
         public void RemoveLoopAt(int loopIndex) { AssertWriteEnabled(); _loops.RemoveAt(loopIndex); }

@@ -276,7 +276,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private Point3d _location;
         private Vector3d _normal = Vector3d.ZAxis, _xdir = Vector3d.XAxis;
-        private double _height = 2.5, _width, _lineFactor = 1, _bgScale = 1.5;
+        private double _height = 2.5, _width, _frameHeight, _lineFactor = 1, _bgScale = 1.5;
         private string _contents = "";
         private ObjectId _style;
         private AttachmentPoint _attach = AttachmentPoint.TopLeft;
@@ -288,7 +288,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
             base.DwgOutFields(filer);
-            filer.WritePoint3d(_location); filer.WriteVector3d(_normal); filer.WriteVector3d(_xdir); filer.WriteDouble(_height); filer.WriteDouble(_width);
+            filer.WritePoint3d(_location); filer.WriteVector3d(_normal); filer.WriteVector3d(_xdir); filer.WriteDouble(_height); filer.WriteDouble(_width); filer.WriteDouble(_frameHeight);
             filer.WriteDouble(_lineFactor); filer.WriteDouble(_bgScale); filer.WriteString(_contents); filer.WriteHardPointerId(_style);
             filer.WriteInt32((int)_attach); filer.WriteInt32((int)_lineStyle); filer.WriteBoolean(_bgFill); filer.WriteBoolean(_useBgColor);
             return ErrorStatus.OK;
@@ -297,7 +297,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override ErrorStatus DwgInFields(DwgFiler filer)
         {
             base.DwgInFields(filer);
-            _location = filer.ReadPoint3d(); _normal = filer.ReadVector3d(); _xdir = filer.ReadVector3d(); _height = filer.ReadDouble(); _width = filer.ReadDouble();
+            _location = filer.ReadPoint3d(); _normal = filer.ReadVector3d(); _xdir = filer.ReadVector3d(); _height = filer.ReadDouble(); _width = filer.ReadDouble(); _frameHeight = filer.ReadDouble();
             _lineFactor = filer.ReadDouble(); _bgScale = filer.ReadDouble(); _contents = filer.ReadString(); _style = filer.ReadHardPointerId();
             _attach = (AttachmentPoint)filer.ReadInt32(); _lineStyle = (LineSpacingStyle)filer.ReadInt32();
             _bgFill = filer.ReadBoolean(); _useBgColor = filer.ReadBoolean();
@@ -320,6 +320,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public double TextHeight { get => _height; set { AssertWriteEnabled(); _height = value; } }
         public double Width { get => _width; set { AssertWriteEnabled(); _width = value; } }
+        public double Height { get => _frameHeight; set { AssertWriteEnabled(); _frameHeight = value; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
         public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
         public AttachmentPoint Attachment { get => _attach; set { AssertWriteEnabled(); _attach = value; } }
