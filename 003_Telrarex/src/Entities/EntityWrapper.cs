@@ -397,7 +397,7 @@ namespace Telrarex.Entities
         /// Reads the style and the marked properties back from the xdata, in the order SaveXProp
         /// wrote them. Data of another version is read while its items still match the marked
         /// properties; the properties after the first mismatch take their defaults. Without xdata
-        /// nothing changes.
+        /// (a new entity) every property takes its default and the entity the default style.
         /// </summary>
         public virtual void LoadXProp()
         {
@@ -405,7 +405,10 @@ namespace Telrarex.Entities
 
             ResultBuffer rb = _acadEnt.GetXDataForApplication(TelrarexApp.AppName);
             if (rb == null)
+            {
+                SetToDefault();
                 return;
+            }
 
             TypedValue[] items = rb.AsArray();
             _isLoading = true;

@@ -184,7 +184,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var sb = new StringBuilder();
             sb.Append("\n                  ").Append(GetRXClass().DxfName).Append("  Layer: \"").Append(Layer).Append("\"\n");
             sb.Append("                            Space: ").Append(BlockName).Append('\n');
-            if (!ObjectId.IsNull) sb.Append("                   Handle = ").Append(Handle).Append('\n');
+            if (!ObjectId.IsNull) sb.Append("                   Handle = ").Append(Handle.ToString()).Append('\n');
             SubList(sb);
             Host.Write(sb.ToString());
         }
