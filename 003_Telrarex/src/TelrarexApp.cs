@@ -86,6 +86,7 @@ namespace Telrarex
                                OnSystemVariableChanged;
               
                 SetupCUI();
+                OGPMenu.Attach();
             }
             catch (Exception ex)
             {
@@ -203,6 +204,7 @@ namespace Telrarex
 
             //SnapManager ----------------------------------
             SnapManager.Init();
+            Entities.SpecificationsMenuExtension.Attach();
 
             Trace.WriteLine("SPDS Extension loaded.");
         }
@@ -224,6 +226,8 @@ namespace Telrarex
             // Stop receiving messages for the events of the document database
             DBManager.Stop();           
 
+            OGPMenu.Detach();
+
             // Detach the overruling objects
             foreach (var pair in _aOverrules)
             {
@@ -234,6 +238,7 @@ namespace Telrarex
            
             RemovePathFromSupportPath(Properties.Resources.HelpPath);
             RemovePathFromSupportPath("Support");
+            Entities.SpecificationsMenuExtension.Detach();
         }
          #endregion
 

@@ -55,10 +55,9 @@ namespace Telrarex.Commands
             contour.AddAllowedClass(typeof(Polyline), true);
 
             PromptResult pr = ed.GetPoint(first);
-            // Prompt Error here is how a keyword reaches the loop; it carries the keyword text in
-            // StringResult, and the loop keeps running so the prompt can be switched between
-            // points and polyline.
-            while (pr.Status == PromptStatus.OK ||pr.Status ==PromptStatus.Error)
+            // A keyword carries its text in StringResult, and the loop keeps running so the
+            // prompt can be switched between points and polyline.
+            while (pr.Status == PromptStatus.OK ||pr.Status ==PromptStatus.Keyword)
             {
                 ObjectId sectionId = ObjectId.Null;
 
@@ -205,7 +204,7 @@ namespace Telrarex.Commands
                     }
 
                 }
-                else if (pr.Status == PromptStatus.Error)
+                else if (pr.Status == PromptStatus.Keyword)
                 {
                     switch (pr.StringResult)
                     {

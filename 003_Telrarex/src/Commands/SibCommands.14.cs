@@ -406,7 +406,7 @@ namespace Telrarex.Commands
             {
                 var opts = new JigPromptPointOptions
                 {
-                    UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC
+                    UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC | UserInputControls.NullResponseAccepted
                 };
                 // для предварительного подбора расстояния
                 opts.UseBasePoint = boundingForm.BaseEntity.NumberOfVertices >= 2;

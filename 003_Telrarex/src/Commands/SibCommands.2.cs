@@ -355,8 +355,8 @@ namespace Telrarex.Commands
 
                     // A breaking is saved only when its second point differs from its skew point
                     // and from its first point; otherwise it is reported as too thin.
-                    if (breaking1.SecondPoint.GetVectorTo(breaking1.Skew).Length > double.Epsilon
-                        && breaking1.FirstPoint.GetVectorTo(breaking1.SecondPoint).Length > double.Epsilon)
+                    if (breaking1.SecondPoint.GetVectorTo(breaking1.Skew).Length > Tolerance.Global.EqualPoint
+                        && breaking1.FirstPoint.GetVectorTo(breaking1.SecondPoint).Length > Tolerance.Global.EqualPoint)
                     {
                         using (
                             Transaction transaction = doc.TransactionManager.StartTransaction())
@@ -515,14 +515,15 @@ namespace Telrarex.Commands
                         mLeaderJig.PromptOptions =
                             new JigPromptPointOptions(Resources.SpecifyLeaderPosition)
                                                  {
-                                                     UserInputControls = UserInputControls.NoZeroResponseAccepted,
+                                                     UserInputControls = UserInputControls.NoZeroResponseAccepted | UserInputControls.NullResponseAccepted,
+                                                     Keywords = { "Undo", "Convert" },
                                                      UseBasePoint = mLeaderJig.GetPointsCount() == 1,
                                                      BasePoint = mLeaderJig.LastPoint
                                                  };
                     }
                     else
                     {
-                        mLeaderJig.PromptOptions = new JigPromptPointOptions { UserInputControls = UserInputControls.NoZeroResponseAccepted };
+                        mLeaderJig.PromptOptions = new JigPromptPointOptions { UserInputControls = UserInputControls.NoZeroResponseAccepted | UserInputControls.NullResponseAccepted };
                     }
                     pr = ed.Drag(mLeaderJig);
 

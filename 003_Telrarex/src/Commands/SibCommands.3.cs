@@ -77,7 +77,7 @@ namespace Telrarex.Commands
                     }
                     else
                     {
-                        jig.PromptOptions = new JigPromptPointOptions(Telrarex.Properties.Resources.SpecifyLeaderPosition) { UserInputControls = UserInputControls.NullResponseAccepted };
+                        jig.PromptOptions = new JigPromptPointOptions(Telrarex.Properties.Resources.SpecifyLeaderPosition) { UserInputControls = UserInputControls.NullResponseAccepted, Keywords = { "Undo", "LeaderAngle", "CRestAngle", "Convert" } };
                     }
 
                     res = editor.Drag(jig);

@@ -16,7 +16,7 @@ namespace Telrarex.Commands {
 		/// <summary>
 		/// Редактирует оси ПСО.
 		/// </summary>
-		[CommandMethod("SPDS_EditPolarAxis")]
+		[CommandMethod("SPDS_EditPolarAxis", CommandFlags.Modal | CommandFlags.UsePickSet)]
 		[CommandMethod("TELRAREX", "sibPGPEdit", "sibPGPEdit_id", CommandFlags.Modal | CommandFlags.UsePickSet)]
 		public static void EditPGPAxis()
 		{

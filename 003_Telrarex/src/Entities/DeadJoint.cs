@@ -1790,7 +1790,7 @@ namespace Telrarex.Entities
         {
             switch (JointType)
             {
-                case DeadJointType.Welding:
+                case DeadJointType.Soldering:
                     CreateSolderingSymbol(entities, tran);
                     break;
                 case DeadJointType.Gluing:

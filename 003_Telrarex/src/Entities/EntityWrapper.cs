@@ -406,7 +406,7 @@ namespace Telrarex.Entities
             ResultBuffer rb = _acadEnt.GetXDataForApplication(TelrarexApp.AppName);
             if (rb == null)
             {
-                SetToDefault();
+                SetDefaults();
                 return;
             }
 
@@ -479,9 +479,15 @@ namespace Telrarex.Entities
 
         /// <summary>
         /// Gives every marked property its default value and the entity the default style of its
-        /// type.
+        /// type, then brings the entity into the shape the wrapper expects (Validate).
         /// </summary>
         public void SetToDefault()
+        {
+            SetDefaults();
+            Validate();
+        }
+
+        private void SetDefaults()
         {
             OnProperty();
             _setToDefaultContext = true;

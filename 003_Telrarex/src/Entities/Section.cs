@@ -352,7 +352,7 @@ namespace Telrarex.Entities
         /// </summary>
         private void AutoPositionText()
         {
-            if(IsLoading)
+            if(IsLoading || SetToDefaultContext)
                 return;
             ForceRepositionText();
         }

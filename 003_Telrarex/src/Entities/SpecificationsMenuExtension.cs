@@ -21,8 +21,10 @@ namespace Telrarex.Entities
 
 		public SpecificationsMenuExtension () : base()
 		{
-			// The item has no Click handler attached here, so choosing it does nothing by itself.
+			// The item opens the text editor on the picked text; for technical notes the command's
+			// start shows the notebook beside it (SibCommands.EditSpecifications).
 			MenuItem mi = new MenuItem( "Insert text from SPDS notebook...");
+			mi.Click += (s, e) => Application.DocumentManager.MdiActiveDocument.SendStringToExecute( "_.MTEDIT ", true, false, false);
 			MenuItems.Add( mi);
 		}
 

@@ -441,8 +441,10 @@ namespace Telrarex.Entities
                 OnProperty();
 
                 // Setting the same direction does nothing; any other value flips the arrows
-                // through InvertLookDirection.
-                if (this._lookDirection != value)
+                // through InvertLookDirection. While loading, the stored arrows already face it.
+                if (IsLoading)
+                    this._lookDirection = value;
+                else if (this._lookDirection != value)
                     InvertLookDirection();
             }
         }

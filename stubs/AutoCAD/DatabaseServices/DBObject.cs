@@ -43,6 +43,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Transaction _openedIn;
         internal Transaction _createdIn;
         internal bool _wasClosed;
+        internal bool _notifying;   // while its modified notices go out: a handler's change is made in place and sends no new notice
         [ThreadStatic] internal static int s_filing;  // > 0 while the stand-in itself reads fields back
 
         internal static Func<DBObject, OpenMode, bool> OpenHook;
@@ -87,7 +88,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void UpgradeOpen()
         {
-            if (Entry == null) { _writeEnabled = true; return; }
+            if (Entry == null || _notifying) { _writeEnabled = true; return; }
             var t = _openedIn != null && !_openedIn.Ended ? _openedIn : (Entry.Db.TransactionManager.TopTransaction ?? Entry.Db.TransactionManager.Loose);
             t.MarkWrite(this);
         }

@@ -173,12 +173,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             foreach (var obj in written)
             {
-                if (obj.Entry == null) continue;
-                obj.FireModified();
-                obj.Entry.Db.OnObjectModified(obj);
-                var owner = obj.OwnerId.Entry?.Object;
-                if (owner != null && !(owner is BlockTableRecord) && !(owner is SymbolTable) && !(owner is DBDictionary))
-                    owner.FireSubObjectModified(obj);
+                if (obj.Entry == null || obj._notifying) continue;
+                obj._notifying = true;
+                try
+                {
+                    obj.FireModified();
+                    obj.Entry.Db.OnObjectModified(obj);
+                    var owner = obj.OwnerId.Entry?.Object;
+                    if (owner != null && !(owner is BlockTableRecord) && !(owner is SymbolTable) && !(owner is DBDictionary))
+                        owner.FireSubObjectModified(obj);
+                }
+                finally { obj._notifying = false; if (obj._openedIn == null) obj._writeEnabled = false; }
             }
         }
 

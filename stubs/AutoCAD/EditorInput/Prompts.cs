@@ -28,6 +28,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Default { get; set; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
         public void Add(string globalName, string localName, string displayName) => items.Add(new Keyword(globalName, localName, displayName));
+        public void Add(string globalName) => Add(globalName, globalName, globalName);
         internal void Clear() => items.Clear();
 
         internal string GetDisplayString(bool showNoDefault)
@@ -46,7 +47,8 @@ namespace Autodesk.AutoCAD.EditorInput
             if (input.StartsWith("_"))
             {
                 var g = input.Substring(1);
-                return live.FirstOrDefault(k => string.Equals(k.GlobalName, g, StringComparison.OrdinalIgnoreCase))?.GlobalName;
+                var global = live.Where(k => k.GlobalName.StartsWith(g, StringComparison.OrdinalIgnoreCase)).ToList(); // "_V" abbreviates "_Vertical"
+                return (live.FirstOrDefault(k => string.Equals(k.GlobalName, g, StringComparison.OrdinalIgnoreCase)) ?? (global.Count == 1 ? global[0] : null))?.GlobalName;
             }
             var exact = live.FirstOrDefault(k => string.Equals(k.LocalName, input, StringComparison.OrdinalIgnoreCase) || string.Equals(k.GlobalName, input, StringComparison.OrdinalIgnoreCase));
             if (exact != null) return exact.GlobalName;

@@ -44,11 +44,11 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetNormal() => GetNormal(Tolerance.Global);
         public Vector3d GetNormal(Tolerance tol) { var l = Length; return l <= tol.EqualVector ? this : this / l; }
 
-        /// <summary>The host's arbitrary-axis choice: Y x this when this is near the Z axis, otherwise Z x this.</summary>
+        /// <summary>The host's arbitrary-axis choice: Y x this when this is near the Z axis, otherwise Z x this; of unit length, as the host's.</summary>
         public Vector3d GetPerpendicularVector()
         {
             var n = GetNormal();
-            return (Math.Abs(n.X) < 1.0 / 64 && Math.Abs(n.Y) < 1.0 / 64 ? YAxis.CrossProduct(this) : ZAxis.CrossProduct(this));
+            return (Math.Abs(n.X) < 1.0 / 64 && Math.Abs(n.Y) < 1.0 / 64 ? YAxis.CrossProduct(n) : ZAxis.CrossProduct(n)).GetNormal();
         }
 
         public double GetAngleTo(Vector3d v) => Math.Atan2(CrossProduct(v).Length, DotProduct(v));

@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD
 {
     /// <summary>
     /// The host's own commands, only what a user does in the host to reach the add-in's handlers:
-    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, SAVE (QUIT ends the loop).
+    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, SAVE, MTEDIT (QUIT ends the loop).
     /// Each works on the entities through their public operations, so the registered overrules run as in the host.
     /// </summary>
     public static partial class Host
@@ -33,6 +33,7 @@ namespace Autodesk.AutoCAD
                 case "REGEN": return () => Regen(ActiveDocument, true);
                 case "SELECT": return Select;
                 case "SAVE": return Save;
+                case "MTEDIT": return () => ForEach(Pick()?.Take(1).ToArray(), OpenMode.ForWrite, e => { if (e is MText t) InplaceTextEditor.Invoke(t, new InplaceTextEditorSettings()); });
                 default: return null;
             }
         }
@@ -166,6 +167,8 @@ namespace Autodesk.AutoCAD
             if (index.Status != PromptStatus.OK) return;
             var grip = grips[index.Value];
             var hot = grip.OnHotGrip(id, GripData.Context.None);
+            // The grips stay shown (warm) on the selected entity: a command the grip sent finds it as the pickfirst selection.
+            if (hot == GripData.ReturnValue.GripHotToWarm) Ed.SetImpliedSelection(new[] { id });
             if (hot == GripData.ReturnValue.GripHotToWarm || hot == GripData.ReturnValue.Failure) { GripsDone(id); return; }
             var origin = grip.AlternateBasePoint ?? grip.GripPoint;
             var to = Ed.GetPoint(new PromptPointOptions("Specify stretch point") { UseBasePoint = true, BasePoint = origin });

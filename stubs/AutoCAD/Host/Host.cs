@@ -150,6 +150,7 @@ namespace Autodesk.AutoCAD
         static bool RunLoop()
         {
             if (ActiveDocument == null) NewDrawing();
+            DialogDriver.Watch();
             while (true)
             {
                 FlushQueue();
@@ -178,7 +179,9 @@ namespace Autodesk.AutoCAD
             Application.SetHostVariable("CMDNAMES", string.Join("'", running.Reverse()));
             Application.SetHostVariable("CMDACTIVE", (short)1);
             doc.CommandInProgress = name;
-            doc.OnCommandWillStart(name);
+            // The host reports an exception of an event handler and goes on with the command.
+            try { doc.OnCommandWillStart(name); }
+            catch (System.Exception ex) { WriteLine("; error: " + ex.GetType().FullName + ": " + ex.Message); Trace.WriteLine(ex.ToString()); }
             bool failed = false;
             try { body(); }
             catch (System.Exception ex)

@@ -213,6 +213,7 @@ namespace Telrarex.UI.GridViewModel
                     // The next name is generated from the last axis's name. With an empty list,
                     // the name left from a previous call is used instead.
                     SibCommands.SeparateAxisJig.AxisNextValue = bl.Last().Name;
+                    string lastName = SibCommands.SeparateAxisJig.AxisNextValue; // the read moves on past the last name
                 }
 
                 string name = SibCommands.SeparateAxisJig.AxisNextValue;

@@ -119,6 +119,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int AddLeader()
         {
             AssertWriteEnabled();
+            // As the host does, a new leader (or leader line) takes the lowest index not in use, so a removed one's index comes back.
+            _nextLeader = 0; while (_leaders.Contains(_nextLeader)) _nextLeader++;
             _leaders.Add(_nextLeader);
             return _nextLeader++;
         }
@@ -135,6 +137,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (!_leaders.Contains(leaderIndex)) throw new Runtime.Exception(ErrorStatus.InvalidIndex);
             AssertWriteEnabled();
+            _nextLine = 0; while (_lines.Any(l => l.Index == _nextLine)) _nextLine++;
             _lines.Add(new LeaderLine { Index = _nextLine, Leader = leaderIndex });
             return _nextLine++;
         }
@@ -152,6 +155,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 leader = AddLeader();
                 _doglegDir[leader] = -side;
             }
+            _nextLine = 0; while (_lines.Any(l => l.Index == _nextLine)) _nextLine++;
             var ln = new LeaderLine { Index = _nextLine++, Leader = leader };
             ln.V.Add(point);
             if (_content != ContentType.NoneContent)
@@ -167,13 +171,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _lines.Remove(l);
         }
 
-        public int VerticesCount(int leaderLineIndex) => Line(leaderLineIndex).V.Count;
-        public Point3d GetFirstVertex(int leaderLineIndex) => Verts(leaderLineIndex, 0)[0];
+        /// <summary>The vertex count of the leader line; 0 for a line the leader doesn't have (the host doesn't throw here).</summary>
+        public int VerticesCount(int leaderLineIndex) => _lines.FirstOrDefault(x => x.Index == leaderLineIndex)?.V.Count ?? 0;
+        /// <summary>The first vertex; the origin for a line the leader doesn't have (as VerticesCount, the host doesn't throw here).</summary>
+        public Point3d GetFirstVertex(int leaderLineIndex) => _lines.Any(x => x.Index == leaderLineIndex) ? Verts(leaderLineIndex, 0)[0] : Point3d.Origin;
         public Point3d GetLastVertex(int leaderLineIndex) { var v = Line(leaderLineIndex).V; return Verts(leaderLineIndex, v.Count - 1)[v.Count - 1]; }
         public Point3d GetVertex(int leaderLineIndex, int index) => Verts(leaderLineIndex, index)[index];
         public void SetFirstVertex(int leaderLineIndex, Point3d point) { var v = Verts(leaderLineIndex, 0); AssertWriteEnabled(); v[0] = point; }
         public void SetLastVertex(int leaderLineIndex, Point3d point) { var v = Line(leaderLineIndex).V; Verts(leaderLineIndex, v.Count - 1); AssertWriteEnabled(); v[v.Count - 1] = point; }
-        public void SetVertex(int leaderLineIndex, int index, Point3d point) { var v = Verts(leaderLineIndex, index); AssertWriteEnabled(); v[index] = point; }
+        public void SetVertex(int leaderLineIndex, int index, Point3d point) { if (!_lines.Any(x => x.Index == leaderLineIndex)) return; /* no such line: nothing to set, the host doesn't throw */ var v = Verts(leaderLineIndex, index); AssertWriteEnabled(); v[index] = point; }
         public void AddFirstVertex(int leaderLineIndex, Point3d point) { var v = Line(leaderLineIndex).V; AssertWriteEnabled(); v.Insert(0, point); }
         public void AddLastVertex(int leaderLineIndex, Point3d point) { var v = Line(leaderLineIndex).V; AssertWriteEnabled(); v.Add(point); }
         public void RemoveFirstVertex(int leaderLineIndex) { var v = Verts(leaderLineIndex, 0); AssertWriteEnabled(); v.RemoveAt(0); }
@@ -392,8 +398,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (!y.IsZeroLength()) _planeY = y.GetNormal();
             bool mirror = m.GetDeterminant() < 0;
             if (mirror) _planeY = -_planeY;   // keeps the plane's normal; the text stays readable
-            _arrowSize *= s; _doglegLength *= s; _landingGap *= s;
+            // As the host does, a scaling changes the leader's overall Scale, not its text height and sizes.
+            _scale *= s;
+            double h = _mtext.TextHeight;
             _mtext.SubTransformBy(m);
+            _mtext.TextHeight = h;
             if (mirror) { _mtext.Normal = PlaneNormal; _mtext.Direction = _planeX; }
         }
 

@@ -92,6 +92,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string TextString { get => _text; set { AssertWriteEnabled(); _text = value ?? ""; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
         public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
+        internal override void SubSetDatabaseDefaults(Database db) => _style = db.Textstyle;
         public TextHorizontalMode HorizontalMode { get => _hmode; set { AssertWriteEnabled(); _hmode = value; } }
         public TextVerticalMode VerticalMode { get => _vmode; set { AssertWriteEnabled(); _vmode = value; } }
         public bool IsMirroredInX { get => _mirrorX; set { AssertWriteEnabled(); _mirrorX = value; } }
@@ -323,6 +324,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get => _frameHeight; set { AssertWriteEnabled(); _frameHeight = value; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
         public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
+        internal override void SubSetDatabaseDefaults(Database db) => _style = db.Textstyle;
         public AttachmentPoint Attachment { get => _attach; set { AssertWriteEnabled(); _attach = value; } }
         public LineSpacingStyle LineSpacingStyle { get => _lineStyle; set { AssertWriteEnabled(); _lineStyle = value; } }
         public double LineSpacingFactor { get => _lineFactor; set { AssertWriteEnabled(); _lineFactor = value; } }

@@ -1,0 +1,138 @@
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Telrarex.Entities;
+using Xunit;
+
+namespace Telrarex.Tests
+{
+    // Weld joints, weld assemblies, weld legs and dead joints, each run from its command on scripted input.
+    public class WeldTests
+    {
+        /// <summary>Adds the entities to model space; returns their handles.</summary>
+        static string[] Add(params Entity[] entities)
+        {
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
+                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
+                tr.Commit();
+            }
+            return entities.Select(e => e.Handle.ToString()).ToArray();
+        }
+
+        static Polyline Pline(bool closed, params double[] xy)
+        {
+            var p = new Polyline();
+            for (int i = 0; i < xy.Length; i += 2) p.AddVertexAt(p.NumberOfVertices, new Point2d(xy[i], xy[i + 1]), 0, 0, 0);
+            p.Closed = closed;
+            return p;
+        }
+
+        static Polyline Plate(double x0, double y0, double x1, double y1) => Pline(true, x0, y0, x1, y0, x1, y1, x0, y1);
+
+        /// <summary>The add-in's entities of that kind in model space, each read back from its xdata by a fresh wrapper.</summary>
+        static W[] Wrappers<T, W>() where T : Entity where W : EntityWrapper =>
+            AddIn.ModelSpace<T>().Select(EntityWrapper.GetWrapper).OfType<W>().ToArray();
+
+        static Point3d[] Vertices(Polyline p) => Enumerable.Range(0, p.NumberOfVertices).Select(p.GetPoint3dAt).ToArray();
+
+        static void AssertStyled(EntityWrapper w) => Assert.False(string.IsNullOrEmpty(w.StyleName));
+
+        [Fact]
+        public void WeldJointTracesSeamsOfTheTypeChosenInTheDialogAndDropsAOnePointSeam()
+        {
+            var output = AddIn.Run("sibWeldJoint\ntvWeldJoint=3;ok\n0,0\n10,0\n10,10\n\n20,0\n30,0\n\n40,0\n\nREGEN\n");
+            var joints = Wrappers<Polyline, WeldJoint>();
+            Assert.Equal(2, joints.Length);
+            Assert.All(joints, j => { Assert.Equal(WeldJointType.AngularFactoryDiscreteInvisible, j.JointType); AssertStyled(j); });
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0) }, Vertices(joints[0].BaseEntity));
+            Assert.Equal(new[] { new Point3d(20, 0, 0), new Point3d(30, 0, 0) }, Vertices(joints[1].BaseEntity));
+            Assert.Contains("polyline 21,0,0 21,2,0", output); // its first stitch
+        }
+
+        /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
+        static double[] Stitches(WeldJointType type, double length)
+        {
+            var joint = new WeldJoint(Pline(false, 0, 0, length, 0));
+            joint.LoadDefaultsFromStyle();
+            joint.JointType = type;
+            var parts = new DBObjectCollection();
+            joint.Explode(parts);
+            return parts.OfType<Line>().Where(l => l.StartPoint.Y != l.EndPoint.Y).Select(l => System.Math.Round(l.StartPoint.X, 6)).ToArray();
+        }
+
+        [Fact]
+        public void WeldStitchesAreCentredInTheirRunAndDiscreteWeldsRunInSeriesWithGaps()
+        {
+            // A stitch every StripeStep (2); the 1 left over out of 11 is split between both ends.
+            Assert.Equal(new[] { 1.5, 3.5, 5.5, 7.5, 9.5 }, Stitches(WeldJointType.AngularFactorySolidVisible, 11));
+            // Series of SeriesLength (4) with SeriesInterval (3) between them: 0-4, 7-11, 14-18.
+            Assert.Equal(new[] { 1.0, 3, 8, 10, 15, 17 }, Stitches(WeldJointType.AngularFactoryDiscreteVisible, 20));
+            // Mounting crosses (4 wide) every LargeCrossStep (4.5), centred at 3.25, 7.75, 12.25, 16.75: each stroke pair spans its centre.
+            Assert.Equal(new[] { 5.25, 1.25, 9.75, 5.75, 14.25, 10.25, 18.75, 14.75 }, Stitches(WeldJointType.ButtMountingSolidVisible, 20));
+        }
+
+        [Fact]
+        public void WeldAssemblyJoinsTwoPlatesStepsToTheNextTypeOnEscAndRefusesPlatesThatDoNotMeet()
+        {
+            AddIn.Run("");
+            var h = Add(Plate(0, 0, 100, 10), Plate(100, 0, 200, 10), Plate(40, 10, 50, 60), Plate(300, 0, 400, 10));
+            var output = AddIn.Continue($"sibWeldAssembly\nButt\n{h[0]}\n{h[1]}\n150,5\nAccept\n" +
+                $"sibWeldAssembly\nTee\n{h[0]}\n{h[2]}\n45,20\n^C\nAccept\n" +
+                $"sibWeldAssembly\nButt\n{h[0]}\n{h[3]}\n150,5\n");
+            var welds = Wrappers<Polyline, WeldAssembly>();
+            Assert.Equal(new[] { WeldAssemblyType.Butt1SideBevel, WeldAssemblyType.Tee2SideBevel }, welds.Select(w => w.Type).ToArray());
+            Assert.All(welds, AssertStyled);
+            Assert.Equal(new Point3d(100, 0, 0), welds[0].BaseEntity.StartPoint);
+            Assert.Equal(new Point3d(45, 10, 0), welds[1].BaseEntity.StartPoint);
+            Assert.Contains(Properties.Resources.CannotCreateWeldAssemblyForSpecifiedObjects.Trim(), output);
+        }
+
+        [Fact]
+        public void WeldLegFillsTheCornerOfTwoEdgesOnThePickedSidesUntilTheEdgesDoNotMeet()
+        {
+            AddIn.Run("");
+            var h = Add(Plate(0, 0, 100, 10), Plate(40, 10, 50, 60));
+            var output = AddIn.Continue($"sibWeldLeg\n{h[0]} 70,10\n{h[1]} 50,30\n{h[0]} 20,10\n{h[1]} 40,30\n{h[0]} 20,10\n{h[0]} 20,0\n");
+            var legs = Wrappers<Polyline, WeldLeg>();
+            Assert.Equal(2, legs.Length);
+            Assert.All(legs, l => { Assert.Equal(5.0, l.LegLength); AssertStyled(l); });
+            Assert.Equal(new[] { new Point3d(50, 10, 0), new Point3d(55, 10, 0), new Point3d(50, 15, 0) }, Vertices(legs[0].BaseEntity));
+            Assert.Equal(new[] { new Point3d(40, 10, 0), new Point3d(35, 10, 0), new Point3d(40, 15, 0) }, Vertices(legs[1].BaseEntity));
+            Assert.Contains(Properties.Resources.CannotCreateWeldLeg.Trim(), output);
+        }
+    
+        static DeadJoint[] DeadJoints() => Wrappers<MLeader, DeadJoint>();
+
+        [Fact]
+        public void DeadJointPlacesALeaderWithTheFieldsOfItsDialogAndDiscardsOneCancelledThere()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\n" +
+                "textJointDesignationExternal=C2;textCatetLenghtExternal=5;buttonJointKindExternal;contextMenuSizeType=#1;textJointStepExternal=200;textCountJoint=3;ok\n" +
+                "sibDeadJoint\nSoldering\n50,10\n60,20\nok\nsibDeadJoint\nGluing\n80,10\n90,20\ncancel\n");
+            var joints = DeadJoints();
+            Assert.Equal(new[] { DeadJointType.Welding, DeadJointType.Soldering }, joints.Select(j => j.JointType).ToArray());
+            Assert.All(joints, AssertStyled);
+            var weld = joints[0];
+            Assert.Equal(new[] { "C2", "5", "200", "3" }, new[] { weld.Designation, weld.CatetLenght, weld.JointStepSize, weld.CountJoints });
+            Assert.Equal(KindJointSymbol.Intermittent, weld.KindJointSymbol);
+            Assert.Equal(new Point3d(10, 10, 0), weld.BaseEntity.GetVertex(0, 0));
+            Assert.Equal(new Point3d(20, 20, 0), weld.BaseEntity.GetVertex(0, 1));
+        }
+
+        [Fact]
+        public void DeadJointEditChangesThePickedJointInItsDialogAndCancelKeepsIt()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\nok\nsibDeadJoint\nsTitching\n50,10\n60,20\nok\n");
+            var h = AddIn.ModelSpace<MLeader>().Select(m => m.Handle.ToString()).ToArray();
+            AddIn.Continue($"SELECT\n{h[0]}\nsibDeadJointEdit\ntextCategory=II;buttonCirculation=1;ok\n" +
+                $"SELECT\n{h[1]}\nsibDeadJointEdit\ntextCountJoint=7;ok\nSELECT\n{h[0]}\nsibDeadJointEdit\ntextCategory=III;cancel\n");
+            var joints = DeadJoints();
+            Assert.Equal("II", joints[0].ControlCategory);
+            Assert.True(joints[0].Circulation);
+            Assert.Equal("7", joints[1].CountJoints);
+            Assert.Equal(DeadJointType.Stitching, joints[1].JointType);
+        }
+    }
+}
