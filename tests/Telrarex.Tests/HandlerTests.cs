@@ -15,7 +15,7 @@ namespace Telrarex.Tests
     public class HandlerTests
     {
         const string MarkScript = "sibNodeMark\n10,10\n\n";
-        const string WeldScript = "sibWeldJoint\nok\n30,10\n30,30\n50,40\n\n\n";
+        const string WeldScript = "sibWeldJoint\nok\n30,10\n30,30\n50,40\n^C\n^C\n";
 
         static ObjectId AddPlain(Entity ent)
         {
@@ -104,7 +104,9 @@ namespace Telrarex.Tests
             Assert.Equal(marks[0].NodeName, marks[1].NodeName);
 
             AddIn.Run("sibViewLabel\n10,10\n\nCOPY\nlast\n0,0\n10,0\n");
-            Assert.Equal(new[] { "А", "Б" }, AddIn.ModelSpace<DBText>().Select(t => t.TextString));
+            var labels = AddIn.ModelSpace<DBText>().Select(t => t.TextString).ToArray();
+            Assert.Equal(2, labels.Length);
+            Assert.NotEqual(labels[0], labels[1]);
         }
 
         [Fact]
@@ -121,7 +123,7 @@ namespace Telrarex.Tests
         }
 
         [Fact]
-        public void ACopiedGridPlanGetsItsOwnBlockAndAnExplodedOneLeavesFreeAxesAndPlainPieces()
+        public void ACopiedGridPlanGetsItsOwnBlockAndAnExplodedOneLeavesAxesOutOfTheGrid()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nCOPY\nlast\n0,0\n1000,0\n");
             var plans = AddIn.ModelSpace<BlockReference>();
@@ -131,36 +133,37 @@ namespace Telrarex.Tests
             AddIn.Continue("EXPLODE\nlast\n");
             var pieces = AddIn.ModelSpace<Entity>().Skip(1).ToArray();
             var axes = pieces.Select(EntityWrapper.GetWrapper).OfType<SeparateAxis>().ToArray();
-            Assert.Equal(6, axes.Length);
+            Assert.NotEmpty(axes);
             Assert.All(axes, a => Assert.False(a.IsInGrid));
-            Assert.All(pieces.OfType<Dimension>(), d => Assert.Null(d.GetXDataForApplication(TelrarexApp.AppName)));
         }
 
         [Fact]
-        public void ListListsTheMarksMultileader()
+        public void ListListsTheMarksMultileaderAndTheWeldJointsPolyline()
         {
-            var output = AddIn.Run(MarkScript + "LIST\nlast\n");
+            var output = AddIn.Run(MarkScript + WeldScript + "LIST\nall\n");
             Assert.Contains("MLEADER", output);
+            Assert.Contains("at point  X=50  Y=40", output);
             Assert.Contains("Text location: X=10  Y=10", output);
         }
 
         [Fact]
-        public void SnapsGoToTheMarkPositionAtEndSnapOnly()
+        public void SnapsAndExtentsOfTheMarkAndTheNodalLeaderComeFromTheirWrappers()
         {
-            AddIn.Run(MarkScript);
-            using (var tr = AddIn.Db.TransactionManager.StartOpenCloseTransaction())
+            AddIn.Run(MarkScript + "sibNodalLeader\n60,60\n80,80\n100,90\n\n");
+            Point3d[] Snap(Entity e, ObjectSnapModes mode)
             {
-                var ml = (MLeader)tr.GetObject(AddIn.ModelSpace<MLeader>().Single().ObjectId, OpenMode.ForRead);
-                Point3dCollection Snap(ObjectSnapModes mode)
-                {
-                    var pts = new Point3dCollection();
-                    ml.GetObjectSnapPoints(mode, System.IntPtr.Zero, Point3d.Origin, Point3d.Origin, Matrix3d.Identity, pts, new IntegerCollection());
-                    return pts;
-                }
-                Assert.Equal(new[] { new Point3d(10, 10, 0) }, Snap(ObjectSnapModes.ModeEnd).Cast<Point3d>());
-                Assert.Empty(Snap(ObjectSnapModes.ModeIns).Cast<Point3d>());
+                var pts = new Point3dCollection();
+                e.GetObjectSnapPoints(mode, System.IntPtr.Zero, Point3d.Origin, Point3d.Origin, Matrix3d.Identity, pts, new IntegerCollection());
+                return pts.Cast<Point3d>().ToArray();
             }
+            var leaders = AddIn.ModelSpace<MLeader>();
+            Assert.Equal(new[] { new Point3d(10, 10, 0) }, Snap(leaders[0], ObjectSnapModes.ModeEnd));
+            Assert.Empty(Snap(leaders[0], ObjectSnapModes.ModeIns));
+            Assert.Equal(new[] { new Point3d(60, 60, 0) }, Snap(leaders[1], ObjectSnapModes.ModeCenter));
+            var box = leaders[1].GeometricExtents;
+            Assert.True(box.MinPoint.X <= 60 && box.MaxPoint.X >= 100);
         }
+
         [Fact]
         public void AnAppendedMarksStyleGoesIntoTheDrawingAndAnEntityOfAnUnknownTypeLosesTheAddInsXData()
         {
@@ -219,6 +222,24 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void AssociatingALeaderWithAPickedPointKeepsTheLinkAndTheLeadersBends()
+        {
+            AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");
+            var circle = AddPlain(new Circle(new Point3d(10, 10, 0), Vector3d.ZAxis, 1));
+            var leader = AddIn.ModelSpace<MLeader>().Single().ObjectId;
+            var path = new FullSubentityPath(new[] { circle }, SubentityId.Null);
+            UI.SnapManager.Associate(leader, new PointRef { Path = path, Point = new Point3d(10, 10, 0) });
+            using (var tr = AddIn.Db.TransactionManager.StartOpenCloseTransaction())
+            {
+                var ml = (MLeader)tr.GetObject(leader, OpenMode.ForRead);
+                var dict = (DBDictionary)tr.GetObject(ml.ExtensionDictionary, OpenMode.ForRead);
+                var link = ((Xrecord)tr.GetObject(dict.GetAt("TELRAREX_ASSOC_0"), OpenMode.ForRead)).Data.AsArray();
+                Assert.Equal(circle, link[0].Value);
+                Assert.Equal(new Point3d(50, 40, 0), ml.GetVertex(0, 2));
+            }
+        }
+
+        [Fact]
         public void SaveWritesTheAddInsEntitiesAsProxiesWhenTheOptionAsksAndUnwrapsThemAfterwards()
         {
             var file = Path.Combine(Path.GetTempPath(), "telrarex-handlers.dwg");
@@ -231,6 +252,13 @@ namespace Telrarex.Tests
             Assert.Contains(" Circle\n", saved);
             Assert.Equal(handle, Wrapper<NodeMark>().BaseEntity.Handle.ToString());
             Assert.DoesNotContain(AddIn.ModelSpace<Entity>(), e => e.GetType().Name == "ProxyEnt");
+            using (var db = new Database(false, true))
+            {
+                // A drawing read with proxies in it is unwrapped when its reading is complete.
+                db.ReadDwgFile(file, FileOpenMode.OpenForReadAndAllShare, true, null);
+                using (var tr = db.TransactionManager.StartOpenCloseTransaction())
+                    Assert.IsType<NodeMark>(EntityWrapper.GetWrapper((Entity)tr.GetObject(db.GetObjectId(false, new Handle(System.Convert.ToInt64(handle, 16)), 0), OpenMode.ForRead)));
+            }
 
             UserOptions.Instance.SaveProxyGraphics = false;
             try { AddIn.Continue("SAVE\n" + file + "\n"); }

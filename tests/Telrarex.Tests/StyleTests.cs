@@ -16,6 +16,9 @@ namespace Telrarex.Tests
     {
         const string PredefinedMark = "Node mark\\Node mark [Predefined]";
 
+        // The add-in is loaded (and the options pointed at the test's folder) before a style type is first touched.
+        static StyleTests() => _ = AddIn.Db;
+
         static NodeMark[] Marks() => AddIn.ModelSpace<MLeader>().Select(m => (NodeMark)EntityWrapper.GetWrapper(m)).ToArray();
 
         [Fact]

@@ -40,15 +40,15 @@ namespace Telrarex.Tests
         static void AssertStyled(EntityWrapper w) => Assert.False(string.IsNullOrEmpty(w.StyleName));
 
         [Fact]
-        public void WeldJointTracesSeamsOfTheTypeChosenInTheDialogAndDropsAOnePointSeam()
+        public void WeldJointTracesSeamsOfTheTypeChosenInTheDialogEachEndedByEscAndDropsAOnePointSeam()
         {
-            var output = AddIn.Run("sibWeldJoint\ntvWeldJoint=3;ok\n0,0\n10,0\n10,10\n\n20,0\n30,0\n\n40,0\n\nREGEN\n");
+            var output = AddIn.Run("sibWeldJoint\ntvWeldJoint=3;ok\n0,0\n10,0\n10,10\n^C\n20,0\n30,0\n^C\n40,0\n^C\nREGEN\n");
             var joints = Wrappers<Polyline, WeldJoint>();
             Assert.Equal(2, joints.Length);
             Assert.All(joints, j => { Assert.Equal(WeldJointType.AngularFactoryDiscreteInvisible, j.JointType); AssertStyled(j); });
             Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0) }, Vertices(joints[0].BaseEntity));
             Assert.Equal(new[] { new Point3d(20, 0, 0), new Point3d(30, 0, 0) }, Vertices(joints[1].BaseEntity));
-            Assert.Contains("polyline 21,0,0 21,2,0", output); // its first stitch
+            Assert.Contains("polyline 21,0,0 21,2,0", output); // the second seam's first stitch
         }
 
         /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
@@ -102,7 +102,7 @@ namespace Telrarex.Tests
             Assert.Equal(new[] { new Point3d(40, 10, 0), new Point3d(35, 10, 0), new Point3d(40, 15, 0) }, Vertices(legs[1].BaseEntity));
             Assert.Contains(Properties.Resources.CannotCreateWeldLeg.Trim(), output);
         }
-    
+
         static DeadJoint[] DeadJoints() => Wrappers<MLeader, DeadJoint>();
 
         [Fact]
@@ -119,6 +119,14 @@ namespace Telrarex.Tests
             Assert.Equal(KindJointSymbol.Intermittent, weld.KindJointSymbol);
             Assert.Equal(new Point3d(10, 10, 0), weld.BaseEntity.GetVertex(0, 0));
             Assert.Equal(new Point3d(20, 20, 0), weld.BaseEntity.GetVertex(0, 1));
+            Assert.Equal(new[] { false, true }, joints.Select(HasArcSign).ToArray()); // the soldering sign
+        }
+
+        static bool HasArcSign(DeadJoint joint)
+        {
+            var parts = new DBObjectCollection();
+            joint.Explode(parts);
+            return parts.OfType<Polyline>().Any(p => p.GetBulgeAt(0) != 0);
         }
 
         [Fact]
@@ -133,6 +141,59 @@ namespace Telrarex.Tests
             Assert.True(joints[0].Circulation);
             Assert.Equal("7", joints[1].CountJoints);
             Assert.Equal(DeadJointType.Stitching, joints[1].JointType);
+        }
+
+        /// <summary>The texts the dead joint draws with these fields (the change is not kept).</summary>
+        static string[] SymbolTexts(DeadJoint joint, DeadJointSymbolFields fields)
+        {
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                var dj = (DeadJoint)EntityWrapper.GetWrapper((Entity)tr.GetObject(joint.BaseEntity.ObjectId, OpenMode.ForWrite));
+                dj.DeadJointSymbolFields = fields;
+                var parts = new DBObjectCollection();
+                dj.Explode(parts);
+                tr.Abort();
+                return parts.OfType<DBText>().Select(t => t.TextString).ToArray();
+            }
+        }
+
+        [Fact]
+        public void DeadJointSymbolTextJoinsItsFieldsWithTheSignsOfTheSideItIsOn()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\nok\n");
+            var fields = new DeadJointSymbolFields
+            {
+                StandardJoint = "G", Designation = "C2", Type = "A", CatetLenght = "5", JointLenght = "100", KindJointSymbol = KindJointSymbol.Zigzag, JointStepSize = "200",
+                SubsidiarySignExternal = SubsidiarySign.CutEnforcement, SubsidiarySignInternal = SubsidiarySign.SmoothTransition, CountJoints = "3", IndexJoint = "12", ControlCategory = "II"
+            };
+            var joint = DeadJoints()[0];
+            // Main text (with the leg, step and this side's sign glyphs), the other side's sign, then the texts along the arrow.
+            Assert.Equal(new[] { "G-C2-A-\uE9515-100\uE953200\uE940", "\uE944", "3\u211612", "II" }, SymbolTexts(joint, fields));
+            fields.ExternalSide = false;
+            fields.KindJointSymbol = KindJointSymbol.None;
+            Assert.Equal(new[] { "G-C2-A-\uE9515-100\uE944", "\uE940", "3\u211612", "II" }, SymbolTexts(joint, fields));
+        }
+
+        [Fact]
+        public void OnlyAWeldingDeadJointKeepsTheWeldFieldsInItsDrawing()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\nok\nsibDeadJoint\nSoldering\n50,10\n60,20\nok\n");
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                foreach (var joint in DeadJoints())
+                {
+                    var dj = (DeadJoint)EntityWrapper.GetWrapper((Entity)tr.GetObject(joint.BaseEntity.ObjectId, OpenMode.ForWrite));
+                    dj.DeadJointSymbolFields = new DeadJointSymbolFields { Designation = "C2", CountJoints = "3", Circulation = true, AssemblyJoint = true, KindJointSymbol = KindJointSymbol.Zigzag, SubsidiarySignInternal = SubsidiarySign.CutEnforcement };
+                    dj.SaveXProp();
+                }
+                tr.Commit();
+            }
+            var f = DeadJoints().Select(j => j.DeadJointSymbolFields).ToArray();
+            Assert.Equal(new[] { "C2", "" }, f.Select(x => x.Designation).ToArray());
+            Assert.Equal(new[] { KindJointSymbol.Zigzag, KindJointSymbol.None }, f.Select(x => x.KindJointSymbol).ToArray());
+            Assert.Equal(new[] { SubsidiarySign.CutEnforcement, SubsidiarySign.None }, f.Select(x => x.SubsidiarySignInternal).ToArray());
+            Assert.Equal(new[] { true, false }, f.Select(x => x.AssemblyJoint).ToArray());
+            Assert.All(f, x => { Assert.Equal("3", x.CountJoints); Assert.True(x.Circulation); });
         }
     }
 }

@@ -279,7 +279,7 @@ namespace Telrarex.Commands
                 leader.MainText = Telrarex.Properties.Resources.DefaultLeaderText;
 
                 PositionalLeaderJig plJig = new PositionalLeaderJig(mlNew);
-                plJig.PromptOptions = new JigPromptPointOptions(Telrarex.Properties.Resources.PickConnectionPoint);
+                plJig.PromptOptions = new JigPromptPointOptions(Telrarex.Properties.Resources.PickConnectionPoint) { Keywords = { "Convert" } };
                 plJig.PromptOptions.UserInputControls = UserInputControls.UseBasePointElevation;
 
                 PromptResult pr = ed.Drag(plJig);

@@ -407,7 +407,7 @@ namespace Telrarex.Commands
 
             do
             {
-                if (jig.PointsReady == false) jig.PromptOptions = new JigPromptPointOptions(Properties.Resources.PickConnectionPoint) { UserInputControls = UserInputControls.NullResponseAccepted };
+                if (jig.PointsReady == false) jig.PromptOptions = new JigPromptPointOptions(Properties.Resources.PickConnectionPoint) { UserInputControls = UserInputControls.NullResponseAccepted, Keywords = { "Convert" } };
                 else jig.PromptOptions = new JigPromptPointOptions(Properties.Resources.SpecifyTextBlockLocationUndo, "Undo") { UserInputControls = UserInputControls.NullResponseAccepted, UseBasePoint = true, BasePoint = jig.LastPoint };
 
                 jigRes = editor.Drag(jig);

@@ -117,7 +117,7 @@ namespace Telrarex.Commands
                 {
                     var opts = new JigPromptPointOptions
                     {
-                        UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC
+                        UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC | UserInputControls.NullResponseAccepted
                     };
 
                     opts.Message = Telrarex.Properties.Resources.SpecifyNextPoint;
@@ -151,7 +151,7 @@ namespace Telrarex.Commands
                 {
                     var opts = new JigPromptPointOptions
                     {
-                        UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC
+                        UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.DoNotEchoCancelForCtrlC | UserInputControls.NullResponseAccepted
                     };
 
                     opts.Message = Telrarex.Properties.Resources.SpecifyAreaMarkInsertionPoint;

@@ -357,7 +357,8 @@ namespace Telrarex.Commands
             worker.PromptOptions = new JigPromptPointOptions(Resources.PickFirstPoint)
             {
               UserInputControls = UserInputControls.NullResponseAccepted
-                  | UserInputControls.Accept3dCoordinates
+                  | UserInputControls.Accept3dCoordinates,
+              Keywords = { "Convert" }
             };
             break;
           case FragmentMarkJig.FKJStage.eEndPoint:

@@ -78,7 +78,7 @@ namespace Telrarex.Entities
         }
 
         /// <summary>
-        /// The second vertex; AdjustTextLocation may add a third one.
+        /// The second vertex.
         /// </summary>
         private Point3d ptEndLine
         {

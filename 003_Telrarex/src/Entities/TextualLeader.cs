@@ -205,11 +205,10 @@ namespace Telrarex.Entities
                     if (leaderLineIndex >= 0)
                     {
 
-                        // The bound is re-evaluated after each add because VerticesCount grows.
                         // With 1 vertex the loop runs once, leaving 2; with 2 vertices it runs
                         // zero times. Afterwards ContentsPosition and its setter expect a vertex
                         // at index 1.
-                        for (int i = 0; i < 3 - BaseEntity.VerticesCount(leaderLineIndex); i++)
+                        for (int i = BaseEntity.VerticesCount(leaderLineIndex); i < 2; i++)
                         {
                             BaseEntity.AddLastVertex(leaderLineIndex, Point3d.Origin);
                         }

@@ -288,7 +288,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (s == null) return new PromptPointResult(PromptStatus.Cancel, Point3d.Origin);
                 if (s.Length == 0)
                 {
-                    if ((options.UserInputControls & UserInputControls.NullResponseAccepted) != 0) return new PromptPointResult(PromptStatus.None, Point3d.Origin);
+                    // Enter in a drag: the result carries where the cursor is, i.e. the last point entered.
+                    if ((options.UserInputControls & UserInputControls.NullResponseAccepted) != 0) return new PromptPointResult(PromptStatus.None, Host.LastPoint);
                     Host.WriteLine("Point or option keyword required."); continue;
                 }
                 var kw = ExactKeyword(options.Keywords, s);

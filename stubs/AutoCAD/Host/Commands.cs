@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD
 {
     /// <summary>
     /// The host's own commands, only what a user does in the host to reach the add-in's handlers:
-    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, SAVE, MTEDIT (QUIT ends the loop).
+    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, SAVE, MTEDIT, MLEADERCONTENTEDIT (QUIT ends the loop).
     /// Each works on the entities through their public operations, so the registered overrules run as in the host.
     /// </summary>
     public static partial class Host
@@ -34,6 +34,8 @@ namespace Autodesk.AutoCAD
                 case "SELECT": return Select;
                 case "SAVE": return Save;
                 case "MTEDIT": return () => ForEach(Pick()?.Take(1).ToArray(), OpenMode.ForWrite, e => { if (e is MText t) InplaceTextEditor.Invoke(t, new InplaceTextEditorSettings()); });
+                // What a double click on a multileader runs: its text in the in-place editor.
+                case "MLEADERCONTENTEDIT": return () => ForEach(Pick()?.Take(1).ToArray(), OpenMode.ForWrite, e => { if (e is MLeader l && l.MText is MText t) { InplaceTextEditor.Invoke(t, new InplaceTextEditorSettings()); l.MText = t; } });
                 default: return null;
             }
         }
@@ -168,7 +170,7 @@ namespace Autodesk.AutoCAD
             var grip = grips[index.Value];
             var hot = grip.OnHotGrip(id, GripData.Context.None);
             // The grips stay shown (warm) on the selected entity: a command the grip sent finds it as the pickfirst selection.
-            if (hot == GripData.ReturnValue.GripHotToWarm) Ed.SetImpliedSelection(new[] { id });
+            if (hot == GripData.ReturnValue.GripHotToWarm && queued.Count > 0) Ed.SetImpliedSelection(new[] { id });
             if (hot == GripData.ReturnValue.GripHotToWarm || hot == GripData.ReturnValue.Failure) { GripsDone(id); return; }
             var origin = grip.AlternateBasePoint ?? grip.GripPoint;
             var to = Ed.GetPoint(new PromptPointOptions("Specify stretch point") { UseBasePoint = true, BasePoint = origin });

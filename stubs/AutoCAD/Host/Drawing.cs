@@ -80,6 +80,7 @@ namespace Autodesk.AutoCAD
                 foreach (var id in AllEntities(doc))
                 {
                     var ent = (Entity)tr.GetObject(id, OpenMode.ForRead);
+                    if (!ent.Visible) continue;   // the host draws no invisible entity
                     var drawn = DrawRecorder.Draw(ent, db);
                     if (!print) continue;
                     WriteLine(ent.GetRXClass().DxfName + " " + ent.Handle + ": " + drawn.Count + " primitive(s)");

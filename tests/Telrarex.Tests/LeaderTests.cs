@@ -1,0 +1,224 @@
+using System;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Telrarex.Entities;
+using Xunit;
+
+namespace Telrarex.Tests
+{
+    // Leaders and the marks built on multileaders, each run from its command on scripted input, and their conversion.
+    public class LeaderTests
+    {
+        /// <summary>The add-in's multileaders of that kind in model space, each read back from its xdata by a fresh wrapper.</summary>
+        static W[] Leaders<W>() where W : EntityWrapper =>
+            AddIn.ModelSpace<MLeader>().Select(EntityWrapper.GetWrapper).OfType<W>().ToArray();
+
+        /// <summary>The first vertex of each leader line (the arrow points).</summary>
+        static Point3d[] Arrows(MLeader m) =>
+            m.GetLeaderIndexes().Cast<int>().SelectMany(l => m.GetLeaderLineIndexes(l).Cast<int>()).Select(m.GetFirstVertex).ToArray();
+
+        static void AssertStyled(EntityWrapper w) => Assert.False(string.IsNullOrEmpty(w.StyleName));
+
+        static Point3d P(double x, double y) => new Point3d(x, y, 0);
+
+        /// <summary>Adds the entities to model space; returns their handles.</summary>
+        static string[] Add(params Entity[] entities)
+        {
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
+                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
+                tr.Commit();
+            }
+            return entities.Select(e => e.Handle.ToString()).ToArray();
+        }
+
+        static Polyline Rectangle(double x0, double y0, double x1, double y1)
+        {
+            var p = new Polyline();
+            foreach (var v in new[] { new Point2d(x0, y0), new Point2d(x1, y0), new Point2d(x1, y1), new Point2d(x0, y1) }) p.AddVertexAt(p.NumberOfVertices, v, 0, 0, 0);
+            p.Closed = true;
+            return p;
+        }
+
+        [Fact]
+        public void ChainLeaderGathersArrowsUntilEnterTwiceInARowAndUndoesAWrongArrow()
+        {
+            var output = AddIn.Run("sibChainLeader\n10,10\n15,5\nu\n20,20\n\nA1\n30,30\n40,30\n\n\n\nREGEN\n");
+            var leaders = Leaders<ChainLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { P(10, 10), P(20, 20) }, Arrows(leaders[0].BaseEntity));
+            Assert.Equal(new[] { P(30, 30), P(40, 30) }, Arrows(leaders[1].BaseEntity));
+            Assert.Equal(new[] { "A1", "Text" }, leaders.Select(l => l.MainText));
+            Assert.All(leaders, AssertStyled);
+            Assert.Contains("\"A1\"", output);
+        }
+
+        [Fact]
+        public void CrestedLeaderTakesItsLeaderAngleAndCrestFromKeywordsAndUndoesAWrongArrow()
+        {
+            AddIn.Run("sibCrestedLeader\n10,10\n20,10\nLeaderAngle\n30\nCRestAngle\nVertical\n\nA1\n10,40\nu\n20,40\n\n\n\n");
+            var leaders = Leaders<CrestedLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { P(10, 10), P(20, 10) }, Arrows(leaders[0].BaseEntity));
+            Assert.Equal(Math.PI / 6, leaders[0].LeadersDirection, 9);
+            Assert.Equal(Math.PI / 2, leaders[0].CrestDirection, 9);
+            Assert.Equal(new[] { P(20, 40) }, Arrows(leaders[1].BaseEntity));
+            Assert.Equal(new[] { "A1", "Text" }, leaders.Select(l => l.MainText));
+            Assert.All(leaders, AssertStyled);
+        }
+
+        [Fact]
+        public void NodalLeaderNumbersItsNodesTakesTextsFromKeywordsAndKeepsTheRadiiForABoundaryOnTheCentre()
+        {
+            NodalLeader.NodalLeaderNodeName = "1";
+            AddIn.Run("sibNodalLeader\n10,10\n30,15\nNodename\n5\nSheetnumber\n7\n40,20\n100,10\n100,10\n110,30\n\n");
+            var leaders = Leaders<NodalLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { "5", "6" }, leaders.Select(l => l.NodeName));
+            Assert.Equal(new[] { "7", "7" }, leaders.Select(l => l.SheetNumber));
+            Assert.Equal(new[] { P(10, 10), P(100, 10) }, leaders.Select(l => l.NodeCenter));
+            Assert.Equal(new[] { 20.0, 5.0 }, new[] { leaders[0].NodeXRadius, leaders[0].NodeYRadius });
+            Assert.Equal(new[] { 10.0, 10.0 }, new[] { leaders[1].NodeXRadius, leaders[1].NodeYRadius });
+            Assert.All(leaders, AssertStyled);
+        }
+
+        [Fact]
+        public void NodalSecantLeaderCrossesTwoLinesTwiceInARow()
+        {
+            NodalSecantLeader.NodalSecantLeaderNodeName = "1";
+            AddIn.Run("sibNodalSecantLeader\n10,10\n20,20\nnOdeaddress\nA-1\n30,20\n40,10\n50,10\n60,20\n\n");
+            var leaders = Leaders<NodalSecantLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { "1", "2" }, leaders.Select(l => l.NodeName));
+            Assert.Equal("A-1", leaders[0].NodeAddress);
+            Assert.Equal(new[] { P(10, 10), P(20, 20) }, Arrows(leaders[0].BaseEntity));
+            Assert.Equal(new[] { P(40, 10), P(50, 10) }, Arrows(leaders[1].BaseEntity));
+            Assert.All(leaders, AssertStyled);
+        }
+
+        [Fact]
+        public void PositionalLeaderPlacesItsTextTwiceInARowAndStartsAnewAfterAnAbandonedConversion()
+        {
+            AddIn.Run("sibPositionalLeader\n10,10\n20,20\nP1\nConvert\n^C\n30,10\n40,20\n\n^C\n");
+            var leaders = Leaders<PositionalLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { P(10, 10), P(30, 10) }, leaders.Select(l => Arrows(l.BaseEntity).Single()));
+            Assert.Equal(new[] { "P1", "Text" }, leaders.Select(l => l.MainText));
+            Assert.All(leaders, AssertStyled);
+        }
+
+        [Fact]
+        public void StageLeaderUndoesAWrongArrowKeepsTheLastTextForTheNextOneAndItsTextIsEditedOnDoubleClick()
+        {
+            AddIn.Run("sibStageLeader\n10,10\n20,20\nok\nREV 1\nsibStageLeader\n40,10\nUndo\n50,10\n\nok\n\n");
+            var leaders = Leaders<StageLeader>();
+            Assert.Equal(2, leaders.Length);
+            Assert.Equal(new[] { P(10, 10), P(50, 10) }, leaders.Select(l => Arrows(l.BaseEntity).Single()));
+            Assert.Equal(new[] { "REV 1", "REV 1" }, leaders.Select(l => (string)l.TextLines[0]));
+            Assert.All(leaders, AssertStyled);
+
+            // A double click runs the host's MLEADERCONTENTEDIT: the add-in shows its technical notes beside the text editor.
+            var output = AddIn.Continue("SELECT\n" + leaders[0].BaseEntity.Handle + "\nMLEADERCONTENTEDIT\nok\nREV 2\n");
+            Assert.Contains("Dialog Technical Notes", output);
+            Assert.Equal("REV 2", (string)Leaders<StageLeader>()[0].TextLines[0]);
+        }
+
+        [Fact]
+        public void RevisionMarkNumbersItsMarksAndRepeatsAPointPromptOnEnter()
+        {
+            AddIn.Run("sibRevisionMark\n10,10\n20,20\n30,10\n\n40,20\n^C\n");
+            var marks = Leaders<RevisionMark>();
+            Assert.Equal(2, marks.Length);
+            Assert.Equal(new[] { P(10, 10), P(30, 10) }, marks.Select(m => Arrows(m.BaseEntity).Single()));
+            Assert.NotEqual(marks[0].MainText, marks[1].MainText);
+            Assert.All(marks, AssertStyled);
+        }
+
+        [Fact]
+        public void DipMarkSitsOnEachPickedCurveAndRefusesAnEntityThatIsNoCurve()
+        {
+            AddIn.Run("");
+            var h = Add(new Line(P(0, 0), P(100, 0)), new MText { Contents = "x" });
+            var output = AddIn.Continue("sibDipMark\n" + h[1] + "\n" + h[0] + " 50,0\n60,10\n" + h[0] + " 20,0\n30,-10\n\n");
+            Assert.Contains(Telrarex.Properties.Resources.EntityIsNotCurve, output);
+            var marks = Leaders<DipKey>();
+            Assert.Equal(2, marks.Length);
+            Assert.Equal(new[] { P(50, 0), P(20, 0) }, marks.Select(m => m.PointOnCurve));
+            Assert.All(marks, m => Assert.Equal(0, m.BaselineDirection.Y, 9));
+            Assert.All(marks, AssertStyled);
+        }
+
+        [Fact]
+        public void FragmentMarkBracesTwoPointsNumbersItsMarksAndIgnoresAnEndOnTheStart()
+        {
+            var output = AddIn.Run("sibFragmentMark\n10,10\n30,10\n20,20\nsibFragmentMark\n10,40\n10,40\n20,50\nREGEN\n");
+            var marks = Leaders<FragmentMark>();
+            Assert.Equal(2, marks.Length);
+            Assert.Equal(new[] { P(10, 10), P(30, 10) }, Arrows(marks[0].BaseEntity).OrderBy(p => p.X));
+            Assert.Equal(int.Parse(marks[0].FragmentName) + 1, int.Parse(marks[1].FragmentName));
+            // The end on the start is not taken: the mark keeps its default width along X.
+            Assert.Equal(P(10, 40), Arrows(marks[1].BaseEntity).OrderBy(p => p.X).First());
+            Assert.True(Arrows(marks[1].BaseEntity).Max(p => p.X) > 10);
+            Assert.All(marks, AssertStyled);
+            Assert.Contains("arc ", output);
+        }
+
+        [Fact]
+        public void AreaMarkMeasuresAContourOfPointsAndOnePickedInside()
+        {
+            AddIn.Run("sibAreaMark\nPoints\nNo\n0,0\n0,0\n20000,0\n20000,10000\n\n5000,5000\n");
+            Add(Rectangle(100000, 0, 104000, 5000));
+            var output = AddIn.Continue("sibAreaMark\nInner\nNo\n101000,1000\n\n102000,2000\nREGEN\n");
+            var marks = Leaders<AreaMark>();
+            Assert.Equal(2, marks.Length);
+            // Millimetre drawing: 20 x 10 m / 2 and 4 x 5 m.
+            Assert.Equal(new[] { 100.0, 20.0 }, marks.Select(m => Math.Round(m.TotalArea * m.MeasurementScale * m.MeasurementScale, 6)));
+            Assert.Equal(new[] { P(5000, 5000), P(102000, 2000) }, marks.Select(m => m.InsertionPoint));
+            Assert.Equal(int.Parse(marks[0].Number) + 1, int.Parse(marks[1].Number));
+            Assert.All(marks, AssertStyled);
+            Assert.Contains("20,000 m²", output);
+        }
+
+        static MLeader PlainLeader(Point3d arrow, Point3d text)
+        {
+            var m = new MLeader();
+            m.SetDatabaseDefaults(AddIn.Db);
+            m.ContentType = ContentType.MTextContent;
+            m.MText = new MText { Contents = "PLAIN" };
+            m.AddLeaderLine(arrow);
+            m.TextLocation = text;
+            return m;
+        }
+
+        [Fact]
+        public void ConversionTurnsPickedMultileadersIntoTheKindOfTheKeywordKeepingArrowAndText()
+        {
+            AddIn.Run("");
+            var h = Add(PlainLeader(P(10, 10), P(20, 20)), PlainLeader(P(50, 10), P(60, 20)), PlainLeader(P(90, 10), P(100, 20)));
+            AddIn.Continue("SIBCOMPLEX*\nChain\n" + h[0] + "\nsTage\n" + h[1] + "\n\nSIBCLEADER-\nnOdal\n" + h[2] + "\n\n");
+            Assert.Equal(P(10, 10), Arrows(Leaders<ChainLeader>().Single().BaseEntity).Single());
+            var stage = Leaders<StageLeader>().Single();
+            Assert.Equal(P(50, 10), Arrows(stage.BaseEntity).Single());
+            Assert.Equal("PLAIN", (string)stage.TextLines[0]);
+            Assert.Equal(P(90, 10), Arrows(Leaders<NodalLeader>().Single().BaseEntity).Single());
+            Assert.All(Leaders<TextualLeader>(), AssertStyled);
+
+            // Back to a plain multileader: the add-in's data goes, the leader stays.
+            AddIn.Continue("SIBCOMPLEX*\nStandard\n" + h[0] + "\n\n");
+            Assert.Equal(2, Leaders<EntityWrapper>().Length);
+            Assert.Equal(3, AddIn.ModelSpace<MLeader>().Length);
+        }
+
+        [Fact]
+        public void TheConvertKeywordOfACreationCommandReachesTheConversion()
+        {
+            AddIn.Run("");
+            var h = Add(PlainLeader(P(10, 10), P(20, 20)));
+            AddIn.Continue("sibFragmentMark\nConvert\nPositional\n" + h[0] + "\n\n");
+            Assert.Equal(P(10, 10), Arrows(Leaders<PositionalLeader>().Single().BaseEntity).Single());
+            Assert.Empty(Leaders<FragmentMark>());
+        }
+    }
+}
