@@ -200,6 +200,16 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void TheTitleBlocksOfAMovedFormatFollowItWhenTheCommandEnds()
+        {
+            AddIn.Run("sibFormat\ntvFormat=101;ok\n500,0\n");
+            var format = AddIn.ModelSpace<BlockReference>().Single(r => EntityWrapper.GetWrapper(r) is Format);
+            var before = AddIn.ModelSpace<Table>().Select(t => t.Position).ToArray();
+            AddIn.Continue("MOVE\n" + format.Handle + "\n0,0\n100,50\n");
+            Assert.Equal(before.Select(p => p + new Vector3d(100, 50, 0)), AddIn.ModelSpace<Table>().Select(t => t.Position));
+        }
+
+        [Fact]
         public void TheGridPlanMenuEditsAGridPlanAndRefusesAPlainBlockReference()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\n");

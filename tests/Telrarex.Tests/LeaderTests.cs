@@ -220,5 +220,43 @@ namespace Telrarex.Tests
             Assert.Equal(P(10, 10), Arrows(Leaders<PositionalLeader>().Single().BaseEntity).Single());
             Assert.Empty(Leaders<FragmentMark>());
         }
+
+        [Fact]
+        public void ChainLeaderPullsItsArrowsOntoTheLineFromItsTextToTheFarthestArrow()
+        {
+            AddIn.Run("sibChainLeader\n10,10\n20,20\n18,12\n\nA1\n\n");
+            Assert.Equal(new[] { P(10, 10), P(20, 20), P(15, 15) }, Arrows(Leaders<ChainLeader>().Single().BaseEntity));
+        }
+
+        [Fact]
+        public void AnArrowheadChosenOnItsGripIsTheHostsPredefinedBlockDrawnOnEachArrow()
+        {
+            // Grip 3 is the arrowhead grip beside the farthest arrow; Esc ends the grip edit.
+            var output = AddIn.Run("sibChainLeader\n10,10\n20,20\n\nA1\n\nGRIPMOVE\nlast\n3\nDot\n^C\nREGEN\n");
+            var leader = Leaders<ChainLeader>().Single();
+            Assert.Equal(ArrowHeadType.Dot, leader.ArrowHeadType);
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                Assert.Equal("_DOT", ((BlockTableRecord)tr.GetObject(leader.BaseEntity.ArrowSymbolId, OpenMode.ForRead)).Name.ToUpperInvariant());
+                tr.Commit();
+            }
+            // A dot of half the arrow size around each arrow point.
+            Assert.Contains(" 10.375,10,0", output);
+            Assert.Contains(" 20.375,20,0", output);
+        }
+
+        [Fact]
+        public void StageLeaderRowsStackOnePitchApartWithTheLastOnTheShelf()
+        {
+            AddIn.Run("sibStageLeader\n10,10\n20,20\nok\nR1\\PR2\nEXPLODE\nall\n");
+            var rows = AddIn.ModelSpace<DBText>();
+            Assert.Equal(new[] { "R1", "R2" }, rows.Select(t => t.TextString));
+            Assert.Equal(rows[1].Position.Y + 5.3, rows[0].Position.Y, 9);   // text height 3.5 and 0.9 above and below
+            Assert.Equal(20.9, rows[1].Position.Y, 9);
+            // A divider under each row, the same width, joined on the leader side.
+            var lines = AddIn.ModelSpace<Line>().Where(l => l.StartPoint != P(10, 10)).ToArray();
+            Assert.Equal(new[] { 25.3, 20.0, 25.3 }, lines.Select(l => Math.Round(l.StartPoint.Y, 9)));
+            Assert.Equal(new[] { 25.3, 20.0, 20.0 }, lines.Select(l => Math.Round(l.EndPoint.Y, 9)));
+        }
     }
 }
