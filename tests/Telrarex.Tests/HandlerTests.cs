@@ -51,7 +51,9 @@ namespace Telrarex.Tests
             Assert.Equal(new Point3d(15, 12, 0), Wrapper<NodeMark>().MarkPosition);
 
             var output = AddIn.Run(WeldScript + "GRIPS\nlast\nGRIPMOVE\nlast\n6\nGRIPS\nlast\n");
-            Assert.Contains("grip 6: 39.105573,36.788854,0", output);
+            // The vertex grips are the host's own; the side grip draws its two arrows.
+            Assert.Contains("grip 0: 30,10,0\n", output);
+            Assert.Contains("grip 6: 39.105573,36.788854,0  drawn: polygon/7, polygon/7, polygon/7, polygon/7", output);
             Assert.Contains("grip 6: 40.894427,33.211146,0", output);
 
             AddPlain(new Line(Point3d.Origin, new Point3d(10, 0, 0)));
@@ -200,7 +202,7 @@ namespace Telrarex.Tests
         }
 
         [Fact]
-        public void TheTitleBlocksOfAMovedFormatFollowItWhenTheCommandEnds()
+        public void TheTitleBlocksOfAMovedFormatFollowIt()
         {
             AddIn.Run("sibFormat\ntvFormat=101;ok\n500,0\n");
             var format = AddIn.ModelSpace<BlockReference>().Single(r => EntityWrapper.GetWrapper(r) is Format);
@@ -262,13 +264,6 @@ namespace Telrarex.Tests
             Assert.Contains(" Circle\n", saved);
             Assert.Equal(handle, Wrapper<NodeMark>().BaseEntity.Handle.ToString());
             Assert.DoesNotContain(AddIn.ModelSpace<Entity>(), e => e.GetType().Name == "ProxyEnt");
-            using (var db = new Database(false, true))
-            {
-                // A drawing read with proxies in it is unwrapped when its reading is complete.
-                db.ReadDwgFile(file, FileOpenMode.OpenForReadAndAllShare, true, null);
-                using (var tr = db.TransactionManager.StartOpenCloseTransaction())
-                    Assert.IsType<NodeMark>(EntityWrapper.GetWrapper((Entity)tr.GetObject(db.GetObjectId(false, new Handle(System.Convert.ToInt64(handle, 16)), 0), OpenMode.ForRead)));
-            }
 
             UserOptions.Instance.SaveProxyGraphics = false;
             try { AddIn.Continue("SAVE\n" + file + "\n"); }

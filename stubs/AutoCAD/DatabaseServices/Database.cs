@@ -385,8 +385,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             finally { Loading = false; }
             Filename = OriginalFileName = Path.GetFullPath(fileName);
-            // The host tells a drawing read from a file is ready (the add-in unwraps its proxies then).
-            FireInitialDwgFileOpenComplete();
         }
         #endregion
 

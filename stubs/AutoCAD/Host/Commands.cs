@@ -141,7 +141,7 @@ namespace Autodesk.AutoCAD
             return grips;
         }
 
-        /// <summary>GRIPS: lists the grips of an entity, index and point.</summary>
+        /// <summary>GRIPS: lists the grips of an entity, index and point, and what a grip that draws itself drew (kind/points).</summary>
         static void Grips()
         {
             var r = Ed.GetEntity(new PromptEntityOptions("Select object"));
@@ -150,7 +150,13 @@ namespace Autodesk.AutoCAD
             {
                 var grips = GripsOf((Entity)tr.GetObject(r.ObjectId, OpenMode.ForRead));
                 for (int i = 0; i < grips.Count; i++)
-                    WriteLine("grip " + i + ": " + DrawnPrimitive.F(grips[i].GripPoint) + (string.IsNullOrEmpty(grips[i].ToolTip) ? "" : "  " + grips[i].ToolTip));
+                {
+                    // The host shows each grip: a grip that draws itself (ViewportDraw true) replaces the standard square.
+                    var vd = DrawRecorder.NewViewportDraw(ActiveDatabase);
+                    bool own = grips[i].ViewportDraw(vd, r.ObjectId, GripData.DrawType.WarmGrip, null, 5);
+                    WriteLine("grip " + i + ": " + DrawnPrimitive.F(grips[i].GripPoint) + (string.IsNullOrEmpty(grips[i].ToolTip) ? "" : "  " + grips[i].ToolTip)
+                        + (own ? "  drawn: " + string.Join(", ", vd.Primitives.Select(p => p.Kind + "/" + p.Points.Length)) : ""));
+                }
             }
         }
 

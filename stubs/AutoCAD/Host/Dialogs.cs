@@ -80,6 +80,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>Answers the form from one input line; true when that line left it open (waiting for more).</summary>
         static bool Answer(Form form)
         {
+            form.Refresh(); System.Windows.Forms.Application.DoEvents(); // painted before the host waits for its line
             var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string;
             var line = Host.Prompt("Dialog " + form.Text + (text != null ? " (" + text + ")" : "") + " [ok/cancel]: ");
             if (line == null && !endOfInput.Add(form)) { form.Dispose(); return false; }

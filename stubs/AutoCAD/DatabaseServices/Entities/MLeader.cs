@@ -285,7 +285,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d ConnectionPoint(Vector3d vect, TextAttachmentDirection direction)
         {
             var b = Box();
-            double h = _mtext.TextHeight, gap = _landingGap * (_landing ? 1 : 0);
+            double h = _mtext.TextHeight, gap = _landingGap * _scale * (_landing ? 1 : 0);
             if (direction == TextAttachmentDirection.AttachmentVertical)
             {
                 bool top = vect.DotProduct(_planeY) > 0;
