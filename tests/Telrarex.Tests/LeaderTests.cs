@@ -258,5 +258,27 @@ namespace Telrarex.Tests
             Assert.Equal(new[] { 25.3, 20.0, 25.3 }, lines.Select(l => Math.Round(l.StartPoint.Y, 9)));
             Assert.Equal(new[] { 25.3, 20.0, 20.0 }, lines.Select(l => Math.Round(l.EndPoint.Y, 9)));
         }
+
+        [Fact]
+        public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
+        {
+            AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");
+            var line = Add(new Line(P(0, 0), P(20, 0)))[0];
+            var leader = AddIn.ModelSpace<MLeader>().Single();
+            Func<object[]> link = () =>
+            {
+                using (var tr = AddIn.Db.TransactionManager.StartOpenCloseTransaction())
+                {
+                    var dict = (DBDictionary)tr.GetObject(((MLeader)tr.GetObject(leader.ObjectId, OpenMode.ForRead)).ExtensionDictionary, OpenMode.ForRead);
+                    return dict.Contains("TELRAREX_ASSOC_0") ? ((Xrecord)tr.GetObject(dict.GetAt("TELRAREX_ASSOC_0"), OpenMode.ForRead)).Data.AsArray().Select(v => v.Value).ToArray() : null;
+                }
+            };
+            AddIn.Continue("sibAssoc\n" + leader.Handle + "\n20,0\n");   // the end point of the line
+            var stored = link();
+            Assert.Equal(line, ((ObjectId)stored[0]).Handle.ToString());
+            Assert.Equal(P(20, 0), stored[1]);
+            AddIn.Continue("sibAssoc\n" + leader.Handle + "\n25,0\n");   // 5 units away from any snap point
+            Assert.Null(link());
+        }
     }
 }

@@ -1219,8 +1219,10 @@ namespace Telrarex.Styles
 					// EntityStyleId
 					PropertyDescriptor pdEntityStyleId = TypeDescriptor.GetProperties(typeof(Style))["EntityStyleId"];
 					BrowsableAttribute attrEntityStyleId = (BrowsableAttribute)pdEntityStyleId.Attributes[typeof(BrowsableAttribute)];
+					// The runtime's own field names: "browsable"/"isReadOnly" on .NET Framework, the
+					// auto-property backing fields on Mono.
 					FieldInfo fieldEntityStyleId = attrEntityStyleId.GetType().GetField("browsable",
-						BindingFlags.NonPublic | BindingFlags.Instance);
+						BindingFlags.NonPublic | BindingFlags.Instance) ?? attrEntityStyleId.GetType().GetField("<Browsable>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 					fieldEntityStyleId.SetValue(attrEntityStyleId, value);
 
 					// Name
@@ -1229,14 +1231,14 @@ namespace Telrarex.Styles
 					// is on, so while picking a style for an object the names cannot be edited.
 					ReadOnlyAttribute attrName = (ReadOnlyAttribute)pdName.Attributes[typeof(ReadOnlyAttribute)];
 					FieldInfo fieldName = attrName.GetType().GetField("isReadOnly",
-						BindingFlags.NonPublic | BindingFlags.Instance);
+						BindingFlags.NonPublic | BindingFlags.Instance) ?? attrName.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 					fieldName.SetValue(attrName, value);
 
 					// NameInDrawing
 					PropertyDescriptor pdNameInDrawing = TypeDescriptor.GetProperties(typeof(Style))["NameInDrawing"];
 					ReadOnlyAttribute attrNameInDrawing = (ReadOnlyAttribute)pdNameInDrawing.Attributes[typeof(ReadOnlyAttribute)];
 					FieldInfo fieldNameInDrawing = attrNameInDrawing.GetType().GetField("isReadOnly",
-						BindingFlags.NonPublic | BindingFlags.Instance);
+						BindingFlags.NonPublic | BindingFlags.Instance) ?? attrNameInDrawing.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 					fieldNameInDrawing.SetValue(attrNameInDrawing, value);
 				}
 			}

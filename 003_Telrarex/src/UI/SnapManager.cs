@@ -62,8 +62,24 @@ namespace Telrarex.UI
         doc.Editor.PointMonitor += OnPointMonitor;
       }
 
+      /// <summary>
+      /// A point snapped on an object (not a leader) becomes the reference; any other point keeps
+      /// or clears it (CheckForRefPointClear). A reference that is replaced or cleared becomes the
+      /// previous one.
+      /// </summary>
       private void OnPointMonitor(object sender, Autodesk.AutoCAD.EditorInput.PointMonitorEventArgs e)
       {
+        if(!IsActive)
+          return;
+        var context = e.Context;
+        var old = m_pointRef;
+        var path = SelectPath(context, context.GetKeyPointEntities());
+        if(path != db.FullSubentityPath.Null)
+          m_pointRef = new PointRef { Path = path, Point = context.ObjectSnappedPoint };
+        else
+          CheckForRefPointClear(context);
+        if(old != null && old != m_pointRef)
+          m_prevPointRef = old;
       }
 
       /// <summary>
@@ -185,8 +201,18 @@ namespace Telrarex.UI
       return db.FullSubentityPath.Null;
     }
 
+    /// <summary>
+    /// Gives every open document, and each one created or activated later, its context.
+    /// </summary>
     public static void Init()
-    {}
+    {
+      var docs = ACAD.DocumentManager;
+      foreach(Document doc in docs)
+        AddDocument(doc);
+      docs.DocumentCreated += DocumentCreated;
+      docs.DocumentToBeDestroyed += DocumentToBeDestroyed;
+      docs.DocumentActivated += DocumentActivated;
+    }
 
     public static void Associate(db.ObjectId leaderId, PointRef pointRef)
     {
@@ -518,18 +544,23 @@ namespace Telrarex.UI
 
     private static void AddDocument(Document doc)
     {
+      if(doc != null && !s_docMap.ContainsKey(doc))
+        s_docMap.Add(doc, new DocContext(doc));
     }
 
     private static void DocumentCreated(object sender, DocumentCollectionEventArgs e)
     {
+      AddDocument(e.Document);
     }
 
     private static void DocumentToBeDestroyed(object sender, DocumentCollectionEventArgs e)
     {
+      s_docMap.Remove(e.Document);
     }
 
     private static void DocumentActivated(object sender, DocumentCollectionEventArgs e)
     {
+      AddDocument(e.Document);
     }
   }
 }

@@ -80,7 +80,9 @@ namespace Autodesk.AutoCAD.EditorInput
         void AcceptPoint(Point3d p, bool updateLast = true)
         {
             if (updateLast) Host.LastPoint = p;
-            PointMonitor?.Invoke(this, new PointMonitorEventArgs(new InputPointContext(p, p, 0)));
+            if (PointMonitor == null) return;
+            var paths = Host.SnapAt(Document, p, out var snapped, out var mask);
+            PointMonitor(this, new PointMonitorEventArgs(new InputPointContext(p, snapped, mask, paths, GraphicsInterface.DrawRecorder.NewViewportDraw(Document.Database))));
         }
 
         // ---- prompts ----------------------------------------------------------------------------------------------

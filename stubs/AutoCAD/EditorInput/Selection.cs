@@ -58,12 +58,16 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public sealed class InputPointContext
     {
-        internal InputPointContext(Geometry.Point3d raw, Geometry.Point3d snapped, ObjectSnapMasks mask) { RawPoint = raw; ObjectSnappedPoint = snapped; ObjectSnapMask = mask; }
+        readonly FullSubentityPath[] keyPointEntities;
+        internal InputPointContext(Geometry.Point3d raw, Geometry.Point3d snapped, ObjectSnapMasks mask, FullSubentityPath[] keyPointEntities, GraphicsInterface.ViewportDraw drawContext)
+        { RawPoint = raw; ObjectSnappedPoint = snapped; ObjectSnapMask = mask; this.keyPointEntities = keyPointEntities; DrawContext = drawContext; }
         public Geometry.Point3d RawPoint { get; }
         public Geometry.Point3d ObjectSnappedPoint { get; }
         public ObjectSnapMasks ObjectSnapMask { get; }
-        /// <summary>No viewport is displayed by the stand-in, so there is no draw context.</summary>
-        public GraphicsInterface.ViewportDraw DrawContext => null;
+        /// <summary>The entities whose object snap point the input point is (see Host.SnapAt).</summary>
+        public FullSubentityPath[] GetKeyPointEntities() => (FullSubentityPath[])keyPointEntities.Clone();
+        /// <summary>The stand-in's one view (see DrawRecorder.PixelsPerUnit).</summary>
+        public GraphicsInterface.ViewportDraw DrawContext { get; }
     }
 
     public sealed class PointMonitorEventArgs : EventArgs

@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD
 {
     /// <summary>
     /// The host's own commands, only what a user does in the host to reach the add-in's handlers:
-    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, SAVE, MTEDIT, MLEADERCONTENTEDIT (QUIT ends the loop).
+    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, PALETTE, SAVE, MTEDIT, MLEADERCONTENTEDIT (QUIT ends the loop).
     /// Each works on the entities through their public operations, so the registered overrules run as in the host.
     /// </summary>
     public static partial class Host
@@ -32,6 +32,7 @@ namespace Autodesk.AutoCAD
                 case "GRIPMOVE": return GripMove;
                 case "REGEN": return () => Regen(ActiveDocument, true);
                 case "SELECT": return Select;
+                case "PALETTE": return Palette;
                 case "SAVE": return Save;
                 case "MTEDIT": return () => ForEach(Pick()?.Take(1).ToArray(), OpenMode.ForWrite, e => { if (e is MText t) InplaceTextEditor.Invoke(t, new InplaceTextEditorSettings()); });
                 // What a double click on a multileader runs: its text in the in-place editor.
@@ -218,6 +219,17 @@ namespace Autodesk.AutoCAD
                 if (item != null) { item.PerformClick(); FlushQueue(); return true; }
             }
             return false;
+        }
+
+        /// <summary>
+        /// PALETTE (also transparently, <c>'PALETTE</c> at a prompt): the user works in the palette set shown last, as
+        /// one dialog line of settings and presses (see <see cref="DialogDriver"/>); <c>cancel</c> closes the palette set.
+        /// </summary>
+        static void Palette()
+        {
+            var form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Visible && f.Tag is Windows.PaletteSet);
+            if (form == null) { WriteLine("No palette is open."); return; }
+            if (!DialogDriver.Work(form)) ((Windows.PaletteSet)form.Tag).Visible = false;
         }
 
         /// <summary>SELECT: makes the selection the implied (pickfirst) selection.</summary>

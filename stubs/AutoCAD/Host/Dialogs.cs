@@ -103,6 +103,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return !form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None;
         }
 
+        /// <summary>One line of work in a window that stays open (a palette): its settings and presses; false after <c>cancel</c>.</summary>
+        internal static bool Work(Form form)
+        {
+            form.Refresh(); System.Windows.Forms.Application.DoEvents();
+            var line = Host.Prompt("Palette " + form.Text + " [ok/cancel]: ");
+            if (Host.IsCancel(line)) return false;
+            foreach (var (name, value) in Steps(line))
+                if (value != null) Apply(form, name, value);
+                else if (name.Equals("cancel", StringComparison.OrdinalIgnoreCase)) return false;
+                else if (!name.Equals("ok", StringComparison.OrdinalIgnoreCase)) Press(form, name);
+            return true;
+        }
+
         static IEnumerable<Control> All(Control parent) =>
             parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 

@@ -52,6 +52,35 @@ namespace Autodesk.AutoCAD
             }
         }
 
+        static readonly ObjectSnapModes[] SnapModes = { ObjectSnapModes.ModeEnd, ObjectSnapModes.ModeMid, ObjectSnapModes.ModeCenter, ObjectSnapModes.ModeNode, ObjectSnapModes.ModeQuad, ObjectSnapModes.ModeIns };
+        static readonly EditorInput.ObjectSnapMasks[] SnapMasks = { EditorInput.ObjectSnapMasks.End, EditorInput.ObjectSnapMasks.Middle, EditorInput.ObjectSnapMasks.Center, EditorInput.ObjectSnapMasks.Node, EditorInput.ObjectSnapMasks.Quadrant, EditorInput.ObjectSnapMasks.Insertion };
+
+        /// <summary>
+        /// The host's running object snap at an input point: the entities of the current space that have an end, mid, center,
+        /// node, quadrant or insertion snap point at it (within tolerance), the first one's snap point and mode.
+        /// </summary>
+        internal static FullSubentityPath[] SnapAt(Document doc, Point3d p, out Point3d snapped, out EditorInput.ObjectSnapMasks mask)
+        {
+            snapped = p; mask = 0;
+            var paths = new List<FullSubentityPath>();
+            using (var tr = doc.Database.TransactionManager.StartOpenCloseTransaction())
+                foreach (var id in AllEntities(doc))
+                {
+                    var ent = (Entity)tr.GetObject(id, OpenMode.ForRead);
+                    for (int i = 0; i < SnapModes.Length; i++)
+                    {
+                        var pts = new Point3dCollection();
+                        ent.GetObjectSnapPoints(SnapModes[i], IntPtr.Zero, p, p, Matrix3d.Identity, pts, new IntegerCollection());
+                        var hit = pts.Cast<Point3d>().Where(q => q.IsEqualTo(p)).ToList();
+                        if (hit.Count == 0) continue;
+                        if (paths.Count == 0) { snapped = hit[0]; mask = SnapMasks[i]; }
+                        paths.Add(new FullSubentityPath(new[] { id }, SubentityId.Null));
+                        break;
+                    }
+                }
+            return paths.ToArray();
+        }
+
         internal static ObjectId FindLinetype(string name, bool byBlockByLayer, ObjectId current)
         {
             var db = ActiveDatabase;

@@ -83,14 +83,21 @@ namespace Autodesk.AutoCAD
             return input.ReadLine();
         }
 
-        /// <summary>Prints the prompt on a line of its own, reads the answer (null at the end of input) and echoes it.</summary>
+        /// <summary>
+        /// Prints the prompt on a line of its own, reads the answer (null at the end of input) and echoes it.
+        /// <c>'PALETTE</c> works in the open palette (a transparent command) and prompts again.
+        /// </summary>
         internal static string Prompt(string message)
         {
-            if (!atLineStart) Write("\n");
-            Write(message);
-            var line = ReadLine();
-            Write((line ?? "") + "\n");
-            return line;
+            while (true)
+            {
+                if (!atLineStart) Write("\n");
+                Write(message);
+                var line = ReadLine();
+                Write((line ?? "") + "\n");
+                if (line?.Trim().ToUpperInvariant() != "'PALETTE") return line;
+                Palette();
+            }
         }
 
         internal static bool IsCancel(string line) => line == null || line.Trim() == "^C" || line.IndexOf('\x1b') >= 0;

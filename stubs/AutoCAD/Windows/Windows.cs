@@ -73,7 +73,7 @@ namespace Autodesk.AutoCAD.Windows
                 {
                     if (form == null)
                     {
-                        form = new Form { Text = Name, ShowInTaskbar = false, Size = Size, MinimumSize = MinimumSize };
+                        form = new Form { Text = Name, ShowInTaskbar = false, Size = Size, MinimumSize = MinimumSize, Tag = this };
                         foreach (var p in palettes) Place(p.Control);
                         form.SizeChanged += (s, e) => { Size = form.Size; SizeChanged?.Invoke(this, new PaletteSetSizeEventArgs(form.Width, form.Height)); };
                     }
