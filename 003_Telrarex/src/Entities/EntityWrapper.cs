@@ -391,6 +391,9 @@ namespace Telrarex.Entities
             }
 
             _acadEnt.XData = rb;
+            // The drawing keeps a copy of each style its entities use (a style made for this entity alone is known nowhere else).
+            if (_styleId != Guid.Empty && _acadEnt.Database != null)
+                StyleManager.Instance.UseStyle(_acadEnt.Database, _styleId);
         }
 
         /// <summary>
