@@ -15,12 +15,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     /// <summary>
     /// The host's in-place text editor. In the stand-in, <see cref="Invoke"/> reads one input line: the new
-    /// contents of the text (an empty line keeps them, ^C cancels). No editor stays open afterwards.
+    /// contents of the text (an empty line keeps them, with what was inserted meanwhile, e.g. from a modeless
+    /// dialog worked in with <c>'DIALOG</c>; ^C cancels). The cursor stands at the end. No editor stays open afterwards.
     /// </summary>
     public sealed class InplaceTextEditor
     {
-        readonly MText text;
-        InplaceTextEditor(MText text) { this.text = text; }
+        readonly TextEditor editor;
+        InplaceTextEditor(MText text) { editor = TextEditor.CreateTextEditor(text); }
 
         public static InplaceTextEditor Current { get; private set; }
 
@@ -31,18 +32,19 @@ namespace Autodesk.AutoCAD.ApplicationServices
             {
                 var line = Host.Prompt("Text <" + mtext.Contents + ">: ");
                 if (!string.IsNullOrEmpty(line) && !Host.IsCancel(line)) mtext.Contents = line;
+                else Current.editor.Close(Host.IsCancel(line) ? TextEditor.ExitStatus.ExitQuit : TextEditor.ExitStatus.ExitSave);
             }
             finally { Current = null; }
         }
 
         public bool NumberingEnabled { get; set; }
         public bool AutoListEnabled { get; set; }
-        public IEnumerable<TextEditorParagraph> Paragraphs => null;
-        public TextEditorCursor Cursor => null;
-        public TextEditorSelection Selection => null;
-        public TextEditorLocation StartOfText => null;
-        public void MakeSelection(TextEditorLocation start, TextEditorLocation end) { }
-        public void ClearSelection() { }
+        public IEnumerable<TextEditorParagraph> Paragraphs => editor.Paragraphs;
+        public TextEditorCursor Cursor => editor.Cursor;
+        public TextEditorSelection Selection => editor.Selection;
+        public TextEditorLocation StartOfText => editor.StartOfText;
+        public void MakeSelection(TextEditorLocation start, TextEditorLocation end) => editor.MakeSelection(start, end);
+        public void ClearSelection() => editor.ClearSelection();
         public void RemoveHightlight() { }
         public void DrawHightlight() { }
     }

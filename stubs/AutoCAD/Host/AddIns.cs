@@ -29,6 +29,8 @@ namespace Autodesk.AutoCAD
         public static void Load(Assembly assembly)
         {
             if (!loaded.Add(assembly)) return;
+            // The host's managed assemblies (acmgd, acdbmgd) are this program in the stand-in.
+            if (loaded.Count == 1) AppDomain.CurrentDomain.AssemblyResolve += (s, e) => new[] { "acmgd", "acdbmgd" }.Contains(new AssemblyName(e.Name).Name) ? typeof(Host).Assembly : null;
             if (ActiveDocument == null) NewDrawing();
             Type[] types;
             try { types = assembly.GetTypes(); }

@@ -14,10 +14,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
     /// name, path or text, or renames the node whose label is being edited), else to the tool strip item of that name, else to the form's context menu of that name (its item of that
     /// text or #index is clicked), else to the property of that name or label in a property
     /// grid (set as typed into the grid). A bare word other than <c>ok</c>/<c>cancel</c> presses the button or tool strip
-    /// item of that name or text (<c>yes</c>, <c>no</c> in a message box). <c>ok</c> presses the AcceptButton (else the button showing OK, else closes
+    /// item of that name or text (<c>yes</c>, <c>no</c> in a message box), or clicks the selected item of the list box of that
+    /// name at its right end (where an owner-drawn list shows an item's button). <c>ok</c> presses the AcceptButton (else the button showing OK, else closes
     /// with DialogResult.OK), <c>cancel</c> the CancelButton (else the button showing Cancel, else closes with DialogResult.Cancel); a line of settings alone
     /// is <c>ok</c>, a line that pressed a button without <c>ok</c>/<c>cancel</c> leaves the form open. A form still open
-    /// after its line reads a further line; the end of input cancels.
+    /// after its line reads a further line; the end of input cancels. A modeless form (ShowModelessDialog) stays open after
+    /// a line without <c>ok</c>/<c>cancel</c> (an empty line too) and the command goes on; at a later prompt <c>'DIALOG</c>
+    /// works in it with one more line, as <c>'PALETTE</c> (<c>cancel</c> closes it).
     /// Every modal form that opens while the host runs (one the add-in shows itself, one inside a dialog, a message box)
     /// is answered the same way from the next input line.
     /// </summary>
@@ -68,7 +71,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             {
                 if (!form.Visible) form.Show();
                 System.Windows.Forms.Application.DoEvents();
-                while (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None && Answer(form)) { }
+                if (Answer(form) && !form.IsDisposed && form.Visible) { modeless = form; return DialogResult.None; }
                 if (!form.IsDisposed && form.Visible) form.Close();
                 return form.IsDisposed ? DialogResult.None : form.DialogResult;
             }
@@ -93,7 +96,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 else pressed |= Press(form, name);
                 if (form.IsDisposed || !form.Visible) return false;
             }
-            if (ok == null && pressed) return true;
+            if (ok == null && (pressed || !form.Modal)) return true;
             form.DialogResult = DialogResult.None;
             var button = (ok != false ? form.AcceptButton : form.CancelButton)
                 ?? All(form).OfType<Button>().FirstOrDefault(b => Plain(b.Text).Equals(ok != false ? "OK" : "Cancel", StringComparison.OrdinalIgnoreCase));
@@ -103,11 +106,20 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return !form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None;
         }
 
+        static Form modeless;
+
+        /// <summary><c>'DIALOG</c>: one line of work in the modeless form left open last; <c>cancel</c> closes it.</summary>
+        internal static void WorkModeless()
+        {
+            if (modeless == null || modeless.IsDisposed || !modeless.Visible) { Host.WriteLine("No dialog is open."); return; }
+            if (!Work(modeless, "Dialog ") && !modeless.IsDisposed) modeless.Close();
+        }
+
         /// <summary>One line of work in a window that stays open (a palette): its settings and presses; false after <c>cancel</c>.</summary>
-        internal static bool Work(Form form)
+        internal static bool Work(Form form, string kind = "Palette ")
         {
             form.Refresh(); System.Windows.Forms.Application.DoEvents();
-            var line = Host.Prompt("Palette " + form.Text + " [ok/cancel]: ");
+            var line = Host.Prompt(kind + form.Text + " [ok/cancel]: ");
             if (Host.IsCancel(line)) return false;
             foreach (var (name, value) in Steps(line))
                 if (value != null) Apply(form, name, value);
@@ -145,6 +157,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var item = ToolItems(form).FirstOrDefault(i => i.Name == name)
                 ?? ToolItems(form).FirstOrDefault(i => Plain(i.Text).Equals(name, StringComparison.OrdinalIgnoreCase));
             if (item != null) { item.PerformClick(); return true; }
+            if (form.Controls.Find(name, true).FirstOrDefault() is ListBox list && list.SelectedIndex >= 0)
+            {
+                var r = list.GetItemRectangle(list.SelectedIndex);
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, r.Right - 8, r.Top + r.Height / 2, 0) });
+                return true;
+            }
             Host.WriteLine("Dialog: no button named " + name);
             return false;
         }

@@ -85,7 +85,7 @@ namespace Autodesk.AutoCAD
 
         /// <summary>
         /// Prints the prompt on a line of its own, reads the answer (null at the end of input) and echoes it.
-        /// <c>'PALETTE</c> works in the open palette (a transparent command) and prompts again.
+        /// <c>'PALETTE</c> works in the open palette (a transparent command), <c>'DIALOG</c> in the open modeless dialog, and prompts again.
         /// </summary>
         internal static string Prompt(string message)
         {
@@ -95,8 +95,10 @@ namespace Autodesk.AutoCAD
                 Write(message);
                 var line = ReadLine();
                 Write((line ?? "") + "\n");
-                if (line?.Trim().ToUpperInvariant() != "'PALETTE") return line;
-                Palette();
+                var word = line?.Trim().ToUpperInvariant();
+                if (word == "'DIALOG") DialogDriver.WorkModeless();
+                else if (word == "'PALETTE") Palette();
+                else return line;
             }
         }
 

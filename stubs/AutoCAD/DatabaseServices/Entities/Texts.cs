@@ -559,13 +559,47 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class TextEditorSelectionbase
     {
-        public enum InsertTextType { PlainText = 0, RichText = 1, MText = 2 }
+        public enum InsertTextType { PlainText = 0, RichTextFormat = 1, MText = 2 }
         internal readonly TextEditor Editor;
         internal TextEditorSelectionbase(TextEditor editor) { Editor = editor; }
 
-        /// <summary>Inserts UTF-16 text at the cursor, replacing the selection if there is one.</summary>
+        /// <summary>Inserts text at the cursor, replacing the selection if there is one: UTF-16 text, or an RTF
+        /// document (ASCII bytes) whose plain text is taken, its paragraphs as MText paragraph breaks.</summary>
         public void InsertImportedText(InsertTextType insertType, byte[] text)
-            => Editor.Insert(Encoding.Unicode.GetString(text ?? new byte[0]));
+            => Editor.Insert(insertType == InsertTextType.RichTextFormat
+                ? RtfToMText(Encoding.ASCII.GetString(text ?? new byte[0]))
+                : Encoding.Unicode.GetString(text ?? new byte[0]));
+
+        /// <summary>The text of an RTF document: destination groups ({\fonttbl..}, {\*..}) are skipped, \par and
+        /// \line become \P, \tab a tab, \'hh and \uN their characters, other control words are dropped.</summary>
+        static string RtfToMText(string rtf)
+        {
+            var sb = new StringBuilder();
+            var skip = new Stack<bool>(); bool skipping = false;
+            for (int i = 0; i < rtf.Length; i++)
+            {
+                char c = rtf[i];
+                if (c == '{') { skip.Push(skipping); continue; }
+                if (c == '}') { skipping = skip.Count > 0 && skip.Pop(); continue; }
+                if (c == '\\' && i + 1 < rtf.Length)
+                {
+                    var m = Regex.Match(rtf.Substring(i + 1), @"^(?:'([0-9a-fA-F]{2})|([a-z]+)(-?\d+)? ?|([^a-z]))");
+                    i += m.Length;
+                    string word = m.Groups[2].Value;
+                    if (word == "fonttbl" || word == "colortbl" || word == "stylesheet" || word == "info" || m.Groups[4].Value == "*") skipping = true;
+                    if (skipping) continue;
+                    if (m.Groups[1].Success) sb.Append(Encoding.GetEncoding(1252).GetString(new[] { Convert.ToByte(m.Groups[1].Value, 16) }));
+                    else if (word == "par" || word == "line") sb.Append("\\P");
+                    else if (word == "tab") sb.Append('\t');
+                    else if (word == "u" && m.Groups[3].Success) { sb.Append((char)(short)int.Parse(m.Groups[3].Value)); if (i + 1 < rtf.Length && rtf[i + 1] == '?') i++; }
+                    else if (m.Groups[4].Success && "\\{}".IndexOf(m.Groups[4].Value[0]) >= 0) sb.Append(m.Groups[4].Value);
+                    continue;
+                }
+                if (!skipping && c != '\r' && c != '\n') sb.Append(c);
+            }
+            var result = sb.ToString();
+            return result.EndsWith("\\P") ? result.Substring(0, result.Length - 2) : result;
+        }
         public void InsertString(string text) => Editor.Insert(text ?? "");
     }
 
