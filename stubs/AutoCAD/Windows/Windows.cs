@@ -41,6 +41,18 @@ namespace Autodesk.AutoCAD.Windows
         readonly List<Palette> palettes = new List<Palette>();
         Form form;
 
+        // Palettes live until the host ends. Mono finalizes leftover WinForms components at exit on its finalizer
+        // thread, where a tool-strip combo box throws (its font is gone by then), so palette controls are kept from it.
+        static readonly List<Control> hosted = new List<Control>();
+        static PaletteSet() { AppDomain.CurrentDomain.ProcessExit += (s, e) => { foreach (var c in hosted) KeepFromFinalizer(c); }; }
+        static void KeepFromFinalizer(Control c)
+        {
+            GC.SuppressFinalize(c);
+            if (c is ToolStrip ts)
+                foreach (ToolStripItem i in ts.Items) { GC.SuppressFinalize(i); if (i is ToolStripControlHost h) KeepFromFinalizer(h.Control); }
+            foreach (Control child in c.Controls) KeepFromFinalizer(child);
+        }
+
         public PaletteSet(string name) { Name = name; }
         public PaletteSet(string name, Guid toolId) { Name = name; Id = toolId; }
 
@@ -59,6 +71,7 @@ namespace Autodesk.AutoCAD.Windows
         {
             var p = new Palette(name, control);
             palettes.Add(p);
+            hosted.Add(control);
             if (form != null) Place(control);
             return p;
         }
