@@ -35,6 +35,18 @@ namespace Telrarex.Tests
 
         public static Database Db => Host.ActiveDatabase;
 
+        /// <summary>Adds the entities to the current space; returns their handles, as a script names them.</summary>
+        public static string[] Add(params Entity[] entities)
+        {
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(Db.CurrentSpaceId, OpenMode.ForWrite);
+                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
+                tr.Commit();
+            }
+            return entities.Select(e => e.Handle.ToString()).ToArray();
+        }
+
         /// <summary>The entities of model space, read in a transaction.</summary>
         public static T[] ModelSpace<T>() where T : Entity
         {

@@ -10,15 +10,8 @@ namespace Telrarex.Tests
     {
         static T Reopen<T>(Entity entity) where T : EntityWrapper
         {
-            var db = AddIn.Db;
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
-                ms.AppendEntity(entity);
-                tr.AddNewlyCreatedDBObject(entity, true);
-                tr.Commit();
-            }
-            using (var tr = db.TransactionManager.StartTransaction())
+            AddIn.Add(entity);
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
             {
                 var wrapper = EntityWrapper.GetWrapper((Entity)tr.GetObject(entity.ObjectId, OpenMode.ForRead));
                 tr.Commit();

@@ -22,18 +22,6 @@ namespace Telrarex.Tests
 
         static Point3d P(double x, double y) => new Point3d(x, y, 0);
 
-        /// <summary>Adds the entities to model space; returns their handles.</summary>
-        static string[] Add(params Entity[] entities)
-        {
-            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
-                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
-                tr.Commit();
-            }
-            return entities.Select(e => e.Handle.ToString()).ToArray();
-        }
-
         static Polyline Rectangle(double x0, double y0, double x1, double y1)
         {
             var p = new Polyline();
@@ -140,7 +128,7 @@ namespace Telrarex.Tests
         public void DipMarkSitsOnEachPickedCurveAndRefusesAnEntityThatIsNoCurve()
         {
             AddIn.Run("");
-            var h = Add(new Line(P(0, 0), P(100, 0)), new MText { Contents = "x" });
+            var h = AddIn.Add(new Line(P(0, 0), P(100, 0)), new MText { Contents = "x" });
             var output = AddIn.Continue("sibDipMark\n" + h[1] + "\n" + h[0] + " 50,0\n60,10\n" + h[0] + " 20,0\n30,-10\n\n");
             Assert.Contains(Telrarex.Properties.Resources.EntityIsNotCurve, output);
             var marks = Leaders<DipKey>();
@@ -169,7 +157,7 @@ namespace Telrarex.Tests
         public void AreaMarkMeasuresAContourOfPointsAndOnePickedInside()
         {
             AddIn.Run("sibAreaMark\nPoints\nNo\n0,0\n0,0\n20000,0\n20000,10000\n\n5000,5000\n");
-            Add(Rectangle(100000, 0, 104000, 5000));
+            AddIn.Add(Rectangle(100000, 0, 104000, 5000));
             var output = AddIn.Continue("sibAreaMark\nInner\nNo\n101000,1000\n\n102000,2000\nREGEN\n");
             var marks = Leaders<AreaMark>();
             Assert.Equal(2, marks.Length);
@@ -196,7 +184,7 @@ namespace Telrarex.Tests
         public void ConversionTurnsPickedMultileadersIntoTheKindOfTheKeywordKeepingArrowAndText()
         {
             AddIn.Run("");
-            var h = Add(PlainLeader(P(10, 10), P(20, 20)), PlainLeader(P(50, 10), P(60, 20)), PlainLeader(P(90, 10), P(100, 20)));
+            var h = AddIn.Add(PlainLeader(P(10, 10), P(20, 20)), PlainLeader(P(50, 10), P(60, 20)), PlainLeader(P(90, 10), P(100, 20)));
             AddIn.Continue("SIBCOMPLEX*\nChain\n" + h[0] + "\nsTage\n" + h[1] + "\n\nSIBCLEADER-\nnOdal\n" + h[2] + "\n\n");
             Assert.Equal(P(10, 10), Arrows(Leaders<ChainLeader>().Single().BaseEntity).Single());
             var stage = Leaders<StageLeader>().Single();
@@ -215,7 +203,7 @@ namespace Telrarex.Tests
         public void TheConvertKeywordOfACreationCommandReachesTheConversion()
         {
             AddIn.Run("");
-            var h = Add(PlainLeader(P(10, 10), P(20, 20)));
+            var h = AddIn.Add(PlainLeader(P(10, 10), P(20, 20)));
             AddIn.Continue("sibFragmentMark\nConvert\nPositional\n" + h[0] + "\n\n");
             Assert.Equal(P(10, 10), Arrows(Leaders<PositionalLeader>().Single().BaseEntity).Single());
             Assert.Empty(Leaders<FragmentMark>());
@@ -263,7 +251,7 @@ namespace Telrarex.Tests
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");
-            var line = Add(new Line(P(0, 0), P(20, 0)))[0];
+            var line = AddIn.Add(new Line(P(0, 0), P(20, 0)))[0];
             var leader = AddIn.ModelSpace<MLeader>().Single();
             Func<object[]> link = () =>
             {

@@ -13,18 +13,6 @@ namespace Telrarex.Tests
     // Marks, symbols and axes, each run from its command on scripted input.
     public class MarkTests
     {
-        /// <summary>Adds the entities to model space; returns their handles.</summary>
-        static string[] Add(params Entity[] entities)
-        {
-            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
-                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
-                tr.Commit();
-            }
-            return entities.Select(e => e.Handle.ToString()).ToArray();
-        }
-
         static Polyline Pline(params double[] xy)
         {
             var p = new Polyline();
@@ -103,7 +91,7 @@ namespace Telrarex.Tests
         public void EndMarkerGoesOnAPolylineWithTheEndsChosenInItsDialog()
         {
             AddIn.Run("");
-            var h = Add(Pline(0, 0, 50, 0), Pline(0, 10, 50, 10), new Line(Point3d.Origin, new Point3d(0, 50, 0)));
+            var h = AddIn.Add(Pline(0, 0, 50, 0), Pline(0, 10, 50, 10), new Line(Point3d.Origin, new Point3d(0, 50, 0)));
             var output = AddIn.Continue($"sibEndMarker\n{h[2]}\n{h[0]}\nMenuSideA=#1;MenuSideB=#15;buttonOk\nsibEndMarker\n{h[1]}\ncancel\nREGEN\n");
             Assert.Contains(Properties.Resources.SelectedObjectIsNotPolyline, output);
             var markers = Wrappers<Polyline, EndMarker>();
@@ -118,7 +106,7 @@ namespace Telrarex.Tests
             AddIn.Run("");
             var pline = Pline(0, 0, 50, 0);
             new EndMarker(pline) { StartType = EndMarkerType.HookLeft, EndType = EndMarkerType.Circle }.SaveXProp();
-            var h = Add(pline);
+            var h = AddIn.Add(pline);
             // Without a selection the command does nothing.
             var output = AddIn.Continue($"sibEndMarkerEdit\nSELECT\n{h[0]}\nsibEndMarkerEdit\nMenuSideA=#2;buttonOk\n");
             Assert.Single(output.Split(new[] { "Dialog" }, StringSplitOptions.None).Skip(1));
@@ -131,7 +119,7 @@ namespace Telrarex.Tests
         public void HoleFillingPlacesHolesAsSetAndConvertsAPlainCircle()
         {
             AddIn.Run("");
-            var h = Add(new Circle(new Point3d(50, 50, 0), Vector3d.ZAxis, 20));
+            var h = AddIn.Add(new Circle(new Point3d(50, 50, 0), Vector3d.ZAxis, 20));
             var output = AddIn.Continue($"sibHoleFilling\n10,10\nD\n4\n30,10\nT\n99\n2\nC\n{h[0]}\n\n");
             Assert.Contains("Invalid option keyword.", output);
             var holes = Wrappers<Circle, HoleFilling>().OrderBy(f => f.Position.X).ToArray();
@@ -146,7 +134,7 @@ namespace Telrarex.Tests
             AddIn.Run("");
             var other = Pline(0, 0, 0, 10);
             other.Normal = Vector3d.XAxis;
-            var h = Add(Pline(0, 0, 100, 0), other);
+            var h = AddIn.Add(Pline(0, 0, 100, 0), other);
             var output = AddIn.Continue($"sibAllocationRange\n{h[1]}\nsibAllocationRange\n{h[0]} 30,0\n30,20\n30,-20\nsibAllocationRange\n{h[0]} 70,5\n70,30\n70,10\n");
             Assert.Contains(Properties.Resources.EntityIsLocatedOnDifferentPlane, output);
             var ranges = Wrappers<Polyline, AllocationRange>();
@@ -174,7 +162,7 @@ namespace Telrarex.Tests
         public void BoundingFormTakesItsSideFromTheDirectionPointAndConvertsAPolyline()
         {
             AddIn.Run("");
-            var h = Add(Pline(0, 100, 50, 100));
+            var h = AddIn.Add(Pline(0, 100, 50, 100));
             AddIn.Continue($"SIBBOUNDINGFORM\n_W\n0,0\n50,0\n50,30\n\n25,-10\n0,50\n60,50\n\n30,60\nPolyline\n{h[0]}\n\n");
             var forms = Wrappers<Polyline, BoundingForm>().OrderBy(f => f.BaseEntity.StartPoint.Y).ToArray();
             Assert.Equal(new[] { 3, 2, 2 }, forms.Select(f => f.BaseEntity.NumberOfVertices));

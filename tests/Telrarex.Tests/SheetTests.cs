@@ -11,17 +11,6 @@ namespace Telrarex.Tests
     // Sheet formats, title blocks, tables, technical notes and linetypes, each run from its command on scripted input.
     public class SheetTests
     {
-        static string[] Add(params Entity[] entities)
-        {
-            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
-                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
-                tr.Commit();
-            }
-            return entities.Select(e => e.Handle.ToString()).ToArray();
-        }
-
         static Format[] Formats() => AddIn.ModelSpace<BlockReference>().Select(r => EntityWrapper.GetWrapper(r)).OfType<Format>().ToArray();
 
         static Line L(double x0, double y0, double x1, double y1) => new Line(new Point3d(x0, y0, 0), new Point3d(x1, y1, 0));
@@ -110,7 +99,7 @@ namespace Telrarex.Tests
             foreach (var p in new[] { new Point2d(0, 0), new Point2d(40, 0), new Point2d(40, 20), new Point2d(0, 20) }) frame.AddVertexAt(frame.NumberOfVertices, p, 0, 0, 0);
             frame.Closed = true;
             var mt = new MText { Location = new Point3d(20, 15, 0), Contents = "B", TextHeight = 2.5 };
-            Add(frame, L(0, 10, 40, 10), L(15, 0, 15, 20), L(0, 0, 40, 20),
+            AddIn.Add(frame, L(0, 10, 40, 10), L(15, 0, 15, 20), L(0, 0, 40, 20),
                 new DBText { Position = new Point3d(2, 15, 0), TextString = "A", Height = 3 }, mt,
                 new DBText { Position = new Point3d(20, 8, 0), TextString = "D" }, new DBText { Position = new Point3d(17, 5, 0), TextString = "E" },
                 new DBText { Position = new Point3d(50, 50, 0), TextString = "out" });

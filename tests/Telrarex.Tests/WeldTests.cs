@@ -9,18 +9,6 @@ namespace Telrarex.Tests
     // Weld joints, weld assemblies, weld legs and dead joints, each run from its command on scripted input.
     public class WeldTests
     {
-        /// <summary>Adds the entities to model space; returns their handles.</summary>
-        static string[] Add(params Entity[] entities)
-        {
-            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(AddIn.Db.CurrentSpaceId, OpenMode.ForWrite);
-                foreach (var e in entities) { ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); }
-                tr.Commit();
-            }
-            return entities.Select(e => e.Handle.ToString()).ToArray();
-        }
-
         static Polyline Pline(bool closed, params double[] xy)
         {
             var p = new Polyline();
@@ -77,7 +65,7 @@ namespace Telrarex.Tests
         public void WeldAssemblyJoinsTwoPlatesStepsToTheNextTypeOnEscAndRefusesPlatesThatDoNotMeet()
         {
             AddIn.Run("");
-            var h = Add(Plate(0, 0, 100, 10), Plate(100, 0, 200, 10), Plate(40, 10, 50, 60), Plate(300, 0, 400, 10));
+            var h = AddIn.Add(Plate(0, 0, 100, 10), Plate(100, 0, 200, 10), Plate(40, 10, 50, 60), Plate(300, 0, 400, 10));
             var output = AddIn.Continue($"sibWeldAssembly\nButt\n{h[0]}\n{h[1]}\n150,5\nAccept\n" +
                 $"sibWeldAssembly\nTee\n{h[0]}\n{h[2]}\n45,20\n^C\nAccept\n" +
                 $"sibWeldAssembly\nButt\n{h[0]}\n{h[3]}\n150,5\n");
@@ -93,7 +81,7 @@ namespace Telrarex.Tests
         public void WeldLegFillsTheCornerOfTwoEdgesOnThePickedSidesUntilTheEdgesDoNotMeet()
         {
             AddIn.Run("");
-            var h = Add(Plate(0, 0, 100, 10), Plate(40, 10, 50, 60));
+            var h = AddIn.Add(Plate(0, 0, 100, 10), Plate(40, 10, 50, 60));
             var output = AddIn.Continue($"sibWeldLeg\n{h[0]} 70,10\n{h[1]} 50,30\n{h[0]} 20,10\n{h[1]} 40,30\n{h[0]} 20,10\n{h[0]} 20,0\n");
             var legs = Wrappers<Polyline, WeldLeg>();
             Assert.Equal(2, legs.Length);
