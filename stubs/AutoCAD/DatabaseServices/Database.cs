@@ -456,17 +456,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static HostApplicationServices Current { get; set; } = new HostApplicationServices();
         public static Database WorkingDatabase { get => s_working; set => s_working = value; }
 
-        /// <summary>Folders searched by FindFile after the file's own path (the host part adds its support paths).</summary>
-        internal static readonly List<string> SupportPaths = new List<string>();
-
         public virtual string UserRegistryProductRootKey => @"Software\Autodesk\AutoCAD\R24.3\ACAD-7101:409";
         public virtual string MachineRegistryProductRootKey => UserRegistryProductRootKey;
         public virtual string CompanyName => "Stand-in";
         public virtual string Product => "Stand-in CAD host";
         public virtual string Program => "acad";
 
-        /// <summary>Finds a support file: as given, next to the drawing, in the support paths, the current folder,
-        /// and the folders (and their Support and Template subfolders) of the loaded modules.</summary>
+        /// <summary>Finds a support file as the host does: as given, next to the drawing, in the folders of the
+        /// support path (Preferences.Files.SupportPath, as the add-ins set it) and in the current folder.</summary>
         public virtual string FindFile(string fileName, Database database, FindFileHint hint)
         {
             if (string.IsNullOrEmpty(fileName)) throw new Runtime.Exception(ErrorStatus.FileNotFound);
@@ -474,16 +471,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (File.Exists(name)) return Path.GetFullPath(name);
             var dirs = new List<string>();
             if (!string.IsNullOrEmpty(database?.Filename)) dirs.Add(Path.GetDirectoryName(database.Filename));
-            dirs.AddRange(SupportPaths);
+            var support = ((ApplicationServices.HostPreferences)ApplicationServices.Application.Preferences).Files.SupportPath;
+            dirs.AddRange(support.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.Trim().Replace('\\', Path.DirectorySeparatorChar)));
             dirs.Add(Directory.GetCurrentDirectory());
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                string loc;
-                try { loc = a.IsDynamic ? null : a.Location; } catch (System.Exception) { loc = null; }
-                if (string.IsNullOrEmpty(loc)) continue;
-                var d = Path.GetDirectoryName(loc);
-                dirs.Add(d); dirs.Add(Path.Combine(d, "Support")); dirs.Add(Path.Combine(d, "Template"));
-            }
             foreach (var d in dirs.Distinct())
             {
                 var p = Path.Combine(d, Path.GetFileName(name));
