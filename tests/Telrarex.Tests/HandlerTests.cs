@@ -196,7 +196,7 @@ namespace Telrarex.Tests
             AddIn.Run("");
             Assert.False(TextStyle("GOST-2.304_Type-B"));
             UserOptions.Instance.AddStylesImmediately = true;
-            try { AddIn.Run(""); }
+            try { AddIn.Continue("NEW\n"); }
             finally { UserOptions.Instance.AddStylesImmediately = false; }
             Assert.True(TextStyle("GOST-2.304_Type-B"));
         }
@@ -215,9 +215,7 @@ namespace Telrarex.Tests
         public void TheGridPlanMenuEditsAGridPlanAndRefusesAPlainBlockReference()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\n");
-            var plan = AddIn.ModelSpace<BlockReference>().Single().ObjectId;
-            Assert.True(Host.ClickContextMenu(plan, "Edit grid plan"));
-            Assert.Contains("Enter option [Horizontalaxisedit/Verticalaxisedit]", AddIn.Continue("^C\n"));
+            Assert.Contains("Enter option [Horizontalaxisedit/Verticalaxisedit]", AddIn.Continue("SELECT\nlast\nCONTEXTMENU\nEdit grid plan\n^C\n"));
 
             ObjectId block;
             using (var tr = AddIn.Db.TransactionManager.StartTransaction())
@@ -228,9 +226,8 @@ namespace Telrarex.Tests
                 tr.AddNewlyCreatedDBObject(btr, true);
                 tr.Commit();
             }
-            var plain = AddPlain(new BlockReference(Point3d.Origin, block));
-            Assert.True(Host.ClickContextMenu(plain, "Edit grid plan"));
-            Assert.Contains("Select a grid plan first.", AddIn.Continue(""));
+            AddPlain(new BlockReference(Point3d.Origin, block));
+            Assert.Contains("Select a grid plan first.", AddIn.Continue("SELECT\nlast\nCONTEXTMENU\nEdit grid plan\n"));
         }
 
         [Fact]

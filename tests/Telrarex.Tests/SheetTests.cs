@@ -133,8 +133,7 @@ namespace Telrarex.Tests
             var notes = AddIn.ModelSpace<MText>();
             Assert.Equal(new[] { "1. Concrete B25.", "\\pxi-2,l2;1.\t" }, notes.Select(m => m.Contents));
             Assert.Equal(3.5, ((Specifications)EntityWrapper.GetWrapper(notes[1])).TextHeight);
-            Assert.True(Host.ClickContextMenu(notes[0].ObjectId, "Insert text from SPDS notebook..."));
-            var o = AddIn.Continue("ok\n1. Steel C245.\n");
+            var o = AddIn.Continue("SELECT\n" + notes[0].Handle + "\nCONTEXTMENU\nInsert text from SPDS notebook...\nok\n1. Steel C245.\n");
             Assert.Contains("Dialog Technical Notes", o);
             Assert.Equal("1. Steel C245.", AddIn.ModelSpace<MText>()[0].Contents);
         }

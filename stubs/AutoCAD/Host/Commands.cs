@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD
 {
     /// <summary>
     /// The host's own commands, only what a user does in the host to reach the add-in's handlers:
-    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, PALETTE, SAVE, MTEDIT, MLEADERCONTENTEDIT (QUIT ends the loop).
+    /// LIST, MOVE, ROTATE, COPY, ERASE, EXPLODE, GRIPS, GRIPMOVE, REGEN, SELECT, CONTEXTMENU, PALETTE, NEW, SAVE, MTEDIT, MLEADERCONTENTEDIT (QUIT ends the loop).
     /// Each works on the entities through their public operations, so the registered overrules run as in the host.
     /// </summary>
     public static partial class Host
@@ -33,6 +33,8 @@ namespace Autodesk.AutoCAD
                 case "REGEN": return () => Regen(ActiveDocument, true);
                 case "SELECT": return Select;
                 case "PALETTE": return Palette;
+                case "CONTEXTMENU": return ContextMenu;
+                case "NEW": return () => NewDrawing();
                 case "SAVE": return Save;
                 case "MTEDIT": return () => ForEach(Pick()?.Take(1).ToArray(), OpenMode.ForWrite, e => { if (e is MText t) InplaceTextEditor.Invoke(t, new InplaceTextEditorSettings()); });
                 // What a double click on a multileader runs: its text in the in-place editor.
@@ -204,21 +206,20 @@ namespace Autodesk.AutoCAD
         }
 
         /// <summary>
-        /// A right click on a selected entity: the object context menus registered for its class (or a base class) pop up and
-        /// the item with the given text is clicked. False when no such item is offered.
+        /// CONTEXTMENU: a right click over the pickfirst set. The object context menus registered for the class (or a base class)
+        /// of its objects pop up and the item whose text is on the next input line is clicked.
         /// </summary>
-        public static bool ClickContextMenu(ObjectId entity, string itemText)
+        static void ContextMenu()
         {
-            var cls = Runtime.RXObject.GetClass(EntityType(entity));
-            ActiveDocument.Editor.SetImpliedSelection(new[] { entity });
-            foreach (var (rx, menu) in Application.ObjectContextMenus.ToList())
-            {
-                if (!cls.IsDerivedFrom(rx)) continue;
-                menu.OnPopup();
-                var item = menu.MenuItems.FirstOrDefault(i => i.Visible && i.Enabled && i.Text == itemText);
-                if (item != null) { item.PerformClick(); FlushQueue(); return true; }
-            }
-            return false;
+            var r = Ed.SelectImplied();
+            var classes = r.Status == PromptStatus.OK ? r.Value.GetObjectIds().Select(id => Runtime.RXObject.GetClass(EntityType(id))).ToList() : new List<Runtime.RXClass>();
+            var menus = Application.ObjectContextMenus.Where(m => classes.Count > 0 && classes.All(c => c.IsDerivedFrom(m.Class))).Select(m => m.Menu).ToList();
+            foreach (var menu in menus) menu.OnPopup();
+            var items = menus.SelectMany(m => m.MenuItems).Where(i => i.Visible && i.Enabled).ToList();
+            var line = Prompt("Menu item [" + string.Join("/", items.Select(i => i.Text)) + "]: ");
+            if (IsCancel(line)) return;
+            var item = items.FirstOrDefault(i => i.Text == line.Trim());
+            if (item != null) item.PerformClick(); else WriteLine("No menu item " + line.Trim() + ".");
         }
 
         /// <summary>
