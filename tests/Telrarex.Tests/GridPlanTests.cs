@@ -103,6 +103,14 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void EitherPlanIsPlacedAtThePointPickedFromItsDialog()
+        {
+            AddIn.Run("sibOrthogonalGridPlan\ncheckBoxOnScreen=0;buttonPickPoint\n-40,-60\nok\n" +
+                      "sibPolarGridPlan\ncheckBoxOnScreen=0;buttonPickPoint\n700,700\nok\n");
+            Assert.Equal(new[] { new Point3d(-40, -60, 0), new Point3d(700, 700, 0) }, Plans().Select(p => p.At));
+        }
+
+        [Fact]
         public void OgpEditChangesAStepOnTheSelectedPlanAndANameFromTheGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibOrthogonalGridPlan\nok\n0,300\n");

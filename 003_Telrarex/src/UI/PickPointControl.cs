@@ -114,6 +114,8 @@ namespace Telrarex.UI
                 Telrarex.UI.GridViewModel.PickPointEventArgs evnt = new Telrarex.UI.GridViewModel.PickPointEventArgs(Point.Value);
                 PickPoint(this, evnt);
                 Point.Value = evnt.PointValue;
+                // Rebinding shows the new value (Mono's bindings miss the point's PropertyChanged).
+                Initialize();
             }
         }
 
