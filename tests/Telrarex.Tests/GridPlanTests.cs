@@ -111,6 +111,19 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void GripEditsRedrawEitherPlan()
+        {
+            AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibPolarGridPlan\nok\n300,0\n");
+            var ps = Plans();
+            int move = Grip(ps[0], AxisOrientation.Vertical, Kind.Move, 1, Tip.Start), turn = Grip(ps[1], AxisOrientation.Polar, Kind.Move, 0, Tip.Start);
+            AddIn.Continue($"GRIPMOVE\n{ps[0].Handle}\n{move}\n80,30\nGRIPMOVE\n{ps[1].Handle}\n{turn}\n380,30\n");
+            ps = Plans();
+            // The blocks are rebuilt: the dimensions measure the moved axes.
+            Assert.Equal(80, ps[0].Dims[1].Measurement);
+            Assert.Equal(24, System.Math.Round(ps[1].Dims.OfType<Point3AngularDimension>().ElementAt(1).Measurement * 180 / System.Math.PI));
+        }
+
+        [Fact]
         public void OgpEditChangesAStepOnTheSelectedPlanAndANameFromTheGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibOrthogonalGridPlan\nok\n0,300\n");

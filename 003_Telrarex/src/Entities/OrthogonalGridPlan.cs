@@ -4185,6 +4185,7 @@ namespace Telrarex.Entities
 	    // point.
 	    Normalize();
 	    Data.RecalculateDimTextPoints(style, OverallScale);
+	    Data.MapToBlock(BaseEntity, OverallScale);
 	    SaveXProp();
 	}
 

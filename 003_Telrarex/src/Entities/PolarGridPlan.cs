@@ -1784,6 +1784,7 @@ namespace Telrarex.Entities
                             break;
                         }
                 }
+                Data.MapToBlock(BaseEntity, OverallScale);
                 SaveXProp();
             }
         }
