@@ -124,6 +124,17 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void RowsTypedInTheDialogBuildThePlanOnceItsChecksPass()
+        {
+            // An empty name, then a zero step, is refused with a message (shown twice under Mono) and the dialog stays open.
+            AddIn.Run("sibOrthogonalGridPlan\ngridPlanHorizontal[1,Name]=;checkBoxOnScreen=0;ok\nok\nok\n" +
+                      "gridPlanHorizontal[1,Name]=Ж;gridPlanHorizontal[1,Step]=0;ok\nok\nok\ngridPlanHorizontal[1,Step]=75;ok\n");
+            var axes = Plans().Single().Wrapper.Data();
+            Assert.Equal("Ж", axes.GetAxis(AxisOrientation.Horizontal, 1).Name1);
+            Assert.Equal(75, axes.GetAxis(AxisOrientation.Horizontal, 1).Position - axes.GetAxis(AxisOrientation.Horizontal, 0).Position);
+        }
+
+        [Fact]
         public void OgpEditChangesAStepOnTheSelectedPlanAndANameFromTheGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibOrthogonalGridPlan\nok\n0,300\n");

@@ -170,6 +170,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         static void Apply(Form form, string name, string value)
         {
+            int at = name.IndexOf('[');
+            if (at > 0 && name.EndsWith("]")) { TypeCell(form, name.Substring(0, at), name.Substring(at + 1, name.Length - at - 2), value); return; }
             var control = form.Controls.Find(name, true).FirstOrDefault();
             if (control == null)
             {
@@ -207,6 +209,22 @@ namespace Autodesk.AutoCAD.ApplicationServices
                     break;
                 default: control.Select(); control.Text = value; break;
             }
+        }
+
+        /// <summary><c>Grid[row,Column]=value</c>: types the value into that cell (column by name or bound property) of the data grid
+        /// of that name, or the one inside the control of that name, as a user does: the cell's editor takes the text, the grid parses and commits it.</summary>
+        static void TypeCell(Form form, string name, string cell, string value)
+        {
+            var control = form.Controls.Find(name, true).FirstOrDefault();
+            var grid = control as DataGridView ?? (control == null ? null : All(control).OfType<DataGridView>().FirstOrDefault());
+            var rc = cell.Split(',');
+            var column = grid?.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => rc.Length == 2 && (c.Name == rc[1].Trim() || c.DataPropertyName == rc[1].Trim()));
+            if (column == null || !int.TryParse(rc[0], out int row) || row < 0 || row >= grid.RowCount) { Host.WriteLine("Dialog: no cell " + name + "[" + cell + "]"); return; }
+            grid.Select();
+            grid.CurrentCell = grid.Rows[row].Cells[column.Index];
+            if (!grid.BeginEdit(true) || grid.EditingControl == null) { Host.WriteLine("Dialog: " + name + "[" + cell + "] is read-only"); return; }
+            grid.EditingControl.Text = value;
+            grid.EndEdit();
         }
 
         /// <summary>The tool strips the form holds in its fields (context menus a button shows itself).</summary>
