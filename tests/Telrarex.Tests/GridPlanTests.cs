@@ -103,6 +103,38 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void EitherPlanIsPlacedAtThePointPickedFromItsDialog()
+        {
+            AddIn.Run("sibOrthogonalGridPlan\ncheckBoxOnScreen=0;buttonPickPoint\n-40,-60\nok\n" +
+                      "sibPolarGridPlan\ncheckBoxOnScreen=0;buttonPickPoint\n700,700\nok\n");
+            Assert.Equal(new[] { new Point3d(-40, -60, 0), new Point3d(700, 700, 0) }, Plans().Select(p => p.At));
+        }
+
+        [Fact]
+        public void GripEditsRedrawEitherPlan()
+        {
+            AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibPolarGridPlan\nok\n300,0\n");
+            var ps = Plans();
+            int move = Grip(ps[0], AxisOrientation.Vertical, Kind.Move, 1, Tip.Start), turn = Grip(ps[1], AxisOrientation.Polar, Kind.Move, 0, Tip.Start);
+            AddIn.Continue($"GRIPMOVE\n{ps[0].Handle}\n{move}\n80,30\nGRIPMOVE\n{ps[1].Handle}\n{turn}\n380,30\n");
+            ps = Plans();
+            // The blocks are rebuilt: the dimensions measure the moved axes.
+            Assert.Equal(80, ps[0].Dims[1].Measurement);
+            Assert.Equal(24, System.Math.Round(ps[1].Dims.OfType<Point3AngularDimension>().ElementAt(1).Measurement * 180 / System.Math.PI));
+        }
+
+        [Fact]
+        public void RowsTypedInTheDialogBuildThePlanOnceItsChecksPass()
+        {
+            // An empty name, then a zero step, is refused with a message (shown twice under Mono) and the dialog stays open.
+            AddIn.Run("sibOrthogonalGridPlan\ngridPlanHorizontal[1,Name]=;checkBoxOnScreen=0;ok\nok\nok\n" +
+                      "gridPlanHorizontal[1,Name]=Ж;gridPlanHorizontal[1,Step]=0;ok\nok\nok\ngridPlanHorizontal[1,Step]=75;ok\n");
+            var axes = Plans().Single().Wrapper.Data();
+            Assert.Equal("Ж", axes.GetAxis(AxisOrientation.Horizontal, 1).Name1);
+            Assert.Equal(75, axes.GetAxis(AxisOrientation.Horizontal, 1).Position - axes.GetAxis(AxisOrientation.Horizontal, 0).Position);
+        }
+
+        [Fact]
         public void OgpEditChangesAStepOnTheSelectedPlanAndANameFromTheGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibOrthogonalGridPlan\nok\n0,300\n");
