@@ -110,6 +110,20 @@ namespace Telrarex.Tests
             Assert.Equal(new[] { false, true }, joints.Select(HasArcSign).ToArray()); // the soldering sign
         }
 
+        [Fact]
+        public void DeadJointShelfAndBackgroundHoldOnlyItsTextsWhereverItStands()
+        {
+            var output = AddIn.Run("sibDeadJoint\nWelding\n1,1\n5,5\ntextJointDesignationExternal=C17;ok\n" +
+                "sibDeadJoint\nWelding\n1001,1\n1005,5\ntextJointDesignationExternal=C17;ok\nSELECT\nlast\nsibDeadJointEdit\nok\nREGEN\n");
+            var shelves = DeadJoints().Select(j => j.BaseEntity.GetVertex(0, 2).X - j.BaseEntity.GetVertex(0, 1).X).ToArray();
+            Assert.Equal(shelves[0], shelves[1], 6);
+            // The far joint's backgrounds (filled in the background colour) stay beside it.
+            var corners = output.Substring(output.LastIndexOf("\nMLEADER ")).Split('\n').Where(l => l.Contains("color=33,40,48"))
+                .SelectMany(l => l.Split(' ').Skip(3).Take(4)).ToArray();
+            Assert.Equal(8, corners.Length);
+            Assert.All(corners, c => Assert.True(double.Parse(c.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture) > 990, c));
+        }
+
         static bool HasArcSign(DeadJoint joint)
         {
             var parts = new DBObjectCollection();

@@ -1644,7 +1644,7 @@ namespace Telrarex.Entities
             double dSkewLength = (ps - pc).Length;
             double dVerticalTextOffset = ds.VerticalTextOffset;
 
-            Mask mask = new Mask(new Extents3d(), mat);
+            Mask mask = new Mask(mat);
 
             // дополнительный текст с наружной стороны
             double textWidthCurrent = 0.0;
@@ -2217,15 +2217,25 @@ namespace Telrarex.Entities
                 this.Transform = tr;
             }
 
+            // A new box holds nothing yet (not the origin): the first point added starts it.
+            private bool m_empty = true;
+
             public void Add(Autodesk.AutoCAD.DatabaseServices.Extents3d? bb)
             {
                 if (bb.HasValue)
-                    this.BB.AddExtents(bb.Value);
+                {
+                    Add(bb.Value.MinPoint);
+                    Add(bb.Value.MaxPoint);
+                }
             }
 
             public void Add(Autodesk.AutoCAD.Geometry.Point3d pt)
             {
-                this.BB.AddPoint(pt);
+                if (m_empty)
+                    this.BB = new Autodesk.AutoCAD.DatabaseServices.Extents3d(pt, pt);
+                else
+                    this.BB.AddPoint(pt);
+                m_empty = false;
             }
 
             public void Draw(Autodesk.AutoCAD.GraphicsInterface.CommonDraw cd)
