@@ -39,6 +39,15 @@ namespace Telrarex.Tests
             Assert.Contains("polyline 21,0,0 21,2,0", output); // the second seam's first stitch
         }
 
+        [Fact]
+        public void WeldJointSeamTakesArcLineAndCloseAtItsPointPrompt()
+        {
+            AddIn.Run("sibWeldJoint\nok\n10,0\n20,0\nA\n30,10\nL\n30,20\nC\n");
+            var seam = Wrappers<Polyline, WeldJoint>().Single().BaseEntity;
+            Assert.True(seam.Closed);
+            Assert.Equal(new[] { 0, 0.414214, 0, 0 }, Enumerable.Range(0, 4).Select(i => System.Math.Round(seam.GetBulgeAt(i), 6)).ToArray()); // a quarter circle
+        }
+
         /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
         static double[] Stitches(WeldJointType type, double length)
         {

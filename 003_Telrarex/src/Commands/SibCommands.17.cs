@@ -43,6 +43,8 @@ namespace Telrarex.Commands
                 JigPromptPointOptions jppo = new JigPromptPointOptions();
                 jppo.UserInputControls = 
                     UserInputControls.NullResponseAccepted | UserInputControls.Accept3dCoordinates;
+                if (IsArc) jppo.SetMessageAndKeywords(Properties.Resources.SpecifyNextPointOnContourOrLineClose, "Line Close");
+                else jppo.SetMessageAndKeywords(Properties.Resources.SpecifyNextPointOnContourOrArcClose, "Arc Close");
                 // The base point is the second-to-last vertex, which is the last fixed vertex, so
                 // relative input and the rubber band start from there.
                 jppo.UseBasePoint = weldJoint.BaseEntity.NumberOfVertices >= 2;

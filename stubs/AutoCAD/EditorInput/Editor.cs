@@ -276,7 +276,8 @@ namespace Autodesk.AutoCAD.EditorInput
             var prompts = new JigPrompts(this);
             var status = jig.Sampler(prompts);
             var r = prompts.Last ?? new PromptResult(PromptStatus.Cancel);
-            if (status == SamplerStatus.Cancel) { r.Status = PromptStatus.Cancel; return r; }
+            // A keyword ends the drag with that keyword, as in the host, whatever the sampler answered.
+            if (status == SamplerStatus.Cancel && r.Status != PromptStatus.Keyword) { r.Status = PromptStatus.Cancel; return r; }
             if (r.Status == PromptStatus.OK) jig.Refresh();
             return r;
         }

@@ -147,9 +147,9 @@ namespace Autodesk.AutoCAD.Geometry
             var toCenter = chord.GetPerpendicularVector().GetNormal() * (radius * Math.Cos(sweep / 2));
             clockWise = bulge < 0;
             center = clockWise ? mid - toCenter : mid + toCenter;
-            startAngle = 0; endAngle = 2 * Math.PI;
-            startAngle = AngleOf(startPoint);
-            endAngle = startAngle + sweep;
+            // As the host's: the reference vector points at the start, so the angles run from 0 to the sweep.
+            refVec = (startPoint - center).GetNormal();
+            startAngle = 0; endAngle = sweep;
         }
 
         public void SetAngles(double startAngle, double endAngle)
