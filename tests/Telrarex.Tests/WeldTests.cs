@@ -133,6 +133,17 @@ namespace Telrarex.Tests
             Assert.All(corners, c => Assert.True(double.Parse(c.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture) > 990, c));
         }
 
+        [Fact]
+        public void DeadJointDrawsTheRoughnessSignChosenInItsMenu()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\nbuttonRoughnessTypeExternal;MenuRoughness=#1;textRoughnessTextExternal=Ra 6.3;ok\n");
+            var joint = DeadJoints()[0];
+            Assert.Equal(RoughnessSign.RemovalOfALayer, joint.RoughnessSignExternal);
+            var parts = new DBObjectCollection();
+            joint.Explode(parts);
+            Assert.Contains(parts.OfType<Polyline>(), p => p.NumberOfVertices == 4); // the sign with its bar
+        }
+
         static bool HasArcSign(DeadJoint joint)
         {
             var parts = new DBObjectCollection();

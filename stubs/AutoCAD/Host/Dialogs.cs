@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     /// <summary>
     /// Shows a form for real and answers it from ONE input line: <c>Name=value;Name=value;ok</c> or <c>cancel</c>.
     /// The settings go, in order, to the controls found with <c>Controls.Find</c> (a tree view selects the node of that
-    /// name, path or text, or renames the node whose label is being edited), else to the tool strip item of that name, else to the form's context menu of that name (its item of that
+    /// name, path or text, or renames the node whose label is being edited), else to the tool strip item of that name, else to the form's context menu of that name or held in the form's field of that name (its item of that
     /// text or #index is clicked), else to the property of that name or label in a property
     /// grid (set as typed into the grid). A bare word other than <c>ok</c>/<c>cancel</c> presses the button or tool strip
     /// item of that name or text (<c>yes</c>, <c>no</c> in a message box), or clicks the selected item of the list box of that
@@ -176,7 +176,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 var item = ToolItems(form).FirstOrDefault(i => i.Name == name);
                 if (item is ToolStripControlHost host) control = host.Control;
                 else if (item != null) { item.Text = value; return; }
-                else if (Strips(form).FirstOrDefault(t => t.Name == name) is ToolStrip strip) { Pick(strip, value); return; }
+                else if ((Strips(form).FirstOrDefault(t => t.Name == name) ?? form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.GetValue(form) as ToolStrip) is ToolStrip strip) { Pick(strip, value); return; }
                 else if (!SetProperty(form, name, value)) { Host.WriteLine("Dialog: no control named " + name); return; }
                 else return;
             }
