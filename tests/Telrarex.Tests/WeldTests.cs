@@ -39,6 +39,15 @@ namespace Telrarex.Tests
             Assert.Contains("polyline 21,0,0 21,2,0", output); // the second seam's first stitch
         }
 
+        [Fact]
+        public void WeldJointSeamTakesArcLineAndCloseAtItsPointPrompt()
+        {
+            AddIn.Run("sibWeldJoint\nok\n10,0\n20,0\nA\n30,10\nL\n30,20\nC\n");
+            var seam = Wrappers<Polyline, WeldJoint>().Single().BaseEntity;
+            Assert.True(seam.Closed);
+            Assert.Equal(new[] { 0, 0.414214, 0, 0 }, Enumerable.Range(0, 4).Select(i => System.Math.Round(seam.GetBulgeAt(i), 6)).ToArray()); // a quarter circle
+        }
+
         /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
         static double[] Stitches(WeldJointType type, double length)
         {
@@ -108,6 +117,31 @@ namespace Telrarex.Tests
             Assert.Equal(new Point3d(10, 10, 0), weld.BaseEntity.GetVertex(0, 0));
             Assert.Equal(new Point3d(20, 20, 0), weld.BaseEntity.GetVertex(0, 1));
             Assert.Equal(new[] { false, true }, joints.Select(HasArcSign).ToArray()); // the soldering sign
+        }
+
+        [Fact]
+        public void DeadJointShelfAndBackgroundHoldOnlyItsTextsWhereverItStands()
+        {
+            var output = AddIn.Run("sibDeadJoint\nWelding\n1,1\n5,5\ntextJointDesignationExternal=C17;ok\n" +
+                "sibDeadJoint\nWelding\n1001,1\n1005,5\ntextJointDesignationExternal=C17;ok\nSELECT\nlast\nsibDeadJointEdit\nok\nREGEN\n");
+            var shelves = DeadJoints().Select(j => j.BaseEntity.GetVertex(0, 2).X - j.BaseEntity.GetVertex(0, 1).X).ToArray();
+            Assert.Equal(shelves[0], shelves[1], 6);
+            // The far joint's backgrounds (filled in the background colour) stay beside it.
+            var corners = output.Substring(output.LastIndexOf("\nMLEADER ")).Split('\n').Where(l => l.Contains("color=33,40,48"))
+                .SelectMany(l => l.Split(' ').Skip(3).Take(4)).ToArray();
+            Assert.Equal(8, corners.Length);
+            Assert.All(corners, c => Assert.True(double.Parse(c.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture) > 990, c));
+        }
+
+        [Fact]
+        public void DeadJointDrawsTheRoughnessSignChosenInItsMenu()
+        {
+            AddIn.Run("sibDeadJoint\nWelding\n10,10\n20,20\nbuttonRoughnessTypeExternal;MenuRoughness=#1;textRoughnessTextExternal=Ra 6.3;ok\n");
+            var joint = DeadJoints()[0];
+            Assert.Equal(RoughnessSign.RemovalOfALayer, joint.RoughnessSignExternal);
+            var parts = new DBObjectCollection();
+            joint.Explode(parts);
+            Assert.Contains(parts.OfType<Polyline>(), p => p.NumberOfVertices == 4); // the sign with its bar
         }
 
         static bool HasArcSign(DeadJoint joint)
