@@ -248,6 +248,14 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void StageLeaderTextsAreDrawnTwiceInARow()
+        {
+            var output = AddIn.Run("sibStageLeader\n10,10\n25,30\nok\nSTAGE A\nsibStageLeader\n50,10\n65,30\nok\nSTAGE B\nREGEN\n");
+            Assert.Contains("\"STAGE A\"", output);
+            Assert.Contains("\"STAGE B\"", output);
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

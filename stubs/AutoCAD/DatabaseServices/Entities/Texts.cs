@@ -196,6 +196,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             wd.Geometry.Text(_position, _normal, Direction, _height, _widthFactor, _oblique, _text);
             return true;
         }
+        // A text draws the same in ViewportDraw (a drawable's ViewportDraw may draw it there).
+        internal override void SubViewportDraw(ViewportDraw vd) => SubWorldDraw(vd.State.World);
     }
 
     public class AttributeDefinition : DBText
@@ -420,6 +422,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (s.Length > 0) wd.Geometry.Text(p, _normal, _xdir, _height, 1, 0, s);
             return true;
         }
+        internal override void SubViewportDraw(ViewportDraw vd) => SubWorldDraw(vd.State.World);
 
         internal override void SubExplode(DBObjectCollection entitySet)
         {
