@@ -256,6 +256,13 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void StageLeaderUndoneBeforeItsTextKeepsTheArrowOfTheNextPoint()
+        {
+            var output = AddIn.Run("sibStageLeader\n60,50\nUndo\n70,50\n80,70\nok\nS3\nREGEN\n");
+            Assert.Contains("polyline 70,50,0 80,70,0", output);
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

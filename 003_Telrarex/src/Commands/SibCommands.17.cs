@@ -373,9 +373,11 @@ namespace Telrarex.Commands
                     this._lastLLIndex = -1;
                 }
                 StageLeader stageLeader = this.GetEntity();
+                // The leader goes with its line, so the next point's line is again the first
+                // line of the first leader.
                 if (this._lastLLIndex >= 0)
                 {
-                    stageLeader.BaseEntity.RemoveLeaderLine(this._lastLLIndex);
+                    stageLeader.BaseEntity.RemoveLeader(stageLeader.BaseEntity.GetLeaderIndex(this._lastLLIndex));
                     this._lastLLIndex = -1;
                 }
                 else
@@ -387,7 +389,7 @@ namespace Telrarex.Commands
                     {
                         lleaders.Sort();
                         int leader = lleaders.Last();
-                        stageLeader.BaseEntity.RemoveLeaderLine(leader);
+                        stageLeader.BaseEntity.RemoveLeader(stageLeader.BaseEntity.GetLeaderIndex(leader));
                     }
                     
                 }
