@@ -263,6 +263,16 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void StageLeadersConvertedToOtherKindsStaySo()
+        {
+            var output = AddIn.Run("sibStageLeader\n10,10\n25,30\nok\nS1\nsibStageLeader\n50,10\n65,30\nok\nS2\n" +
+                "SIBCOMPLEX*\nPositional\n1A\nStandard\n1E\n\nREGEN\n");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(P(10, 10), Arrows(Leaders<PositionalLeader>().Single().BaseEntity).Single());
+            Assert.Single(Leaders<EntityWrapper>());
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

@@ -679,11 +679,13 @@ namespace Telrarex.Commands
                         var xData = mLeader.GetXDataForApplication(TelrarexApp.AppName);
 
                         // Existing xdata is reduced to the bare regapp entry, so the old leader
-                        // kind is removed before any conversion.
+                        // kind is removed before any conversion, with a stage leader's scale data
+                        // (else DBEvents.ObjectModified writes the stage leader back).
                         if (xData != null)
                         {
                             xData = new ResultBuffer {new TypedValue((int) DxfCode.ExtendedDataRegAppName, TelrarexApp.RegAppName(db))};
                             mLeader.XData = xData;
+                            Telrarex.Common.AnnotationManager.Instance.LeadersAnnoData.Remove(mLeader.ObjectId);
                         }
                         // A null type (Standard) leaves the leader as a plain MLeader with its
                         // xdata reduced.
