@@ -273,6 +273,16 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void NodalSecantLeaderTextStaysBeyondTheSecondLineAfterAKeyword()
+        {
+            NodalSecantLeader.NodalSecantLeaderNodeName = "1";
+            AddIn.Run("sibNodalSecantLeader\n10,10\n10,40\nNodename\n3\n30,30\n\n");
+            var leader = Leaders<NodalSecantLeader>().Single();
+            Assert.Equal(P(10, 45), leader.ContentsPosition);
+            Assert.Equal("3", leader.NodeName);
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

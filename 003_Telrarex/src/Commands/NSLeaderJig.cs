@@ -137,6 +137,8 @@ namespace Telrarex.Commands
                 JigPromptPointOptions jigOpts = new JigPromptPointOptions(Properties.Resources.EnterContentsPositionOrNodenameSheetnumbernOdeaddress, "Nodename Sheetnumber nOdeaddress");
                 jigOpts.UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.NullResponseAccepted;
                 ppr = prompts.AcquirePoint(jigOpts);
+                // A keyword answer places nothing, as in NLeaderJig.
+                if (ppr.Status == PromptStatus.Keyword) return SamplerStatus.OK;
                 _inputPoint = ppr.Value;
                 NodalSecantLeader leader = GetEntity();
                 // The raw point is snapped by the leader. The end points are then read back, since

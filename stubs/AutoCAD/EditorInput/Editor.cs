@@ -294,8 +294,9 @@ namespace Autodesk.AutoCAD.EditorInput
                     if ((options.UserInputControls & UserInputControls.NullResponseAccepted) != 0) return new PromptPointResult(PromptStatus.None, Host.LastPoint);
                     Host.WriteLine("Point or option keyword required."); continue;
                 }
+                // A keyword in a drag, as Enter: the result carries where the cursor is, i.e. the last point entered.
                 var kw = ExactKeyword(options.Keywords, s);
-                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, kw);
+                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, kw);
                 double z = options.UseBasePoint && (options.UserInputControls & UserInputControls.UseBasePointElevation) != 0 ? options.BasePoint.Z : 0;
                 if (TryPoint(s, options.BasePoint, z, out var p))
                 {
@@ -303,8 +304,8 @@ namespace Autodesk.AutoCAD.EditorInput
                     return new PromptPointResult(PromptStatus.OK, p);
                 }
                 kw = options.Keywords.Match(s);
-                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, kw);
-                if ((options.UserInputControls & UserInputControls.AcceptOtherInputString) != 0) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, s);
+                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, kw);
+                if ((options.UserInputControls & UserInputControls.AcceptOtherInputString) != 0) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, s);
                 Host.WriteLine("Invalid point.");
             }
         }
