@@ -283,6 +283,13 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void ChainLeaderPointEnteredTwiceGivesOneArrow()
+        {
+            AddIn.Run("sibChainLeader\n10,10\n10,10\n30,30\n\n\n\n");
+            Assert.Equal(new[] { P(10, 10), P(30, 30) }, Arrows(Leaders<ChainLeader>().Single().BaseEntity));
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

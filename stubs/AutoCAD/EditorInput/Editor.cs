@@ -270,14 +270,14 @@ namespace Autodesk.AutoCAD.EditorInput
 
         // ---- jigs -------------------------------------------------------------------------------------------------
 
-        /// <summary>Takes ONE input line: the jig's sampler acquires it, then the jig updates (EntityJig) or draws (DrawJig).</summary>
+        /// <summary>Takes ONE input line: the jig's sampler acquires it, then, when the sampler answered OK (not NoChange), the jig updates (EntityJig) or draws (DrawJig).</summary>
         public PromptResult Drag(Jig jig)
         {
             var prompts = new JigPrompts(this);
             var status = jig.Sampler(prompts);
             var r = prompts.Last ?? new PromptResult(PromptStatus.Cancel);
             if (status == SamplerStatus.Cancel) { r.Status = PromptStatus.Cancel; return r; }
-            if (r.Status == PromptStatus.OK) jig.Refresh();
+            if (r.Status == PromptStatus.OK && status == SamplerStatus.OK) jig.Refresh();
             return r;
         }
 
