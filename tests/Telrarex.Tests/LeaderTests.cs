@@ -290,6 +290,14 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void TextEditCommandsTypedWithNothingSelectedAskForTheText()
+        {
+            var output = AddIn.Run("sibTechnicalNotes\n10,10\n60,-20\n\n1. Concrete B25.\nMTEDIT\nlast\n\n" +
+                "sibStageLeader\n10,10\n25,30\nok\nS1\nMLEADERCONTENTEDIT\nlast\n\n");
+            Assert.DoesNotContain("error", output);
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

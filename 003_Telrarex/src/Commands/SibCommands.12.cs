@@ -219,9 +219,9 @@ namespace Telrarex.Commands
                 Core.Application.DocumentManager.MdiActiveDocument.Editor;
             var db = Autodesk.AutoCAD.ApplicationServices.
                 Core.Application.DocumentManager.MdiActiveDocument.Database;
-            // Only the pickfirst set is examined; when nothing is preselected psr.Value may be
-            // null, and this method does not check for it.
+            // Only the pickfirst set is examined; with nothing preselected there is nothing to do.
             var psr = editor.SelectImplied();
+            if (psr.Status != PromptStatus.OK) return false;
 
             bool result = false;
 
@@ -272,6 +272,7 @@ namespace Telrarex.Commands
             var db = Autodesk.AutoCAD.ApplicationServices.
                 Core.Application.DocumentManager.MdiActiveDocument.Database;
             var psr = editor.SelectImplied();
+            if (psr.Status != PromptStatus.OK) return false;
 
             bool result = false;
 
