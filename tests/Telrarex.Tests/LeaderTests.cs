@@ -248,6 +248,56 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void StageLeaderTextsAreDrawnTwiceInARow()
+        {
+            var output = AddIn.Run("sibStageLeader\n10,10\n25,30\nok\nSTAGE A\nsibStageLeader\n50,10\n65,30\nok\nSTAGE B\nREGEN\n");
+            Assert.Contains("\"STAGE A\"", output);
+            Assert.Contains("\"STAGE B\"", output);
+        }
+
+        [Fact]
+        public void StageLeaderUndoneBeforeItsTextKeepsTheArrowOfTheNextPoint()
+        {
+            var output = AddIn.Run("sibStageLeader\n60,50\nUndo\n70,50\n80,70\nok\nS3\nREGEN\n");
+            Assert.Contains("polyline 70,50,0 80,70,0", output);
+        }
+
+        [Fact]
+        public void StageLeadersConvertedToOtherKindsStaySo()
+        {
+            var output = AddIn.Run("sibStageLeader\n10,10\n25,30\nok\nS1\nsibStageLeader\n50,10\n65,30\nok\nS2\n" +
+                "SIBCOMPLEX*\nPositional\n1A\nStandard\n1E\n\nREGEN\n");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(P(10, 10), Arrows(Leaders<PositionalLeader>().Single().BaseEntity).Single());
+            Assert.Single(Leaders<EntityWrapper>());
+        }
+
+        [Fact]
+        public void NodalSecantLeaderTextStaysBeyondTheSecondLineAfterAKeyword()
+        {
+            NodalSecantLeader.NodalSecantLeaderNodeName = "1";
+            AddIn.Run("sibNodalSecantLeader\n10,10\n10,40\nNodename\n3\n30,30\n\n");
+            var leader = Leaders<NodalSecantLeader>().Single();
+            Assert.Equal(P(10, 45), leader.ContentsPosition);
+            Assert.Equal("3", leader.NodeName);
+        }
+
+        [Fact]
+        public void ChainLeaderPointEnteredTwiceGivesOneArrow()
+        {
+            AddIn.Run("sibChainLeader\n10,10\n10,10\n30,30\n\n\n\n");
+            Assert.Equal(new[] { P(10, 10), P(30, 30) }, Arrows(Leaders<ChainLeader>().Single().BaseEntity));
+        }
+
+        [Fact]
+        public void TextEditCommandsTypedWithNothingSelectedAskForTheText()
+        {
+            var output = AddIn.Run("sibTechnicalNotes\n10,10\n60,-20\n\n1. Concrete B25.\nMTEDIT\nlast\n\n" +
+                "sibStageLeader\n10,10\n25,30\nok\nS1\nMLEADERCONTENTEDIT\nlast\n\n");
+            Assert.DoesNotContain("error", output);
+        }
+
+        [Fact]
         public void AssocLinksTheLeaderToThePointSnappedOnAnEntityAndDropsTheLinkForAPointOnNothing()
         {
             AddIn.Run("sibNodalLeader\n10,10\n30,30\n50,40\n\n");

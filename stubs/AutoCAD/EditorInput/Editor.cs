@@ -270,7 +270,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         // ---- jigs -------------------------------------------------------------------------------------------------
 
-        /// <summary>Takes ONE input line: the jig's sampler acquires it, then the jig updates (EntityJig) or draws (DrawJig).</summary>
+        /// <summary>Takes ONE input line: the jig's sampler acquires it, then, when the sampler answered OK (not NoChange), the jig updates (EntityJig) or draws (DrawJig).</summary>
         public PromptResult Drag(Jig jig)
         {
             var prompts = new JigPrompts(this);
@@ -278,7 +278,7 @@ namespace Autodesk.AutoCAD.EditorInput
             var r = prompts.Last ?? new PromptResult(PromptStatus.Cancel);
             // A keyword ends the drag with that keyword, as in the host, whatever the sampler answered.
             if (status == SamplerStatus.Cancel && r.Status != PromptStatus.Keyword) { r.Status = PromptStatus.Cancel; return r; }
-            if (r.Status == PromptStatus.OK) jig.Refresh();
+            if (r.Status == PromptStatus.OK && status == SamplerStatus.OK) jig.Refresh();
             return r;
         }
 
@@ -295,8 +295,9 @@ namespace Autodesk.AutoCAD.EditorInput
                     if ((options.UserInputControls & UserInputControls.NullResponseAccepted) != 0) return new PromptPointResult(PromptStatus.None, Host.LastPoint);
                     Host.WriteLine("Point or option keyword required."); continue;
                 }
+                // A keyword in a drag, as Enter: the result carries where the cursor is, i.e. the last point entered.
                 var kw = ExactKeyword(options.Keywords, s);
-                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, kw);
+                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, kw);
                 double z = options.UseBasePoint && (options.UserInputControls & UserInputControls.UseBasePointElevation) != 0 ? options.BasePoint.Z : 0;
                 if (TryPoint(s, options.BasePoint, z, out var p))
                 {
@@ -304,8 +305,8 @@ namespace Autodesk.AutoCAD.EditorInput
                     return new PromptPointResult(PromptStatus.OK, p);
                 }
                 kw = options.Keywords.Match(s);
-                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, kw);
-                if ((options.UserInputControls & UserInputControls.AcceptOtherInputString) != 0) return new PromptPointResult(PromptStatus.Keyword, Point3d.Origin, s);
+                if (kw != null) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, kw);
+                if ((options.UserInputControls & UserInputControls.AcceptOtherInputString) != 0) return new PromptPointResult(PromptStatus.Keyword, Host.LastPoint, s);
                 Host.WriteLine("Invalid point.");
             }
         }
