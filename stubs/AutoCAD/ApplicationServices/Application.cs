@@ -10,13 +10,6 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
     {
         public static DocumentCollection DocumentManager => ApplicationServices.Application.DocumentManager;
         public static object GetSystemVariable(string name) => ApplicationServices.Application.GetSystemVariable(name);
-        public static void SetSystemVariable(string name, object value) => ApplicationServices.Application.SetSystemVariable(name, value);
-        public static void ShowAlertDialog(string message) => ApplicationServices.Application.ShowAlertDialog(message);
-        public static event SystemVariableChangedEventHandler SystemVariableChanged
-        {
-            add => ApplicationServices.Application.SystemVariableChanged += value;
-            remove => ApplicationServices.Application.SystemVariableChanged -= value;
-        }
     }
 }
 
@@ -26,9 +19,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class SystemVariableChangedEventArgs : EventArgs
     {
-        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
         public string Name { get; }
-        public bool Changed { get; }
     }
 
     public static class Application
@@ -64,38 +55,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
             throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable " + name);
         }
 
-        public static void SetSystemVariable(string name, object value)
-        {
-            var old = GetSystemVariable(name);
-            var db = documents.MdiActiveDocument?.Database;
-            switch (name.ToUpperInvariant())
-            {
-                case "CMDNAMES": case "CMDACTIVE": case "CANNOSCALEVALUE": case "DWGNAME":
-                    throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name + " is read-only");
-                case "CANNOSCALE":
-                    db.Cannoscale = db.ObjectContextManager.GetContextCollection("ACDB_ANNOTATIONSCALES").GetContext(Convert.ToString(value)) as DatabaseServices.AnnotationScale
-                        ?? throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown annotation scale " + value);
-                    break;
-                case "DIMSCALE": db.Dimscale = Convert.ToDouble(value); break;
-                case "LTSCALE": db.Ltscale = Convert.ToDouble(value); break;
-                case "ANNOALLVISIBLE": db.AnnoAllVisible = Convert.ToInt32(value) != 0; break;
-                case "TILEMODE": db.TileMode = Convert.ToInt32(value) != 0; break;
-                default: sysvars[name] = value; break;
-            }
-            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant(), !Equals(old, GetSystemVariable(name))));
-        }
-
         /// <summary>The host's own (read-only) variables, set without notification.</summary>
         internal static void SetHostVariable(string name, object value) => sysvars[name] = value;
 
         public static void ShowAlertDialog(string message) => Host.WriteLine("** " + message);
 
         public static DialogResult ShowModalDialog(Form formToShow) => DialogDriver.Show(formToShow, true);
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => DialogDriver.Show(formToShow, true);
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => DialogDriver.Show(formToShow, true);
         public static void ShowModelessDialog(Form formToShow) => DialogDriver.Show(formToShow, false);
-        public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => DialogDriver.Show(formToShow, false);
-        public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => DialogDriver.Show(formToShow, false);
 
         public static void AddObjectContextMenuExtension(Runtime.RXClass rxClass, ContextMenuExtension extension) => menus.Add((rxClass, extension));
         public static void RemoveObjectContextMenuExtension(Runtime.RXClass rxClass, ContextMenuExtension extension) => menus.RemoveAll(m => m.Class == rxClass && m.Menu == extension);

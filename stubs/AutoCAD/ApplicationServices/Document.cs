@@ -24,9 +24,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentLockModeWillChangeEventArgs : EventArgs
     {
-        internal DocumentLockModeWillChangeEventArgs(Document document, string globalCommandName) { Document = document; GlobalCommandName = globalCommandName; }
-        public Document Document { get; }
-        public string GlobalCommandName { get; }
     }
 
     public sealed class DocumentCollection : IEnumerable
@@ -74,7 +71,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Database Database { get; }
         public Editor Editor { get; }
         public string Name { get; internal set; }
-        public Hashtable UserData { get; } = new Hashtable();
         public string CommandInProgress { get; internal set; } = "";
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
 

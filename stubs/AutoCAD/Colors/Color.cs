@@ -31,9 +31,6 @@ namespace Autodesk.AutoCAD.Colors
         public byte Blue => value.Blue;
         public EntityColor EntityColor => value;
         public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(value.Red, value.Green, value.Blue);
-        public bool IsByLayer => value.IsByLayer;
-        public bool IsByBlock => value.IsByBlock;
-        public bool IsByColor => value.IsByColor;
 
         /// <summary>"ByLayer", "ByBlock", "red".."white" for ACI 1 to 7, the index for other ACI colours, "R,G,B" for true colours.</summary>
         public string ColorNameForDisplay

@@ -31,8 +31,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
         public bool IsByColor => ColorMethod == ColorMethod.ByColor;
 
-        /// <summary>RGB (0xRRGGBB) of an ACI index in the host's standard palette; 0 and 256 (ByBlock, ByLayer) give white.</summary>
-        public static int LookUpRgb(byte colorIndex) => LookUpRgb((short)colorIndex);
         internal static int LookUpRgb(short i)
         {
             if (i <= 0 || i >= 256) return 0xFFFFFF;

@@ -8,17 +8,11 @@ namespace Autodesk.AutoCAD.Colors
     /// <summary>Transparency of an entity: ByLayer (the default), ByBlock or an alpha value (255 opaque, 0 clear).</summary>
     public struct Transparency : IEquatable<Transparency>
     {
-        public Transparency(byte alpha) { Alpha = alpha; TransparencyMethod = TransparencyMethod.ByAlpha; }
-        public Transparency(TransparencyMethod method) { Alpha = 255; TransparencyMethod = method; }
 
         public byte Alpha { get; }
         public TransparencyMethod TransparencyMethod { get; }
         public bool IsByAlpha => TransparencyMethod == TransparencyMethod.ByAlpha;
-        public bool IsByLayer => TransparencyMethod == TransparencyMethod.ByLayer;
-        public bool IsByBlock => TransparencyMethod == TransparencyMethod.ByBlock;
 
-        public static bool operator ==(Transparency a, Transparency b) => a.Equals(b);
-        public static bool operator !=(Transparency a, Transparency b) => !a.Equals(b);
         public bool Equals(Transparency o) => TransparencyMethod == o.TransparencyMethod && (!IsByAlpha || Alpha == o.Alpha);
         public override bool Equals(object o) => o is Transparency t && Equals(t);
         public override int GetHashCode() => ((int)TransparencyMethod << 8) | (IsByAlpha ? Alpha : 0);

@@ -32,7 +32,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal void OnEnteringQuiescentState() => EnteringQuiescentState?.Invoke(this, EventArgs.Empty);
 
         public void WriteMessage(string message) => Host.Write(message);
-        public void WriteMessage(string message, params object[] parameter) => Host.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
 
         /// <summary>Regenerates the drawing: every entity of the current space draws itself again (through the overrules).</summary>
         public void Regen() => Host.Regen(Document, false);

@@ -67,7 +67,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         protected EntityJig(Entity entity) { Entity = entity; }
         protected Entity Entity { get; }
-        internal Entity JigEntity => Entity;
         protected internal abstract bool Update();
         internal override void Refresh() => Update();
     }

@@ -23,8 +23,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class KeywordCollection : IEnumerable
     {
         readonly List<Keyword> items = new List<Keyword>();
-        public int Count => items.Count;
-        public Keyword this[int index] => items[index];
         public string Default { get; set; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
         public void Add(string globalName, string localName, string displayName) => items.Add(new Keyword(globalName, localName, displayName));
@@ -102,7 +100,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptKeywordOptions : PromptOptions
     {
-        public PromptKeywordOptions(string message) : base(message) { }
         public PromptKeywordOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords, globalKeywords) { }
         public bool AllowNone { get; set; }
         public bool AllowArbitraryInput { get; set; }
@@ -121,7 +118,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public abstract class PromptNumericalOptions : PromptOptions
     {
         protected PromptNumericalOptions(string message) : base(message) { }
-        protected PromptNumericalOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords, globalKeywords) { }
         public bool AllowNone { get; set; }
         public bool AllowZero { get; set; } = true;
         public bool AllowNegative { get; set; } = true;
@@ -133,7 +129,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         int def;
         public PromptIntegerOptions(string message) : base(message) { }
-        public PromptIntegerOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords, globalKeywords) { }
         public int DefaultValue { get => def; set { def = value; UseDefaultValue = true; } }
         public int LowerLimit { get; set; } = int.MinValue;
         public int UpperLimit { get; set; } = int.MaxValue;
@@ -144,7 +139,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         double def;
         public PromptDoubleOptions(string message) : base(message) { }
-        public PromptDoubleOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords, globalKeywords) { }
         public double DefaultValue { get => def; set { def = value; UseDefaultValue = true; } }
         internal override string DefaultText => UseDefaultValue ? def.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
     }

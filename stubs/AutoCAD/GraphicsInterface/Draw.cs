@@ -56,8 +56,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
         public static WorldDraw NewWorldDraw(Database db = null, bool isDragging = false) => new DrawState(db, isDragging).World;
         public static ViewportDraw NewViewportDraw(Database db = null, bool isDragging = false) => new DrawState(db, isDragging).Viewport;
-        /// <summary>The ViewportDraw sharing the recording of the given WorldDraw.</summary>
-        public static ViewportDraw ViewportOf(WorldDraw wd) => wd.State.Viewport;
 
         /// <summary>Draws like the host: SetAttributes, WorldDraw, and ViewportDraw when WorldDraw returns false.</summary>
         public static List<DrawnPrimitive> Draw(Drawable drawable, Database db = null, bool isDragging = false)
@@ -128,8 +126,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public Context Context => State.Context;
         public bool IsDragging => State.Dragging;
         public RegenType RegenType => RegenType.StandardDisplay;
-        public bool RegenAbort => false;
-        public int NumberOfIsolines => 4;
         /// <summary>Stand-in only: everything drawn so far into this recording.</summary>
         public List<DrawnPrimitive> Primitives => State.Primitives;
     }
@@ -150,9 +146,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public ViewportGeometry Geometry => _geometry;
         public override Geometry RawGeometry => _geometry;
         public Viewport Viewport => _viewport;
-        public int SequenceNumber => 1;
-        public ObjectId ViewportObjectId => ObjectId.Null;
-        public bool IsValidId(IntPtr viewportId) => viewportId == IntPtr.Zero;
     }
 
     public class Context : RXObject
@@ -161,8 +154,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         internal Context(Database db) { _db = db; }
         public Database Database => _db;
         public bool IsPlotGeneration => false;
-        public bool IsPostScriptOut => false;
-        public bool IsBoundaryClipping => false;
     }
 
     /// <summary>The stand-in's one plan view: looking down -Z, DrawRecorder.PixelsPerUnit pixels per unit.</summary>
@@ -170,15 +161,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     {
         internal Viewport() { }
         public Point2d GetNumPixelsInUnitSquare(Point3d point) => new Point2d(DrawRecorder.PixelsPerUnit, DrawRecorder.PixelsPerUnit);
-        public Vector3d ViewDirection => Vector3d.ZAxis;
-        public Point3d CameraLocation => new Point3d(0, 0, 1);
-        public Point3d CameraTarget => Point3d.Origin;
-        public Vector3d CameraUpVector => Vector3d.YAxis;
-        public Matrix3d ModelToEyeTransform => Matrix3d.Identity;
-        public Matrix3d EyeToModelTransform => Matrix3d.Identity;
-        public Matrix3d WorldToEyeTransform => Matrix3d.Identity;
-        public Matrix3d EyeToWorldTransform => Matrix3d.Identity;
-        public bool IsPerspective => false;
     }
 
     public abstract class Geometry : RXObject
@@ -186,17 +168,12 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         internal readonly DrawState State;
         internal Geometry(DrawState st) { State = st; }
 
-        public Matrix3d ModelToWorldTransform => State.Current;
-        public Matrix3d WorldToModelTransform => State.Current.Inverse();
-
         public bool PushModelTransform(Matrix3d matrix)
         {
             State.Transforms.Push(State.Current);
             State.Current = State.Current * matrix;
             return true;
         }
-
-        public bool PushModelTransform(Vector3d normal) => PushModelTransform(Matrix3d.PlaneToWorld(normal));
 
         public bool PopModelTransform()
         {
@@ -209,12 +186,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         {
             State.Add("circle", new[] { center }, null, radius, normal);
             return false;
-        }
-
-        public bool Circle(Point3d firstPoint, Point3d secondPoint, Point3d thirdPoint)
-        {
-            var arc = new CircularArc3d(firstPoint, secondPoint, thirdPoint);
-            return Circle(arc.Center, arc.Radius, arc.Normal);
         }
 
         public bool CircularArc(Point3d center, double radius, Vector3d normal, Vector3d startVector, double sweepAngle, ArcType arcType)
@@ -262,22 +233,15 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public class WorldGeometry : Geometry
     {
         internal WorldGeometry(DrawState st) : base(st) { }
-        public void SetExtents(Point3dCollection newExtents) { }
-        public void StartAttributesSegment() { }
     }
 
     public class ViewportGeometry : Geometry
     {
         internal ViewportGeometry(DrawState st) : base(st) { }
-        public bool PolylineEye(Point3dCollection points) => Polyline(points, Vector3d.ZAxis, IntPtr.Zero);
-        public bool PolygonEye(Point3dCollection points) => Polygon(points);
-        public bool PolylineDc(Point3dCollection points) => Polyline(points, Vector3d.ZAxis, IntPtr.Zero);
-        public bool PolygonDc(Point3dCollection points) => Polygon(points);
     }
 
     public class Fill : RXObject
     {
-        public double DeviationAngle { get; set; }
     }
 
     public class SubEntityTraits : RXObject
@@ -296,7 +260,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public FillType FillType { get; set; } = FillType.FillNever;
         public Fill Fill { get; set; }
         public Transparency Transparency { get; set; }
-        public ObjectId Material { get; set; }
         public IntPtr SelectionMarker { get; set; }
         public void SetSelectionMarker(IntPtr marker) { SelectionMarker = marker; }
         public void SetSelectionMarker(long marker) { SelectionMarker = new IntPtr(marker); }

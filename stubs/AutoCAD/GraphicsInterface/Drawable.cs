@@ -8,7 +8,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public abstract class Drawable : RXObject
     {
         protected Drawable() { }
-        protected internal Drawable(System.IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) { }
 
         public int SetAttributes(DrawableTraits traits)
             => Overrule.Run<DrawableOverrule, int>(this, nameof(SetAttributes), null, o => o.SetAttributes(this, traits), () => SubSetAttributes(traits));
@@ -18,9 +17,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
         public void ViewportDraw(ViewportDraw vd)
             => Overrule.Run<DrawableOverrule>(this, nameof(ViewportDraw), null, o => o.ViewportDraw(this, vd), () => SubViewportDraw(vd));
-
-        public int ViewportDrawLogicalFlags(ViewportDraw vd)
-            => Overrule.Run<DrawableOverrule, int>(this, nameof(ViewportDrawLogicalFlags), null, o => o.ViewportDrawLogicalFlags(this, vd), () => 0);
 
         internal virtual int SubSetAttributes(DrawableTraits traits) => 0;
         /// <summary>Plain drawing; returns false when the object also wants ViewportDraw.</summary>

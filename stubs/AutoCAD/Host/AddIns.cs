@@ -53,9 +53,6 @@ namespace Autodesk.AutoCAD
                     }
         }
 
-        /// <summary>The global names of the registered add-in commands.</summary>
-        public static IEnumerable<string> CommandNames => commands.Keys;
-
         /// <summary>Calls every add-in's Terminate (as the host does when it closes).</summary>
         public static void Terminate()
         {

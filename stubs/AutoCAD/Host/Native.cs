@@ -36,9 +36,6 @@ namespace Autodesk.AutoCAD
         static readonly ColorsFn s_colors = Colors;
         static bool s_registered;
 
-        /// <summary>True once the native library took the callbacks (false where it can't be loaded).</summary>
-        public static bool Registered => s_registered;
-
         public static void Register()
         {
             if (s_registered) return;

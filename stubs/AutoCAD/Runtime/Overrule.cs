@@ -34,16 +34,7 @@ namespace Autodesk.AutoCAD.Runtime
                 s_registry.RemoveAll(p => p.Key == targetClass && p.Value == overrule);
         }
 
-        public static bool HasOverrule(RXObject overruledSubject, RXClass overruleClass)
-        {
-            var t = overruleClass?.GetRuntimeType() ?? typeof(Overrule);
-            foreach (var o in Applicable(overruledSubject)) if (t.IsInstanceOfType(o)) return true;
-            return false;
-        }
-
         public void SetXDataFilter(string appName) { _xdataFilter = appName; }
-        public void SetIdFilter(ObjectId[] ids) { _idFilter = ids == null ? null : new HashSet<ObjectId>(ids); }
-        public void SetNoFilter() { _xdataFilter = null; _idFilter = null; }
 
         public virtual bool IsApplicable(RXObject overruledSubject) => true;
 

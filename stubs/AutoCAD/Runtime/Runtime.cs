@@ -15,7 +15,6 @@ namespace Autodesk.AutoCAD.Runtime
         private IntPtr _ptr;
 
         protected DisposableWrapper() { AutoDelete = true; }
-        protected DisposableWrapper(IntPtr unmanagedObject, bool autoDelete) { AutoDelete = autoDelete; if (unmanagedObject != IntPtr.Zero) Register(unmanagedObject); }
 
         public bool IsDisposed { get; private set; }
         public bool AutoDelete { get; set; }
@@ -62,7 +61,6 @@ namespace Autodesk.AutoCAD.Runtime
     public abstract class RXObject : DisposableWrapper
     {
         protected RXObject() { }
-        protected internal RXObject(IntPtr unmanagedObject, bool autoDelete) : base(unmanagedObject, autoDelete) { }
 
         public static RXClass GetClass(Type type) => RXClass.Of(type);
         public RXClass GetRXClass() => RXClass.Of(GetType());
@@ -106,7 +104,6 @@ namespace Autodesk.AutoCAD.Runtime
             }
         }
         public string DxfName => Name.StartsWith("AcDb") ? Name.Substring(4).ToUpperInvariant() : Name.ToUpperInvariant();
-        public RXClass MyParent => _type.BaseType != null && typeof(RXObject).IsAssignableFrom(_type.BaseType) ? Of(_type.BaseType) : null;
         public bool IsDerivedFrom(RXClass other) => other != null && other._type.IsAssignableFrom(_type);
         public Type GetRuntimeType() => _type;
         public override string ToString() => Name;
@@ -152,13 +149,8 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public CommandMethodAttribute(string globalName) : this(null, globalName, null, CommandFlags.Modal) { }
         public CommandMethodAttribute(string globalName, CommandFlags flags) : this(null, globalName, null, flags) { }
-        public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(groupName, globalName, null, flags) { }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags)
         { GroupName = groupName; GlobalName = globalName; LocalizedNameId = localizedNameId; Flags = flags; }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, string helpTopic)
-            : this(groupName, globalName, localizedNameId, flags) { HelpTopic = helpTopic; }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, Type contextMenuExtensionType)
-            : this(groupName, globalName, localizedNameId, flags) { ContextMenuExtensionType = contextMenuExtensionType; }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, Type contextMenuExtensionType, string helpFileName, string helpTopic)
             : this(groupName, globalName, localizedNameId, flags) { ContextMenuExtensionType = contextMenuExtensionType; HelpFileName = helpFileName; HelpTopic = helpTopic; }
 
@@ -186,7 +178,6 @@ namespace Autodesk.AutoCAD.Runtime
 
         /// <summary>Called by the host after a module's Initialize has returned (or when it has none).</summary>
         internal static void MarkLoaded(string moduleName) { lock (s_loaded) s_loaded.Add(Path.GetFileName(moduleName)); }
-        internal static void MarkUnloaded(string moduleName) { lock (s_loaded) s_loaded.Remove(Path.GetFileName(moduleName)); }
 
         /// <summary>Loads a managed module. Native modules (ObjectARX/DBX) can't be loaded by the stand-in.</summary>
         public static void Load(string fileName)

@@ -54,15 +54,11 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         public PaletteSet(string name) { Name = name; }
-        public PaletteSet(string name, Guid toolId) { Name = name; Id = toolId; }
 
         public string Name { get; set; }
-        public Guid Id { get; }
         public PaletteSetStyles Style { get; set; }
         public Size MinimumSize { get; set; }
         public Size Size { get; set; } = new Size(300, 400);
-        public int Count => palettes.Count;
-        public Palette this[int index] => palettes[index];
 
         public event PaletteSetSizeEventHandler SizeChanged;
         public event PaletteSetStateEventHandler StateChanged;
@@ -108,20 +104,15 @@ namespace Autodesk.AutoCAD.Windows
     public class MenuItem
     {
         public MenuItem(string value) { Text = value; }
-        public MenuItem(string value, Icon icon) { Text = value; Icon = icon; }
         public string Text { get; set; }
-        public Icon Icon { get; set; }
-        public bool Checked { get; set; }
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
-        public MenuItemCollection MenuItems { get; } = new MenuItemCollection();
         public event EventHandler Click;
         internal void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
     public class ContextMenuExtension
     {
-        public string Title { get; set; }
         public MenuItemCollection MenuItems { get; } = new MenuItemCollection();
         public event EventHandler Popup;
         internal void OnPopup() => Popup?.Invoke(this, EventArgs.Empty);
