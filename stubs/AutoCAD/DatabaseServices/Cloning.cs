@@ -38,8 +38,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database DestinationDatabase { get; set; }
 
         public void Add(IdPair pair) { if (!_pairs.ContainsKey(pair.Key)) _order.Add(pair.Key); _pairs[pair.Key] = pair; }
-        public void Change(IdPair pair) => Add(pair);
-        public void Delete(ObjectId key) { if (_pairs.Remove(key)) _order.Remove(key); }
         public bool Contains(ObjectId key) => _pairs.ContainsKey(key);
         internal bool TryGet(ObjectId key, out IdPair pair) => _pairs.TryGetValue(key, out pair);
 

@@ -13,7 +13,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class ObjectContext : RXObject
     {
         public string Name { get; set; } = "";
-        public abstract string CollectionName { get; }
         public long UniqueIdentifier { get; internal set; }
     }
 
@@ -21,11 +20,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class AnnotationScale : ObjectContext
     {
         public AnnotationScale() { }
-        public override string CollectionName => ObjectContextManager.AnnotationScales;
         public double PaperUnits { get; set; } = 1;
         public double DrawingUnits { get; set; } = 1;
         public double Scale => DrawingUnits == 0 ? 0 : PaperUnits / DrawingUnits;
-        public bool IsTemporaryScale => false;
     }
 
     public sealed class ObjectContextCollection : RXObject, IEnumerable
@@ -50,14 +47,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             context.UniqueIdentifier = _nextId++;
             _items.Add(context);
             if (_current == null) _current = context;
-        }
-
-        public void RemoveContext(string contextName)
-        {
-            var c = GetContext(contextName);
-            if (c == null) throw new Runtime.Exception(ErrorStatus.KeyNotFound);
-            if (c == _current) throw new Runtime.Exception(ErrorStatus.InvalidInput);
-            _items.Remove(c);
         }
 
         public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();

@@ -62,21 +62,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsPersistent => Entry != null;
         public bool IsErased => Entry != null && (Entry.Erased || Entry.Removed);
         public bool IsWriteEnabled => _writeEnabled;
-        public bool IsReadEnabled => Entry == null || _openRefs > 0 || _writeEnabled;
-        public bool IsNotifyEnabled => false;
-        public bool IsNewObject => !_wasClosed;
-        public bool IsTransactionResident => _openedIn != null && !(_openedIn is OpenCloseTransaction);
-        public bool IsModified => _openedIn != null && _openedIn.WasWritten(this);
-        public bool IsUndoing => s_filing > 0;
-        public bool IsCancelling => false;
-        public bool IsAProxy => false;
-        public bool IsReallyClosing => true;
-        public bool IsEraseStatusToggled => false;
-        public bool HasFields => false;
 
         #region Open state
-        public void AssertReadEnabled() { }
-        public void AssertNotifyEnabled() { }
 
         /// <summary>Call before changing a stored field (see the class comment). Never throws: an object in a
         /// database that isn't open for write is upgraded, as the stand-in is lenient here.</summary>
@@ -94,12 +81,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void DowngradeOpen() { if (Entry != null) _writeEnabled = false; }
-        public void UpgradeFromNotify() => UpgradeOpen();
-        public void DowngradeToNotify(bool wasWritten) => DowngradeOpen();
 
         /// <summary>Closes an object opened without a transaction (ObjectId.Open / GetObject with none active).</summary>
         public void Close() { if (Entry != null) Entry.Db.TransactionManager.Loose.CloseOne(this); }
-        public void Cancel() { if (Entry != null) Entry.Db.TransactionManager.Loose.CloseOne(this); }
 
         protected override void Dispose(bool disposing)
         {
@@ -277,15 +261,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             d.CloseIfNew();
         }
 
-        public void ReleaseExtensionDictionary()
-        {
-            if (ExtensionDictionary.IsNull) return;
-            var d = (DBDictionary)_extDict.Entry.Object;
-            if (d.Count > 0) throw new Runtime.Exception(ErrorStatus.OtherObjectsBusy);
-            AssertWriteEnabled();
-            d.EraseChild(true);
-            _extDict = ObjectId.Null;
-        }
         #endregion
 
         #region Annotative
@@ -316,13 +291,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool HasContext(ObjectContext context) => context != null && _contexts != null && _contexts.Any(n => string.Equals(n, context.Name, StringComparison.OrdinalIgnoreCase));
-        public void AddContext(ObjectContext context) { if (context != null && !HasContext(context)) { AssertWriteEnabled(); AddContextName(context.Name); } }
-        public void RemoveContext(ObjectContext context)
-        {
-            if (!HasContext(context)) return;
-            AssertWriteEnabled();
-            _contexts.RemoveAll(n => string.Equals(n, context.Name, StringComparison.OrdinalIgnoreCase));
-        }
         internal void AddContextName(string name) { (_contexts ?? (_contexts = new List<string>())).Add(name); }
         internal IEnumerable<string> ContextNames => _contexts ?? Enumerable.Empty<string>();
         #endregion
@@ -403,7 +371,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Contains(DBObject value) => _items.Contains(value);
         public int IndexOf(DBObject value) => _items.IndexOf(value);
         public void Clear() => _items.Clear();
-        public void CopyTo(DBObject[] array, int index) => _items.CopyTo(array, index);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
 
         object IList.this[int index] { get => _items[index]; set => _items[index] = (DBObject)value; }

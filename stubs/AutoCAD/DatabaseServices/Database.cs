@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
     public enum MeasurementValue { English = 0, Metric = 1 }
     public enum DwgVersion { Current = 0, AC1015 = 23, AC1018 = 25, AC1021 = 27, AC1024 = 29, AC1027 = 31, AC1032 = 33, Newest = 33 }
-    public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3, OpenTryForReadShare = 4 }
 
     /// <summary>An in-memory drawing: a store of objects with ids and handles, its symbol tables, the named
     /// objects dictionary and the header variables.</summary>
@@ -74,8 +73,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
-        public ObjectId AddDBObject(DBObject obj) => AddObjectInternal(obj, ObjectId.Null, true);
-
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
         {
             var e = EntryOf(objHandle.Value, false);
@@ -112,7 +109,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return nod != null && nod.Contains(key) ? nod.GetAt(key) : ObjectId.Null;
         }
         public ObjectId LayoutDictionaryId => NodEntry("ACAD_LAYOUT");
-        public ObjectId GroupDictionaryId => NodEntry("ACAD_GROUP");
         public ObjectId MLeaderStyleDictionaryId => NodEntry("ACAD_MLEADERSTYLE");
         public ObjectId TableStyleDictionaryId => NodEntry("ACAD_TABLESTYLE");
 
@@ -330,8 +326,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void ReadDwgFile(string fileName, FileShare fileSharing, bool allowCPConversion, string password) => ReadFile(fileName);
-        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) => ReadFile(fileName);
-        public void CloseInput(bool closeFile) { }
 
         private void ReadFile(string fileName)
         {
@@ -398,18 +392,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Loads linetypes (all with "*") from a .lin file found by HostApplicationServices.FindFile.</summary>
         public void LoadLineTypeFile(string ltName, string filename) => LinetypeFile.Load(this, ltName, filename);
 
-        /// <summary>Removes from the collection the ids that something else in the drawing still refers to.</summary>
-        public void Purge(ObjectIdCollection ids)
-        {
-            var used = new HashSet<ObjectId>();
-            IdItem Id(ObjectId id) => new IdItem(id, 0);
-            foreach (var kv in HeaderItems()) if (kv.Value is IdItem it) used.Add(it.Id);
-            foreach (var obj in LiveObjects)
-                foreach (var v in obj.OutFields(FilerType.PurgeFiler).Items)
-                    if (v is IdItem it && !it.IsOwner && it.Id != obj.ObjectId && it.Id != obj.OwnerId) used.Add(it.Id);
-            for (int i = ids.Count - 1; i >= 0; i--)
-                if (used.Contains(ids[i]) || (ids[i].Entry?.Object is SymbolTableRecord r && r.IsPredefined)) ids.RemoveAt(i);
-        }
         #endregion
 
         #region Events
@@ -435,8 +417,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal void OnBeginDeepCloneTranslation(IdMapping m) => BeginDeepCloneTranslation?.Invoke(this, new IdMappingEventArgs(m));
         internal void OnDeepCloneEnded(IdMapping m) => DeepCloneEnded?.Invoke(this, new IdMappingEventArgs(m));
         internal void OnObjectAppended(DBObject obj) { if (!Loading) ObjectAppended?.Invoke(this, new ObjectEventArgs(obj)); }
-        /// <summary>For the host part: a drawing file has been opened as a document.</summary>
-        internal void FireInitialDwgFileOpenComplete() => InitialDwgFileOpenComplete?.Invoke(this, EventArgs.Empty);
         internal void FireProxyResurrectionCompleted(string appName, ObjectIdCollection ids) => ProxyResurrectionCompleted?.Invoke(this, new ProxyResurrectionCompletedEventArgs(appName, ids));
         #endregion
 
@@ -460,10 +440,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal static readonly List<string> SupportPaths = new List<string>();
 
         public virtual string UserRegistryProductRootKey => @"Software\Autodesk\AutoCAD\R24.3\ACAD-7101:409";
-        public virtual string MachineRegistryProductRootKey => UserRegistryProductRootKey;
-        public virtual string CompanyName => "Stand-in";
-        public virtual string Product => "Stand-in CAD host";
-        public virtual string Program => "acad";
 
         /// <summary>Finds a support file: as given, next to the drawing, in the support paths, the current folder,
         /// and the folders (and their Support and Template subfolders) of the loaded modules.</summary>

@@ -22,7 +22,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private int IndexOf(string key) => _items.FindIndex(kv => string.Equals(kv.Key, key, StringComparison.OrdinalIgnoreCase) && Visible(kv.Value));
         internal IEnumerable<KeyValuePair<string, ObjectId>> Entries => _items.Where(kv => Visible(kv.Value));
 
-        public int Count => Entries.Count();
         public bool Contains(string key) => key != null && IndexOf(key) >= 0;
         public bool Contains(ObjectId id) => Entries.Any(kv => kv.Value == id);
         public string NameAt(ObjectId id) => Entries.Where(kv => kv.Value == id).Select(kv => kv.Key).FirstOrDefault() ?? throw new Runtime.Exception(ErrorStatus.KeyNotFound);
@@ -78,13 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return RemoveAt(i);
         }
 
-        public void Remove(ObjectId id)
-        {
-            int i = _items.FindIndex(kv => kv.Value == id);
-            if (i < 0) throw new Runtime.Exception(ErrorStatus.KeyNotFound);
-            RemoveAt(i);
-        }
-
         private ObjectId RemoveAt(int i)
         {
             AssertWriteEnabled();
@@ -106,12 +98,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>When true, entries are hard-owned: a wblock clone of the dictionary brings them along.</summary>
         public bool TreatElementsAsHard { get => _hard; set { AssertWriteEnabled(); _hard = value; } }
-        public DuplicateRecordCloning MergeStyle { get => _merge; set { AssertWriteEnabled(); _merge = value; } }
-
-        public DBDictionary IncludingErased
-        {
-            get { var view = (DBDictionary)MemberwiseClone(); view._withErased = true; return view; }
-        }
 
         public DbDictionaryEnumerator GetEnumerator() => new DbDictionaryEnumerator(Entries.Select(kv => new DBDictionaryEntry(kv.Key, kv.Value)).ToList());
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -161,8 +147,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DbDictionaryEnumerator(List<DBDictionaryEntry> items) { _items = items; }
         public DBDictionaryEntry Current => _items[_i];
         object IEnumerator.Current => Current;
-        public string Key => Current.Key;
-        public ObjectId Value => Current.Value;
         public bool MoveNext() => ++_i < _items.Count;
         public void Reset() { _i = -1; }
     }
@@ -181,9 +165,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => _data.Count == 0 ? null : new ResultBuffer(_data.ToArray());
             set { AssertWriteEnabled(); _data = value == null ? new List<TypedValue>() : value.AsArray().Select(TypedValue.Normalize).ToList(); }
         }
-
-        public bool XlateReferences { get => _xlate; set { AssertWriteEnabled(); _xlate = value; } }
-        public DuplicateRecordCloning MergeStyle { get => _merge; set { AssertWriteEnabled(); _merge = value; } }
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -246,7 +227,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct TypedValue : IEquatable<TypedValue>
     {
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
 
         public short TypeCode { get; }
@@ -255,8 +235,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(TypedValue other) => TypeCode == other.TypeCode && Equals(Value, other.Value);
         public override bool Equals(object obj) => obj is TypedValue tv && Equals(tv);
         public override int GetHashCode() => TypeCode ^ (Value?.GetHashCode() ?? 0);
-        public static bool operator ==(TypedValue a, TypedValue b) => a.Equals(b);
-        public static bool operator !=(TypedValue a, TypedValue b) => !a.Equals(b);
         public override string ToString() => "(" + TypeCode + "," + Convert.ToString(Value, CultureInfo.InvariantCulture) + ")";
 
         /// <summary>The value converted to the type the drawing stores for its group code (as the host

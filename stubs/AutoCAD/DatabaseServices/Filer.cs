@@ -27,8 +27,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class DwgFiler : RXObject
     {
         public abstract FilerType FilerType { get; }
-        public virtual ErrorStatus FilerStatus => ErrorStatus.OK;
-        public virtual void ResetFilerStatus() { }
 
         public abstract void WriteBoolean(bool value);
         public abstract void WriteByte(byte value);
@@ -98,7 +96,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal ListFiler(FilerType type) { _type = type; }
         public override FilerType FilerType => _type;
         internal void Rewind() { _pos = 0; }
-        internal bool AtEnd => _pos >= Items.Count;
 
         internal void WriteValue(object v) => Items.Add(v is ObjectId id ? new IdItem(id, IdItem.SoftPointer) : v);
         internal object ReadValue()

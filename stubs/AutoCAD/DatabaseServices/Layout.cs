@@ -25,13 +25,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal bool ModelTypeInternal;
 
         public PlotSettings() { }
-        public PlotSettings(bool modelType) { ModelTypeInternal = modelType; }
 
-        public string PlotSettingsName { get => _name; set { AssertWriteEnabled(); _name = value ?? ""; } }
         public bool ModelType => ModelTypeInternal;
-        public string CanonicalMediaName => _media;
-        public string PlotConfigurationName => _device;
-        public Point2d PlotPaperSize => _paper;
         public Point2d PlotOrigin => _origin;
         public PlotRotation PlotRotation => _rotation;
         public PlotPaperUnit PlotPaperUnits => _units;
@@ -48,13 +43,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 double k = _units == PlotPaperUnit.Inches ? 1 / 25.4 : 1;
                 return turned ? new Point2d(h * k, w * k) : new Point2d(w * k, h * k);
             }
-        }
-
-        /// <summary>Used by PlotSettingsValidator-like setup in the host part.</summary>
-        internal void SetPage(string media, Point2d paperSize, Point2d marginMin, Point2d marginMax, PlotRotation rotation, PlotPaperUnit units)
-        {
-            AssertWriteEnabled();
-            _media = media; _paper = paperSize; _marginMin = marginMin; _marginMax = marginMax; _rotation = rotation; _units = units;
         }
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
@@ -87,15 +75,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string LayoutName { get => _layoutName; set { AssertWriteEnabled(); _layoutName = value ?? ""; } }
         public int TabOrder { get => _tabOrder; set { AssertWriteEnabled(); _tabOrder = value; } }
         public ObjectId BlockTableRecordId => BlockTableRecordIdInternal;
-        public Extents2d Limits { get { var s = PrintableSize; return new Extents2d(Point2d.Origin, new Point2d(s.X, s.Y)); } }
-
-        public ObjectIdCollection GetViewports()
-        {
-            var ids = new ObjectIdCollection();
-            if (BlockTableRecordIdInternal.Entry?.Object is BlockTableRecord btr)
-                foreach (var id in btr.EntityIds) if (id.Entry.Object.GetType().Name == "Viewport") ids.Add(id);
-            return ids;
-        }
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -152,8 +131,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public ObjectId GetLayoutId(string name) => FindLayout(Db, name);
-        public bool LayoutExists(string name) => !FindLayout(Db, name).IsNull;
-        public int LayoutCount => (Db.LayoutDictionaryId.Entry?.Object as DBDictionary)?.Count ?? 0;
 
         public event EventHandler LayoutSwitched;
     }
@@ -218,7 +195,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string _name = "", _description = "";
         public TableStyle() { }
         public string Name { get => _name; set { AssertWriteEnabled(); _name = value ?? ""; } }
-        public string Description { get => _description; set { AssertWriteEnabled(); _description = value ?? ""; } }
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -239,8 +215,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct SubentityId : IEquatable<SubentityId>
     {
-        public SubentityId(SubentityType type, IntPtr index) { Type = type; IndexPtr = index; }
-        public SubentityId(SubentityType type, int index) : this(type, new IntPtr(index)) { }
         public static SubentityId Null => default(SubentityId);
         public SubentityType Type { get; }
         public IntPtr IndexPtr { get; }

@@ -40,25 +40,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsNull => Entry == null;
         public bool IsValid => Entry != null && !Entry.Removed && Entry.Object != null;
         public bool IsErased => Entry != null && (Entry.Erased || Entry.Removed);
-        public bool IsEffectivelyErased
-        {
-            get
-            {
-                for (var e = Entry; e != null; e = e.Object?.OwnerId.Entry) if (e.Erased || e.Removed) return true;
-                return false;
-            }
-        }
-        public bool IsResident => Entry != null && Entry.Object != null;
-        public bool IsWellBehaved => IsValid && !IsErased;
         public Database Database => Entry?.Db;
-        public Database OriginalDatabase => Entry?.Db;
         public Handle Handle => new Handle(Entry?.Handle ?? 0);
         public RXClass ObjectClass => Entry?.Object == null ? null : RXClass.Of(Entry.Object.GetType());
         public IntPtr OldIdPtr => Entry?.Ptr ?? IntPtr.Zero;
         public long OldId => OldIdPtr.ToInt64();
 
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false, false);
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
         /// <summary>Opens the object in the top transaction of its database; without one it is
         /// opened like ObjectId.Open (closed again by the next commit in that database).</summary>
         public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
@@ -69,17 +57,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return Entry.Db.TransactionManager.Loose.GetObject(this, mode, openErased, forceOpenOnLockedLayer);
         }
 
-        public DBObject Open(OpenMode mode) => GetObject(mode, false, false);
-        public DBObject Open(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
-
         public int CompareTo(ObjectId other) => OldId.CompareTo(other.OldId);
         public bool Equals(ObjectId other) => Entry == other.Entry;
         public override bool Equals(object obj) => obj is ObjectId o && Equals(o);
         public override int GetHashCode() => Entry == null ? 0 : Entry.Ptr.GetHashCode();
         public static bool operator ==(ObjectId a, ObjectId b) => a.Entry == b.Entry;
         public static bool operator !=(ObjectId a, ObjectId b) => a.Entry != b.Entry;
-        public static bool operator <(ObjectId a, ObjectId b) => a.CompareTo(b) < 0;
-        public static bool operator >(ObjectId a, ObjectId b) => a.CompareTo(b) > 0;
         public override string ToString() => "(" + OldId + ")";
     }
 
@@ -90,9 +73,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(Handle other) => Value == other.Value;
         public override bool Equals(object obj) => obj is Handle h && h.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
-        public static implicit operator long(Handle h) => h.Value;
         public override string ToString() => Value.ToString("X");
     }
 

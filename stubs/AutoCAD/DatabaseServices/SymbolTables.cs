@@ -27,7 +27,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool Has(string key) => !Find(key).IsNull;
-        public bool Has(ObjectId id) => _records.Contains(id) && Visible(id);
 
         public ObjectId Add(SymbolTableRecord value)
         {
@@ -67,8 +66,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return ObjectId.Null;
         }
-
-        internal IEnumerable<SymbolTableRecord> Records => _records.Where(Visible).Select(id => (SymbolTableRecord)id.Entry.Object).ToList();
 
         public SymbolTableEnumerator GetEnumerator() => new SymbolTableEnumerator(_records.Where(Visible).ToList());
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -129,8 +126,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool IsDependent => _name.IndexOf('|') > 0;
-        public bool IsResolved => true;
-        internal virtual bool IsPredefined => false;
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -205,14 +200,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsFromExternalReference => _pathName.Length > 0;
         public bool IsFromOverlayReference { get => _overlay; set { AssertWriteEnabled(); _overlay = value; } }
         public bool IsDynamicBlock => false;
-        public bool IsUnloaded { get => _unloaded; set { AssertWriteEnabled(); _unloaded = value; } }
-        public bool HasAttributeDefinitions => EntityIds.Any(id => id.Entry.Object is AttributeDefinition);
         public Point3d Origin { get => _origin; set { AssertWriteEnabled(); _origin = value; } }
-        public string Comments { get => _comments; set { AssertWriteEnabled(); _comments = value ?? ""; } }
-        public string PathName { get => _pathName; set { AssertWriteEnabled(); _pathName = value ?? ""; } }
         public bool Explodable { get => _explodable; set { AssertWriteEnabled(); _explodable = value; } }
-        public UnitsValue Units { get => _units; set { AssertWriteEnabled(); _units = value; } }
-        internal override bool IsPredefined => IsLayout;
 
         /// <summary>The block references (objects deriving from BlockReference) that point at this block.</summary>
         public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity)
@@ -224,8 +213,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     ids.Add(obj.ObjectId);
             return ids;
         }
-
-        public ObjectIdCollection GetAnonymousBlockIds() => new ObjectIdCollection();
 
         /// <summary>The draw order of the block's entities (kept in its extension dictionary as ACAD_SORTENTS).</summary>
         public ObjectId DrawOrderTableId
@@ -272,8 +259,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<ObjectId> _order = new List<ObjectId>();
         internal ObjectId _block;
 
-        public ObjectId BlockId => _block;
-
         public ObjectIdCollection GetFullDrawOrder(byte honorSortentsMask)
         {
             var all = (_block.Entry?.Object as BlockTableRecord)?.EntityIds.ToList() ?? new List<ObjectId>();
@@ -290,7 +275,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void MoveToBottom(ObjectIdCollection ids) => Reorder(ids, true);
-        public void MoveToTop(ObjectIdCollection ids) => Reorder(ids, false);
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -314,7 +298,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class LayerTable : SymbolTable
     {
-        public new LayerTable IncludingErased => WithErased<LayerTable>();
     }
 
     public sealed class LayerTableRecord : SymbolTableRecord
@@ -325,16 +308,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool _off, _frozen, _locked, _hidden, _plottable = true;
         private string _description = "";
 
-        public Color Color { get => _color; set { AssertWriteEnabled(); _color = value; } }
         public ObjectId LinetypeObjectId { get => _linetype; set { AssertWriteEnabled(); _linetype = value; } }
-        public LineWeight LineWeight { get => _lineWeight; set { AssertWriteEnabled(); _lineWeight = value; } }
-        public bool IsOff { get => _off; set { AssertWriteEnabled(); _off = value; } }
-        public bool IsFrozen { get => _frozen; set { AssertWriteEnabled(); _frozen = value; } }
-        public bool IsLocked { get => _locked; set { AssertWriteEnabled(); _locked = value; } }
-        public bool IsHidden { get => _hidden; set { AssertWriteEnabled(); _hidden = value; } }
-        public bool IsPlottable { get => _plottable; set { AssertWriteEnabled(); _plottable = value; } }
-        public string Description { get => _description; set { AssertWriteEnabled(); _description = value ?? ""; } }
-        internal override bool IsPredefined => Name == "0";
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -359,7 +333,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class TextStyleTable : SymbolTable
     {
-        public new TextStyleTable IncludingErased => WithErased<TextStyleTable>();
     }
 
     public sealed class TextStyleTableRecord : SymbolTableRecord
@@ -370,15 +343,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private byte _flagBits;
 
         public string FileName { get => _fileName; set { AssertWriteEnabled(); _fileName = value ?? ""; } }
-        public string BigFontFileName { get => _bigFont; set { AssertWriteEnabled(); _bigFont = value ?? ""; } }
         public double TextSize { get => _size; set { AssertWriteEnabled(); _size = value; } }
         public double XScale { get => _xscale; set { AssertWriteEnabled(); _xscale = value; } }
         public double ObliquingAngle { get => _oblique; set { AssertWriteEnabled(); _oblique = value; } }
-        public double PriorSize { get => _prior; set { AssertWriteEnabled(); _prior = value; } }
-        public bool IsVertical { get => _vertical; set { AssertWriteEnabled(); _vertical = value; } }
-        public bool IsShapeFile { get => _shapeFile; set { AssertWriteEnabled(); _shapeFile = value; } }
-        public byte FlagBits { get => _flagBits; set { AssertWriteEnabled(); _flagBits = value; } }
-        internal override bool IsPredefined => Name == "Standard";
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -401,7 +368,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class LinetypeTable : SymbolTable
     {
-        public new LinetypeTable IncludingErased => WithErased<LinetypeTable>();
     }
 
     /// <summary>A linetype: a pattern of dashes (positive), gaps (negative) and dots (0); a dash may carry a
@@ -424,9 +390,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<Dash> _dashes = new List<Dash>();
 
         public string AsciiDescription { get => _ascii; set { AssertWriteEnabled(); _ascii = value ?? ""; } }
-        public string Comments { get => _comments; set { AssertWriteEnabled(); _comments = value ?? ""; } }
         public double PatternLength { get => _patternLength; set { AssertWriteEnabled(); _patternLength = value; } }
-        public bool IsScaledToFit { get => _scaledToFit; set { AssertWriteEnabled(); _scaledToFit = value; } }
         public int NumDashes
         {
             get => _dashes.Count;
@@ -437,24 +401,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (_dashes.Count > value) _dashes.RemoveRange(value, _dashes.Count - value);
             }
         }
-        internal override bool IsPredefined => Name == "Continuous" || Name == "ByLayer" || Name == "ByBlock";
 
         private Dash At(int i) => i >= 0 && i < _dashes.Count ? _dashes[i] : throw new Runtime.Exception(ErrorStatus.InvalidIndex);
-        public double DashLengthAt(int index) => At(index).Length;
         public void SetDashLengthAt(int index, double value) { AssertWriteEnabled(); At(index).Length = value; }
-        public ObjectId ShapeStyleAt(int index) => At(index).Style;
         public void SetShapeStyleAt(int index, ObjectId value) { AssertWriteEnabled(); At(index).Style = value; }
-        public int ShapeNumberAt(int index) => At(index).Shape;
         public void SetShapeNumberAt(int index, int value) { AssertWriteEnabled(); At(index).Shape = (short)value; }
-        public Vector2d ShapeOffsetAt(int index) => At(index).Offset;
         public void SetShapeOffsetAt(int index, Vector2d value) { AssertWriteEnabled(); At(index).Offset = value; }
-        public double ShapeScaleAt(int index) => At(index).Scale;
         public void SetShapeScaleAt(int index, double value) { AssertWriteEnabled(); At(index).Scale = value; }
-        public double ShapeRotationAt(int index) => At(index).Rotation;
         public void SetShapeRotationAt(int index, double value) { AssertWriteEnabled(); At(index).Rotation = value; }
-        public bool ShapeIsUcsOrientedAt(int index) => At(index).UcsOriented;
         public void SetShapeIsUcsOrientedAt(int index, bool value) { AssertWriteEnabled(); At(index).UcsOriented = value; }
-        public string TextAt(int index) => At(index).Text;
         public void SetTextAt(int index, string value) { AssertWriteEnabled(); At(index).Text = value ?? ""; }
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
@@ -488,7 +443,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class DimStyleTable : SymbolTable
     {
-        public new DimStyleTable IncludingErased => WithErased<DimStyleTable>();
     }
 
     /// <summary>A dimension style with the dimension variables the stand-in keeps.</summary>
@@ -499,17 +453,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private ObjectId _txsty, _blk;
 
         public ObjectId Dimtxsty { get => _txsty; set { AssertWriteEnabled(); _txsty = value; } }
-        public ObjectId Dimblk { get => _blk; set { AssertWriteEnabled(); _blk = value; } }
-        public double Dimasz { get => _asz; set { AssertWriteEnabled(); _asz = value; } }
-        public double Dimtxt { get => _txt; set { AssertWriteEnabled(); _txt = value; } }
-        public double Dimscale { get => _scale; set { AssertWriteEnabled(); _scale = value; } }
-        public double Dimgap { get => _gap; set { AssertWriteEnabled(); _gap = value; } }
-        public double Dimexe { get => _exe; set { AssertWriteEnabled(); _exe = value; } }
-        public double Dimexo { get => _exo; set { AssertWriteEnabled(); _exo = value; } }
-        public double Dimlfac { get => _lfac; set { AssertWriteEnabled(); _lfac = value; } }
-        public double Dimcen { get => _cen; set { AssertWriteEnabled(); _cen = value; } }
-        public int Dimdec { get => _dec; set { AssertWriteEnabled(); _dec = value; } }
-        internal override bool IsPredefined => Name == "Standard";
 
         public override ErrorStatus DwgOutFields(DwgFiler filer)
         {
@@ -531,34 +474,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class RegAppTable : SymbolTable
     {
-        public new RegAppTable IncludingErased => WithErased<RegAppTable>();
     }
 
     public sealed class RegAppTableRecord : SymbolTableRecord
     {
-        internal override bool IsPredefined => Name == "ACAD";
     }
 
     public static class SymbolUtilityServices
     {
         public const string LinetypeContinuousName = "Continuous";
-        public const string LinetypeByLayerName = "ByLayer";
-        public const string LinetypeByBlockName = "ByBlock";
-        public const string LayerZeroName = "0";
-        public const string TextStyleStandardName = "Standard";
         public static readonly string BlockModelSpaceName = BlockTableRecord.ModelSpace;
-        public static readonly string BlockPaperSpaceName = BlockTableRecord.PaperSpace;
 
         private static ObjectId Lookup(ObjectId tableId, string name) => (tableId.Entry?.Object as SymbolTable)?.Find(name) ?? ObjectId.Null;
-        public static ObjectId GetLinetypeContinuousId(Database db) => Lookup(db.LinetypeTableId, LinetypeContinuousName);
-        public static ObjectId GetLinetypeByLayerId(Database db) => Lookup(db.LinetypeTableId, LinetypeByLayerName);
-        public static ObjectId GetLinetypeByBlockId(Database db) => Lookup(db.LinetypeTableId, LinetypeByBlockName);
-        public static ObjectId GetLayerZeroId(Database db) => Lookup(db.LayerTableId, LayerZeroName);
         public static ObjectId GetBlockModelSpaceId(Database db) => Lookup(db.BlockTableId, BlockModelSpaceName);
-        public static ObjectId GetBlockPaperSpaceId(Database db) => Lookup(db.BlockTableId, BlockPaperSpaceName);
-        public static ObjectId GetTextStyleStandardId(Database db) => Lookup(db.TextStyleTableId, TextStyleStandardName);
-        public static bool IsLinetypeContinuousName(string name) => string.Equals(name, LinetypeContinuousName, StringComparison.OrdinalIgnoreCase);
-        public static bool IsLayerZeroName(string name) => name == LayerZeroName;
     }
 
     /// <summary>Writes a Color to a filer as method, index and true color (also for entity classes).</summary>

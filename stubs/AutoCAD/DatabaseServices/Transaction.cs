@@ -249,7 +249,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         protected internal TransactionManager(Database database) { Db = database; Loose = new OpenCloseTransaction(this); }
 
-        public Database Database => Db;
         public Transaction TopTransaction => Stack.Count == 0 ? null : Stack[Stack.Count - 1];
         public int NumberOfActiveTransactions => Stack.Count;
 
@@ -265,7 +264,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Transaction Top => TopTransaction ?? throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
         public DBObject GetObject(ObjectId id, OpenMode mode) => Top.GetObject(id, mode, false, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => Top.GetObject(id, mode, openErased, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => Top.GetObject(id, mode, openErased, forceOpenOnLockedLayer);
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => Top.AddNewlyCreatedDBObject(obj, add);
 
         /// <summary>Asks for a screen update of the changed objects; the stand-in draws only on REGEN, so it

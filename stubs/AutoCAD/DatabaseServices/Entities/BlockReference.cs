@@ -44,14 +44,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Position { get => _position; set { AssertWriteEnabled(); _position = value; } }
         public ObjectId BlockTableRecord { get => _block; set { AssertWriteEnabled(); _block = value; } }
-        public ObjectId DynamicBlockTableRecord => _block;
-        public ObjectId AnonymousBlockTableRecord => ObjectId.Null;
-        public bool IsDynamicBlock => false;
         public double Rotation { get => _rotation; set { AssertWriteEnabled(); _rotation = value; } }
         public Scale3d ScaleFactors { get => _scale; set { AssertWriteEnabled(); _scale = value; } }
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
         public string Name => Block?.Name ?? "";
-        public AttributeCollection AttributeCollection => new AttributeCollection(this);
 
         internal BlockTableRecord Block => _block.IsNull || _block.IsErased ? null : Entity.Peek(_block) as BlockTableRecord;
 
@@ -174,29 +170,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    /// <summary>The attribute references of a block reference (their ids).</summary>
-    public sealed class AttributeCollection : IEnumerable
-    {
-        private readonly BlockReference _owner;
-        internal AttributeCollection(BlockReference owner) { _owner = owner; }
-
-        public int Count => _owner._attributes.Count;
-        public ObjectId this[int index] => _owner._attributes[index];
-
-        /// <summary>Adds the attribute to the database (owned by the block reference, which must be in one).</summary>
-        public ObjectId AppendAttribute(AttributeReference attributeToAdd)
-        {
-            if (_owner.Database == null) throw new Runtime.Exception(ErrorStatus.NotInDatabase);
-            _owner.AssertWriteEnabled();
-            var id = _owner.Database.AddObjectInternal(attributeToAdd, _owner.ObjectId, true);
-            _owner._attributes.Add(id);
-            return id;
-        }
-
-        public IEnumerator GetEnumerator() => _owner._attributes.GetEnumerator();
-    }
-
-
     /// <summary>A table: rows downwards and columns along Direction from Position (the top left corner); each
     /// cell holds a text. Merged ranges show the text of their top left cell.</summary>
     public class Table : BlockReference
@@ -262,8 +235,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _merged.RemoveAll(m => m[2] >= rows || m[3] >= columns);
         }
 
-        public void SetRowHeight(double height) { AssertWriteEnabled(); for (int i = 0; i < _heights.Count; i++) _heights[i] = height; }
-        public void SetColumnWidth(double width) { AssertWriteEnabled(); for (int i = 0; i < _widths.Count; i++) _widths[i] = width; }
         internal double GetRowHeight(int row) => _heights[row];
         internal void SetRowHeight(int row, double h) { AssertWriteEnabled(); _heights[row] = h; }
         internal double GetColumnWidth(int col) => _widths[col];
@@ -279,29 +250,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal double GetTextHeight(int r, int c) => _textHeight[Idx(r, c)];
         internal void SetTextHeight(int r, int c, double h) { int i = Idx(r, c); AssertWriteEnabled(); _textHeight[i] = h; }
 
-        public void MergeCells(CellRange range)
-        {
-            AssertWriteEnabled();
-            _merged.RemoveAll(m => m[0] >= range.TopRow && m[1] >= range.LeftColumn && m[2] <= range.BottomRow && m[3] <= range.RightColumn);
-            _merged.Add(new[] { range.TopRow, range.LeftColumn, range.BottomRow, range.RightColumn });
-        }
-
-        public void UnmergeCells(CellRange range)
-        {
-            AssertWriteEnabled();
-            _merged.RemoveAll(m => m[0] == range.TopRow && m[1] == range.LeftColumn);
-        }
-
         public CellRange GetMergeRange(int row, int column)
         {
             var m = _merged.FirstOrDefault(x => row >= x[0] && row <= x[2] && column >= x[1] && column <= x[3]);
             return m == null ? new CellRange(this, row, column, row, column) : new CellRange(this, m[0], m[1], m[2], m[3]);
         }
-
-        public bool IsMergedCell(int row, int column) => _merged.Any(x => row >= x[0] && row <= x[2] && column >= x[1] && column <= x[3]);
-
-        public void GenerateLayout() { }
-        public void RecomputeTableBlock(bool forceUpdate) { }
 
         private Vector3d Down => -Normal.CrossProduct(_dir);
 
@@ -428,12 +381,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Table _t; private readonly int _r, _c;
         internal Cell(Table t, int r, int c) { _t = t; _r = r; _c = c; }
-        public int Row => _r;
-        public int Column => _c;
         public string TextString { get => _t.GetText(_r, _c); set => _t.SetText(_r, _c, value); }
-        public string Value { get => TextString; set => TextString = value; }
         public double? TextHeight { get => _t.GetTextHeight(_r, _c); set { if (value.HasValue) _t.SetTextHeight(_r, _c, value.Value); } }
-        public bool IsMerged => _t.IsMergedCell(_r, _c);
     }
 
     /// <summary>A rectangular block of cells (also the cell indexer of Table.Cells).</summary>
@@ -441,8 +390,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Table _t;
         internal CellRange(Table t, int top, int left, int bottom, int right) { _t = t; TopRow = top; LeftColumn = left; BottomRow = bottom; RightColumn = right; }
-        public static CellRange Create(Table table, int topRow, int leftColumn, int bottomRow, int rightColumn)
-            => new CellRange(table, topRow, leftColumn, bottomRow, rightColumn);
         public int TopRow { get; }
         public int LeftColumn { get; }
         public int BottomRow { get; }
@@ -477,19 +424,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _twist = filer.ReadDouble(); _viewCenter = filer.ReadPoint2d(); _viewDir = filer.ReadVector3d(); _on = filer.ReadBoolean(); _locked = filer.ReadBoolean(); _number = filer.ReadInt32();
             return ErrorStatus.OK;
         }
-
-        public Point3d CenterPoint { get => _center; set { AssertWriteEnabled(); _center = value; } }
-        public double Width { get => _width; set { AssertWriteEnabled(); _width = value; } }
-        public double Height { get => _height; set { AssertWriteEnabled(); _height = value; } }
-        public Point2d ViewCenter { get => _viewCenter; set { AssertWriteEnabled(); _viewCenter = value; } }
-        public double ViewHeight { get => _viewHeight; set { AssertWriteEnabled(); _viewHeight = value; } }
-        public Point3d ViewTarget { get => _target; set { AssertWriteEnabled(); _target = value; } }
-        public Vector3d ViewDirection { get => _viewDir; set { AssertWriteEnabled(); _viewDir = value; } }
-        public double TwistAngle { get => _twist; set { AssertWriteEnabled(); _twist = value; } }
-        public bool On { get => _on; set { AssertWriteEnabled(); _on = value; } }
-        public bool Locked { get => _locked; set { AssertWriteEnabled(); _locked = value; } }
-        public int Number => _number;
-        internal void SetNumber(int n) { _number = n; }
 
         /// <summary>Paper units per model unit.</summary>
         public double CustomScale { get => _viewHeight == 0 ? 1 : _height / _viewHeight; set { AssertWriteEnabled(); if (value > 0) _viewHeight = _height / value; } }

@@ -23,7 +23,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d EndPoint => PieceList().Count == 0 ? PlainStart() : PieceList()[PieceList().Count - 1].B;
         internal virtual Point3d PlainStart() => Point3d.Origin;
         public virtual bool Closed => PieceList().Count > 0 && StartPoint.IsEqualTo(EndPoint);
-        public virtual bool IsPeriodic => false;
 
         internal List<Seg> PieceList() => Pieces().ToList();
 
@@ -90,37 +89,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
 
-        public Vector3d GetSecondDerivative(double value)
-        {
-            var l = Locate(value);
-            if (!l.seg.IsArc) return new Vector3d(0, 0, 0);
-            var p = l.seg.PointAt(l.t);
-            double pl = ParamLength(l.i), w = l.seg.Sweep / (pl == 0 ? 1 : pl);
-            return (l.seg.C - p) * (w * w);
-        }
-
-        public Vector3d GetSecondDerivative(Point3d point) => GetSecondDerivative(GetParameterAtPoint(point));
-
         public Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => Closest(PieceList(), givenPoint, extend);
-
-        public Point3d GetClosestPointTo(Point3d givenPoint, Vector3d direction, bool extend)
-        {
-            var flat = Matrix3d.WorldToPlane(direction);
-            flat = new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1 }) * flat;
-            var ps = PieceList();
-            var fp = givenPoint.TransformBy(flat);
-            int best = -1; double bt = 0, bd = double.MaxValue;
-            for (int i = 0; i < ps.Count; i++)
-            {
-                var s = ps[i].Transform(flat);
-                bool ext = extend && !s.IsArc && (i == 0 || i == ps.Count - 1);
-                double t = s.Closest(fp, ext);
-                double d = s.PointAt(t).DistanceTo(fp);
-                if (d < bd) { bd = d; best = i; bt = t; }
-            }
-            if (best < 0) throw new Runtime.Exception(ErrorStatus.InvalidInput);
-            return ps[best].PointAt(bt);
-        }
 
         internal static Point3d Closest(List<Seg> ps, Point3d p, bool extend)
         {
@@ -159,94 +128,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
                 return Math.Abs(a);
             }
-        }
-
-        public virtual DBObjectCollection GetSplitCurves(DoubleCollection parameters)
-        {
-            var ps = parameters.Cast<double>().Where(p => p > StartParam + 1e-9 && p < EndParam - 1e-9).Distinct().OrderBy(p => p).ToList();
-            var res = new DBObjectCollection();
-            var cuts = new List<double> { StartParam };
-            cuts.AddRange(ps);
-            cuts.Add(EndParam);
-            for (int i = 0; i + 1 < cuts.Count; i++)
-            {
-                var c = SubCurve(cuts[i], cuts[i + 1]);
-                if (c != null) res.Add(c);
-            }
-            return res;
-        }
-
-        public virtual DBObjectCollection GetSplitCurves(Point3dCollection points)
-        {
-            var dc = new DoubleCollection();
-            foreach (Point3d p in points) dc.Add(GetParameterAtPoint(GetClosestPointTo(p, false)));
-            return GetSplitCurves(dc);
-        }
-
-        /// <summary>The part of the curve between two parameters, as a new curve with this curve's properties.</summary>
-        internal Curve SubCurve(double p0, double p1)
-        {
-            var a = Locate(p0); var b = Locate(p1);
-            var ps = PieceList();
-            var segs = new List<Seg>();
-            for (int i = a.i; i <= b.i; i++)
-            {
-                double t0 = i == a.i ? a.t : 0, t1 = i == b.i ? b.t : 1;
-                if (t1 - t0 > 1e-12) segs.Add(ps[i].Sub(t0, t1));
-            }
-            if (segs.Count == 0) return null;
-            return FromPieces(segs);
-        }
-
-        internal virtual Curve FromPieces(List<Seg> segs)
-        {
-            Curve c;
-            if (segs.Count == 1 && !segs[0].IsArc) c = new Line(segs[0].A, segs[0].B);
-            else if (segs.Count == 1) c = Arc.FromSeg(segs[0]);
-            else c = Polyline.FromSegs(segs, PlainIsPlanar ? PlainPlane().Normal : Vector3d.ZAxis, false);
-            c.SetPropertiesFrom(this);
-            return c;
-        }
-
-        /// <summary>Offset pieces: straight pieces move sideways (to the right of their direction for a positive
-        /// distance, seen along the normal), arcs change radius; neighbouring pieces are joined where they meet.</summary>
-        public virtual DBObjectCollection GetOffsetCurves(double offsetDist)
-        {
-            var n = PlainIsPlanar ? PlainPlane().Normal : Vector3d.ZAxis;
-            var segs = new List<Seg>();
-            foreach (var s in PieceList())
-            {
-                if (!s.IsArc)
-                {
-                    var side = (s.B - s.A).CrossProduct(n).GetNormal() * offsetDist;
-                    segs.Add(Seg.Line(s.A + side, s.B + side));
-                }
-                else
-                {
-                    // right of a counter-clockwise arc is outside
-                    double r = s.R + offsetDist * Math.Sign(s.Sweep) * Math.Sign(s.N.DotProduct(n));
-                    if (r <= 1e-12) continue;
-                    var o = s; o.R = r; o.A = o.PointAt(0); o.B = o.PointAt(1);
-                    segs.Add(o);
-                }
-            }
-            for (int i = 0; i + 1 < segs.Count; i++)
-            {
-                var x = Seg.Intersect(segs[i], segs[i + 1], !segs[i].IsArc, !segs[i + 1].IsArc);
-                if (x.Count == 0) continue;
-                var p = x.OrderBy(q => q.DistanceTo(segs[i].B)).First();
-                var a = segs[i]; var b = segs[i + 1];
-                if (!a.IsArc) a.B = p; if (!b.IsArc) b.A = p;
-                segs[i] = a; segs[i + 1] = b;
-            }
-            var res = new DBObjectCollection();
-            if (segs.Count == 0) return res;
-            Curve c;
-            if (this is Circle ci) { c = new Circle(ci.Center, ci.Normal, segs[0].R); c.SetPropertiesFrom(this); }
-            else if (this is Polyline pl) { var np = Polyline.FromSegs(segs, pl.Normal, pl.Closed); np.SetPropertiesFrom(this); c = np; }
-            else c = FromPieces(segs);
-            res.Add(c);
-            return res;
         }
 
         internal override IEnumerable<Point3d> SnapPointList(ObjectSnapModes mode, Point3d pick, Point3d last)
@@ -288,8 +169,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public new Point3d StartPoint { get => _start; set { AssertWriteEnabled(); _start = value; } }
         public new Point3d EndPoint { get => _end; set { AssertWriteEnabled(); _end = value; } }
-        public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
         public Vector3d Delta => _end - _start;
         public double Length => _start.DistanceTo(_end);
         public double Angle { get { var v = Delta.TransformBy(Matrix3d.WorldToPlane(_normal)); double a = Math.Atan2(v.Y, v.X); return a < 0 ? a + 2 * Math.PI : a; } }
@@ -363,11 +242,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => _radius;
             set { if (value <= 0) throw new Runtime.Exception(ErrorStatus.InvalidInput); AssertWriteEnabled(); _radius = value; }
         }
-        public double Diameter { get => 2 * _radius; set => Radius = value / 2; }
         public double Circumference { get => 2 * Math.PI * _radius; set => Radius = value / (2 * Math.PI); }
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
         public override bool Closed => true;
-        public override bool IsPeriodic => true;
         public override double Area => Math.PI * _radius * _radius;
 
         internal Vector3d RefX => Matrix3d.PlaneToWorld(_normal).CoordinateSystem3d.Xaxis;
@@ -440,14 +316,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ErrorStatus.OK;
         }
 
-        public Point3d Center { get => _center; set { AssertWriteEnabled(); _center = value; } }
-        public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
-        public double Radius { get => _radius; set { if (value <= 0) throw new Runtime.Exception(ErrorStatus.InvalidInput); AssertWriteEnabled(); _radius = value; } }
-        public double StartAngle { get => _start; set { AssertWriteEnabled(); _start = Norm(value); } }
-        public double EndAngle { get => _end; set { AssertWriteEnabled(); _end = Norm(value); } }
         public double TotalAngle { get { double s = _end - _start; return s <= 0 ? s + 2 * Math.PI : s; } }
         public double Length => TotalAngle * _radius;
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
 
         internal static Arc FromSeg(Seg s)
         {
@@ -509,14 +379,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<Point3d> _v = new List<Point3d>();
         private Vector3d _normal = Vector3d.ZAxis;
 
-        public int NumVertices => _v.Count;
-        public Vector3d Normal => _normal;
-        public bool AppendVertex(Point3d vertex) { AssertWriteEnabled(); _v.Add(vertex); return true; }
-        public Point3d VertexAt(int index) => _v[index];
-        public bool SetVertexAt(int index, Point3d vertex) { AssertWriteEnabled(); _v[index] = vertex; return true; }
-        public void RemoveLastVertex() { AssertWriteEnabled(); if (_v.Count > 0) _v.RemoveAt(_v.Count - 1); }
-        public bool HasArrowHead { get => _arrow; set { AssertWriteEnabled(); _arrow = value; } }
-        public ObjectId DimensionStyle { get => _dimStyle; set { AssertWriteEnabled(); _dimStyle = value; } }
         private bool _arrow = true;
         private ObjectId _dimStyle;
 

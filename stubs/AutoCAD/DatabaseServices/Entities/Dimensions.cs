@@ -40,14 +40,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public Point3d TextPosition { get => _textSet ? _textPos : DefaultTextPosition; set { AssertWriteEnabled(); _textPos = value; _textSet = true; } }
-        public bool UsingDefaultTextPosition => !_textSet;
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
         public ObjectId DimensionStyle { get => _style; set { AssertWriteEnabled(); _style = value; } }
         public string DimensionStyleName => _style.IsNull ? "" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "");
         public string DimensionText { get => _text; set { AssertWriteEnabled(); _text = value ?? ""; } }
         public double Dimscale { get => _dimscale; set { AssertWriteEnabled(); _dimscale = value; } }
-        public double Dimtxt { get => _textHeight; set { AssertWriteEnabled(); _textHeight = value; } }
-        public double TextRotation { get => _textRotation; set { AssertWriteEnabled(); _textRotation = value; } }
         public abstract double Measurement { get; }
 
         internal override void SubSetDatabaseDefaults(Database db)
@@ -154,7 +151,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public double Rotation { get => _rotation; set { AssertWriteEnabled(); _rotation = value; } }
-        public double Oblique { get => _oblique; set { AssertWriteEnabled(); _oblique = value; } }
         public Point3d XLine1Point { get => _x1; set { AssertWriteEnabled(); _x1 = value; } }
         public Point3d XLine2Point { get => _x2; set { AssertWriteEnabled(); _x2 = value; } }
         public Point3d DimLinePoint { get => _dimLine; set { AssertWriteEnabled(); _dimLine = value; } }

@@ -52,10 +52,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public LineWeight LineWeight { get => _lineWeight; set { AssertWriteEnabled(); _lineWeight = value; } }
         public Transparency Transparency { get => _transparency; set { AssertWriteEnabled(); _transparency = value; } }
         public bool Visible { get => _visible; set { AssertWriteEnabled(); _visible = value; } }
-        public string PlotStyleName { get => _plotStyle; set { AssertWriteEnabled(); _plotStyle = value; } }
-        public string Material { get => _material; set { AssertWriteEnabled(); _material = value; } }
-        public ObjectId MaterialId { get => _materialId; set { AssertWriteEnabled(); _materialId = value; } }
-        public ObjectId BlockId => OwnerId;
         public string BlockName => NameOf(OwnerId, "");
 
         /// <summary>The object of an id as the stand-in holds it (no open, no transaction); null for null or removed ids.</summary>
@@ -161,9 +157,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void PlainTransformBy(Matrix3d transform) { AssertWriteEnabled(); SubTransformBy(transform); }
 
-        public Entity GetTransformedCopy(Matrix3d transform)
-            => Overrule.Run<TransformOverrule, Entity>(this, nameof(GetTransformedCopy), null, o => o.GetTransformedCopy(this, transform), () => PlainTransformedCopy(transform));
-
         internal Entity PlainTransformedCopy(Matrix3d transform)
         {
             var c = (Entity)Clone();
@@ -173,9 +166,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Explode(DBObjectCollection entitySet)
             => Overrule.Run<TransformOverrule>(this, nameof(Explode), null, o => o.Explode(this, entitySet), () => SubExplode(entitySet));
-
-        public bool CloneMeForDragging() => Overrule.Run<TransformOverrule, bool>(this, nameof(CloneMeForDragging), null, o => o.CloneMeForDragging(this), () => true);
-        public bool HideMeForDragging() => Overrule.Run<TransformOverrule, bool>(this, nameof(HideMeForDragging), null, o => o.HideMeForDragging(this), () => true);
 
         public void List() => Overrule.Run<PropertiesOverrule>(this, nameof(List), null, o => o.List(this), PlainList);
 
@@ -236,14 +226,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             SubMoveGripPoints(list, offset);
         }
 
-        public void GetStretchPoints(Point3dCollection stretchPoints)
-            => Overrule.Run<GripOverrule>(this, nameof(GetStretchPoints), null, o => o.GetStretchPoints(this, stretchPoints),
-                () => { foreach (var p in StretchPointList()) stretchPoints.Add(p); });
-
-        public void MoveStretchPointsAt(IntegerCollection indices, Vector3d offset)
-            => Overrule.Run<GripOverrule>(this, nameof(MoveStretchPointsAt), null, o => o.MoveStretchPointsAt(this, indices, offset),
-                () => PlainMoveStretch(indices, offset));
-
         internal void PlainMoveStretch(IEnumerable<int> indices, Vector3d offset)
         {
             var list = indices.Distinct().ToList();
@@ -258,32 +240,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 o => o.GetObjectSnapPoints(this, snapMode, gsSelectionMark, pickPoint, lastPoint, viewTransform, snapPoints, geometryIds),
                 () => { foreach (var p in SnapPointList(snapMode, pickPoint, lastPoint)) snapPoints.Add(p); });
 
-        public bool IsContentSnappable() => Overrule.Run<OsnapOverrule, bool>(this, nameof(IsContentSnappable), null, o => o.IsContentSnappable(this), () => false);
-
-        /// <summary>Intersections with another entity, from their curve pieces.</summary>
-        public void IntersectWith(Entity entityPointer, Intersect intersectType, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
-        {
-            bool e1 = intersectType == Intersect.ExtendThis || intersectType == Intersect.ExtendBoth;
-            bool e2 = intersectType == Intersect.ExtendArgument || intersectType == Intersect.ExtendBoth;
-            var found = new List<Point3d>();
-            foreach (var a in Pieces())
-                foreach (var b in entityPointer.Pieces())
-                    foreach (var p in Seg.Intersect(a, b, e1 && !a.IsArc, e2 && !b.IsArc))
-                        if (!found.Any(q => q.IsEqualTo(p))) found.Add(p);
-            foreach (var p in found) points.Add(p);
-        }
-
-        public void IntersectWith(Entity entityPointer, Intersect intersectType, Plane projectionPlane, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
-        {
-            var flat = new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1 }) * Matrix3d.WorldToPlane(projectionPlane);
-            var back = Matrix3d.PlaneToWorld(projectionPlane);
-            bool e1 = intersectType == Intersect.ExtendThis || intersectType == Intersect.ExtendBoth;
-            bool e2 = intersectType == Intersect.ExtendArgument || intersectType == Intersect.ExtendBoth;
-            foreach (var a in Pieces())
-                foreach (var b in entityPointer.Pieces())
-                    foreach (var p in Seg.Intersect(a.Transform(flat), b.Transform(flat), e1 && !a.IsArc, e2 && !b.IsArc))
-                        points.Add(p.TransformBy(back));
-        }
         #endregion
 
         #region Drawing
@@ -294,8 +250,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Draw() { }
-        public void Highlight() { }
-        public void Unhighlight() { }
         #endregion
 
         #region Plain behaviour each entity type fills in
@@ -349,5 +303,4 @@ namespace Autodesk.AutoCAD.DatabaseServices
         #endregion
     }
 
-    public enum Intersect { OnBothOperands = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
 }

@@ -33,17 +33,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d GripPoint { get; set; }
         public IntPtr AppData { get; set; }
-        public bool GizmosEnabled { get; set; }
         public bool RubberBandLineDisabled { get; set; }
-        public bool ForcedPickOn { get; set; }
-        public bool DrawAtDragImageGripPoint { get; set; }
-        public bool TriggerGrip { get; set; }
-        public bool HotGripInvokesRightClick { get; set; }
-        public bool RightClickIsModeless { get; set; }
-        public bool MapGripHotToRightClick { get; set; }
         public bool SkipWhenShared { get; set; }
-        public bool IsPerViewport { get; set; }
-        public bool AreModeKeywordsDisabled { get; set; }
         public string ToolTip { get; set; }
 
         public Point3d? AlternateBasePoint
@@ -76,18 +67,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Draws the grip; false lets the host draw its standard square.</summary>
         public virtual bool ViewportDraw(ViewportDraw worldDraw, ObjectId entityId, DrawType type, Point3d? imageGripPoint, int gripSizeInPixels) => false;
-        public virtual bool WorldDraw(WorldDraw worldDraw, ObjectId entityId, DrawType type, Point3d? imageGripPoint, double dGripSize) => false;
         public virtual ReturnValue OnHotGrip(ObjectId entityId, Context contextFlags) => ReturnValue.Success;
-        public virtual ReturnValue OnHover(ObjectId entityId, Context contextFlags) => ReturnValue.Success;
         public virtual void OnGripStatusChanged(ObjectId entityId, Status newStatus) { }
-        public virtual string GetTooltip() => ToolTip;
     }
 
     public sealed class GripDataCollection : Collection<GripData>, IDisposable
     {
         public GripDataCollection() { }
-        public void AddRange(GripData[] values) { foreach (var v in values) Add(v); }
-        public GripData[] ToArray() { var a = new GripData[Count]; CopyTo(a, 0); return a; }
         public void Dispose() { }
     }
 }

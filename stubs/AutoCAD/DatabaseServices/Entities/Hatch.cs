@@ -28,10 +28,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class BulgeVertexCollection : Collection<BulgeVertex>, IDisposable
     {
         public BulgeVertexCollection() { }
-        public BulgeVertexCollection(int capacity) { }
         public new int Add(BulgeVertex value) { base.Add(value); return Count - 1; }
-        public void AddRange(BulgeVertex[] values) { foreach (var v in values) Add(v); }
-        public BulgeVertex[] ToArray() { var a = new BulgeVertex[Count]; CopyTo(a, 0); return a; }
         public void Dispose() { }
     }
 
@@ -42,7 +39,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public HatchLoop(HatchLoopTypes loopType) { LoopType = loopType; }
         public HatchLoopTypes LoopType { get; set; }
         public BulgeVertexCollection Polyline { get; set; } = new BulgeVertexCollection();
-        public bool IsPolyline => (LoopType & HatchLoopTypes.Polyline) != 0 || Polyline.Count > 0;
 
         internal HatchLoop Copy()
         {
@@ -94,18 +90,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ErrorStatus.OK;
         }
 
-        public HatchPatternType PatternType => _ptype;
-        public string PatternName => _pname;
         public bool IsSolidFill => string.Equals(_pname, "SOLID", StringComparison.OrdinalIgnoreCase);
         public void SetHatchPattern(HatchPatternType patType, string patName) { AssertWriteEnabled(); _ptype = patType; _pname = patName ?? ""; }
         public double PatternAngle { get => _angle; set { AssertWriteEnabled(); _angle = value; } }
         public double PatternScale { get => _scale; set { AssertWriteEnabled(); _scale = value; } }
-        public double PatternSpace { get => _space; set { AssertWriteEnabled(); _space = value; } }
-        public bool PatternDouble { get => _double; set { AssertWriteEnabled(); _double = value; } }
         public bool Associative { get => _assoc; set { AssertWriteEnabled(); _assoc = value; } }
-        public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
-        public double Elevation { get => _elevation; set { AssertWriteEnabled(); _elevation = value; } }
-        public int NumberOfLoops => _loops.Count;
 
         public void AppendLoop(HatchLoop loop) { AssertWriteEnabled(); _loops.Add(loop.Copy()); }
         /// <summary>A loop from boundary curves: polylines give their vertices and bulges, circles two half arcs, other curves their end points.</summary>
@@ -130,10 +119,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             AppendLoop(loop);
         }
-        public void InsertLoopAt(int index, HatchLoop loop) { AssertWriteEnabled(); _loops.Insert(index, loop.Copy()); }
-        public HatchLoop GetLoopAt(int loopIndex) => _loops[loopIndex].Copy();
-        public void RemoveLoopAt(int loopIndex) { AssertWriteEnabled(); _loops.RemoveAt(loopIndex); }
-        public HatchLoopTypes LoopTypeAt(int loopIndex) => _loops[loopIndex].LoopType;
 
         /// <summary>The stand-in keeps no pattern lines; the loops are the hatch's geometry.</summary>
         public void EvaluateHatch(bool underEstimateNumLines) { }
@@ -312,9 +297,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public Point2dCollection GetClipBoundary() => new Point2dCollection(_clip.ToArray());
-        public void SetClipBoundary(ClipBoundaryType type, Point2dCollection points) { AssertWriteEnabled(); _clip = points.Cast<Point2d>().ToList(); }
-        public Vector2d ImageSize => new Vector2d(1, 1);
-        public bool Frame { get => _frame; set { AssertWriteEnabled(); _frame = value; } }
 
         public Matrix3d PixelToModelTransform
         {
@@ -363,8 +345,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum ClipBoundaryType { Invalid = 0, Rectangle = 1, Polygon = 2 }
-
     /// <summary>A filled triangle or quadrilateral (points 0,1,3,2 go round).</summary>
     public class Solid : Entity
     {
@@ -392,10 +372,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ErrorStatus.OK;
         }
 
-        public Point3d GetPointAt(short index) => _p[index];
         public void SetPointAt(short index, Point3d point) { if (index < 0 || index > 3) throw new Runtime.Exception(ErrorStatus.InvalidIndex); AssertWriteEnabled(); _p[index] = point; }
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
 
         private Point3d[] Ring => new[] { _p[0], _p[1], _p[3], _p[2] };
         internal override IEnumerable<Seg> Pieces() { var r = Ring; for (int i = 0; i < 4; i++) if (!r[i].IsEqualTo(r[(i + 1) % 4])) yield return Seg.Line(r[i], r[(i + 1) % 4]); }

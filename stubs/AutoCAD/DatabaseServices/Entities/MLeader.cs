@@ -114,7 +114,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int LeaderLineCount => _lines.Count;
         public ArrayList GetLeaderIndexes() => new ArrayList(_leaders);
         public ArrayList GetLeaderLineIndexes(int leaderIndex) => new ArrayList(_lines.Where(l => l.Leader == leaderIndex).Select(l => l.Index).ToList());
-        public int GetLeaderIndex(int leaderLineIndex) => Line(leaderLineIndex).Leader;
 
         public int AddLeader()
         {
@@ -194,9 +193,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ln == null ? _planeX : -SideOf(ln.V[ln.V.Count - 1]);
         }
 
-        public Vector3d GetDogleg(int leaderIndex) => DoglegDirection(leaderIndex);
-        public void SetDogleg(int leaderIndex, Vector3d vector) { AssertWriteEnabled(); _doglegDir[leaderIndex] = vector.GetNormal(); }
-
         /// <summary>Unit vector (plane X or Y, signed) from the content towards the point.</summary>
         private Vector3d SideOf(Point3d point)
         {
@@ -228,7 +224,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d TextLocation { get => _mtext.Location; set { AssertWriteEnabled(); _mtext.Location = value; } }
         public double TextHeight { get => _mtext.TextHeight; set { AssertWriteEnabled(); _mtext.TextHeight = value; } }
         public ObjectId TextStyleId { get => _mtext.TextStyleId; set { AssertWriteEnabled(); _mtext.TextStyleId = value; } }
-        public Colors.Color TextColor { get => _mtext.Color; set { AssertWriteEnabled(); _mtext.Color = value; } }
         public bool EnableFrameText { get => _frame; set { AssertWriteEnabled(); _frame = value; } }
 
         public TextAlignmentType TextAlignmentType
@@ -256,10 +251,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 case LeaderDirectionType.BottomLeader: _attBottom = textAttachmentType; break;
             }
         }
-
-        public TextAttachmentType GetTextAttachmentType(LeaderDirectionType leaderDirection)
-            => leaderDirection == LeaderDirectionType.RightLeader ? _attRight : leaderDirection == LeaderDirectionType.TopLeader ? _attTop
-             : leaderDirection == LeaderDirectionType.BottomLeader ? _attBottom : _attLeft;
 
         /// <summary>Content box in plane coordinates relative to the text location: x0, x1, y0 (bottom), y1 (top).</summary>
         private (double x0, double x1, double y0, double y1) Box()
@@ -320,7 +311,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ArrowSymbolId { get => _arrowId; set { AssertWriteEnabled(); _arrowId = value; } }
         public LeaderType LeaderLineType { get => _leaderType; set { AssertWriteEnabled(); _leaderType = value; } }
         public ObjectId LeaderLineTypeId { get => _leaderLtId; set { AssertWriteEnabled(); _leaderLtId = value; } }
-        public double Scale { get => _scale; set { AssertWriteEnabled(); _scale = value; } }
         #endregion
 
         #region Plane

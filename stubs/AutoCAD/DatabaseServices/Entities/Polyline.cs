@@ -46,18 +46,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         #region Properties
         public int NumberOfVertices => _v.Count;
         public new bool Closed { get => _closed; set { AssertWriteEnabled(); _closed = value; } }
-        public override bool IsPeriodic => false;
         public Vector3d Normal
         {
             get => _normal;
             set { AssertWriteEnabled(); _normal = value.GetNormal(); }
         }
         public double Elevation { get => _elevation; set { AssertWriteEnabled(); _elevation = value; } }
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
-        public bool Plinegen { get => _plinegen; set { AssertWriteEnabled(); _plinegen = value; } }
         public double Length => PieceList().Sum(s => s.Length);
         public bool HasBulges => _v.Any(v => v.Bulge != 0);
-        public bool HasWidth => _v.Any(v => v.W0 != 0 || v.W1 != 0);
         public bool IsOnlyLines => !HasBulges;
 
         /// <summary>The common width of all segments (0 when they differ); setting it sets every width.</summary>
@@ -80,7 +76,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         #region Vertices
         private Matrix3d Ocs => Matrix3d.PlaneToWorld(_normal);
         private Point3d ToWcs(Point2d p) => new Point3d(p.X, p.Y, _elevation).TransformBy(Ocs);
-        private Point2d ToOcs(Point3d p) { var q = p.TransformBy(Ocs.Inverse()); return new Point2d(q.X, q.Y); }
 
         private void Check(int index, int count)
         {
@@ -101,32 +96,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _v.RemoveAt(index);
         }
 
-        public void Reset(bool reuse, int vertices)
-        {
-            AssertWriteEnabled();
-            if (!reuse) _v.Clear();
-            else if (vertices < _v.Count) _v.RemoveRange(vertices, _v.Count - vertices);
-        }
-
         public Point2d GetPoint2dAt(int index) { Check(index, _v.Count); return _v[index].P; }
         public Point3d GetPoint3dAt(int value) { Check(value, _v.Count); return ToWcs(_v[value].P); }
         public double GetBulgeAt(int index) { Check(index, _v.Count); return _v[index].Bulge; }
         public double GetStartWidthAt(int index) { Check(index, _v.Count); return _v[index].W0; }
-        public double GetEndWidthAt(int index) { Check(index, _v.Count); return _v[index].W1; }
 
         private void Set(int index, Func<Vtx, Vtx> f) { Check(index, _v.Count); AssertWriteEnabled(); _v[index] = f(_v[index]); }
         public void SetPointAt(int index, Point2d pt) => Set(index, v => { v.P = pt; return v; });
         public void SetBulgeAt(int index, double bulge) => Set(index, v => { v.Bulge = bulge; return v; });
         public void SetStartWidthAt(int index, double startWidth) => Set(index, v => { v.W0 = startWidth; return v; });
-        public void SetEndWidthAt(int index, double endWidth) => Set(index, v => { v.W1 = endWidth; return v; });
 
-        /// <summary>True when the 2D point (in the polyline's plane) lies on segment index; value gets its parameter.</summary>
-        public bool OnSegmentAt(int index, Point2d pt2d, double value)
-        {
-            var s = SegAt(index);
-            if (!s.HasValue) return false;
-            return s.Value.Contains(ToWcs(pt2d));
-        }
         #endregion
 
         #region Segments
@@ -209,13 +188,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var pl = FromSegs(segs, normal, false);
             pl._closed = closed;
             if (props != null) pl.SetPropertiesFrom(props);
-            return pl;
-        }
-
-        internal override Curve FromPieces(List<Seg> segs)
-        {
-            var pl = FromSegs(segs, _normal, false);
-            pl.SetPropertiesFrom(this);
             return pl;
         }
 

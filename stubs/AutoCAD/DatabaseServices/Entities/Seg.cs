@@ -41,8 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return s;
         }
 
-        public double Bulge() => IsArc ? Math.Tan(Sweep / 4) : 0;
-
         public Point3d PointAt(double t)
         {
             if (!IsArc) return A + (B - A) * t;
@@ -121,12 +119,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var s = this; s.A0 = A0 + Sweep; s.Sweep = -Sweep; s.A = B; s.B = A; return s;
         }
 
-        public Seg Sub(double t0, double t1)
-        {
-            if (!IsArc) return Line(PointAt(t0), PointAt(t1));
-            var s = this; s.A0 = A0 + Sweep * t0; s.Sweep = Sweep * (t1 - t0); s.A = PointAt(t0); s.B = PointAt(t1); return s;
-        }
-
         /// <summary>Points for extents: the ends and, for arcs, the axis-aligned extreme points on the arc.</summary>
         public IEnumerable<Point3d> ExtentPoints()
         {
@@ -146,79 +138,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        /// <summary>Intersections of two pieces (coplanar or not; non-coplanar arcs are sampled).</summary>
-        public static List<Point3d> Intersect(Seg s1, Seg s2, bool extend1, bool extend2)
-        {
-            var res = new List<Point3d>();
-            if (!s1.IsArc && !s2.IsArc)
-            {
-                var d1 = s1.B - s1.A; var d2 = s2.B - s2.A; var w = s1.A - s2.A;
-                double a = d1.DotProduct(d1), b = d1.DotProduct(d2), c = d2.DotProduct(d2), d = d1.DotProduct(w), e = d2.DotProduct(w);
-                double den = a * c - b * b;
-                if (Math.Abs(den) < 1e-12 * Math.Max(1, a * c)) return res;
-                double t = (b * e - c * d) / den, u = (a * e - b * d) / den;
-                var p1 = s1.PointAt(t); var p2 = s2.PointAt(u);
-                if (p1.DistanceTo(p2) > 1e-6) return res;
-                if ((extend1 || (t >= -1e-9 && t <= 1 + 1e-9)) && (extend2 || (u >= -1e-9 && u <= 1 + 1e-9))) res.Add(p1);
-                return res;
-            }
-            if (s1.IsArc && !s2.IsArc) return Intersect(s2, s1, extend2, extend1);
-            var arc = s2;
-            IEnumerable<Point3d> cands;
-            if (!s1.IsArc)
-            {
-                // line against the circle of the arc
-                var d = s1.B - s1.A; var f = s1.A - arc.C;
-                var l = new List<Point3d>();
-                if (Math.Abs(d.DotProduct(arc.N)) > 1e-9 * d.Length)
-                {
-                    double t = (arc.C - s1.A).DotProduct(arc.N) / d.DotProduct(arc.N);
-                    var p = s1.PointAt(t);
-                    if (Math.Abs(p.DistanceTo(arc.C) - arc.R) < 1e-6) l.Add(p);
-                }
-                else if (Math.Abs(f.DotProduct(arc.N)) < 1e-9)
-                {
-                    double qa = d.DotProduct(d), qb = 2 * f.DotProduct(d), qc = f.DotProduct(f) - arc.R * arc.R;
-                    double disc = qb * qb - 4 * qa * qc;
-                    if (disc >= -1e-12 && qa > 0)
-                    {
-                        disc = Math.Sqrt(Math.Max(0, disc));
-                        l.Add(s1.PointAt((-qb - disc) / (2 * qa)));
-                        if (disc > 1e-12) l.Add(s1.PointAt((-qb + disc) / (2 * qa)));
-                    }
-                }
-                cands = l;
-            }
-            else
-            {
-                var l = new List<Point3d>();
-                if (s1.N.IsParallelTo(arc.N) && Math.Abs((arc.C - s1.C).DotProduct(s1.N)) < 1e-9)
-                {
-                    double dd = s1.C.DistanceTo(arc.C);
-                    if (dd > 1e-12 && dd <= s1.R + arc.R + 1e-9 && dd >= Math.Abs(s1.R - arc.R) - 1e-9)
-                    {
-                        double a = (s1.R * s1.R - arc.R * arc.R + dd * dd) / (2 * dd);
-                        double h = Math.Sqrt(Math.Max(0, s1.R * s1.R - a * a));
-                        var u = (arc.C - s1.C) / dd; var v = s1.N.CrossProduct(u);
-                        var m = s1.C + u * a;
-                        l.Add(m + v * h);
-                        if (h > 1e-9) l.Add(m - v * h);
-                    }
-                }
-                cands = l;
-            }
-            foreach (var p in cands)
-            {
-                bool on1 = extend1 || OnPiece(s1, p), on2 = extend2 || OnPiece(arc, p);
-                if (on1 && on2) res.Add(p);
-            }
-            return res;
-        }
-
-        private static bool OnPiece(Seg s, Point3d p)
-        {
-            if (!s.IsArc) { double t = s.Closest(p, true); return t >= -1e-9 && t <= 1 + 1e-9; }
-            return s.Contains(p, 1e-6);
-        }
     }
 }

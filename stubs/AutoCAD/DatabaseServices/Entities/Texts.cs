@@ -87,7 +87,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double WidthFactor { get => _widthFactor; set { AssertWriteEnabled(); _widthFactor = value; } }
         public double Oblique { get => _oblique; set { AssertWriteEnabled(); _oblique = value; } }
         public double Rotation { get => _rotation; set { AssertWriteEnabled(); _rotation = value; } }
-        public double Thickness { get => _thickness; set { AssertWriteEnabled(); _thickness = value; } }
         public Vector3d Normal { get => _normal; set { AssertWriteEnabled(); _normal = value.GetNormal(); } }
         public string TextString { get => _text; set { AssertWriteEnabled(); _text = value ?? ""; } }
         public ObjectId TextStyleId { get => _style; set { AssertWriteEnabled(); _style = value; } }
@@ -95,40 +94,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void SubSetDatabaseDefaults(Database db) => _style = db.Textstyle;
         public TextHorizontalMode HorizontalMode { get => _hmode; set { AssertWriteEnabled(); _hmode = value; } }
         public TextVerticalMode VerticalMode { get => _vmode; set { AssertWriteEnabled(); _vmode = value; } }
-        public bool IsMirroredInX { get => _mirrorX; set { AssertWriteEnabled(); _mirrorX = value; } }
-        public bool IsMirroredInY { get => _mirrorY; set { AssertWriteEnabled(); _mirrorY = value; } }
-        public bool IsDefaultAlignment => IsLeftBase;
         private bool IsLeftBase => _hmode == TextHorizontalMode.TextLeft && _vmode == TextVerticalMode.TextBase;
-
-        public AttachmentPoint Justify
-        {
-            get
-            {
-                switch (_hmode)
-                {
-                    case TextHorizontalMode.TextAlign: return AttachmentPoint.BaseAlign;
-                    case TextHorizontalMode.TextFit: return AttachmentPoint.BaseFit;
-                    case TextHorizontalMode.TextMid: return AttachmentPoint.MiddleMid;
-                }
-                int col = (int)_hmode; // 0 left, 1 center, 2 right
-                switch (_vmode)
-                {
-                    case TextVerticalMode.TextTop: return (AttachmentPoint)(1 + col);
-                    case TextVerticalMode.TextVerticalMid: return (AttachmentPoint)(4 + col);
-                    case TextVerticalMode.TextBottom: return (AttachmentPoint)(7 + col);
-                    default: return (AttachmentPoint)(10 + col);
-                }
-            }
-            set
-            {
-                AssertWriteEnabled();
-                int v = (int)value;
-                if (v >= 1 && v <= 12) { _hmode = (TextHorizontalMode)((v - 1) % 3); _vmode = v <= 3 ? TextVerticalMode.TextTop : v <= 6 ? TextVerticalMode.TextVerticalMid : v <= 9 ? TextVerticalMode.TextBottom : TextVerticalMode.TextBase; }
-                else if (value == AttachmentPoint.BaseAlign || value == AttachmentPoint.BottomAlign || value == AttachmentPoint.MiddleAlign || value == AttachmentPoint.TopAlign) { _hmode = TextHorizontalMode.TextAlign; _vmode = TextVerticalMode.TextBase; }
-                else if (v >= 17 && v <= 20) { _hmode = TextHorizontalMode.TextFit; _vmode = TextVerticalMode.TextBase; }
-                else { _hmode = TextHorizontalMode.TextMid; _vmode = TextVerticalMode.TextBase; }
-            }
-        }
 
         internal Vector3d Direction => Matrix3d.PlaneToWorld(_normal).CoordinateSystem3d.Xaxis.RotateBy(_rotation, _normal);
         internal Vector3d Up => _normal.CrossProduct(Direction);
@@ -219,13 +185,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ErrorStatus.OK;
         }
 
-        public string Tag { get => _tag; set { AssertWriteEnabled(); _tag = (value ?? "").ToUpperInvariant(); } }
-        public string Prompt { get => _prompt; set { AssertWriteEnabled(); _prompt = value ?? ""; } }
-        public bool Constant { get => _constant; set { AssertWriteEnabled(); _constant = value; } }
-        public bool Invisible { get => _invisible; set { AssertWriteEnabled(); _invisible = value; } }
-        public bool Preset { get => _preset; set { AssertWriteEnabled(); _preset = value; } }
-        public bool Verifiable { get => _verify; set { AssertWriteEnabled(); _verify = value; } }
-        public bool LockPositionInBlock { get => _lockPos; set { AssertWriteEnabled(); _lockPos = value; } }
         internal override bool SubWorldDraw(WorldDraw wd) => _invisible || base.SubWorldDraw(wd);
     }
 
@@ -248,22 +207,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ErrorStatus.OK;
         }
 
-        public string Tag { get => _tag; set { AssertWriteEnabled(); _tag = (value ?? "").ToUpperInvariant(); } }
-        public bool Invisible { get => _invisible; set { AssertWriteEnabled(); _invisible = value; } }
-        public bool LockPositionInBlock { get => _lockPos; set { AssertWriteEnabled(); _lockPos = value; } }
-
-        /// <summary>Takes tag, text and placement from the definition, transformed into the block reference.</summary>
-        public void SetAttributeFromBlock(AttributeDefinition attributeDefinition, Matrix3d blockTransform)
-        {
-            AssertWriteEnabled();
-            SetPropertiesFrom(attributeDefinition);
-            var d = attributeDefinition;
-            Position = d.Position; AlignmentPoint = d.AlignmentPoint; Height = d.Height; WidthFactor = d.WidthFactor; Oblique = d.Oblique;
-            Rotation = d.Rotation; Normal = d.Normal; TextString = d.TextString; TextStyleId = d.TextStyleId;
-            HorizontalMode = d.HorizontalMode; VerticalMode = d.VerticalMode;
-            _tag = attributeDefinition.Tag; _invisible = attributeDefinition.Invisible; _lockPos = attributeDefinition.LockPositionInBlock;
-            SubTransformBy(blockTransform);
-        }
         internal override bool SubWorldDraw(WorldDraw wd) => _invisible || base.SubWorldDraw(wd);
     }
 
@@ -273,7 +216,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public const string LineBreak = "\\P";
         public const string BlockBegin = "{";
         public const string BlockEnd = "}";
-        public const string NonBreakSpace = "\\~";
 
         private Point3d _location;
         private Vector3d _normal = Vector3d.ZAxis, _xdir = Vector3d.XAxis;
@@ -326,12 +268,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string TextStyleName => _style.IsNull ? "Standard" : ((Entity.Peek(_style) as SymbolTableRecord)?.Name ?? "Standard");
         internal override void SubSetDatabaseDefaults(Database db) => _style = db.Textstyle;
         public AttachmentPoint Attachment { get => _attach; set { AssertWriteEnabled(); _attach = value; } }
-        public LineSpacingStyle LineSpacingStyle { get => _lineStyle; set { AssertWriteEnabled(); _lineStyle = value; } }
         public double LineSpacingFactor { get => _lineFactor; set { AssertWriteEnabled(); _lineFactor = value; } }
         public double LineSpaceDistance { get => _height * 5.0 / 3.0 * _lineFactor; set { AssertWriteEnabled(); if (_height > 0) _lineFactor = value / (_height * 5.0 / 3.0); } }
         public bool BackgroundFill { get => _bgFill; set { AssertWriteEnabled(); _bgFill = value; } }
-        public bool UseBackgroundColor { get => _useBgColor; set { AssertWriteEnabled(); _useBgColor = value; } }
-        public double BackgroundScaleFactor { get => _bgScale; set { AssertWriteEnabled(); _bgScale = value; } }
 
         internal string[] Lines => Text.Split(new[] { "\r\n" }, StringSplitOptions.None);
         public double ActualWidth { get { double w = Lines.Max(l => TextMetrics.Width(l, _height, 1)); return _width > 0 ? Math.Max(w, 0) : w; } }
@@ -434,22 +373,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public void ExplodeFragments(MTextFragmentCallback mTextFragmentCallback)
-        {
-            foreach (var (p, s) in LinePlacements())
-                if (mTextFragmentCallback(new MTextFragment { Location = p, Text = s, CapsHeight = _height, Direction = _xdir, Normal = _normal }, null) != MTextFragmentCallbackStatus.Continue) break;
-        }
     }
 
-    public enum MTextFragmentCallbackStatus { Terminate = 0, Continue = 1 }
-    public delegate MTextFragmentCallbackStatus MTextFragmentCallback(MTextFragment fragment, object userData);
     public sealed class MTextFragment
     {
-        public Point3d Location { get; set; }
         public string Text { get; set; }
-        public double CapsHeight { get; set; }
-        public Vector3d Direction { get; set; }
-        public Vector3d Normal { get; set; }
     }
 
     #region Text editor
@@ -488,7 +416,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public TextEditorCursor Cursor => _cursor;
         public TextEditorSelection Selection => SelStart >= 0 ? _selection : null;
         public TextEditorLocation StartOfText => new TextEditorLocation(this, 0);
-        public TextEditorLocation EndOfText => new TextEditorLocation(this, Contents.Length);
 
         public void MakeSelection(TextEditorLocation start, TextEditorLocation end)
         {
@@ -497,7 +424,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void ClearSelection() { SelStart = SelEnd = -1; }
-        public void SelectAll() { SelStart = 0; SelEnd = Contents.Length; }
 
         internal void Insert(string text)
         {
@@ -600,7 +526,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var result = sb.ToString();
             return result.EndsWith("\\P") ? result.Substring(0, result.Length - 2) : result;
         }
-        public void InsertString(string text) => Editor.Insert(text ?? "");
     }
 
     public class TextEditorCursor : TextEditorSelectionbase
@@ -613,8 +538,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TextEditorSelection : TextEditorCursor
     {
         internal TextEditorSelection(TextEditor editor) : base(editor) { }
-        public TextEditorLocation Start => new TextEditorLocation(Editor, Math.Max(0, Editor.SelStart));
-        public TextEditorLocation End => new TextEditorLocation(Editor, Math.Max(0, Editor.SelEnd));
         public string SelectionString => Editor.SelStart < 0 ? "" : Editor.Contents.Substring(Editor.SelStart, Editor.SelEnd - Editor.SelStart);
     }
     #endregion
