@@ -13,8 +13,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public CircularArc3d() { }
         public CircularArc3d(Point3d center, Vector3d normal, double radius) => Set(center, normal, radius);
-        public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle) =>
-            Set(center, normal, referenceVector, radius, startAngle, endAngle);
         /// <summary>The arc from point1 through point2 to point3.</summary>
         public CircularArc3d(Point3d point1, Point3d point2, Point3d point3) => Set(point1, point2, point3);
 
@@ -23,13 +21,6 @@ namespace Autodesk.AutoCAD.Geometry
             this.center = center; this.normal = normal.GetNormal(); this.radius = radius;
             refVec = this.normal.GetPerpendicularVector().GetNormal();
             startAngle = 0; endAngle = 2 * Math.PI;
-        }
-        private void Set(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
-        {
-            this.center = center; this.normal = normal.GetNormal(); this.radius = radius;
-            var r = referenceVector - this.normal * referenceVector.DotProduct(this.normal);
-            refVec = r.IsZeroLength() ? this.normal.GetPerpendicularVector().GetNormal() : r.GetNormal();
-            SetAngles(startAngle, endAngle);
         }
         private void Set(Point3d point1, Point3d point2, Point3d point3)
         {
@@ -41,16 +32,9 @@ namespace Autodesk.AutoCAD.Geometry
             refVec = (point1 - center).GetNormal();
             startAngle = 0; endAngle = AngleOf(point3);
         }
-        public void SetAngles(double startAngle, double endAngle)
-        {
-            this.startAngle = startAngle;
-            this.endAngle = endAngle;
-            while (this.endAngle < this.startAngle) this.endAngle += 2 * Math.PI;
-        }
 
         public Point3d Center { get => center; set => center = value; }
         public Vector3d Normal => normal;
-        public Vector3d ReferenceVector => refVec;
         public double Radius { get => radius; set => radius = value; }
         public double StartAngle => startAngle;
         public double EndAngle => endAngle;
@@ -127,13 +111,5 @@ namespace Autodesk.AutoCAD.Geometry
             return Filter(cand, this, arc, tolerance);
         }
 
-        public override Entity3d TransformBy(Matrix3d transform)
-        {
-            var r = refVec.TransformBy(transform);
-            var n = normal.TransformBy(transform).GetNormal();
-            if (transform.GetDeterminant() < 0) n = -n;
-            center = center.TransformBy(transform); radius *= r.Length; refVec = r.GetNormal(); normal = n;
-            return this;
-        }
     }
 }

@@ -8,22 +8,9 @@ namespace Autodesk.AutoCAD.Geometry
     public class Point3dCollection : Collection<Point3d>, IDisposable
     {
         public Point3dCollection() { }
-        public Point3dCollection(int capacity) { }
         public Point3dCollection(Point3d[] values) { AddRange(values); }
         public new int Add(Point3d value) { base.Add(value); return Count - 1; }
         public void AddRange(IEnumerable<Point3d> values) { foreach (var v in values) Add(v); }
-        public Point3d[] ToArray() { var a = new Point3d[Count]; CopyTo(a, 0); return a; }
-        public void Dispose() { }
-    }
-
-    public class DoubleCollection : Collection<double>, IDisposable
-    {
-        public DoubleCollection() { }
-        public DoubleCollection(int capacity) { }
-        public DoubleCollection(double[] values) { AddRange(values); }
-        public new int Add(double value) { base.Add(value); return Count - 1; }
-        public void AddRange(IEnumerable<double> values) { foreach (var v in values) Add(v); }
-        public double[] ToArray() { var a = new double[Count]; CopyTo(a, 0); return a; }
         public void Dispose() { }
     }
 
@@ -34,18 +21,12 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2dCollection(Point2d[] values) { AddRange(values); }
         public new int Add(Point2d value) { base.Add(value); return Count - 1; }
         public void AddRange(IEnumerable<Point2d> values) { foreach (var v in values) Add(v); }
-        public Point2d[] ToArray() { var a = new Point2d[Count]; CopyTo(a, 0); return a; }
         public void Dispose() { }
     }
 
     public class IntegerCollection : Collection<int>, IDisposable
     {
         public IntegerCollection() { }
-        public IntegerCollection(int capacity) { }
-        public IntegerCollection(int[] values) { AddRange(values); }
-        public new int Add(int value) { base.Add(value); return Count - 1; }
-        public void AddRange(IEnumerable<int> values) { foreach (var v in values) Add(v); }
-        public int[] ToArray() { var a = new int[Count]; CopyTo(a, 0); return a; }
         public void Dispose() { }
     }
 }

@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Geometry
         internal abstract double StartParameter { get; }
         internal abstract double EndParameter { get; }
         public abstract Point2d EvaluatePoint(double parameter);
-        internal abstract Vector2d DerivativeAt(double parameter);
         internal abstract double NearestParameter(Point2d point);
 
         public virtual Point2d StartPoint => EvaluatePoint(double.IsInfinity(StartParameter) ? 0 : StartParameter);
@@ -23,8 +22,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double GetLength(double fromParameter, double toParameter) => GetLength(fromParameter, toParameter, Tolerance.Global.EqualPoint);
         public abstract double GetLength(double fromParameter, double toParameter, double tolerance);
-        public Line2d GetTangent(Point2d point) => GetTangent(NearestParameter(point));
-        public Line2d GetTangent(double parameter) => new Line2d(EvaluatePoint(parameter), DerivativeAt(parameter).GetNormal());
 
         internal static Point2d[] Filter(IEnumerable<Point2d> candidates, Curve2d a, Curve2d b, Tolerance tol)
         {
@@ -46,15 +43,12 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d Direction => vector.GetNormal();
 
         public override Point2d EvaluatePoint(double parameter) => point + vector * parameter;
-        internal override Vector2d DerivativeAt(double parameter) => vector;
         internal override double NearestParameter(Point2d p)
         {
             var t = vector.IsZeroLength() ? 0 : (p - point).DotProduct(vector) / vector.LengthSqrd;
             return Math.Min(EndParameter, Math.Max(StartParameter, t));
         }
         public override double GetLength(double fromParameter, double toParameter, double tolerance) => Math.Abs(toParameter - fromParameter) * vector.Length;
-
-        public bool IsParallelTo(LinearEntity2d line) => vector.IsParallelTo(line.vector);
 
         /// <summary>The intersection point, or an empty array when there is none (or the lines overlap).</summary>
         public Point2d[] IntersectWith(LinearEntity2d line) => IntersectWith(line, Tolerance.Global);
@@ -67,11 +61,6 @@ namespace Autodesk.AutoCAD.Geometry
             return Filter(new[] { EvaluatePoint(t) }, this, line, tolerance);
         }
 
-        public override Entity2d TransformBy(Matrix2d transform)
-        {
-            point = point.TransformBy(transform); vector = vector.TransformBy(transform);
-            return this;
-        }
     }
 
     public class Line2d : LinearEntity2d
@@ -87,7 +76,6 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public Ray2d() { }
         public Ray2d(Point2d point, Vector2d vector) { this.point = point; this.vector = vector; }
-        public Ray2d(Point2d point1, Point2d point2) { point = point1; vector = point2 - point1; }
         internal override double StartParameter => 0;
         internal override double EndParameter => double.PositiveInfinity;
     }
@@ -96,12 +84,10 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public LineSegment2d() { }
         public LineSegment2d(Point2d point1, Point2d point2) { point = point1; vector = point2 - point1; }
-        public LineSegment2d(Point2d point, Vector2d vector) { this.point = point; this.vector = vector; }
         internal override double StartParameter => 0;
         internal override double EndParameter => 1;
         public override Point2d StartPoint => point;
         public override Point2d EndPoint => point + vector;
-        public Point2d MidPoint => point + vector * 0.5;
         public double Length => vector.Length;
     }
 
@@ -120,21 +106,6 @@ namespace Autodesk.AutoCAD.Geometry
             this.center = center; this.radius = radius; clockWise = isClockWise;
             refVec = referenceVector.IsZeroLength() ? Vector2d.XAxis : referenceVector.GetNormal();
             SetAngles(startAngle, endAngle);
-        }
-        /// <summary>The arc from point1 through point2 to point3.</summary>
-        public CircularArc2d(Point2d point1, Point2d point2, Point2d point3)
-        {
-            Vector2d a = point1 - point3, b = point2 - point3;
-            var cross = a.X * b.Y - a.Y * b.X;
-            if (Math.Abs(cross) <= 1e-300) throw new ArgumentException("The points are collinear.");
-            double la = a.LengthSqrd, lb = b.LengthSqrd;
-            center = point3 + new Vector2d(b.Y * la - a.Y * lb, a.X * lb - b.X * la) / (2 * cross);
-            radius = center.GetDistanceTo(point1);
-            var turn = (point2 - point1).X * (point3 - point2).Y - (point2 - point1).Y * (point3 - point2).X;
-            clockWise = turn < 0;
-            startAngle = 0; endAngle = 2 * Math.PI;
-            startAngle = AngleOf(point1);
-            endAngle = AngleOf(point3);
         }
         /// <summary>The arc from startPoint to endPoint with the polyline bulge (tangent of a quarter of the included angle, negative: clockwise).</summary>
         public CircularArc2d(Point2d startPoint, Point2d endPoint, double bulge, bool bulgeFlag)
@@ -171,11 +142,6 @@ namespace Autodesk.AutoCAD.Geometry
         internal override double StartParameter => startAngle;
         internal override double EndParameter => endAngle;
         public override Point2d EvaluatePoint(double parameter) => center + refVec.RotateBy(clockWise ? -parameter : parameter) * radius;
-        internal override Vector2d DerivativeAt(double parameter)
-        {
-            var r = refVec.RotateBy(clockWise ? -parameter : parameter) * radius;
-            return clockWise ? new Vector2d(r.Y, -r.X) : r.GetPerpendicularVector();
-        }
         /// <summary>Angle of the point from the reference vector in the arc's sense, in [StartAngle, StartAngle + 2pi).</summary>
         private double AngleOf(Point2d p)
         {
@@ -226,12 +192,5 @@ namespace Autodesk.AutoCAD.Geometry
             return Filter(cand, this, arc, tolerance);
         }
 
-        public override Entity2d TransformBy(Matrix2d transform)
-        {
-            var r = refVec.TransformBy(transform);
-            center = center.TransformBy(transform); radius *= r.Length; refVec = r.GetNormal();
-            if (transform.GetDeterminant() < 0) clockWise = !clockWise;
-            return this;
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point3d point) => EvaluatePoint(NearestParameter(point)).DistanceTo(point);
         public override bool IsOn(Point3d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
 
-        public virtual double GetLength(double fromParameter, double toParameter) => GetLength(fromParameter, toParameter, Tolerance.Global.EqualPoint);
         public abstract double GetLength(double fromParameter, double toParameter, double tolerance);
 
         /// <summary>The tangent line at the curve point nearest to the given point.</summary>
@@ -57,9 +56,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public override double GetLength(double fromParameter, double toParameter, double tolerance) => Math.Abs(toParameter - fromParameter) * vector.Length;
 
-        public bool IsParallelTo(LinearEntity3d line) => vector.IsParallelTo(line.vector);
-        public bool IsParallelTo(LinearEntity3d line, Tolerance tolerance) => vector.IsParallelTo(line.vector, tolerance);
-
         /// <summary>The intersection point, or an empty array when there is none (or the lines overlap).</summary>
         public Point3d[] IntersectWith(LinearEntity3d line) => IntersectWith(line, Tolerance.Global);
         public Point3d[] IntersectWith(LinearEntity3d line, Tolerance tolerance)
@@ -83,11 +79,6 @@ namespace Autodesk.AutoCAD.Geometry
             return IsOn(p, tolerance) ? new[] { p } : new Point3d[0];
         }
 
-        public override Entity3d TransformBy(Matrix3d transform)
-        {
-            point = point.TransformBy(transform); vector = vector.TransformBy(transform);
-            return this;
-        }
     }
 
     public class Line3d : LinearEntity3d
@@ -102,7 +93,6 @@ namespace Autodesk.AutoCAD.Geometry
     public class Ray3d : LinearEntity3d
     {
         public Ray3d() { }
-        public Ray3d(Point3d point, Vector3d vector) { this.point = point; this.vector = vector; }
         public Ray3d(Point3d point1, Point3d point2) { point = point1; vector = point2 - point1; }
         internal override double StartParameter => 0;
         internal override double EndParameter => double.PositiveInfinity;

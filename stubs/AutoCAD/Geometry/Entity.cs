@@ -5,8 +5,6 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public abstract class Entity3d : Autodesk.AutoCAD.Runtime.DisposableWrapper, ICloneable
     {
-        /// <summary>Transforms this entity in place and returns it.</summary>
-        public abstract Entity3d TransformBy(Matrix3d transform);
         public bool IsOn(Point3d point) => IsOn(point, Tolerance.Global);
         public abstract bool IsOn(Point3d point, Tolerance tolerance);
         public virtual object Clone() => MemberwiseClone();
@@ -14,8 +12,6 @@ namespace Autodesk.AutoCAD.Geometry
 
     public abstract class Entity2d : Autodesk.AutoCAD.Runtime.DisposableWrapper, ICloneable
     {
-        public abstract Entity2d TransformBy(Matrix2d transform);
-        public bool IsOn(Point2d point) => IsOn(point, Tolerance.Global);
         public abstract bool IsOn(Point2d point, Tolerance tolerance);
         public virtual object Clone() => MemberwiseClone();
     }
@@ -33,7 +29,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Curve3d Curve { get; private set; }
         public double Parameter { get; private set; }
         public override Point3d Point => Curve.EvaluatePoint(Parameter);
-        public override Entity3d TransformBy(Matrix3d transform) { Curve = (Curve3d)((Curve3d)Curve.Clone()).TransformBy(transform); return this; }
         public override bool IsOn(Point3d point, Tolerance tolerance) => Point.IsEqualTo(point, tolerance);
     }
 
@@ -43,7 +38,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Curve2d Curve { get; private set; }
         public double Parameter { get; private set; }
         public Point2d Point => Curve.EvaluatePoint(Parameter);
-        public override Entity2d TransformBy(Matrix2d transform) { Curve = (Curve2d)((Curve2d)Curve.Clone()).TransformBy(transform); return this; }
         public override bool IsOn(Point2d point, Tolerance tolerance) => Point.IsEqualTo(point, tolerance);
     }
 }

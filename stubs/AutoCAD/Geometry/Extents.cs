@@ -18,20 +18,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             MaxPoint = new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z));
         }
         public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
-        /// <summary>The box around the eight transformed corners.</summary>
-        public void TransformBy(Matrix3d m)
-        {
-            Point3d a = MinPoint, b = MaxPoint;
-            var first = a.TransformBy(m);
-            MinPoint = MaxPoint = first;
-            for (int i = 1; i < 8; i++)
-                AddPoint(new Point3d((i & 1) == 0 ? a.X : b.X, (i & 2) == 0 ? a.Y : b.Y, (i & 4) == 0 ? a.Z : b.Z).TransformBy(m));
-        }
-        public bool IsEqualTo(Extents3d e) => IsEqualTo(e, Tolerance.Global);
-        public bool IsEqualTo(Extents3d e, Tolerance tol) => MinPoint.IsEqualTo(e.MinPoint, tol) && MaxPoint.IsEqualTo(e.MaxPoint, tol);
 
-        public static bool operator ==(Extents3d a, Extents3d b) => a.Equals(b);
-        public static bool operator !=(Extents3d a, Extents3d b) => !a.Equals(b);
         public bool Equals(Extents3d e) => MinPoint == e.MinPoint && MaxPoint == e.MaxPoint;
         public override bool Equals(object o) => o is Extents3d e && Equals(e);
         public override int GetHashCode() => MinPoint.GetHashCode() ^ (MaxPoint.GetHashCode() * 397);
@@ -41,20 +28,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public struct Extents2d : IEquatable<Extents2d>
     {
         public Extents2d(Point2d min, Point2d max) { MinPoint = min; MaxPoint = max; }
-        public Extents2d(double minX, double minY, double maxX, double maxY) : this(new Point2d(minX, minY), new Point2d(maxX, maxY)) { }
 
         public Point2d MinPoint { get; private set; }
         public Point2d MaxPoint { get; private set; }
 
-        public void AddPoint(Point2d p)
-        {
-            MinPoint = new Point2d(Math.Min(MinPoint.X, p.X), Math.Min(MinPoint.Y, p.Y));
-            MaxPoint = new Point2d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y));
-        }
-        public void AddExtents(Extents2d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
-
-        public static bool operator ==(Extents2d a, Extents2d b) => a.Equals(b);
-        public static bool operator !=(Extents2d a, Extents2d b) => !a.Equals(b);
         public bool Equals(Extents2d e) => MinPoint == e.MinPoint && MaxPoint == e.MaxPoint;
         public override bool Equals(object o) => o is Extents2d e && Equals(e);
         public override int GetHashCode() => MinPoint.GetHashCode() ^ (MaxPoint.GetHashCode() * 397);

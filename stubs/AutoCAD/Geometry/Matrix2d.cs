@@ -15,7 +15,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
 
         public double this[int row, int column] => m == null ? 0 : m[row * 3 + column];
-        public static Matrix2d Identity => new Matrix2d(new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 });
 
         public double GetDeterminant() =>
             this[0, 0] * (this[1, 1] * this[2, 2] - this[1, 2] * this[2, 1])

@@ -58,7 +58,6 @@ namespace Autodesk.AutoCAD.Geometry
             return FromAxes(o, u, v, plane.Normal);
         }
         public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
-        public static Matrix3d WorldToPlane(PlanarEntity plane) => PlaneToWorld(plane).Inverse();
 
         public static Matrix3d operator *(Matrix3d a, Matrix3d b)
         {
@@ -72,8 +71,6 @@ namespace Autodesk.AutoCAD.Geometry
                 }
             return new Matrix3d(r);
         }
-        public static bool operator ==(Matrix3d a, Matrix3d b) => a.Equals(b);
-        public static bool operator !=(Matrix3d a, Matrix3d b) => !a.Equals(b);
 
         public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
         public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
@@ -134,13 +131,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public CoordinateSystem3d CoordinateSystem3d => new CoordinateSystem3d(new Point3d(this[0, 3], this[1, 3], this[2, 3]),
             new Vector3d(this[0, 0], this[1, 0], this[2, 0]), new Vector3d(this[0, 1], this[1, 1], this[2, 1]), new Vector3d(this[0, 2], this[1, 2], this[2, 2]));
-
-        public bool IsEqualTo(Matrix3d other) => IsEqualTo(other, Tolerance.Global);
-        public bool IsEqualTo(Matrix3d other, Tolerance tol)
-        {
-            for (int i = 0; i < 16; i++) if (Math.Abs(this[i / 4, i % 4] - other[i / 4, i % 4]) > tol.EqualPoint) return false;
-            return true;
-        }
 
         public double[] ToArray() { var r = new double[16]; if (m != null) Array.Copy(m, r, 16); return r; }
         public bool Equals(Matrix3d o) { for (int i = 0; i < 16; i++) if (this[i / 4, i % 4] != o[i / 4, i % 4]) return false; return true; }

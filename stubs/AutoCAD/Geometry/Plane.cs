@@ -30,25 +30,13 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetSignedDistanceTo(Point3d point) => (point - origin).DotProduct(normal);
         public double DistanceTo(Point3d point) => Math.Abs(GetSignedDistanceTo(point));
         public Point3d ClosestPointTo(Point3d point) => point - normal * GetSignedDistanceTo(point);
-        internal Point3d Reflect(Point3d point) => point - normal * (2 * GetSignedDistanceTo(point));
         public override bool IsOn(Point3d point, Tolerance tolerance) => DistanceTo(point) <= tolerance.EqualPoint;
 
-        public bool IsParallelTo(PlanarEntity plane) => IsParallelTo(plane, Tolerance.Global);
         public bool IsParallelTo(PlanarEntity plane, Tolerance tolerance) => normal.IsParallelTo(plane.normal, tolerance);
-        public bool IsParallelTo(LinearEntity3d line) => IsParallelTo(line, Tolerance.Global);
-        public bool IsParallelTo(LinearEntity3d line, Tolerance tolerance) => line.Direction.IsPerpendicularTo(normal, tolerance);
         public bool IsCoplanarTo(PlanarEntity plane) => IsCoplanarTo(plane, Tolerance.Global);
         public bool IsCoplanarTo(PlanarEntity plane, Tolerance tolerance) =>
             IsParallelTo(plane, tolerance) && plane.IsOn(origin, tolerance);
 
-        public Point3d[] IntersectWith(LinearEntity3d line) => IntersectWith(line, Tolerance.Global);
-        public Point3d[] IntersectWith(LinearEntity3d line, Tolerance tolerance) => line.IntersectWith(this, tolerance);
-
-        public override Entity3d TransformBy(Matrix3d transform)
-        {
-            SetFromAxes(origin.TransformBy(transform), uAxis.TransformBy(transform), vAxis.TransformBy(transform));
-            return this;
-        }
         public override string ToString() => "(" + origin + "," + normal + ")";
     }
 
@@ -59,9 +47,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Plane(Point3d origin, Vector3d normal) => SetFromNormal(origin, normal);
         public Plane(Point3d origin, Vector3d uAxis, Vector3d vAxis) => SetFromAxes(origin, uAxis, vAxis);
 
-
-        /// <summary>The line where two planes meet; null for parallel planes.</summary>
-        public Line3d IntersectWith(Plane plane) => IntersectWith(plane, Tolerance.Global);
         public Line3d IntersectWith(Plane plane, Tolerance tolerance)
         {
             var dir = normal.CrossProduct(plane.normal);

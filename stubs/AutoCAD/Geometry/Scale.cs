@@ -5,18 +5,12 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public struct Scale3d : IEquatable<Scale3d>
     {
-        public Scale3d(double factor) : this(factor, factor, factor) { }
         public Scale3d(double x, double y, double z) { X = x; Y = y; Z = z; }
 
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
         public static Scale3d operator *(Scale3d s, double f) => new Scale3d(s.X * f, s.Y * f, s.Z * f);
-        public static Scale3d operator *(double f, Scale3d s) => s * f;
-        public static bool operator ==(Scale3d a, Scale3d b) => a.Equals(b);
-        public static bool operator !=(Scale3d a, Scale3d b) => !a.Equals(b);
-        public bool IsEqualTo(Scale3d s) => Math.Abs(X - s.X) <= Tolerance.Global.EqualPoint && Math.Abs(Y - s.Y) <= Tolerance.Global.EqualPoint
-            && Math.Abs(Z - s.Z) <= Tolerance.Global.EqualPoint;
         public bool Equals(Scale3d s) => X == s.X && Y == s.Y && Z == s.Z;
         public override bool Equals(object o) => o is Scale3d s && Equals(s);
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);

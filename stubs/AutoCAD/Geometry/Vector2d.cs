@@ -6,11 +6,9 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Vector2d : IEquatable<Vector2d>
     {
         public Vector2d(double x, double y) { X = x; Y = y; }
-        public Vector2d(double[] xy) : this(xy[0], xy[1]) { }
 
         public double X { get; }
         public double Y { get; }
-        public double this[int i] => i == 0 ? X : Y;
         public static Vector2d XAxis => new Vector2d(1, 0);
         public static Vector2d YAxis => new Vector2d(0, 1);
 
@@ -19,18 +17,12 @@ namespace Autodesk.AutoCAD.Geometry
         /// <summary>Angle from the X axis, in [0, 2pi).</summary>
         public double Angle { get { var a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
 
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Vector2d operator -(Vector2d a) => new Vector2d(-a.X, -a.Y);
         public static Vector2d operator *(Vector2d a, double s) => new Vector2d(a.X * s, a.Y * s);
-        public static Vector2d operator *(double s, Vector2d a) => a * s;
         public static Vector2d operator /(Vector2d a, double s) => new Vector2d(a.X / s, a.Y / s);
-        public static Vector2d operator *(Matrix2d m, Vector2d v) => v.TransformBy(m);
         public static bool operator ==(Vector2d a, Vector2d b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(Vector2d a, Vector2d b) => !(a == b);
 
-        public Vector2d Add(Vector2d v) => this + v;
-        public Vector2d Subtract(Vector2d v) => this - v;
         public Vector2d Negate() => -this;
         public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
         public Vector2d GetNormal() => GetNormal(Tolerance.Global);
@@ -43,13 +35,9 @@ namespace Autodesk.AutoCAD.Geometry
             double c = Math.Cos(angle), s = Math.Sin(angle);
             return new Vector2d(X * c - Y * s, X * s + Y * c);
         }
-        public Vector2d TransformBy(Matrix2d m) => new Vector2d(m[0, 0] * X + m[0, 1] * Y, m[1, 0] * X + m[1, 1] * Y);
 
         public bool IsZeroLength() => IsZeroLength(Tolerance.Global);
         public bool IsZeroLength(Tolerance tol) => Length <= tol.EqualVector;
-        public bool IsEqualTo(Vector2d v) => IsEqualTo(v, Tolerance.Global);
-        public bool IsEqualTo(Vector2d v, Tolerance tol) => (this - v).Length <= tol.EqualVector;
-        public bool IsParallelTo(Vector2d v) => IsParallelTo(v, Tolerance.Global);
         public bool IsParallelTo(Vector2d v, Tolerance tol)
         {
             if (IsZeroLength(tol) || v.IsZeroLength(tol)) return false;
@@ -59,7 +47,6 @@ namespace Autodesk.AutoCAD.Geometry
         public bool IsCodirectionalTo(Vector2d v) => IsCodirectionalTo(v, Tolerance.Global);
         public bool IsCodirectionalTo(Vector2d v, Tolerance tol) => IsParallelTo(v, tol) && DotProduct(v) > 0;
 
-        public double[] ToArray() => new[] { X, Y };
         public bool Equals(Vector2d v) => this == v;
         public override bool Equals(object o) => o is Vector2d v && this == v;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397);
