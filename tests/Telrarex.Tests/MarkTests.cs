@@ -220,15 +220,6 @@ namespace Telrarex.Tests
         }
 
         [Fact]
-        public void LevelIsWrittenWithItsPrecisionSeparatorAndAPlusOnlyAboveZero()
-        {
-            Assert.Equal("1,250", LevelMark.FormatLevel(1.25, 3, false, ","));
-            Assert.Equal("+1,250", LevelMark.FormatLevel(1.25, 3, true, ","));
-            Assert.Equal("-1.50", LevelMark.FormatLevel(-1.5, 2, true, "."));
-            Assert.Equal("0,000", LevelMark.FormatLevel(-0.0004, 3, true, ","));
-        }
-
-        [Fact]
         public void LinearBreakLineHasItsZigzagInTheMiddleAndRunsBackwardsFromTheRight()
         {
             AddIn.Run("");

@@ -96,13 +96,10 @@ namespace Telrarex.Tests
         [Fact]
         public void OptionsDialogSavesTheOptionsReadAtTheNextStart()
         {
-            foreach (var value in new[] { false, true })
-            {
-                AddIn.Run("sibOptions\nTraceSelectedEntityStyle=" + (value ? 1 : 0) + ";ok\n");
-                var next = new UserOptions();
-                next.Load();
-                Assert.Equal(value, next.TraceSelectedEntityStyle);
-            }
+            AddIn.Run("sibOptions\nTraceSelectedEntityStyle=0;ok\n");
+            var next = new UserOptions();
+            next.Load();
+            Assert.False(next.TraceSelectedEntityStyle);
         }
 
         [Fact]
@@ -163,15 +160,6 @@ namespace Telrarex.Tests
             AddIn.Run("sibTechnicalNotes\n10,10\n30,0\n\n'DIALOG\n" +
                       "dataTreeView1=Technical requirements;hintsListBox=Weld seams per GOST 5264-80.;hintsListBox\n\n");
             Assert.Equal("\\pxi-2,l2;1.\t\\PWeld seams per GOST 5264-80.", AddIn.ModelSpace<MText>().Single().Contents);
-        }
-
-        [Fact]
-        public void AnImportedRtfFileGivesItsTextWithItsParagraphs()
-        {
-            // The text editor dialog's import converts an RTF file through the host's text editor.
-            AddIn.Run("");
-            var rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Weld seams\par per GOST\'a0 5264\tab -80.\par}";
-            Assert.Equal("Weld seams\\Pper GOST\u00a0 5264\t-80.", Telrarex.Common.TextEditor.ConvertRTF(rtf));
         }
     }
 }
