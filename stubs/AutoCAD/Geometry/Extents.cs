@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             MinPoint = new Point3d(Math.Min(MinPoint.X, p.X), Math.Min(MinPoint.Y, p.Y), Math.Min(MinPoint.Z, p.Z));
             MaxPoint = new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z));
         }
-        public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
 
         public bool Equals(Extents3d e) => MinPoint == e.MinPoint && MaxPoint == e.MaxPoint;
         public override bool Equals(object o) => o is Extents3d e && Equals(e);
