@@ -135,6 +135,14 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void TheDialogsAutoButtonNamesTheAxesOnFromTheFirst()
+        {
+            // The dialog keeps its rows for the next plan, so they end as the default names.
+            AddIn.Run("sibOrthogonalGridPlan\ngridPlanHorizontal[1,Name]=Ж;toolAuto;checkBoxOnScreen=0;ok\n");
+            Assert.Equal(new[] { "А", "Б", "В" }, Plans().Single().Names(AxisOrientation.Horizontal));
+        }
+
+        [Fact]
         public void OgpEditChangesAStepOnTheSelectedPlanAndANameFromTheGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibOrthogonalGridPlan\nok\n0,300\n");

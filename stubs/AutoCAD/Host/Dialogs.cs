@@ -84,6 +84,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         static bool Answer(Form form)
         {
             form.Refresh(); System.Windows.Forms.Application.DoEvents(); // painted before the host waits for its line
+            // Mono names a grid's generated columns after the properties' display names; .NET, as in the host, after the properties.
+            foreach (var c in All(form).OfType<DataGridView>().SelectMany(g => g.Columns.Cast<DataGridViewColumn>()).Where(c => c.IsDataBound)) c.Name = c.DataPropertyName;
             var text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string;
             var line = Host.Prompt("Dialog " + form.Text + (text != null ? " (" + text + ")" : "") + " [ok/cancel]: ");
             if (line == null && !endOfInput.Add(form)) { form.Dispose(); return false; }
@@ -211,14 +213,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
             }
         }
 
-        /// <summary><c>Grid[row,Column]=value</c>: types the value into that cell (column by name or bound property) of the data grid
+        /// <summary><c>Grid[row,Column]=value</c>: types the value into that cell (column by name) of the data grid
         /// of that name, or the one inside the control of that name, as a user does: the cell's editor takes the text, the grid parses and commits it.</summary>
         static void TypeCell(Form form, string name, string cell, string value)
         {
             var control = form.Controls.Find(name, true).FirstOrDefault();
             var grid = control as DataGridView ?? (control == null ? null : All(control).OfType<DataGridView>().FirstOrDefault());
             var rc = cell.Split(',');
-            var column = grid?.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => rc.Length == 2 && (c.Name == rc[1].Trim() || c.DataPropertyName == rc[1].Trim()));
+            var column = grid?.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => rc.Length == 2 && c.Name == rc[1].Trim());
             if (column == null || !int.TryParse(rc[0], out int row) || row < 0 || row >= grid.RowCount) { Host.WriteLine("Dialog: no cell " + name + "[" + cell + "]"); return; }
             grid.Select();
             grid.CurrentCell = grid.Rows[row].Cells[column.Index];
