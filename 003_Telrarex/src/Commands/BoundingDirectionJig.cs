@@ -45,7 +45,7 @@ namespace Telrarex.Commands
                 if (segType == SegmentType.Arc)
                 {
                     CircularArc3d arc = _boundingForm.BaseEntity.GetArcSegmentAt(segIndex);
-                    var lineSeg = _boundingForm.BaseEntity.GetLineSegmentAt(segIndex);
+                    var lineSeg = new LineSegment3d(arc.StartPoint, arc.EndPoint);
                     Vector3d d;
                     // The offset is perpendicular to the segment in the polyline's plane, and its
                     // sign follows StripeDirection, so the test line starts on the side the
