@@ -490,6 +490,7 @@ namespace Telrarex.Commands
             if (!ProxyEngine.IsAvailable)
             {
                 doc.Editor.WriteMessage("\nSPDSExt proxy wrapping is not available.\n");
+                return;
             }
             bool proxyResult = ProxyEngine.WrapAll(doc.Database);
             doc.Editor.WriteMessage(proxyResult ? "\nOK\n" : "\nFailed.\n");
@@ -508,6 +509,7 @@ namespace Telrarex.Commands
             if (!ProxyEngine.IsAvailable)
             {
                 doc.Editor.WriteMessage("\nSPDSExt proxy wrapping is not available.\n");
+                return;
             }
             bool proxyResult = ProxyEngine.UnwrapAll(doc.Database);
             doc.Editor.WriteMessage(proxyResult ? "\nOK\n" : "\nFailed.\n");
