@@ -119,7 +119,7 @@ namespace Telrarex.Commands
 
                         // A section needs at least two vertices; with fewer, the reserved number
                         // is freed and the command returns rather than going back to the prompt.
-                        if ((pr2.Status == PromptStatus.Cancel || pr2.Status == PromptStatus.Error) && sqItem.BaseEntity.NumberOfVertices > 1)
+                        if ((pr2.Status == PromptStatus.Cancel || pr2.Status == PromptStatus.None) && sqItem.BaseEntity.NumberOfVertices > 1)
                         {
                             using (Transaction tr = tm.StartTransaction())
                             {
