@@ -277,10 +277,9 @@ namespace Telrarex.Commands
                                             // visible while the keyword prompt waits.
                                             tm.QueueForGraphicsFlush();
                                             pr = ed.GetKeywords(pko);
-                                            // Cancel (Space or Esc, depending on how it is mapped)
-                                            // discards this preview and loops to draw the next
-                                            // type, which has already been chosen above.
-                                            if (pr.Status == PromptStatus.Cancel)
+                                            // Space (None) discards this preview and loops to draw
+                                            // the next type, which has already been chosen above.
+                                            if (pr.Status == PromptStatus.None)
                                             {
                                                 tr1.Abort();
                                                 continue;
@@ -518,6 +517,7 @@ namespace Telrarex.Commands
                                     Entities.WeldJoint wj = new Entities.WeldJoint(bp);
                                     wj.OverallScale = overallScale;
                                     wj.LoadDefaultsFromStyle();
+                                    wj.JointType = wjt;
                                     wj.SaveXProp();
                                 }
                                 else
