@@ -199,6 +199,12 @@ namespace Telrarex.Commands
                         // This prompt is issued from inside the jig sampler through the editor,
                         // not through the jig prompts, and the sampler then reports NoChange.
                         PromptPointResult prr = ed.GetPoint(ppo);
+                        if (prr.Status != PromptStatus.OK)
+                        {
+                            m_pline = l_Plines[l_Plines.Count - 1];
+                            l_Plines.RemoveAt(l_Plines.Count - 1);
+                            return SamplerStatus.Cancel;
+                        }
                         m_currentPoint = new Point3d(prr.Value.X, prr.Value.Y, prr.Value.Z);
                         var bulge = PolylineHelper.GetBulgeToPoint(m_pline, m_pline.NumberOfVertices - 2, m_currentPoint, IsArc);
                         m_lastBulge = bulge;
