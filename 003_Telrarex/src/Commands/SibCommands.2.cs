@@ -287,8 +287,8 @@ namespace Telrarex.Commands
 
             BoundingDirectionJig boundingDirectionJig = new BoundingDirectionJig(section, jigOpts);
             PromptResult pr = ed.Drag(boundingDirectionJig);
-            // The result of the drag is not checked, so the direction is saved and true is
-            // returned even when the prompt is cancelled.
+            // A cancelled prompt returns false without saving the direction.
+            if (pr.Status == PromptStatus.Cancel) return false;
             section.SaveXProp();
 
             return true;
