@@ -154,7 +154,12 @@ namespace Telrarex.Commands
                                 }
                                 break;
                             case "Undo":
+                                int pointsBeforeUndo = jig.GetPointsCount();
                                 jig.UndoLeader();
+                                if (jig.GetPointsCount() < pointsBeforeUndo && autoReferencePoints.Count > 0)
+                                {
+                                    autoReferencePoints.RemoveAt(autoReferencePoints.Count - 1);
+                                }
                                 break;
                             case "Convert":
                                 // The conversion ends this command, so the leader being dragged is
