@@ -157,7 +157,8 @@ namespace Telrarex.Commands
             {
               if (basicParam.Equals("Basic") || basicParam.Equals("Auto")) //вставка основной надписи
               {
-                Database sourceDatabase = new Database(false, true);
+                using (Database sourceDatabase = new Database(false, true))
+                {
                 string path_items = System.IO.Path.GetDirectoryName(path) + @"\Template\BasicNotes.dwg";
                 // The template drawing is opened read-only into a separate database that has no
                 // document.
@@ -263,6 +264,7 @@ namespace Telrarex.Commands
                     j++;
                   }
                   trans_items.Commit();
+                }
                 }
               }
             }
