@@ -331,6 +331,7 @@ namespace Telrarex.Commands
                             // The picked point is rebuilt on the UCS plane from its X and Y,
                             // dropping the Z of the pick.
                             Point3d origPoint = new Point3d(plane, new Point2d(pointResult.Value.X, pointResult.Value.Y));
+                            double pointMeasurementScale = measurementScale;
                             #region special - align in paper space
                             using (OpenCloseTransaction tr = new OpenCloseTransaction())
                             {
@@ -346,7 +347,7 @@ namespace Telrarex.Commands
                                             // paper space, the scale is divided by that viewport's
                                             // custom scale so that paper distances are measured in
                                             // model units.
-                                            measurementScale /= vp.CustomScale;
+                                            pointMeasurementScale /= vp.CustomScale;
                                         }
                                     }
                                     if (pointResult.Status == PromptStatus.Cancel)
@@ -358,7 +359,7 @@ namespace Telrarex.Commands
                             }
                             #endregion
                             // создание произвольной отметки уровня
-                            LevelMarkJig jig = new LevelMarkJig(plane, origPoint, measurementScale, overallScale, 3);
+                            LevelMarkJig jig = new LevelMarkJig(plane, origPoint, pointMeasurementScale, overallScale, 3);
                             jig.Step = 0;
                             jigStatus = ed.Drag(jig);
                             if (jigStatus.Status != PromptStatus.OK || jigStatus.Status == PromptStatus.Cancel)
@@ -385,7 +386,7 @@ namespace Telrarex.Commands
                             // the following marks, so later ones are measured relative to it and
                             // use its scale.
                             basePoint = origPoint;
-                            baseMeasurementScale = measurementScale;
+                            baseMeasurementScale = pointMeasurementScale;
                             // newState keeps the state to fall back to when a later placement is
                             // cancelled in the repeat state.
                             newState = state;
