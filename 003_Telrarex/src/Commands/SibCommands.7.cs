@@ -36,12 +36,14 @@ namespace Telrarex.Commands
                 // Each edit below reopens the block for write in its own transaction, so the
                 // prompts between them hold no transaction open.
                 Telrarex.Entities.GridPlan.GPCache cache = null;
+                int hAxisCount = 0;
+                int vAxisCount = 0;
                 using (Transaction transaction = mdiActiveDocument.TransactionManager.StartOpenCloseTransaction())
                 {
-                    // This cast throws InvalidCastException if the selected object is not a block
-                    // reference. Only EditCommandBreakException is caught here.
-                    BlockReference entity = (BlockReference)transaction.GetObject(item, OpenMode.ForRead);
-                    ResultBuffer xDataForApplication = entity.GetXDataForApplication(TelrarexApp.AppName);
+                    // If the selected object is not a block reference, entity is null and the
+                    // command ends below. Only EditCommandBreakException is caught here.
+                    BlockReference entity = transaction.GetObject(item, OpenMode.ForRead) as BlockReference;
+                    ResultBuffer xDataForApplication = (entity == null) ? null : entity.GetXDataForApplication(TelrarexApp.AppName);
                     // Only block references that carry this application's XData are accepted. Any
                     // other block ends the command.
                     if (xDataForApplication == null)
@@ -51,6 +53,8 @@ namespace Telrarex.Commands
                     }
                     Telrarex.Entities.OrthogonalGridPlan plan = new Telrarex.Entities.OrthogonalGridPlan(entity);
                     cache = new Telrarex.Entities.GridPlan.GPCache(plan);
+                    hAxisCount = plan.Data.GetAxisCount(AxisOrientation.Horizontal);
+                    vAxisCount = plan.Data.GetAxisCount(AxisOrientation.Vertical);
                     transaction.Commit();
                 }
                 PromptKeywordOptions PromptKeywordOptions = new PromptKeywordOptions(Properties.Resources.OGPEnterOption, "Horizontalaxisedit Verticalaxisedit");
@@ -85,6 +89,10 @@ namespace Telrarex.Commands
                     throw new EditCommandBreakException();
                 }
                 num = result2.Value;
+                if ((num < 0) || (num >= ((orient == AxisOrientation.Horizontal) ? hAxisCount : vAxisCount)))
+                {
+                    throw new EditCommandBreakException();
+                }
                 // The marker count is read from the cache built before any edit. ChooseAxis in
                 // options 07 to 09 uses it to decide how many markers the user may choose from.
                 int markersCount = cache.GetMarkersCount(orient, num);
@@ -444,7 +452,7 @@ namespace Telrarex.Commands
                     PromptResult result12 = editor.GetKeywords(options8);
                     // Keyword 01 means Simple. Any other answer means TwoCircles.
                     SAMarkerDecoration simple = SAMarkerDecoration.Simple;
-                    if (!result12.StringResult.StartsWith("01"))
+                    if ((result12.Status == PromptStatus.OK) && !result12.StringResult.StartsWith("01"))
                     {
                         simple = SAMarkerDecoration.TwoCircles;
                     }
