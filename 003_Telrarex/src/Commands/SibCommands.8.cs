@@ -274,7 +274,7 @@ namespace Telrarex.Commands
             Document doc = Application.DocumentManager.MdiActiveDocument;
 
             PromptSelectionResult selectionRes = ed.SelectImplied();
-            if (selectionRes == null)
+            if (selectionRes.Status != PromptStatus.OK)
                 return;
             
             using (Transaction tran = doc.TransactionManager.StartTransaction())
@@ -348,6 +348,12 @@ namespace Telrarex.Commands
                 {
                     ed.WriteMessage(Properties.Resources.OGPSelectOneEntity);
                     throw new EditCommandBreakException();
+                }
+                using (Transaction tran = db.TransactionManager.StartOpenCloseTransaction())
+                {
+                    var br = tran.GetObject(id, OpenMode.ForRead) as BlockReference;
+                    if ((br == null) || (axisNumber < 0) || (axisNumber >= new PolarGridPlan(br).Data.GetAxisCount(orientation.Value)))
+                        throw new EditCommandBreakException();
                 }
 
                 // The keywords pick the action: 01 sets the name, 02 the suffix, 03 the
