@@ -39,13 +39,14 @@ namespace Telrarex.Commands {
 					throw new EditCommandBreakException ();
 				}
 				Telrarex.Entities.GridPlan.GPCache GPCache = null;
+				int rAxisCount = 0, pAxisCount = 0;
 				// An open-close transaction is used because this step only reads the grid to build
 				// the cache. Nothing is written here.
 				using (Transaction tr = doc.TransactionManager.StartOpenCloseTransaction()) {
 					BlockReference blkRef;
 					ResultBuffer rb;
-					blkRef = (BlockReference)tr.GetObject (objId, OpenMode.ForRead);
-					rb = blkRef.GetXDataForApplication (TelrarexApp.AppName);
+					blkRef = tr.GetObject (objId, OpenMode.ForRead) as BlockReference;
+					rb = blkRef == null ? null : blkRef.GetXDataForApplication (TelrarexApp.AppName);
 					// A block without this application's XData is not treated as a grid plan, and
 					// the command ends.
 					if (rb == null) {
@@ -54,6 +55,8 @@ namespace Telrarex.Commands {
 					}
 					var axis = new PolarGridPlan (blkRef);
 					GPCache = new Telrarex.Entities.GridPlan.GPCache (axis);
+					rAxisCount = axis.Data.GetAxisCount (Telrarex.Entities.GridPlan.AxisOrientation.Radial);
+					pAxisCount = axis.Data.GetAxisCount (Telrarex.Entities.GridPlan.AxisOrientation.Polar);
 					tr.Commit ();
 				}
 
@@ -95,6 +98,9 @@ namespace Telrarex.Commands {
 					throw new EditCommandBreakException ();
 				}
 				index = intRes.Value;
+				if (index < 0 || index >= (orientation == Telrarex.Entities.GridPlan.AxisOrientation.Radial ? rAxisCount : pAxisCount)) {
+					throw new EditCommandBreakException ();
+				}
 
 				// The marker count comes from the cache built before any edit. It limits the
 				// marker choices in options 07–09.
@@ -467,9 +473,8 @@ namespace Telrarex.Commands {
 					PromptKeywordOptions prop = new PromptKeywordOptions (Properties.Resources.SAEnterDecorationType, "01 02");
 					PromptResult pr = ed.GetKeywords (prop);
 					Telrarex.Entities.SAMarkerDecoration marker = Telrarex.Entities.SAMarkerDecoration.Simple;
-					// Any answer that does not start with "01" selects two circles. The result is
-					// read before its status is checked.
-					if (!pr.StringResult.StartsWith ("01"))
+					// Any answer that does not start with "01" selects two circles.
+					if (pr.Status == PromptStatus.OK && !pr.StringResult.StartsWith ("01"))
 						marker = Telrarex.Entities.SAMarkerDecoration.TwoCircles;
 					// The style is applied to the chosen marker of this axis only.
 					if (pr.Status == PromptStatus.OK && num >= 1) {
