@@ -218,11 +218,19 @@ namespace Telrarex.Commands
             // Pressing Enter at this prompt is answered with the first keyword, "Points".
             var contourSelectOpts = new PromptKeywordOptions(Keywords, "Points Inner");
             PromptResult pr = ed.GetKeywords(contourSelectOpts);
+            if (pr.Status != PromptStatus.OK)
+            {
+                return;
+            }
             if (pr.StringResult.Equals("Points"))
             {
                 string keywordAsk = Telrarex.Properties.Resources.AM_DetectIslands + Telrarex.Properties.Resources.Yes + "/" + Telrarex.Properties.Resources.No + "]: ";
                 var yesno = new PromptKeywordOptions(keywordAsk, "Yes No");
                 pr = ed.GetKeywords(yesno);
+                if (pr.Status != PromptStatus.OK)
+                {
+                    return;
+                }
                 if (pr.StringResult.Equals("Yes"))
                 {
                     isIslands = true;
@@ -305,6 +313,7 @@ namespace Telrarex.Commands
                                     // later vertices go to the new loop.
                                     islands.Add(contour);
                                     contour = new Polyline();
+                                    contour.TransformBy(Matrix3d.PlaneToWorld(((Autodesk.AutoCAD.Geometry.PlanarEntity)ucsPlane)));
                                     PromptPointOptions globalPointOpts1 = new PromptPointOptions(Telrarex.Properties.Resources.AM_SpecInContour) { AllowNone = true };
                                     PromptPointResult secondpointResult = ed.GetPoint(globalPointOpts1);
                                     // Declining to pick a point inside another contour ends island
@@ -314,7 +323,7 @@ namespace Telrarex.Commands
                                         break;
                                     }
                                     jig.RemoveLastVertex();
-                                    vertex = new Autodesk.AutoCAD.Geometry.Point3d(secondpointResult.Value.X, secondpointResult.Value.Y, secondpointResult.Value.Z);
+                                    vertex = new Autodesk.AutoCAD.Geometry.Point3d(ucsPlane, new Autodesk.AutoCAD.Geometry.Point2d(secondpointResult.Value.X, secondpointResult.Value.Y));
                                     jig = new AreaMarkJig(vertex, contour, areaMarkObject);
                                     jig.Step = 0;
                                 }
@@ -448,6 +457,10 @@ namespace Telrarex.Commands
                 string keywordAsk = Telrarex.Properties.Resources.AM_DetectIslands + Telrarex.Properties.Resources.Yes + "/" + Telrarex.Properties.Resources.No + "]: ";
                 var yesno = new PromptKeywordOptions(keywordAsk, "Yes No");
                 pr = ed.GetKeywords(yesno);
+                if (pr.Status != PromptStatus.OK)
+                {
+                    return;
+                }
                 if (pr.StringResult.Equals("Yes"))
                 {
                     isIslands = true;
