@@ -118,11 +118,14 @@ namespace Telrarex.Common.TechnicalDictionary
 
         public static bool Load(string fileName)
         {
-            // If LoadDictionary fails it returns null, and when the flag is set the Merge call
-            // then throws on the null instance.
+            // If LoadDictionary fails it returns null, and the merge is then skipped.
             _instance = LoadDictionary(fileName);
-            if (_needMerge)
-                _instance.Merge(LoadDictionary(DefaultDictionaryPath));
+            if (_needMerge && _instance != null)
+            {
+                var extDict = LoadDictionary(DefaultDictionaryPath);
+                if (extDict != null)
+                    _instance.Merge(extDict);
+            }
 
             return _instance != null;
         }
@@ -221,6 +224,10 @@ namespace Telrarex.Common.TechnicalDictionary
                     TechnicalDictionary v1_3 = null;
                     foreach (var node in dictionary.NodeList)
                     {
+                        // Ordinary IDs from 3 move up by three, past the new fixed roots 3-5.
+                        if (node.ID >= 3)
+                            node.ID += 3;
+
                         if (node.Type == NodeType.TechnicalSpecificationsRoot)
                         {
                             // A former root becomes an ordinary category under the new notes root,
@@ -234,10 +241,12 @@ namespace Telrarex.Common.TechnicalDictionary
                             node.Type = NodeType.GenericNode; node.ID = 3;
                         }
 
-                        // Remaps all parent links by one level: old top level 0 goes to 1 (notes
-                        // root), 1 to 2 and 2 to 3. The else chain keeps a node from being shifted
-                        // twice, e.g. parent 1 becomes 2 and stops there.
-                        if (node.ParentID == 2)
+                        // Remaps all parent links: ordinary parents from 3 move up by three, old
+                        // top level 0 goes to 1 (notes root), 1 to 2 and 2 to 3. The else chain
+                        // keeps a node from being shifted twice, e.g. parent 1 becomes 2 and stops there.
+                        if (node.ParentID >= 3)
+                            node.ParentID += 3;
+                        else if (node.ParentID == 2)
                             node.ParentID = 3;
                         else if (node.ParentID == 1)
                             node.ParentID = 2;
@@ -260,11 +269,18 @@ namespace Telrarex.Common.TechnicalDictionary
                         NodeType.AreaMarkDefinitions,
                         false));
 
-                    // The upgraded tree is written to the user file and read back so the caller
-                    // gets a normally parsed copy. The flag makes Load merge the shipped entries
-                    // afterwards.
-                    SaveDictionary(DefaultUserDictionaryPath, dictionary);
-                    v1_3 = LoadDictionary(DefaultUserDictionaryPath);
+                    dictionary.NextNodeID = Math.Max(dictionary.NextNodeID + 3, dictionary.NodeList.Max(n => n.ID) + 1);
+
+                    // When the user file itself was read, the upgraded tree is written back to it
+                    // and read again so the caller gets a normally parsed copy. The flag makes Load
+                    // merge the shipped entries afterwards.
+                    if (string.Equals(Path.GetFullPath(fileName), Path.GetFullPath(DefaultUserDictionaryPath), StringComparison.OrdinalIgnoreCase))
+                    {
+                        SaveDictionary(DefaultUserDictionaryPath, dictionary);
+                        v1_3 = LoadDictionary(DefaultUserDictionaryPath);
+                    }
+                    else
+                        v1_3 = dictionary;
                     // The flag is static and is never reset here, so every later Load in the
                     // process also merges.
                     _needMerge = true;
@@ -467,9 +483,9 @@ namespace Telrarex.Common.TechnicalDictionary
         }
 
         /// <summary>
-        /// For each external node, its path is ensured in this tree. Text nodes are added under it
-        /// only if no sibling text node has equal Text. Because the path ends at the node itself, a
-        /// text node's parent is also matched or created by the text node's own name.
+        /// For each external node, its path is ensured in this tree. Text nodes are added under their
+        /// parent only if no sibling text node has equal Text. Node.Path leaves a text node out, so
+        /// for a text node only its parent is matched or created.
         /// </summary>
         public void Merge(TechnicalDictionary extDict)
         {
