@@ -196,7 +196,7 @@ namespace Telrarex.Common
         if (LoadFlags.ClearContent == flags)
           manager.ClearNonPredefined();
 
-        using (System.IO.Stream fileStream = new System.IO.FileStream(fileName, FileMode.Open))
+        using (System.IO.Stream fileStream = new System.IO.FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
           using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(fileStream))
           {
