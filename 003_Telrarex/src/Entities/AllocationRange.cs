@@ -58,11 +58,11 @@ namespace Telrarex.Entities
 
             set
             {
-                // Both vertices are rewritten so the second stays one unit of the old direction
-                // away from the new start; moving only vertex 0 would change the direction and the
+                // Both vertices are rewritten so the second keeps its old offset from the new
+                // start; moving only vertex 0 would change the direction and the
                 // scale.
                 var plane = BaseEntity.GetPlane();
-                var tempDirection = BaseDirection;
+                var tempDirection = BaseEntity.StartPoint.GetVectorTo(BaseEntity.EndPoint);
                 BaseEntity.SetPointAt(0, PolylineHelper.Convert3dPoint(plane, value));
                 BaseEntity.SetPointAt(1, PolylineHelper.Convert3dPoint(plane, value + tempDirection));
             }
