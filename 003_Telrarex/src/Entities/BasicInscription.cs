@@ -145,22 +145,27 @@ namespace Telrarex.Entities
                 }
             }
 
-            // Converts the anchor to the top-left table position by a shift along world X and Y
-            // only, unlike GetBasePoint, which uses the table direction. Example: BottomRight
+            // Converts the anchor to the top-left table position by a shift along the table
+            // direction, as GetBasePoint does. Example: BottomRight
             // anchor (100,0), width 30, height 20 gives (70,20).
+            var cs = BaseEntity.GetPlane().GetCoordinateSystem();
+            var pNormal = cs.Xaxis.CrossProduct(cs.Yaxis);
+            var vAlignFrame = BaseEntity.Direction;
+            var vWidthFrame = pNormal.CrossProduct(vAlignFrame);
+
             switch (BasePoint)
             {
                 case BasicInscriptionAnchorType.TopLeft:
                     return gripPoint;
 
                 case BasicInscriptionAnchorType.TopRight:
-                    return gripPoint.Subtract(new Vector3d(BaseEntity.Width, 0, 0));
+                    return gripPoint.Subtract(BaseEntity.Width * vAlignFrame);
 
                 case BasicInscriptionAnchorType.BottomLeft:
-                    return gripPoint.Add(new Vector3d(0, BaseEntity.Height, 0));
+                    return gripPoint.Add(BaseEntity.Height * vWidthFrame);
 
                 case BasicInscriptionAnchorType.BottomRight:
-                    return gripPoint.Subtract(new Vector3d(BaseEntity.Width, -BaseEntity.Height, 0));
+                    return gripPoint.Add(BaseEntity.Height * vWidthFrame - BaseEntity.Width * vAlignFrame);
 
                 // Shifted anchors and other values are treated as top-left.
                 default:
