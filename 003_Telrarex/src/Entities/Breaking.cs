@@ -628,8 +628,8 @@ namespace Telrarex.Entities
                 {
                     hl.Polyline.Add(v);
                 }
-                // Going back to p1 closes the hatch loop.
-                hl.Polyline.Add(new BulgeVertex(p1, 0));
+                // Going back to the first vertex (p1, or p2 when reversed) closes the hatch loop.
+                hl.Polyline.Add(new BulgeVertex(isPositive ? p1 : p2, 0));
                 Hatch h = new Hatch();
                 h.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
                 h.Color = gBackGround;
