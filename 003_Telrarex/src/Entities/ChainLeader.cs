@@ -718,6 +718,7 @@ namespace Telrarex.Entities
         internal Point3d SetNewContentsPosition()
         {
             GeoCache cache = this.RegenGeoCache(bForceRegen: false);
+            if (cache.iFarIndex < 0 || cache.iNearIndex < 0) return cache.ptContents;
             int num = 0;
             Vector3d vector;
             Point3d point = cache.leaders[cache.iFarIndex];
