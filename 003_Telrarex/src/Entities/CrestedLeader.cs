@@ -885,7 +885,7 @@ namespace Telrarex.Entities
                 double pr1 = Math.Sign( vNormalDir.CrossProduct(ptContents - ptLider0).DotProduct(c.vNormal));
                 double pr2 = vNormalDir.CrossProduct(vNormalCrest).DotProduct(c.vNormal);
 
-                if (pr1 < Math.Sign(pr2) || ptContents == ptLider0)
+                if (pr1 != Math.Sign(pr2) || ptContents == ptLider0)
                 {
                     Vector3d vNormalCrestReverse = vNormalCrest.Negate();
 
