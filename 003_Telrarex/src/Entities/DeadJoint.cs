@@ -738,6 +738,8 @@ namespace Telrarex.Entities
             set
             {
                 m_deadJointFields.RoughnessSignExternal = value;
+                UpdateText();
+                UpdateNonText();
             }
         }
 
