@@ -735,7 +735,7 @@ namespace Telrarex.Entities
           case DipKeyUnits.Ratio:
             // Below 1 the slope is shown as 1:n, otherwise as n:1. Example with precision 2: 0.25
             // shows "1:4.00" and 2 shows "2.00:1".
-            if (GradientValue < 1)
+            if (grad < 1)
             {
               ret += "1:" + string.Format(CI, precisionFormat, 1 / grad);
             }
@@ -879,7 +879,7 @@ namespace Telrarex.Entities
 
           dummy.TextString = FullText;
           dummy.TextStyleId = BaseEntity.TextStyleId;
-          dummy.Height = TextHeight;
+          dummy.Height = ScaledTextHeight;
           dummy.WidthFactor = widthFactor;
           dummy.Oblique = oblique;
           Extents3d ex = dummy.GeometricExtents;
