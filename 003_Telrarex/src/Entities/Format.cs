@@ -557,11 +557,11 @@ namespace Telrarex.Entities
                 }
 
                 // Labels sit at y = 1, below the inner border (which is at y = 5), at 50 and 120
-                // units left of the inner right edge. These offsets are not divided by
-                // LayoutScale, unlike the frame.
-                dbText.Position = new Point3d(rightX - 50, 1, 0);
+                // units left of the inner right edge. These offsets are divided by
+                // LayoutScale, like the frame.
+                dbText.Position = new Point3d(rightX - 50 / LayoutScale, 1 / LayoutScale, 0);
 
-                dbText.Height = 3;
+                dbText.Height = 3 / LayoutScale;
 
                 dbText.Color = col;
 
@@ -592,9 +592,9 @@ namespace Telrarex.Entities
                     dbText.Oblique = angle;
                 }
 
-                dbText.Position = new Point3d(rightX - 120, 1, 0);
+                dbText.Position = new Point3d(rightX - 120 / LayoutScale, 1 / LayoutScale, 0);
 
-                dbText.Height = 3;
+                dbText.Height = 3 / LayoutScale;
 
                 dbText.Color = col;
 
@@ -664,9 +664,9 @@ namespace Telrarex.Entities
                 int xSide, ySide;
                 GetSizes(Data, out xSide, out ySide);
                 var pos = BaseEntity.Position;
-                // The inner corners are computed from mm offsets times OverallScale. They do not
-                // divide by LayoutScale, unlike GetCorners.
-                return new Point3d(pos.X + 20 * OverallScale, pos.Y + (ySide - 5) * OverallScale, pos.Z);
+                // The inner corners are computed from mm offsets times OverallScale. They
+                // divide by LayoutScale, like GetCorners.
+                return new Point3d(pos.X + 20 * OverallScale / LayoutScale, pos.Y + (ySide - 5) * OverallScale / LayoutScale, pos.Z);
             }
         }
 
@@ -675,7 +675,7 @@ namespace Telrarex.Entities
             get
             {
                 var pos = BaseEntity.Position;
-                return new Point3d(pos.X + 20 * OverallScale, pos.Y + 5 * OverallScale, pos.Z);
+                return new Point3d(pos.X + 20 * OverallScale / LayoutScale, pos.Y + 5 * OverallScale / LayoutScale, pos.Z);
             }
         }
 
@@ -686,7 +686,7 @@ namespace Telrarex.Entities
                 int xSide, ySide;
                 GetSizes(Data, out xSide, out ySide);
                 var pos = BaseEntity.Position;
-                return new Point3d(pos.X + (xSide - 5) * OverallScale, pos.Y + (ySide - 5) * OverallScale, pos.Z);
+                return new Point3d(pos.X + (xSide - 5) * OverallScale / LayoutScale, pos.Y + (ySide - 5) * OverallScale / LayoutScale, pos.Z);
             }
         }
 
@@ -697,7 +697,7 @@ namespace Telrarex.Entities
                 int xSide, ySide;
                 GetSizes(Data, out xSide, out ySide);
                 var pos = BaseEntity.Position;
-                return new Point3d(pos.X + (xSide - 5) * OverallScale, pos.Y + 5 * OverallScale, pos.Z);
+                return new Point3d(pos.X + (xSide - 5) * OverallScale / LayoutScale, pos.Y + 5 * OverallScale / LayoutScale, pos.Z);
             }
         }
 
@@ -1116,9 +1116,9 @@ namespace Telrarex.Entities
                     // This assumes both labels were found. If one is missing, a
                     // NullReferenceException is thrown and swallowed by the catch below.
                     formatText.TextString = data.FormatText;
-                    formatText.Position = new Point3d(dXRightMaxPos - 50, 1, 0);
+                    formatText.Position = new Point3d(dXRightMaxPos - 50 / LayoutScale, 1 / LayoutScale, 0);
                     copyText.TextString = data.CopyText;
-                    copyText.Position = new Point3d(dXRightMaxPos - 120, 1, 0);
+                    copyText.Position = new Point3d(dXRightMaxPos - 120 / LayoutScale, 1 / LayoutScale, 0);
 
                     transaction.Commit();
                 }
