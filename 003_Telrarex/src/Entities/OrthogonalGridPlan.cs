@@ -1499,8 +1499,8 @@ namespace Telrarex.Entities
 			    if (vCount == 1 || vCount == 2) ++curPos;
 			    Entity e = (Entity)tr.GetObject(id, OpenMode.ForWrite);
 			    RotatedDimension dim = (RotatedDimension)e;
-			    // Only annotative dimensions take the grid scale as their dimscale.
-			    if (dim.Annotative != AnnotativeStates.False)
+			    // Only non-annotative dimensions take the grid scale as their dimscale.
+			    if (dim.Annotative != AnnotativeStates.True)
 				dim.Dimscale = currentScale;
 			    if (curPos < vCount)
 			    {
