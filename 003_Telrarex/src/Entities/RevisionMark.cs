@@ -458,7 +458,7 @@ namespace Telrarex.Entities
             // are drawn, so it covers what lies beneath without hiding the mark. The fill traits
             // are restored afterwards so later geometry is not filled.
             ExplodeBorder(entities, centerPoint, ref points);
-            if (points != null)
+            if (MaskBackground && !wd.IsDragging && wd.RegenType != RegenType.SaveWorldDrawForProxy)
             {
                 var fill = wd.SubEntityTraits.FillType;
                 var fillColor = wd.SubEntityTraits.TrueColor;
