@@ -660,7 +660,7 @@ namespace Telrarex.Entities
 
 		/// <summary>
 		/// Width of the text block for a given scale, used to place the leg grip at each annotation
-		/// scale. It uses the unscaled plane, and unlike GenerateTextBlock it does not skip empty
+		/// scale. It uses the unscaled plane, and like GenerateTextBlock it skips empty
 		/// lines.
 		/// </summary>
 		private Vector3d GetLegVector(double scale, double contentRotation)
@@ -676,6 +676,8 @@ namespace Telrarex.Entities
 			double maxW = 0.0;
 			foreach (string line in TextLines)
 			{
+				if (string.IsNullOrEmpty(line))
+					continue;
 				double xScale = 1.0;
 				double iso = 0.0;
 				using (OpenCloseTransaction trans = new OpenCloseTransaction())
