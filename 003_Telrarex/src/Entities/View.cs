@@ -156,7 +156,7 @@ namespace Telrarex.Entities
             SecondArrowTail = FirstArrowTail;
 
             if (BaseEntity.LeaderCount > 1)
-                BaseEntity.RemoveLeader(_2ndLineId);
+                BaseEntity.RemoveLeader((Int32)BaseEntity.GetLeaderIndexes()[_2ndLineId]);
             // With fewer than two leaders this adds a leader back, holding the collapsed points,
             // so the leader count returns to two.
             UpdateLeaderPointsFromArrow(_2ndLineId);
@@ -207,7 +207,7 @@ namespace Telrarex.Entities
             // добавить стрелку выноски
             Int32 iLNext = BaseEntity.AddLeader();
             Int32 iLLNext = BaseEntity.AddLeaderLine(iLNext);
-            return iLNext;
+            return iLLNext;
         }
 
         /// <summary>
@@ -225,13 +225,13 @@ namespace Telrarex.Entities
                 if (BaseEntity.LeaderCount < 1)
                 {
                     InitArrow();
-                    BaseEntity.AddFirstVertex(_1stLineId, FirstArrowHead);
-                    BaseEntity.AddLastVertex(_1stLineId, FirstArrowTail);
+                    BaseEntity.AddFirstVertex(LeaderLineId(_1stLineId), FirstArrowHead);
+                    BaseEntity.AddLastVertex(LeaderLineId(_1stLineId), FirstArrowTail);
                     return;
                 }
 
-                BaseEntity.SetFirstVertex(_1stLineId, FirstArrowHead);
-                BaseEntity.SetLastVertex(_1stLineId, FirstArrowTail);
+                BaseEntity.SetFirstVertex(LeaderLineId(_1stLineId), FirstArrowHead);
+                BaseEntity.SetLastVertex(LeaderLineId(_1stLineId), FirstArrowTail);
             }
             else
             {
@@ -239,14 +239,20 @@ namespace Telrarex.Entities
                 {
                     InitArrow();
 
-                    BaseEntity.AddFirstVertex(_2ndLineId, SecondArrowHead);
-                    BaseEntity.AddLastVertex(_2ndLineId, SecondArrowTail);
+                    BaseEntity.AddFirstVertex(LeaderLineId(_2ndLineId), SecondArrowHead);
+                    BaseEntity.AddLastVertex(LeaderLineId(_2ndLineId), SecondArrowTail);
                     return;
                 }
 
-                BaseEntity.SetFirstVertex(_2ndLineId, SecondArrowHead);
-                BaseEntity.SetLastVertex(_2ndLineId, SecondArrowTail);
+                BaseEntity.SetFirstVertex(LeaderLineId(_2ndLineId), SecondArrowHead);
+                BaseEntity.SetLastVertex(LeaderLineId(_2ndLineId), SecondArrowTail);
             }
+        }
+
+        private Int32 LeaderLineId(Int32 iArrowId)
+        {
+            Int32 iLeader = (Int32)BaseEntity.GetLeaderIndexes()[iArrowId];
+            return (Int32)BaseEntity.GetLeaderLineIndexes(iLeader)[0];
         }
 
         private void UpdateLeaderPoints()
