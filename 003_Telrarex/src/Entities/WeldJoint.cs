@@ -447,7 +447,7 @@ namespace Telrarex.Entities
                             // flips that segment.
                             if (weldJoint.GetExtraGripPoints()[i].Grip == this.GripPoint || weldJoint.GetExtraGripPoints()[i].m_Grip == this.GripPoint)
                             {
-                                weldJoint.ChangeStripeDirection(i);
+                                weldJoint.ChangeStripeDirection(weldJoint.GetExtraGripPoints()[i].SegmentIndex);
                             }
                         }
 
