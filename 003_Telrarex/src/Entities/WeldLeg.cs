@@ -79,8 +79,8 @@ namespace Telrarex.Entities
 
         public override void Explode(DBObjectCollection entitySet)
         {
-            // An empty polyline has no geometry to fill, so it produces nothing.
-            if (BaseEntity.NumberOfVertices == 0)
+            // A polyline with fewer than three vertices has no triangle to fill, so it produces nothing.
+            if (BaseEntity.NumberOfVertices < 3)
             {
                 return;
             }
@@ -221,6 +221,8 @@ namespace Telrarex.Entities
         public override void TransformBy(Matrix3d transform)
         {
             base.TransformBy(transform);
+            if (BaseEntity.NumberOfVertices < 3)
+                return;
             using (var p = GetGeometry())
             {
                 // Uses 2D points because the stored polyline's vertices live in its own plane.
