@@ -79,8 +79,8 @@ namespace Telrarex.GripPoints
             Database db = entityId.Database ?? VD.Context.Database;
             if(!IsVisibleInCurrentScale(db))
             {
-                // Returning false draws nothing, hiding the grip at other annotation scales.
-                return false;
+                // Returning true without drawing hides the grip at other annotation scales.
+                return true;
             }
             return base.ViewportDraw(VD, entityId, type, imageGripPoint, gripSizeInPixels);
         }
