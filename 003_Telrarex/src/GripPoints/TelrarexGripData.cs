@@ -47,15 +47,18 @@ namespace Telrarex.GripPoints
                 {
                     // Pinning keeps the boxed point from being moved by the garbage collector
                     // while the native object points at it.
+                    var previous = _altBP;
                     _altBP = GCHandle.Alloc(value.Value, GCHandleType.Pinned);
                     // Writes the pinned address straight into the native object at byte offset 24;
                     // this depends on the native layout placing that field there.
                     var p = (void**)((byte*)UnmanagedObject.ToPointer() + 24);
                     *p = _altBP.AddrOfPinnedObject().ToPointer();
+                    if (previous.IsAllocated) previous.Free();
                 }
                 else
                 {
                     base.AlternateBasePoint = value;
+                    if (_altBP.IsAllocated) _altBP.Free();
                 }
             }
         }
