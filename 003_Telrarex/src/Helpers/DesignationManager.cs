@@ -310,6 +310,10 @@ namespace Telrarex.Helpers {
                         {
                             mCommonPrefix = strUsed.Substring(0, strUsed.Length - signLength);
                         }
+                        else
+                        {
+                            mCommonPrefix = string.Empty;
+                        }
 
                         if (isDigitsOnly(lastSignNumber))
                         {
