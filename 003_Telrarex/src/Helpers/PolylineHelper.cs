@@ -389,7 +389,7 @@ namespace Telrarex.Helpers
             if (pline.Closed && d < dist)
                 i--;
             else
-                i -= 2;
+                i = Math.Max(i - 2, 0);
             if (pline.GetSegmentType(i) != SegmentType.Line)
                 return null;
             return pline.GetLineSegmentAt(i);
