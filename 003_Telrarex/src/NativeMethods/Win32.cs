@@ -25,7 +25,7 @@ namespace Telrarex.NativeMethods
             if (!File.Exists(filename))
                 throw new FileNotFoundException(filename + " not found");
 
-            using (FileStream fs = new FileStream(filename, FileMode.Open))
+            using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 return FindMimeFromStream(fs);
             }
@@ -48,9 +48,9 @@ namespace Telrarex.NativeMethods
             try
             {
                 IntPtr mimeTypePtr;
-                // The full 256-byte buffer is passed whatever the stream length, so short content
-                // is judged together with its zero padding.
-                FindMimeFromData(0, null, buffer, 256, null, 0, out mimeTypePtr, 0);
+                // Only the bytes actually read are passed, so short content is judged without
+                // its zero padding.
+                FindMimeFromData(0, null, buffer, (UInt32)length, null, 0, out mimeTypePtr, 0);
                 string mime = Marshal.PtrToStringUni(mimeTypePtr);
                 // The returned string is allocated by COM and must be released here after copying
                 // it to a managed string.
