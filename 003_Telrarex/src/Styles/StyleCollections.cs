@@ -1168,7 +1168,7 @@ namespace Telrarex.Styles
                                     {
                                         ObjectId destContainerId = GetContainerId(db, aStyleNames.Key);
                                         if (!destContainerId.IsNull)
-                                            db.WblockCloneObjects(objIds, destContainerId, mapping, DuplicateRecordCloning.Ignore, false);
+                                            templateDb.WblockCloneObjects(objIds, destContainerId, mapping, DuplicateRecordCloning.Ignore, false);
                                     }
                                 }
                                 catch (Exception e)
