@@ -1579,7 +1579,7 @@ namespace Telrarex.Styles
             {
                 return new Style[0];
             }
-            return collection.GetStyles();
+            return collection.GetStyles().Where(s => s.EntityType == entityType).ToArray();
         }
 
         internal TypedStyleGroup GetStyleGroup(Type entityType)
