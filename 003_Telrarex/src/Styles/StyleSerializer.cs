@@ -378,7 +378,10 @@ namespace Telrarex.Styles
 						}
 						property.SetValue(obj, obj2, null);
 					}
-					reader.Skip();
+					if (reader.NodeType != XmlNodeType.EndElement)
+					{
+						reader.Skip();
+					}
 					xmlNodeType = reader.MoveToContent();
 					reader.ReadEndElement();
 				}
