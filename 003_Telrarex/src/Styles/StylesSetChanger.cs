@@ -80,7 +80,7 @@ namespace Telrarex.Styles
         }
 
         /// <summary>
-        /// Turns pending edits into style objects and reassigns the currently implied selection to
+        /// Turns pending edits into style objects and reassigns the selection captured at start to
         /// them, all in one transaction. Any exception aborts silently without committing.
         /// </summary>
         public void HandleStyleChanges()
@@ -170,10 +170,9 @@ namespace Telrarex.Styles
                                 this.Styles[i] = changer.EditedStyle;
                             }
                         }
-                        PromptSelectionResult set = doc.Editor.SelectImplied();
-                        if (set.Status == PromptStatus.OK)
+                        ObjectId[] ids = this.SelectedObjects;
+                        if (ids != null)
                         {
-                            ObjectId[] ids = set.Value.GetObjectIds();
                             foreach (ObjectId id in ids)
                             {
                                 Style argStyle;
