@@ -309,7 +309,7 @@ namespace Telrarex.UI.GridPlanUI
                         e.CellStyle.BackColor = SystemColors.InactiveCaption;
                     }
                     //------
-                    string decimalFormatStr = this.DoubleFormatString.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
+                    string decimalFormatStr = this.DoubleFormatString;
                     //------
                     // axis step
                     if (dataGridPlan.Columns[e.ColumnIndex].Name == "Step")
