@@ -68,6 +68,8 @@ namespace Telrarex.UI
             set
             {
                 this.checkBoxOnScreen.Enabled = value;
+                this.checkBoxOnScreen.Visible = value;
+                UpdateControls();
                 // Repaint at once rather than waiting for the next paint cycle.
                 this.Invalidate();
                 this.Update();
