@@ -67,7 +67,7 @@ namespace Telrarex.UI
         /// <returns> результат dialog window </returns>
         public static DialogResult ShowModal()
         {
-            return Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new PolarGridForm());
+            return Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new PolarGridForm() { SaveState = true });
         }
 
         #endregion
