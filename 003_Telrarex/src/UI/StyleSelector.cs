@@ -347,9 +347,9 @@ namespace Telrarex.UI
                     PromptSelectionResult selRes = doc.Editor.SelectImplied();
                     if (selRes.Status == PromptStatus.OK)
                     {
-                        // On a successful selection, the processing result replaces the flag, so
-                        // the event fires only when styles were added.
-                        isNeedReloadSelectedStyles = ProcessSelectionChanged(doc, selRes.Value, selectedStyles, sibEntities);
+                        // On a successful selection, the processing result is combined with the
+                        // flag, so the event fires when styles were cleared or added.
+                        isNeedReloadSelectedStyles |= ProcessSelectionChanged(doc, selRes.Value, selectedStyles, sibEntities);
                     }
 
                     if (isNeedReloadSelectedStyles && (SelectedStylesChanged != null))
