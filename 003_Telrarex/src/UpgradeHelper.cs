@@ -31,8 +31,12 @@ namespace Telrarex
         {
             // The native side receives the id's OldIdPtr. If the native call returns a null
             // pointer, the marshaled result is null.
-            return globalArrowName(id.OldIdPtr);            
+            return Marshal.PtrToStringUni(globalArrowNamePtr(id.OldIdPtr));            
         }
+
+        [DllImport(acdb, CallingConvention = CallingConvention.StdCall, EntryPoint = "?globalArrowName@AcDmUtil@@YAPEB_WVAcDbObjectId@@@Z")]
+        private static extern IntPtr globalArrowNamePtr(
+                 IntPtr pObjectId);
 
 
         /// <summary>
@@ -219,8 +223,16 @@ namespace Telrarex
             /// <param name="adsName"></param>
             /// <param name="id"></param>
             /// <returns></returns>
+            internal static ErrorStatus acdbGetAdsName(out long adsName, ObjectId id)
+            {
+                long[] name = new long[2];
+                ErrorStatus es = acdbGetAdsNameEx(name, id);
+                adsName = name[0];
+                return es;
+            }
+
             [DllImport("acdb24.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "?acdbGetAdsName@@YA?AW4ErrorStatus@Acad@@AEAY01_JVAcDbObjectId@@@Z")]
-            internal static extern ErrorStatus acdbGetAdsName(out long adsName, ObjectId id);
+            private static extern ErrorStatus acdbGetAdsNameEx([Out] long[] adsName, ObjectId id);
 
             /// <summary>
             /// The first argument receives the ads name produced by acdbGetAdsName. mode is passed
