@@ -58,6 +58,24 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void CrestedLeaderLinksTheArrowPlacedAfterAnUndoToThePointItSnappedOn()
+        {
+            AddIn.Run("");
+            var line = AddIn.Add(new Line(P(0, 0), P(20, 0)))[0];
+            AddIn.Continue("sibCrestedLeader\n50,50\nUndo\n20,0\n\n\n\n");   // the arrow on nothing is undone, the next one is on the line's end
+            var leader = Leaders<CrestedLeader>().Single().BaseEntity;
+            using (var tr = AddIn.Db.TransactionManager.StartOpenCloseTransaction())
+            {
+                Assert.False(leader.ExtensionDictionary.IsNull);
+                var dict = (DBDictionary)tr.GetObject(leader.ExtensionDictionary, OpenMode.ForRead);
+                var key = "TELRAREX_ASSOC_" + leader.GetLeaderIndexes().Cast<int>().SelectMany(l => leader.GetLeaderLineIndexes(l).Cast<int>()).Single();
+                Assert.True(dict.Contains(key));
+                var stored = ((Xrecord)tr.GetObject(dict.GetAt(key), OpenMode.ForRead)).Data.AsArray();
+                Assert.Equal(line, ((ObjectId)stored[0].Value).Handle.ToString());
+            }
+        }
+
+        [Fact]
         public void NodalLeaderNumbersItsNodesTakesTextsFromKeywordsAndKeepsTheRadiiForABoundaryOnTheCentre()
         {
             NodalLeader.NodalLeaderNodeName = "1";
