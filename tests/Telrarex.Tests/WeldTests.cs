@@ -71,12 +71,12 @@ namespace Telrarex.Tests
         }
 
         [Fact]
-        public void WeldAssemblyJoinsTwoPlatesStepsToTheNextTypeOnEscAndRefusesPlatesThatDoNotMeet()
+        public void WeldAssemblyJoinsTwoPlatesStepsToTheNextTypeOnSpaceAndRefusesPlatesThatDoNotMeet()
         {
             AddIn.Run("");
             var h = AddIn.Add(Plate(0, 0, 100, 10), Plate(100, 0, 200, 10), Plate(40, 10, 50, 60), Plate(300, 0, 400, 10));
             var output = AddIn.Continue($"sibWeldAssembly\nButt\n{h[0]}\n{h[1]}\n150,5\nAccept\n" +
-                $"sibWeldAssembly\nTee\n{h[0]}\n{h[2]}\n45,20\n^C\nAccept\n" +
+                $"sibWeldAssembly\nTee\n{h[0]}\n{h[2]}\n45,20\n\nAccept\n" +
                 $"sibWeldAssembly\nButt\n{h[0]}\n{h[3]}\n150,5\n");
             var welds = Wrappers<Polyline, WeldAssembly>();
             Assert.Equal(new[] { WeldAssemblyType.Butt1SideBevel, WeldAssemblyType.Tee2SideBevel }, welds.Select(w => w.Type).ToArray());
