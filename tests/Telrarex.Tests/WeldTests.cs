@@ -48,6 +48,15 @@ namespace Telrarex.Tests
             Assert.Equal(new[] { 0, 0.414214, 0, 0 }, Enumerable.Range(0, 4).Select(i => System.Math.Round(seam.GetBulgeAt(i), 6)).ToArray()); // a quarter circle
         }
 
+        [Fact]
+        public void WeldJointGivesAPickedPolylineTheTypeChosenWithTheTypeKeyword()
+        {
+            AddIn.Run("");
+            var h = AddIn.Add(Pline(false, 0, 0, 50, 0));
+            AddIn.Continue($"sibWeldJoint\nok\nType\n13\nPolyline\n{h[0]}\n^C\n");
+            Assert.Equal(WeldJointType.ButtMountingSolidVisible, Wrappers<Polyline, WeldJoint>().Single().JointType);
+        }
+
         /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
         static double[] Stitches(WeldJointType type, double length)
         {
