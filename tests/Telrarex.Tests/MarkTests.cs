@@ -172,6 +172,13 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void BoundingFormEscapedAtTheDirectionPromptIsNotAdded()
+        {
+            AddIn.Run("SIBBOUNDINGFORM\n0,0\n50,0\n50,30\n\n^C\n");
+            Assert.Empty(Wrappers<Polyline, BoundingForm>());
+        }
+
+        [Fact]
         public void SeparateAxisNamesEachNewAxisNextAndDrawsRadialOnesAsArcs()
         {
             AddIn.Run("");
