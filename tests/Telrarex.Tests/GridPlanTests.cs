@@ -160,6 +160,23 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void AxisEditsEndQuietlyOnALineOrAnAxisNumberPastTheLast()
+        {
+            AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibPolarGridPlan\nok\n300,0\n");
+            var before = Plans();
+            string h0 = before[0].Handle, h1 = before[1].Handle;
+            string line = AddIn.Add(new Line(new Point3d(0, -100, 0), new Point3d(50, -100, 0)))[0];
+            // Past the last axis the command ends, and the rest of the line is taken as commands.
+            var output = AddIn.Continue($"SELECT\n{line}\nsibOGPEdit\nSELECT\n{h0}\nsibOGPEdit\nH\nS\n99\n02\n2\n" +
+                $"SELECT\n{h1}\nsibPGPEdit\nP\nS\n99\n02\n2\n" +
+                $"SELECT\n{h1}\nsibPGPOrientationMarkerEdit\nR\nS\n99\n04\nSELECT\n{line}\nsibPGPOrientationMarkerEdit\nR\nS\n1\n04\n");
+            Assert.DoesNotContain("; error", output);
+            var ps = Plans();
+            Assert.Equal(before[0].Positions(AxisOrientation.Horizontal), ps[0].Positions(AxisOrientation.Horizontal));
+            Assert.Equal(before[1].Names(AxisOrientation.Polar), ps[1].Names(AxisOrientation.Polar));
+        }
+
+        [Fact]
         public void OgpOrientationMarkerIsNamedFromItsGrip()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nSELECT\nlast\nsibOGPEdit\nV\nS\n1\n03\n");

@@ -187,6 +187,21 @@ namespace Telrarex.Tests
             Assert.Contains("20,000 m²", output);
         }
 
+        [Fact]
+        public void AreaMarkEndsOnEscAtTheIslandsQuestionAndTakesAnIslandPickedInAnOffsetUcs()
+        {
+            AddIn.Run("");
+            AddIn.Db.Ucsorg = new Point3d(100000, 0, 0);
+            // The first pick of each contour is in the UCS, the jig's points in the world.
+            var output = AddIn.Continue("sibAreaMark\nPoints\n^C\nsibAreaMark\nInner\n^C\n" +
+                "sibAreaMark\nPoints\nYes\n0,0\n100000,0\n120000,0\n120000,10000\n\n5000,2000\n105000,2000\n107000,2000\n107000,4000\n\n\n110000,5000\n");
+            // Esc at the islands question ends the command: each of the three is read at the command prompt.
+            Assert.Equal(3, output.Split(new[] { "Command: sibAreaMark" }, StringSplitOptions.None).Length - 1);
+            var mark = Assert.Single(Leaders<AreaMark>());
+            // Millimetre drawing: 20 x 10 m / 2 less the island of 2 x 2 m / 2.
+            Assert.Equal(98.0, Math.Round(mark.TotalArea * mark.MeasurementScale * mark.MeasurementScale, 6));
+        }
+
         static MLeader PlainLeader(Point3d arrow, Point3d text)
         {
             var m = new MLeader();
