@@ -122,6 +122,25 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void AnOlderDictionaryKeepsItsTextsUnderTheirFoldersAndLeavesTheUserFileAlone()
+        {
+            // The older layout: two roots 1 and 2, ordinary nodes from 3 (the reader needs a blank between elements).
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "<TechnicalDictionary><NodeList>" +
+                "<Node><ID>1</ID> <ParentID>0</ParentID> <Name>Specs</Name> <Type>TechnicalSpecificationsRoot</Type> </Node>" +
+                "<Node><ID>2</ID> <ParentID>0</ParentID> <Name>Conditions</Name> <Type>TechnicalConditionsRoot</Type> </Node>" +
+                "<Node><ID>3</ID> <ParentID>1</ParentID> <Name>Welds</Name> <Type>GenericNode</Type> </Node>" +
+                "<Node><ID>4</ID> <ParentID>3</ParentID> <Name>Text</Name> <Type>TextNode</Type> <Text><DisplayText>Seams</DisplayText> </Text></Node>" +
+                "</NodeList> <NextNodeID>5</NextNodeID></TechnicalDictionary>");
+            var user = TechnicalDictionary.DefaultUserDictionaryPath;
+            var userText = File.Exists(user) ? File.ReadAllText(user) : null;
+            var dictionary = TechnicalDictionary.LoadDictionary(path);
+            var text = dictionary.NodeList.Single(n => n.Type == NodeType.TextNode);
+            Assert.Equal(new[] { "Specs", "Welds" }, text.Path.Select(n => n.Name).Skip(1));
+            Assert.Equal(userText, File.Exists(user) ? File.ReadAllText(user) : null);
+        }
+
+        [Fact]
         public void ToggleOverruleDrawsEntitiesPlainUntilToggledBack()
         {
             var on = AddIn.Run("sibNodeMark\n10,10\n\nREGEN\n");
