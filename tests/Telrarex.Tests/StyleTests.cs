@@ -85,6 +85,15 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void PaletteLetsGoOfTheStylesWhenOnlyUnstyledEntitiesAreSelectedNext()
+        {
+            AddIn.Run("sibNodeMark\n10,10\n\nsibProperties\nSELECT\nlast\n");
+            var line = AddIn.Add(new Line(new Autodesk.AutoCAD.Geometry.Point3d(0, 0, 0), new Autodesk.AutoCAD.Geometry.Point3d(10, 0, 0)))[0];
+            AddIn.Continue($"SELECT\n{line}\nPALETTE\nTextHeight=9;button_Save\nPALETTE\ncancel\n");
+            Assert.Equal(3.5, Marks().Single().TextHeight);
+        }
+
+        [Fact]
         public void ANewEntitysStyleIsEditedInThePaletteBeforeTheCommandGoesOn()
         {
             AddIn.Run("sibOptions\nUseNewEntityStyleEditing=1;UseNewEntityStyleEditingWithPoint=1;ok\nsibProperties\n" +
