@@ -76,6 +76,16 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void CrestedLeaderTextDraggedPastTheLeadersReversesTheCrest()
+        {
+            // Leaders at 45 degrees, crest to the right; grip 0 (the text) goes left of both leaders.
+            AddIn.Run("sibCrestedLeader\n10,10\n20,10\n\nA1\n\nGRIPMOVE\nlast\n0\n0,13\n");
+            var leader = Leaders<CrestedLeader>().Single();
+            Assert.Equal(Math.PI, leader.CrestDirection, 9);
+            Assert.Equal(P(0, 13), leader.ContentsPosition);
+        }
+
+        [Fact]
         public void NodalLeaderNumbersItsNodesTakesTextsFromKeywordsAndKeepsTheRadiiForABoundaryOnTheCentre()
         {
             NodalLeader.NodalLeaderNodeName = "1";
