@@ -260,6 +260,16 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void ChainLeaderMirrorGripWithEveryArrowOnItsTextLeavesTheText()
+        {
+            // Both arrows (grip 2 each time) dragged onto the text anchor, then the mirror grip (4) clicked.
+            var output = AddIn.Run("sibChainLeader\n10,10\n20,20\n\nA1\n\nGRIPMOVE\nlast\n2\n23.181981,23.181981\n" +
+                "GRIPMOVE\nlast\n2\n23.181981,23.181981\nGRIPMOVE\nlast\n4\n^C\n");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(P(23.181981, 23.181981), Leaders<ChainLeader>().Single().ContentsPosition);
+        }
+
+        [Fact]
         public void AnArrowheadChosenOnItsGripIsTheHostsPredefinedBlockDrawnOnEachArrow()
         {
             // Grip 3 is the arrowhead grip beside the farthest arrow; Esc ends the grip edit.
