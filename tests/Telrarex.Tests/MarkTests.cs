@@ -159,6 +159,15 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void BreakingPickedClockwiseMasksItsWholeStrip()
+        {
+            var output = AddIn.Run("SIBBREAKING\n0,0\n50,0\n25,-5\nREGEN\n");
+            // The mask starts on the second point and closes back to it, not across the strip to the first point.
+            Assert.Contains("polygon 50,0,0 ", output);
+            Assert.Contains(" 50,-5,0 50,0,0 color=33,40,48 filled", output);
+        }
+
+        [Fact]
         public void BoundingFormTakesItsSideFromTheDirectionPointAndConvertsAPolyline()
         {
             AddIn.Run("");
