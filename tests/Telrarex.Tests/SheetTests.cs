@@ -83,6 +83,15 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void RotatedBasicInscriptionKeepsItsCornerOnTheMovedGrip()
+        {
+            // Form 6 by its bottom right corner at the point, turned a quarter about it, its grip moved 10 along X.
+            AddIn.Run("sibBasicInscription\ntvBasicInscriptions=1;ok\n100,100\nROTATE\nlast\n100,100\n90\nGRIPMOVE\nlast\n0\n110,100\n");
+            var bi = (BasicInscription)EntityWrapper.GetWrapper(AddIn.ModelSpace<Table>().Single());
+            Assert.True(bi.Position.IsEqualTo(new Point3d(110, 100, 0)), bi.Position.ToString());
+        }
+
+        [Fact]
         public void RegisterTableIsCopiedToThePoint()
         {
             AddIn.Run("sibRegisterTable\ntvBasicInscriptions=0;ok\n0,0\nsibRegisterTable\ntvBasicInscriptions=1;ok\n0,100\nsibRegisterTable\ncancel\n");
