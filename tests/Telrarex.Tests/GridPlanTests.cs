@@ -111,6 +111,17 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void OrthogonalPlanDimensionsTakeTheScaleOfTheDrawing()
+        {
+            AddIn.Run("");
+            AddIn.Db.Cannoscale = (AnnotationScale)AddIn.Db.ObjectContextManager.GetContextCollection("ACDB_ANNOTATIONSCALES").GetContext("1:2");
+            AddIn.Continue("sibOrthogonalGridPlan\ncheckBoxOnScreen=0;ok\n");
+            var dims = Plans().Single().Dims;
+            Assert.NotEmpty(dims);
+            Assert.All(dims, d => Assert.Equal(2, d.Dimscale));
+        }
+
+        [Fact]
         public void GripEditsRedrawEitherPlan()
         {
             AddIn.Run("sibOrthogonalGridPlan\nok\n0,0\nsibPolarGridPlan\nok\n300,0\n");
