@@ -153,6 +153,21 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void RevisionMarkWithoutMaskingDrawsNoBackground()
+        {
+            AddIn.Run("sibRevisionMark\n10,10\n20,20\n^C\n");
+            Assert.Contains("polygon", AddIn.Continue("REGEN\n"));
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                var mark = (RevisionMark)EntityWrapper.GetWrapper((Entity)tr.GetObject(Leaders<RevisionMark>().Single().BaseEntity.ObjectId, OpenMode.ForWrite));
+                mark.MaskBackground = false;
+                mark.SaveXProp();
+                tr.Commit();
+            }
+            Assert.DoesNotContain("polygon", AddIn.Continue("REGEN\n"));
+        }
+
+        [Fact]
         public void DipMarkSitsOnEachPickedCurveAndRefusesAnEntityThatIsNoCurve()
         {
             AddIn.Run("");
