@@ -57,6 +57,16 @@ namespace Telrarex.Tests
             Assert.Equal(WeldJointType.ButtMountingSolidVisible, Wrappers<Polyline, WeldJoint>().Single().JointType);
         }
 
+        [Fact]
+        public void WeldJointSideGripFlipsItsOwnSegmentBehindARepeatedPoint()
+        {
+            // The repeated point makes an empty segment 1, which has no side grip: the grip of segment 2 comes next.
+            var output = AddIn.Run("sibWeldJoint\nok\n0,0\n10,0\n10,0\n10,10\n^C\n^C\nGRIPS\nlast\nGRIPMOVE\nlast\n8\n");
+            Assert.Contains("grip 8: 8,5,0", output);
+            var seam = Wrappers<Polyline, WeldJoint>().Single().BaseEntity;
+            Assert.Equal(new[] { false, false, true }, Enumerable.Range(0, 3).Select(i => seam.GetStartWidthAt(i) > 0).ToArray());
+        }
+
         /// <summary>Where a weld joint of the type along (0,0)-(length,0) draws its stitches (the x where each stroke starts).</summary>
         static double[] Stitches(WeldJointType type, double length)
         {
