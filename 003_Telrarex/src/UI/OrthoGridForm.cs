@@ -72,8 +72,7 @@ namespace Telrarex.UI
         /// <returns> результат dialog window </returns>
         public static DialogResult ShowModal()
         {
-            // SaveState is not set on this path, so it keeps its default of false.
-            return Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new OrthoGridForm());
+            return Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new OrthoGridForm() { SaveState = true });
         }
 
         #endregion
