@@ -119,6 +119,16 @@ namespace Telrarex.Tests
             Assert.Contains(Properties.Resources.CannotCreateWeldLeg.Trim(), output);
         }
 
+        [Fact]
+        public void WeldLegTakesTheFirstEdgeOfAPlatePickedAtItsStartVertex()
+        {
+            AddIn.Run("");
+            var h = AddIn.Add(Pline(true, 100, 10, 0, 10, 0, 0, 100, 0), Plate(40, 10, 50, 60));
+            AddIn.Continue($"sibWeldLeg\n{h[0]} 100,10\n{h[1]} 50,30\n");
+            var leg = Wrappers<Polyline, WeldLeg>().Single();
+            Assert.Equal(new[] { new Point3d(50, 10, 0), new Point3d(55, 10, 0), new Point3d(50, 15, 0) }, Vertices(leg.BaseEntity));
+        }
+
         static DeadJoint[] DeadJoints() => Wrappers<MLeader, DeadJoint>();
 
         [Fact]
