@@ -101,5 +101,16 @@ namespace Telrarex.Tests
             h.UpdateDesignationsBegining("7");
             Assert.Equal("8", Take());
         }
+
+        [Fact]
+        public void ANumberSetByHandWithoutAPrefixDropsThePrefixOfTheOneBefore()
+        {
+            var h = new DesignationManager.TextIncrementHelper();
+            string Take() { var s = h.GetNextDesignation(new DBText()); h.ClearReservation(); return s; }
+            h.UpdateDesignationsBegining("А-1");
+            Assert.Equal("А-2", Take());
+            h.UpdateDesignationsBegining("7");
+            Assert.Equal("8", Take());
+        }
     }
 }
