@@ -188,6 +188,22 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void WaterproofingDashesOnAnArcFollowTheArc()
+        {
+            AddIn.Run("SIBBOUNDINGFORM\n_W\n0,0\n100,0\n\n50,-10\n\n");
+            using (var tr = AddIn.Db.TransactionManager.StartTransaction())
+            {
+                ((Polyline)tr.GetObject(AddIn.ModelSpace<Polyline>().Single().ObjectId, OpenMode.ForWrite)).SetBulgeAt(0, 1);
+                tr.Commit();
+            }
+            // The half circle runs around (50,0) with radius 50; each dash lies along it, its arcs short ones.
+            var dashes = AddIn.Continue("REGEN\n").Split('\n').Where(l => l.Contains("polygon") && l.Contains("filled")).ToArray();
+            Assert.NotEmpty(dashes);
+            foreach (var xy in dashes.SelectMany(l => l.Split(' ').Where(t => t.Count(c => c == ',') == 2)).Select(t => t.Split(',').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()))
+                Assert.InRange(new Point3d(xy[0], xy[1], 0).DistanceTo(new Point3d(50, 0, 0)), 48, 53);
+        }
+
+        [Fact]
         public void SeparateAxisNamesEachNewAxisNextAndDrawsRadialOnesAsArcs()
         {
             AddIn.Run("");
