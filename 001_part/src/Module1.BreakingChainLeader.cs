@@ -153,16 +153,16 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This adds a COM reference rather than releasing one, then returns the same pointer. The
+    /// This adds a COM reference, then returns the same pointer. The
     /// caller must balance it with a release.
     /// </summary>
-    internal unsafe static SocketBuffer* ReleaseBreakingObject(SocketBuffer* t)
+    internal unsafe static SocketBuffer* AddRefBreakingObject(SocketBuffer* t)
 	{
         AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
-	internal unsafe static CursorPositionCell* ReleaseBreakingAggregate(CursorPositionCell* t)
+	internal unsafe static CursorPositionCell* AddRefBreakingAggregate(CursorPositionCell* t)
 	{
         AddRefUnknown((IUnknown*)t);
 		return t;
@@ -370,15 +370,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This adds a reference and returns the same pointer, just like ReleaseBreakingObject.
+    /// This adds a reference and returns the same pointer, just like AddRefBreakingObject.
     /// </summary>
-    internal unsafe static HashBucket* ReleaseChainLeaderObject(HashBucket* t)
+    internal unsafe static HashBucket* AddRefChainLeaderObject(HashBucket* t)
 	{
         AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
-	internal unsafe static ObjectIdCell* ReleaseChainLeaderAggregate(ObjectIdCell* t)
+	internal unsafe static ObjectIdCell* AddRefChainLeaderAggregate(ObjectIdCell* t)
 	{
         AddRefUnknown((IUnknown*)t);
 		return t;

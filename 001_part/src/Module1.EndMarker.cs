@@ -68,7 +68,7 @@ internal partial class Module1 {
     /// Adds one COM reference and returns the same pointer. The caller then owns that extra
     /// reference.
     /// </summary>
-    internal static unsafe ATL.ListCell* ReleaseEntity(ATL.ListCell* t) {
+    internal static unsafe ATL.ListCell* AddRefEntity(ATL.ListCell* t) {
         Module1.AddRefUnknown(((IUnknown*)(t)));
         return t;
     }
@@ -77,7 +77,7 @@ internal partial class Module1 {
     /// Adds one COM reference and returns the same pointer, so the caller must balance it with a
     /// Release.
     /// </summary>
-    internal static unsafe ATL.TraceSpanMarker* ReleaseEndMarkerHandle(ATL.TraceSpanMarker* t) {
+    internal static unsafe ATL.TraceSpanMarker* AddRefEndMarkerHandle(ATL.TraceSpanMarker* t) {
         Module1.AddRefUnknown(((IUnknown*)(t)));
         return t;
     }
@@ -339,7 +339,7 @@ internal partial class Module1 {
     /// <summary>
     /// Adds one reference through IUnknown and returns the pointer unchanged.
     /// </summary>
-    internal static unsafe ATL.KeyHandle* ReleaseStyleHandle(ATL.KeyHandle* t) {
+    internal static unsafe ATL.KeyHandle* AddRefStyleHandle(ATL.KeyHandle* t) {
         Module1.AddRefUnknown(((IUnknown*)(t)));
         return t;
     }
@@ -347,7 +347,7 @@ internal partial class Module1 {
     /// <summary>
     /// Adds one reference through IUnknown and returns the pointer unchanged.
     /// </summary>
-    internal static unsafe ATL.ChannelSequenceCell* ReleaseLayerHandle(ATL.ChannelSequenceCell* t) {
+    internal static unsafe ATL.ChannelSequenceCell* AddRefLayerHandle(ATL.ChannelSequenceCell* t) {
         Module1.AddRefUnknown(((IUnknown*)(t)));
         return t;
     }

@@ -74,7 +74,7 @@ internal unsafe partial class Module1 {
     /// Adds a reference and hands back the same pointer. The caller now owns one reference and must
     /// release it once.
     /// </summary>
-    internal static ATL.PipeHandle* ReleaseAndReturnPb(ATL.PipeHandle* t) {
+    internal static ATL.PipeHandle* AddRefPipeHandle(ATL.PipeHandle* t) {
         AddRefUnknown((IUnknown*)t);
         ATL.PipeHandle* result = t;
         return result;
@@ -83,7 +83,7 @@ internal unsafe partial class Module1 {
     /// <summary>
     /// Adds a reference; the caller owns the returned pointer and must release it once.
     /// </summary>
-    internal static ATL.MemoryRegionCell* ReleaseAndReturnPd(ATL.MemoryRegionCell* t) {
+    internal static ATL.MemoryRegionCell* AddRefMemoryRegionCell(ATL.MemoryRegionCell* t) {
         AddRefUnknown((IUnknown*)t);
         ATL.MemoryRegionCell* result = t;
         return result;
@@ -391,7 +391,7 @@ internal unsafe partial class Module1 {
     /// <summary>
     /// Adds a reference; the caller owns the returned pointer and must release it once.
     /// </summary>
-    internal static ATL.PoolSlot* ReleaseAndReturnPo(ATL.PoolSlot* t) {
+    internal static ATL.PoolSlot* AddRefPoolSlot(ATL.PoolSlot* t) {
         AddRefUnknown((IUnknown*)t);
         ATL.PoolSlot* result = t;
         return result;
@@ -400,7 +400,7 @@ internal unsafe partial class Module1 {
     /// <summary>
     /// Adds a reference; the caller owns the returned pointer and must release it once.
     /// </summary>
-    internal static ATL.RetryBackoffCell* ReleaseAndReturnPq(ATL.RetryBackoffCell* t) {
+    internal static ATL.RetryBackoffCell* AddRefRetryBackoffCell(ATL.RetryBackoffCell* t) {
         AddRefUnknown((IUnknown*)t);
         ATL.RetryBackoffCell* result = t;
         return result;

@@ -176,7 +176,7 @@ internal partial class Module1
 	/// This adds one reference and returns the same pointer, so the caller owns one more reference
 	/// and must release it.
 	/// </summary>
-	internal static unsafe QuotaRecord* ReleaseComPointer(QuotaRecord* t)
+	internal static unsafe QuotaRecord* AddRefComPointer(QuotaRecord* t)
 	{
 		AddRefUnknown((IUnknown*)(void*)t);
 		return t;
@@ -186,7 +186,7 @@ internal partial class Module1
 	/// This adds one reference and returns the same pointer. The caller must balance it with a
 	/// release.
 	/// </summary>
-	internal static unsafe ViewportScaleCell* ReleaseComInterface(ViewportScaleCell* t)
+	internal static unsafe ViewportScaleCell* AddRefComInterface(ViewportScaleCell* t)
 	{
 		AddRefUnknown((IUnknown*)(void*)t);
 		return t;
@@ -453,7 +453,7 @@ internal partial class Module1
 	/// This adds one reference and returns the same pointer. The caller must balance it with a
 	/// release.
 	/// </summary>
-	internal static unsafe QueryCookie* ReleaseComWrapper(QueryCookie* t)
+	internal static unsafe QueryCookie* AddRefComWrapper(QueryCookie* t)
 	{
 		AddRefUnknown((IUnknown*)(void*)t);
 		return t;
@@ -463,7 +463,7 @@ internal partial class Module1
 	/// This adds one reference and returns the same pointer. The caller must balance it with a
 	/// release.
 	/// </summary>
-	internal static unsafe CheckpointCursorCell* ReleaseComObject(CheckpointCursorCell* t)
+	internal static unsafe CheckpointCursorCell* AddRefCheckpointCursorCell(CheckpointCursorCell* t)
 	{
 		AddRefUnknown((IUnknown*)(void*)t);
 		return t;

@@ -6,18 +6,18 @@ using Telrarex.Properties;
 internal unsafe partial class Module1
 {
   /// <summary>
-  /// Despite the name, this adds a reference and hands back the same pointer.
+  /// Adds a reference and hands back the same pointer.
   /// </summary>
-  internal static ATL.RequestTicket *ReleaseComUnknownPointer(ATL.RequestTicket *t)
+  internal static ATL.RequestTicket *AddRefComUnknownPointer(ATL.RequestTicket *t)
   {
     AddRefUnknown((IUnknown*)t);
     return t;
   }
 
   /// <summary>
-  /// Adds a reference and returns the pointer unchanged, like ReleaseComUnknownPointer.
+  /// Adds a reference and returns the pointer unchanged, like AddRefComUnknownPointer.
   /// </summary>
-  internal static ATL.ProgressCounterCell *ReleaseComUnknownHandle(ATL.ProgressCounterCell *t)
+  internal static ATL.ProgressCounterCell *AddRefComUnknownHandle(ATL.ProgressCounterCell *t)
   {
     AddRefUnknown((IUnknown*)t);
     return t;

@@ -226,17 +226,17 @@ internal partial class Module1
     /// This adds a reference and hands back the same pointer. The caller ends up owning one more
     /// reference and has to balance it with a release.
     /// </summary>
-    internal static unsafe ATL.WaitHandle* ReleaseComWrapperA(ATL.WaitHandle* t)
+    internal static unsafe ATL.WaitHandle* AddRefWaitHandle(ATL.WaitHandle* t)
     {
         AddRefUnknown((IUnknown*) t);
         return t;
     }
 
     /// <summary>
-    /// This behaves the same as ReleaseComWrapperA: it adds one reference and returns the pointer
+    /// This behaves the same as AddRefWaitHandle: it adds one reference and returns the pointer
     /// unchanged.
     /// </summary>
-    internal static unsafe ATL.TimelineMarkerCell* ReleaseComWrapperB(ATL.TimelineMarkerCell* t)
+    internal static unsafe ATL.TimelineMarkerCell* AddRefTimelineMarkerCell(ATL.TimelineMarkerCell* t)
     {
         AddRefUnknown((IUnknown*) t);
         return t;

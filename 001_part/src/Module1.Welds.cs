@@ -18,13 +18,13 @@ internal partial class Module1
     /// Adds one reference to the object and hands back the same pointer. Callers receive an extra
     /// reference they must balance.
     /// </summary>
-    internal static unsafe ATL.WindowRecord* ReleaseViewLabelComObject(ATL.WindowRecord* t)
+    internal static unsafe ATL.WindowRecord* AddRefViewLabelComObject(ATL.WindowRecord* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
 
-    internal static unsafe ATL.CacheGenerationCell* ReleaseWeldAssemblyComObject(ATL.CacheGenerationCell* t)
+    internal static unsafe ATL.CacheGenerationCell* AddRefWeldAssemblyComObject(ATL.CacheGenerationCell* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
@@ -231,13 +231,13 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe ATL.XmlSpan* ReleaseWeldAssemblyComHolder(ATL.XmlSpan* t)
+    internal static unsafe ATL.XmlSpan* AddRefWeldAssemblyComHolder(ATL.XmlSpan* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
 
-    internal static unsafe ATL.AccessMaskCell* ReleaseWeldAssemblyComRef(ATL.AccessMaskCell* t)
+    internal static unsafe ATL.AccessMaskCell* AddRefWeldAssemblyComRef(ATL.AccessMaskCell* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
@@ -465,13 +465,13 @@ internal partial class Module1
     /// Adds a reference and returns the same pointer, so the caller ends up holding one more
     /// reference.
     /// </summary>
-    internal static unsafe ATL.YieldToken* ReleaseWeldJointComObject(ATL.YieldToken* t)
+    internal static unsafe ATL.YieldToken* AddRefWeldJointComObject(ATL.YieldToken* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
 
-    internal static unsafe ATL.CommandSerialCell* ReleaseWeldJointComRef(ATL.CommandSerialCell* t)
+    internal static unsafe ATL.CommandSerialCell* AddRefWeldJointComRef(ATL.CommandSerialCell* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
