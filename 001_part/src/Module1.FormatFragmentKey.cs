@@ -114,7 +114,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe LockRecord* AddRefLe(LockRecord* t)
+    internal static unsafe LockRecord* AddRefLockRecord(LockRecord* t)
     {
         // These helpers add a reference and return the same pointer, so a caller can take and
         // store the pointer in one expression.
@@ -122,7 +122,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe FrameBudgetCell* AddRefLg(FrameBudgetCell* t)
+    internal static unsafe FrameBudgetCell* AddRefFrameBudgetCell(FrameBudgetCell* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
@@ -345,13 +345,13 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe LogSequence* AddRefLx(LogSequence* t)
+    internal static unsafe LogSequence* AddRefLogSequence(LogSequence* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
 
-    internal static unsafe LocaleCodeCell* AddRefLz(LocaleCodeCell* t)
+    internal static unsafe LocaleCodeCell* AddRefLocaleCodeCell(LocaleCodeCell* t)
     {
         AddRefUnknown((IUnknown*)t);
         return t;

@@ -78,11 +78,11 @@ internal unsafe partial class Module1
     /// AddRef then return the same pointer, so the call can be used inline when a COM reference is
     /// handed out.
     /// </summary>
-    internal static ATL.NameTableEntry* AddRefNb(ATL.NameTableEntry* t) {
+    internal static ATL.NameTableEntry* AddRefNameTableEntry(ATL.NameTableEntry* t) {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
-    internal static ATL.AlignmentPadCell* AddRefNd(ATL.AlignmentPadCell* t) {
+    internal static ATL.AlignmentPadCell* AddRefAlignmentPadCell(ATL.AlignmentPadCell* t) {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
@@ -268,11 +268,11 @@ internal unsafe partial class Module1
     	}
     	return (int)0;
     }
-    internal static ATL.NotifyToken* AddRefNp(ATL.NotifyToken* t) {
+    internal static ATL.NotifyToken* AddRefNotifyToken(ATL.NotifyToken* t) {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
-    internal static ATL.GestureTimestampCell* AddRefNr(ATL.GestureTimestampCell* t) {
+    internal static ATL.GestureTimestampCell* AddRefGestureTimestampCell(ATL.GestureTimestampCell* t) {
         AddRefUnknown((IUnknown*)t);
         return t;
     }
