@@ -133,7 +133,7 @@ internal partial class Module1
                 name = Resources.S_EntityMaterial;
                 break;
             default:
-                return pfc((NativeRecord100*)t, dispId, propName);
+                return AllocationRangeBaseGetDisplayName((NativeRecord100*)t, dispId, propName);
         }
         *propName = (char*)Marshal.StringToBSTR(name).ToPointer();
         return 0;
@@ -148,7 +148,7 @@ internal partial class Module1
             *pbstrName = (char*)Marshal.StringToBSTR(Resources.TelrarexCategoryName).ToPointer();
             return 0;
         }
-        return pez((NativeRecord100*)t, propcat, lcid, pbstrName);
+        return AllocationRangeBaseGetCategoryName((NativeRecord100*)t, propcat, lcid, pbstrName);
     }
 
     internal static unsafe int GetPropertyCategory(CTelrarexAllocationRange* t, int dispid, int* ppropcat)
@@ -166,7 +166,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return pey((NativeRecord100*)t, dispid, ppropcat);
+                return AllocationRangeBaseMapPropertyToCategory((NativeRecord100*)t, dispid, ppropcat);
         }
     }
 
@@ -393,7 +393,7 @@ internal partial class Module1
                 name = Resources.S_EntityMaterial;
                 break;
             default:
-                return phd((AreaMarkBase*)t, dispId, propName);
+                return AreaMarkBaseGetDisplayName((AreaMarkBase*)t, dispId, propName);
         }
         *propName = (char*)Marshal.StringToBSTR(name).ToPointer();
         return 0;
@@ -408,7 +408,7 @@ internal partial class Module1
             *pbstrName = (char*)Marshal.StringToBSTR(Resources.TelrarexCategoryName).ToPointer();
             return 0;
         }
-        return pha((AreaMarkBase*)t, propcat, lcid, pbstrName);
+        return AreaMarkBaseGetCategoryName((AreaMarkBase*)t, propcat, lcid, pbstrName);
     }
 
     internal static unsafe int GetAreaMarkPropertyCategory(CTelrarexAreaMark* t, int dispid, int* ppropcat)
@@ -433,7 +433,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return pgz((AreaMarkBase*)t, dispid, ppropcat);
+                return AreaMarkBaseMapPropertyToCategory((AreaMarkBase*)t, dispid, ppropcat);
         }
     }
 

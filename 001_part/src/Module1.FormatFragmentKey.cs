@@ -63,7 +63,7 @@ internal partial class Module1
                 // Any dispId not listed (for example an id the format object exposes but names
                 // through the host) goes to the base handler, so the palette still gets a name
                 // instead of an error.
-                return pob((FormatHost*)t, dispId, propName);
+                return FormatHostGetDisplayName((FormatHost*)t, dispId, propName);
         }
         // The BSTR is allocated with Marshal.StringToBSTR and handed out through propName; the
         // caller owns it and must free it with SysFreeString, since nothing here releases it.
@@ -86,7 +86,7 @@ internal partial class Module1
         }
         else
         {
-            obj = pny((FormatHost*)t, propcat, lcid, pbstrName);
+            obj = FormatHostGetCategoryName((FormatHost*)t, propcat, lcid, pbstrName);
         }
         return obj;
     }
@@ -110,7 +110,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return pnx((FormatHost*)t, dispid, ppropcat);
+                return FormatHostMapPropertyToCategory((FormatHost*)t, dispid, ppropcat);
         }
     }
 
@@ -297,7 +297,7 @@ internal partial class Module1
             default:
                 // Unlisted dispIds fall through to the fragment host handler, as in the format
                 // version.
-                return ppb((FragmentHost*)t, dispId, propName);
+                return FragmentHostGetDisplayName((FragmentHost*)t, dispId, propName);
         }
         // The caller owns this BSTR and must free it.
         IntPtr val = Marshal.StringToBSTR(name);
@@ -317,7 +317,7 @@ internal partial class Module1
         }
         else
         {
-            obj = poy((FragmentHost*)t, propcat, lcid, pbstrName);
+            obj = FragmentHostGetCategoryName((FragmentHost*)t, propcat, lcid, pbstrName);
         }
         return obj;
     }
@@ -341,7 +341,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return pox((FragmentHost*)t, dispid, ppropcat);
+                return FragmentHostMapPropertyToCategory((FragmentHost*)t, dispid, ppropcat);
         }
     }
 

@@ -66,9 +66,9 @@ internal partial class Module1
         name = Telrarex.Properties.Resources.S_EntityMaterial;
         break;
       // Ids not listed, including 1025, 1281 to 1283 and the rest of the general entity set, are
-      // not assigned category 1 and stay with the category pxk gives them.
+      // not assigned category 1 and stay with the category RevisionMarkBaseMapPropertyToCategory gives them.
       default:
-        return Module1.pxo((RevisionMarkBase*) t, dispId, propName);
+        return Module1.RevisionMarkBaseGetDisplayName((RevisionMarkBase*) t, dispId, propName);
     }
     // The BSTR is handed to the caller, who frees it with SysFreeString; this method keeps no
     // reference.
@@ -88,7 +88,7 @@ internal partial class Module1
       return 0;
     }
     // Other categories keep the base class names for the requested locale.
-    return Module1.pxl((RevisionMarkBase*) t, propcat, lcid, pbstrName);
+    return Module1.RevisionMarkBaseGetCategoryName((RevisionMarkBase*) t, propcat, lcid, pbstrName);
   }
 
   /// <summary>
@@ -112,7 +112,7 @@ internal partial class Module1
         *ppropcat = 1;
         return 0;
       default:
-        return Module1.pxk((RevisionMarkBase*) t, dispid, ppropcat);
+        return Module1.RevisionMarkBaseMapPropertyToCategory((RevisionMarkBase*) t, dispid, ppropcat);
     }
   }
 
@@ -283,7 +283,7 @@ internal partial class Module1
         break;
       // Ids not listed fall back to the base section dispatch.
       default:
-        return Module1.pyf((DispatchSection*) t, dispId, propName);
+        return Module1.DispatchSectionGetDisplayName((DispatchSection*) t, dispId, propName);
     }
     IntPtr ptr = Marshal.StringToBSTR(name);
     *propName = (char*) ptr.ToPointer();
@@ -300,7 +300,7 @@ internal partial class Module1
       *pbstrName = (char*) @as.ToPointer();
       return 0;
     }
-    return Module1.pyc((DispatchSection*) t, propcat, lcid, pbstrName);
+    return Module1.DispatchSectionGetCategoryName((DispatchSection*) t, propcat, lcid, pbstrName);
   }
 
   /// <summary>
@@ -325,7 +325,7 @@ internal partial class Module1
         *ppropcat = 1;
         return 0;
       default:
-        return Module1.pyb((DispatchSection*) t, dispid, ppropcat);
+        return Module1.DispatchSectionMapPropertyToCategory((DispatchSection*) t, dispid, ppropcat);
     }
   }
 }

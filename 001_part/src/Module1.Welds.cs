@@ -5,13 +5,13 @@ using ATL;
 internal partial class Module1
 {
     /// <summary>
-    /// Sets *pShow to 1 before delegating, so the label property is shown unless qbz overwrites the
+    /// Sets *pShow to 1 before delegating, so the label property is shown unless GetBaseLabelPropertyShown overwrites the
     /// flag for this dispID.
     /// </summary>
     internal static unsafe int ForceViewLabelShow(CTelrarexViewLabel* t, int dispID, int* pShow)
     {
         *pShow = 1;
-        return qbz((LabelCore*)t, dispID, pShow);
+        return GetBaseLabelPropertyShown((LabelCore*)t, dispID, pShow);
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ internal partial class Module1
 
     /// <summary>
     /// Maps the assembly's dispIDs to localized display names. Every ID not listed goes to the
-    /// shared base naming through qcw, which then owns the result and the return code.
+    /// shared base naming through AssemblyPropertyBaseGetDisplayName, which then owns the result and the return code.
     /// </summary>
     internal static unsafe int GetWeldAssemblyPropertyName(CTelrarexWeldAssembly* t, int dispId, char** propName)
     {
@@ -187,7 +187,7 @@ internal partial class Module1
             default:
                 // Returns straight away, so the BSTR allocation below only runs for IDs handled
                 // here.
-                return qcw((AssemblyPropertyBase*)t, dispId, propName);
+                return AssemblyPropertyBaseGetDisplayName((AssemblyPropertyBase*)t, dispId, propName);
         }
         // StringToBSTR allocates a new BSTR. By COM out-parameter convention the caller owns it
         // and frees it with SysFreeString, so it must not be freed or cached here.
@@ -209,7 +209,7 @@ internal partial class Module1
             *pbstrName = (char*)value.ToPointer();
             return 0;
         }
-        return qct((AssemblyPropertyBase*)t, propcat, lcid, pbstrName);
+        return AssemblyPropertyBaseGetCategoryName((AssemblyPropertyBase*)t, propcat, lcid, pbstrName);
     }
 
     internal static unsafe int GetWeldAssemblyPropertyCategory(CTelrarexWeldAssembly* t, int dispid, int* ppropcat)
@@ -227,7 +227,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return qcs((AssemblyPropertyBase*)t, dispid, ppropcat);
+                return AssemblyPropertyBaseMapPropertyToCategory((AssemblyPropertyBase*)t, dispid, ppropcat);
         }
     }
 
@@ -331,7 +331,7 @@ internal partial class Module1
 
     /// <summary>
     /// Joint counterpart of the assembly naming. ID 10 is shared but gets the joint's own
-    /// entity-name string. Unlisted IDs go to the base through qdn.
+    /// entity-name string. Unlisted IDs go to the base through JointPropertyBaseGetDisplayName.
     /// </summary>
     internal static unsafe int GetWeldJointPropertyName(CTelrarexWeldJoint* t, int dispId, char** propName)
     {
@@ -412,7 +412,7 @@ internal partial class Module1
                 name = Telrarex.Properties.Resources.S_EntityMaterial;
                 break;
             default:
-                return qdn((JointPropertyBase*)t, dispId, propName);
+                return JointPropertyBaseGetDisplayName((JointPropertyBase*)t, dispId, propName);
         }
         // The caller frees this BSTR, as in the assembly version.
         System.IntPtr value = System.Runtime.InteropServices.Marshal.StringToBSTR(name);
@@ -422,14 +422,14 @@ internal partial class Module1
 
     internal static unsafe int GetWeldJointCategoryName(CTelrarexWeldJoint* t, int propcat, uint lcid, char** pbstrName)
     {
-        // Only category 1 is answered here; all others are left to qdk.
+        // Only category 1 is answered here; all others are left to JointPropertyBaseGetCategoryName.
         if (propcat == 1)
         {
             System.IntPtr value = System.Runtime.InteropServices.Marshal.StringToBSTR(Telrarex.Properties.Resources.TelrarexCategoryName);
             *pbstrName = (char*)value.ToPointer();
             return 0;
         }
-        return qdk((JointPropertyBase*)t, propcat, lcid, pbstrName);
+        return JointPropertyBaseGetCategoryName((JointPropertyBase*)t, propcat, lcid, pbstrName);
     }
 
     internal static unsafe int GetWeldJointPropertyCategory(CTelrarexWeldJoint* t, int dispid, int* ppropcat)
@@ -457,7 +457,7 @@ internal partial class Module1
                 *ppropcat = 1;
                 return 0;
             default:
-                return qdj((JointPropertyBase*)t, dispid, ppropcat);
+                return JointPropertyBaseMapPropertyToCategory((JointPropertyBase*)t, dispid, ppropcat);
         }
     }
 
