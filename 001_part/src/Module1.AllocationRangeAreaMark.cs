@@ -208,7 +208,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseAllocationHolder(ATL.ComAllocationHolder* t)
     {
-        lvu((CTelrarexAllocationRange*)t);
+        DestroyAllocationRange((CTelrarexAllocationRange*)t);
     }
 
     internal static unsafe void InitializeSharedState()
@@ -456,7 +456,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseAreaMarkHolder(ATL.ComAreaMarkHolder* t)
     {
-        lyu((CTelrarexAreaMark*)t);
+        DestroyAreaMark((CTelrarexAreaMark*)t);
     }
 
     internal static unsafe void InitializeAreaMarkState()

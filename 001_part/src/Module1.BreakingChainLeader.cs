@@ -170,7 +170,7 @@ internal partial class Module1
 
 	internal unsafe static void DisposeBreakingWrapper(BreakingWrapper* t)
 	{
-        mgd((CTelrarexBreaking*)t);
+        DestroyBreaking((CTelrarexBreaking*)t);
     }
 
 	/// <summary>
@@ -386,7 +386,7 @@ internal partial class Module1
 
 	internal unsafe static void DisposeChainLeaderWrapper(ChainLeaderWrapper* t)
 	{
-        mid((CTelrarexChainLeader*)t);
+        DestroyChainLeader((CTelrarexChainLeader*)t);
     }
 
 	/// <summary>

@@ -180,7 +180,7 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseCrestedLeader(ComObjectWrapper* t)
 	{
-		mku((CTelrarexCrestedLeader*)t);
+		DestroyCrestedLeader((CTelrarexCrestedLeader*)t);
 	}
 
 	internal unsafe static void InitConnectionMap()

@@ -83,7 +83,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe void FreeDipKey(ATL.DipKeyObject* t) {
-        Module1.mqz(((CTelrarexDipKey*)(t)));
+        Module1.DestroyDipKey(((CTelrarexDipKey*)(t)));
     }
     
     internal static unsafe void InitConnectionMap2() {
@@ -353,7 +353,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe void ReleaseEndMarkerCatalog(ATL.EndMarkerObject* t) {
-        Module1.mtm(((CTelrarexEndMarker*)(t)));
+        Module1.DestroyEndMarker(((CTelrarexEndMarker*)(t)));
     }
     
     internal static unsafe void InitFormatConnectionMap() {

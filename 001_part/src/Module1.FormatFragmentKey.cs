@@ -130,7 +130,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseFormat(ObjectLn* t)
     {
-        mvt((CTelrarexFormat*)t);
+        DestroyFormat((CTelrarexFormat*)t);
     }
 
     internal static unsafe void InitializeSharedHandle()
@@ -359,7 +359,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseFragmentKeyHandle(ObjectMg* t)
     {
-        myc((CTelrarexFragmentKey*)t);
+        DestroyFragmentKey((CTelrarexFragmentKey*)t);
     }
 
     internal static unsafe void InitializeFragmentHandle()

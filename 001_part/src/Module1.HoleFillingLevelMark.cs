@@ -258,7 +258,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseHoleFillingBase(HoleFillingBase* t)
     {
-        nah((CTelrarexHoleFilling*)t);
+        DestroyHoleFilling((CTelrarexHoleFilling*)t);
     }
 
     /// <summary>

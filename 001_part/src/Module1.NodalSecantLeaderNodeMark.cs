@@ -90,7 +90,7 @@ internal unsafe partial class Module1 {
     }
 
     internal static void DestroySecantLeader(ATL.pk* t) {
-        njw((CTelrarexNodalLeader*)t);
+        DestroyNodalLeader((CTelrarexNodalLeader*)t);
     }
 
     /// <summary>
@@ -407,7 +407,7 @@ internal unsafe partial class Module1 {
     }
 
     internal static void DestroySecantLeaderEntity(ATL.px* t) {
-        nmp((CTelrarexNodalSecantLeader*)t);
+        DestroyNodalSecantLeader((CTelrarexNodalSecantLeader*)t);
     }
 
     /// <summary>

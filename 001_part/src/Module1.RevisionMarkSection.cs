@@ -137,7 +137,7 @@ internal partial class Module1
 
   internal static unsafe void DisposeRevisionMark(RevisionMarkComWrapper* t)
   {
-    Module1.obg((CTelrarexRevisionMark*) t);
+    Module1.DestroyRevisionMark((CTelrarexRevisionMark*) t);
   }
 
   internal static unsafe void InitializeHandle()

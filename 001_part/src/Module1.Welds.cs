@@ -32,7 +32,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeViewLabelWrapper(ATL.ViewLabelWrapper* t)
     {
-        osa((CTelrarexViewLabel*)t);
+        DestroyViewLabel((CTelrarexViewLabel*)t);
     }
 
     internal static unsafe void InitializeViewLabelFactory()
@@ -245,7 +245,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldAssemblyAtlWrapper(ATL.WeldAssemblyAtlWrapper* t)
     {
-        ouq((CTelrarexWeldAssembly*)t);
+        DestroyWeldAssembly((CTelrarexWeldAssembly*)t);
     }
 
     internal static unsafe void InitializeWeldAssemblyFactory()
@@ -479,7 +479,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldJointAtlWrapper(ATL.WeldJointAtlWrapper* t)
     {
-        own((CTelrarexWeldJoint*)t);
+        DestroyWeldJoint((CTelrarexWeldJoint*)t);
     }
 
     internal static unsafe void InitializeWeldJointFactory()
