@@ -15,7 +15,7 @@ internal partial class Module1
     internal static unsafe int RegisterEntityStyleProperty(int bRegister)
     {
         // Registers or unregisters the module under resource id 107, depending on bRegister.
-        return RegisterAtlModule(arh, 107u, bRegister, null);
+        return RegisterAtlModule(atlModule, 107u, bRegister, null);
     }
 
     internal static unsafe int GetTypeInfoCount(CTelrarexAllocationRange* t)
@@ -231,7 +231,7 @@ internal partial class Module1
     internal static unsafe int RegisterAreaMarkProperty(int bRegister)
     {
         // Registers or unregisters the module under resource id 135, depending on bRegister.
-        return RegisterAtlModule(arh, 135u, bRegister, null);
+        return RegisterAtlModule(atlModule, 135u, bRegister, null);
     }
 
     /// <summary>

@@ -69,7 +69,7 @@ internal partial class Module1
 	{
 		// bRegister chooses between registering and unregistering. A null map means no replacement
 		// parameters are given to the registration script.
-		return RegisterAtlModule(AtlModuleInstance, 114u, bRegister, null);
+		return RegisterAtlModule(atlModule, 114u, bRegister, null);
 	}
 
 	internal unsafe static int GetBasicInscriptionState(CTelrarexBasicInscription* t)
@@ -236,7 +236,7 @@ internal partial class Module1
 
 	internal unsafe static int RegisterBoundingForm(int bRegister)
 	{
-		return RegisterAtlModule(AtlModuleInstance, 106u, bRegister, null);
+		return RegisterAtlModule(atlModule, 106u, bRegister, null);
 	}
 
 	internal unsafe static int GetBoundingFormState(CTelrarexBoundingForm* t)
@@ -441,7 +441,7 @@ internal partial class Module1
 
 	internal unsafe static int RegisterBreaking(int bRegister)
 	{
-		return RegisterAtlModule(AtlModuleInstance, 110u, bRegister, null);
+		return RegisterAtlModule(atlModule, 110u, bRegister, null);
 	}
 
 	internal unsafe static int GetBreakingState(CTelrarexBreaking* t)

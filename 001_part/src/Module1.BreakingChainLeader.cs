@@ -188,7 +188,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int RegisterBreakingServer(int bRegister)
 	{
-        return RegisterAtlModule(arh, 117U, bRegister, null);
+        return RegisterAtlModule(atlModule, 117U, bRegister, null);
     }
 
     /// <summary>
@@ -404,7 +404,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static int RegisterChainLeaderServer(int bRegister)
 	{
-        return RegisterAtlModule(arh, 108U, bRegister, null);
+        return RegisterAtlModule(atlModule, 108U, bRegister, null);
     }
 
 	internal unsafe static int GetCrestedLeaderStatus(CTelrarexCrestedLeader* t)

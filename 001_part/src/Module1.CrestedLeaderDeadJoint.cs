@@ -192,7 +192,7 @@ internal partial class Module1
 	{
 		// Passes no replacement map entries to the registration call; bRegister picks between
 		// registering and unregistering.
-		return RegisterAtlModule(arh, 128U, bRegister, null);
+		return RegisterAtlModule(atlModule, 128U, bRegister, null);
 	}
 
 	/// <summary>

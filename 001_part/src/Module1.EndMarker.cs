@@ -97,7 +97,7 @@ internal partial class Module1 {
     /// registry script resource 126 with no replacement entries.
     /// </summary>
     internal static unsafe int RegisterEndMarkerLibrary(int bRegister) {
-        return Module1.RegisterAtlModule(Module1.arh, 126, bRegister, null);
+        return Module1.RegisterAtlModule(Module1.atlModule, 126, bRegister, null);
     }
     
     /// <summary>
@@ -365,7 +365,7 @@ internal partial class Module1 {
     /// Same as the end marker registration, but it uses resource 122.
     /// </summary>
     internal static unsafe int RegisterFormatLibrary(int bRegister) {
-        return Module1.RegisterAtlModule(Module1.arh, 122, bRegister, null);
+        return Module1.RegisterAtlModule(Module1.atlModule, 122, bRegister, null);
     }
     
     internal static unsafe int GetFormatFlags(CTelrarexFormat* t) {

@@ -147,7 +147,7 @@ internal partial class Module1
     {
         // The resource id passed here selects the registration script for the format object;
         // bRegister picks registering or unregistering.
-        return RegisterAtlModule(arh, 125u, bRegister, null);
+        return RegisterAtlModule(atlModule, 125u, bRegister, null);
     }
 
     /// <summary>
@@ -370,7 +370,7 @@ internal partial class Module1
     internal static unsafe int SetFragmentRegistration(int bRegister)
     {
         // Same registration path as the format object, with the fragment-mark script resource id.
-        return RegisterAtlModule(arh, 105u, bRegister, null);
+        return RegisterAtlModule(atlModule, 105u, bRegister, null);
     }
 
     internal static unsafe int QueryHoleFilling(CTelrarexHoleFilling* t)

@@ -280,7 +280,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int UpdateRegistry(int bRegister)
     {
-        return RegisterAtlModule(arh, 121u, bRegister, null);
+        return RegisterAtlModule(atlModule, 121u, bRegister, null);
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ internal unsafe partial class Module1
     internal static int RegisterLevelMarkOnPlan(int bRegister) {
         // The second argument selects which registration script the module runs. The same flag
         // both registers and unregisters, so it must pair with the one used for this class.
-        return RegisterAtlModule(AtlModule, 118u, bRegister, null);
+        return RegisterAtlModule(atlModule, 118u, bRegister, null);
     }
     /// <summary>
     /// Returns 0 (S_OK), the same answer for every instance.
@@ -286,7 +286,7 @@ internal unsafe partial class Module1
     /// Uses the same registration path as level marks on plans, but with its own resource id.
     /// </summary>
     internal static int RegisterLineConstructionMark(int bRegister) {
-        return RegisterAtlModule(AtlModule, 123u, bRegister, null);
+        return RegisterAtlModule(atlModule, 123u, bRegister, null);
     }
     internal static int CanUnloadLineConstructionMark(CTelrarexLineConstructionMark* t) {
     	return (int)0;

@@ -308,7 +308,7 @@ internal partial class Module1
         {
             // The null replacement map means no extra substitutions are applied to the registry
             // script identified by 103u.
-            int __retval = RegisterAtlModule(__atl_module, 103u, bRegister, null);
+            int __retval = RegisterAtlModule(atlModule, 103u, bRegister, null);
             return __retval;
         }
 

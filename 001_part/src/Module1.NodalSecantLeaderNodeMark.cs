@@ -107,7 +107,7 @@ internal unsafe partial class Module1 {
     internal static int RegisterSecantLeader(int bRegister) {
         int result;
         ATL._ATL_REGMAP_ENTRY* replacements = null;
-        ATL.CAtlModule* module = arh;
+        ATL.CAtlModule* module = atlModule;
         uint resourceId = 129;
         int register = bRegister;
         result = RegisterAtlModule(module, resourceId, register, replacements);;
@@ -424,7 +424,7 @@ internal unsafe partial class Module1 {
     internal static int RegisterNodeMark(int bRegister) {
         int result;
         ATL._ATL_REGMAP_ENTRY* replacements = null;
-        ATL.CAtlModule* module = arh;
+        ATL.CAtlModule* module = atlModule;
         int register = bRegister;
         uint resourceId = 111;
         result = RegisterAtlModule(module, resourceId, register, replacements);;

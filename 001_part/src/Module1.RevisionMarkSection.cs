@@ -152,7 +152,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe int RegisterClassFactory(int bRegister)
   {
-    return Module1.RegisterAtlModule(Module1.arh, 130U, bRegister, null);
+    return Module1.RegisterAtlModule(Module1.atlModule, 130U, bRegister, null);
   }
 
   /// <summary>

@@ -124,7 +124,7 @@ internal partial class Module1
     {
         // bRegister selects between registering and unregistering. The resource id chooses which
         // registry script the ATL module applies.
-        return RegisterAtlModule(AtlModuleInstance, 104u, bRegister, null);
+        return RegisterAtlModule(atlModule, 104u, bRegister, null);
     }
 
     internal static unsafe int StageLeaderFinalConstruct(CTelrarexStageLeader* t)
@@ -405,7 +405,7 @@ internal partial class Module1
     internal static unsafe int UpdateViewRegistry(int bRegister)
     {
         // This call matches UpdateStageLeaderRegistry but uses the view's registry resource id.
-        return RegisterAtlModule(AtlModuleInstance, 131u, bRegister, null);
+        return RegisterAtlModule(atlModule, 131u, bRegister, null);
     }
 
     internal static unsafe int ViewFinalConstruct(CTelrarexView* t)

@@ -50,7 +50,7 @@ internal partial class Module1
     {
         // Registration goes through the shared module with resource ID 115. The weld joint uses
         // 109 and the weld leg uses 113, and each class needs its own ID.
-        return RegisterAtlModule(arh, 115u, bRegister, null);
+        return RegisterAtlModule(atlModule, 115u, bRegister, null);
     }
 
     internal static unsafe int QueryWeldAssemblyReserved(CTelrarexWeldAssembly* t)
@@ -257,7 +257,7 @@ internal partial class Module1
     internal static unsafe int RegisterWeldJointClass(int bRegister)
     {
         // Resource ID 109 is the joint's own registration entry.
-        return RegisterAtlModule(arh, 109u, bRegister, null);
+        return RegisterAtlModule(atlModule, 109u, bRegister, null);
     }
 
     internal static unsafe int QueryWeldJointReserved(CTelrarexWeldJoint* t)
@@ -491,7 +491,7 @@ internal partial class Module1
     internal static unsafe int RegisterWeldLegClass(int bRegister)
     {
         // Resource ID 113 is the weld leg's registration entry.
-        return RegisterAtlModule(arh, 113u, bRegister, null);
+        return RegisterAtlModule(atlModule, 113u, bRegister, null);
     }
 
     internal static unsafe int QueryWeldLegReserved(CTelrarexWeldLeg* t)
