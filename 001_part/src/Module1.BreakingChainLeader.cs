@@ -174,12 +174,12 @@ internal partial class Module1
     }
 
 	/// <summary>
-	/// Caches the connection map in a static field. Code that reads bzu depends on this running
+	/// Caches the connection map in a static field. Code that reads BreakingConnectionMap depends on this running
 	/// first.
 	/// </summary>
 	internal unsafe static void InitializeBreakingRegistry()
 	{
-		bzu = GetBreakingConnectionMap(null);
+		BreakingConnectionMap = GetBreakingConnectionMap(null);
 	}
 
 	/// <summary>
@@ -390,12 +390,12 @@ internal partial class Module1
     }
 
 	/// <summary>
-	/// Caches the chain leader connection map in chy, in the same way as
+	/// Caches the chain leader connection map in ChainLeaderConnectionMap, in the same way as
 	/// InitializeBreakingRegistry.
 	/// </summary>
 	internal unsafe static void InitializeChainLeaderRegistry()
 	{
-        chy = GetChainLeaderConnectionMap(null);
+        ChainLeaderConnectionMap = GetChainLeaderConnectionMap(null);
     }
 
 	/// <summary>

@@ -89,7 +89,7 @@ internal partial class Module1 {
     internal static unsafe void InitConnectionMap2() {
         // Passing null for the count means only the map pointer is kept and the entry count is not
         // read.
-        Module1.dkt = Module1.GetEndMarkerConnectionMap(null);
+        Module1.EndMarkerConnectionMap = Module1.GetEndMarkerConnectionMap(null);
     }
     
     /// <summary>
@@ -358,7 +358,7 @@ internal partial class Module1 {
     
     internal static unsafe void InitFormatConnectionMap() {
         // The entry count is not requested, so only the map pointer is stored.
-        Module1.dtj = Module1.GetFormatConnectionMap(null);
+        Module1.FormatConnectionMap = Module1.GetFormatConnectionMap(null);
     }
     
     /// <summary>
