@@ -44,12 +44,12 @@ internal partial class Module1
 
     internal static unsafe void DisposePropertyHolder(NativeRecord034* t)
     {
-        pfe((NativeRecord067*)t);
+        ReleaseNativeRecord067((NativeRecord067*)t);
     }
 
     internal static unsafe void DestroyStyleProperty(EntityStylePropertyImpl* t)
     {
-        pfp((EntityStyleObject*)t);
+        DestroyEntityStyleObject((EntityStyleObject*)t);
     }
 
     internal static unsafe int GetNamedKeyNotImplemented(CTelrarexAllocationRange* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
@@ -186,12 +186,12 @@ internal partial class Module1
 
     internal static unsafe void ReleaseStyleAdapter(StyleAdapter* t)
     {
-        pfx((StyleAdapterBase*)t);
+        DestroyStyleAdapterBase((StyleAdapterBase*)t);
     }
 
     internal static unsafe void DisposeComStream(ATL.TokenBucketSlot* t)
     {
-        pfm((ATL.LinkedRingNode*)t);
+        DestroyLinkedRingNode((ATL.LinkedRingNode*)t);
     }
 
     internal static unsafe ATL.WeakHandleCell* AddRefConnectionHolder(ATL.WeakHandleCell* t)
@@ -219,7 +219,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeAreaStyle(AreaStyle* t)
     {
-        pfs((AreaStyleBase*)t);
+        DestroyAreaStyleBase((AreaStyleBase*)t);
     }
 
     internal static unsafe IEnumConnections* AddRefConnections(IEnumConnections* t)
@@ -253,14 +253,14 @@ internal partial class Module1
 
     internal static unsafe void DisposeAreaMarkHolder(NativeRecord035* t)
     {
-        phf((NativeRecord068*)t);
+        ReleaseNativeRecord068((NativeRecord068*)t);
     }
 
     internal static unsafe void DestroyTextStyleProperty(TextStylePropertyImpl* t)
     {
         // The text style property uses the same teardown as the entity style property, through its
         // EntityStyleObject base.
-        pfp((EntityStyleObject*)t);
+        DestroyEntityStyleObject((EntityStyleObject*)t);
     }
 
     internal static unsafe int GetAreaMarkNamedKeyNotImplemented(CTelrarexAreaMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
@@ -439,7 +439,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeAreaMarkBrowser(AreaMarkBrowser* t)
     {
-        phu((AreaMarkBrowserBase*)t);
+        DestroyAreaMarkBrowserBase((AreaMarkBrowserBase*)t);
     }
 
     internal static unsafe ATL.TimerEntry* AddRefAreaHolder(ATL.TimerEntry* t)
@@ -468,6 +468,6 @@ internal partial class Module1
 
     internal static unsafe void DisposeAreaMarkWrapper(AreaMarkWrapper* t)
     {
-        pho((AreaMarkWrapperBase*)t);
+        DestroyAreaMarkWrapperBase((AreaMarkWrapperBase*)t);
     }
 }

@@ -140,7 +140,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseFormatObject(FormatObject* t)
     {
-        pom((FormatBase*)t);
+        DestroyFormatBase((FormatBase*)t);
     }
 
     internal static unsafe int SetFormatRegistration(int bRegister)
@@ -171,7 +171,7 @@ internal partial class Module1
 
     internal static unsafe void ReleaseFragmentKeyObject(NativeRecord045* t)
     {
-        ppd((NativeRecord078*)t);
+        ReleaseNativeRecord078((NativeRecord078*)t);
     }
 
     /// <summary>
@@ -389,6 +389,6 @@ internal partial class Module1
 
     internal static unsafe void ReleaseHoleFilling(NativeRecord046* t)
     {
-        ppv((NativeRecord079*)t);
+        ReleaseNativeRecord079((NativeRecord079*)t);
     }
 }

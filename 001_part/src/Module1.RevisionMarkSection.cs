@@ -177,7 +177,7 @@ internal partial class Module1
 
   internal static unsafe void ReleaseSection(NativeRecord058* t)
   {
-    Module1.pyi((NativeRecord091*) t);
+    Module1.ReleaseNativeRecord091((NativeRecord091*) t);
   }
 
   /// <summary>

@@ -43,7 +43,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldAssemblyDispatch(WeldAssemblyDispatch* t)
     {
-        qck((WeldAssemblyCore*)t);
+        DestroyWeldAssemblyCore((WeldAssemblyCore*)t);
     }
 
     internal static unsafe int RegisterWeldAssemblyClass(int bRegister)
@@ -72,7 +72,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldAssemblyHandle(NativeRecord064* t)
     {
-        qcy((NativeRecord097*)t);
+        ReleaseNativeRecord097((NativeRecord097*)t);
     }
 
     /// <summary>
@@ -276,7 +276,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldJointDispatch(NativeRecord065* t)
     {
-        qdq((NativeRecord098*)t);
+        ReleaseNativeRecord098((NativeRecord098*)t);
     }
 
     internal static unsafe int TryGetWeldJointObjectLink(CTelrarexWeldJoint* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
@@ -510,7 +510,7 @@ internal partial class Module1
 
     internal static unsafe void DisposeWeldLegDispatch(NativeRecord066* t)
     {
-        qeh((NativeRecord099*)t);
+        ReleaseNativeRecord099((NativeRecord099*)t);
     }
 
     internal static unsafe int TryGetWeldLegObjectLink(CTelrarexWeldLeg* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
