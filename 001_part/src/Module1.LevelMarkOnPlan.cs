@@ -72,7 +72,7 @@ internal unsafe partial class Module1
     			return GetPropertyCategoryBase((ILevelMarkPropertyProvider*)t, dispid, ppropcat);
     		}
     	}
-    	return (int)0;
+    	return 0;
     }
     /// <summary>
     /// AddRef then return the same pointer, so the call can be used inline when a COM reference is
@@ -105,7 +105,7 @@ internal unsafe partial class Module1
     /// Returns 0 (S_OK), the same answer for every instance.
     /// </summary>
     internal static int CanUnloadLevelMarkOnPlan(CTelrarexLevelMarkOnPlan* t) {
-    	return (int)0;
+    	return 0;
     }
     internal static void ReleaseLevelMarkOnPlanState(CTelrarexLevelMarkOnPlan* t) {
     }
@@ -230,7 +230,7 @@ internal unsafe partial class Module1
     			return GetPropertyName((IPropertyHost*)t, dispId, propName);
     		}
     	}
-    	return (int)0;
+    	return 0;
     }
     /// <summary>
     /// Only the shared category gets the local name, and every other category keeps the host's
@@ -240,7 +240,7 @@ internal unsafe partial class Module1
     internal static int GetLevelMarkOnPlanCategoryName(CTelrarexLevelMarkOnPlan* t, int propcat, uint lcid, char** pbstrName) {
     	if (propcat == TelrarexCategoryId) {
     		*pbstrName = (char*)Marshal.StringToBSTR(Telrarex.Properties.Resources.TelrarexCategoryName).ToPointer();
-    		return (int)0;
+    		return 0;
     	}
     	return GetCategoryName((IPropertyHost*)t, propcat, lcid, pbstrName);
     }
@@ -266,7 +266,7 @@ internal unsafe partial class Module1
     			return GetPropertyCategoryNative((IPropertyHost*)t, dispid, ppropcat);
     		}
     	}
-    	return (int)0;
+    	return 0;
     }
     internal static ATL.NotifyToken* AddRefNotifyToken(ATL.NotifyToken* t) {
         AddRefUnknown((IUnknown*)t);
@@ -289,7 +289,7 @@ internal unsafe partial class Module1
         return RegisterAtlModule(atlModule, 123u, bRegister, null);
     }
     internal static int CanUnloadLineConstructionMark(CTelrarexLineConstructionMark* t) {
-    	return (int)0;
+    	return 0;
     }
     internal static void ReleaseLineConstructionMarkState(CTelrarexLineConstructionMark* t) {
     }

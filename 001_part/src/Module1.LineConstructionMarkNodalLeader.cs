@@ -296,8 +296,7 @@ internal partial class Module1
         /// </summary>
         internal static unsafe void InitConnectionMap3()
         {
-            ATL._ATL_CONNMAP_ENTRY * __retval = CreateConnectionMap(null);
-            connectionMap3 = __retval;
+            connectionMap3 = CreateConnectionMap(null);
         }
 
         /// <summary>
@@ -308,8 +307,7 @@ internal partial class Module1
         {
             // The null replacement map means no extra substitutions are applied to the registry
             // script identified by 103u.
-            int __retval = RegisterAtlModule(atlModule, 103u, bRegister, null);
-            return __retval;
+            return RegisterAtlModule(atlModule, 103u, bRegister, null);
         }
 
         /// <summary>
@@ -375,8 +373,7 @@ internal partial class Module1
                             // comes from the same resource that GetNodalLeaderPropertyName returns
                             // for dispID 19, so the list entry and the property name stay the same
                             // text.
-                            int __retval = GetCAStringsXYZ(p0, 2, pCaStringsOut, pCaCookiesOut);
-                            return __retval;
+                            return GetCAStringsXYZ(p0, 2, pCaStringsOut, pCaCookiesOut);
                         }
 
                     default:

@@ -76,8 +76,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static ATL.PipeHandle* AddRefPipeHandle(ATL.PipeHandle* t) {
         AddRefUnknown((IUnknown*)t);
-        ATL.PipeHandle* result = t;
-        return result;
+        return t;
     }
 
     /// <summary>
@@ -85,8 +84,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static ATL.MemoryRegionCell* AddRefMemoryRegionCell(ATL.MemoryRegionCell* t) {
         AddRefUnknown((IUnknown*)t);
-        ATL.MemoryRegionCell* result = t;
-        return result;
+        return t;
     }
 
     internal static void DestroySecantLeader(ATL.pk* t) {
@@ -105,21 +103,14 @@ internal unsafe partial class Module1 {
     /// bRegister registers and zero unregisters. The HRESULT is returned unchanged.
     /// </summary>
     internal static int RegisterSecantLeader(int bRegister) {
-        int result;
-        ATL._ATL_REGMAP_ENTRY* replacements = null;
-        ATL.CAtlModule* module = atlModule;
-        uint resourceId = 129;
-        int register = bRegister;
-        result = RegisterAtlModule(module, resourceId, register, replacements);;
-        return result;
+        return RegisterAtlModule(atlModule, 129, bRegister, null);
     }
 
     /// <summary>
     /// Always reports S_OK.
     /// </summary>
     internal static int GetSecantLeaderStatus(CTelrarexNodalSecantLeader* t) {
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal static void ClearSecantLeaderState(CTelrarexNodalSecantLeader* t) {}
@@ -127,8 +118,7 @@ internal unsafe partial class Module1 {
     /// Every instance shares the module's DLL handle, so resources load from this module.
     /// </summary>
     internal static HINSTANCE__* GetModuleInstance(CTelrarexNodalSecantLeader* t) {
-        HINSTANCE__* instance = _hdllInstance;
-        return instance;
+        return _hdllInstance;
     }
 
     internal static void DestroySecantLeaderInstance(NativeRecord051* t) {
@@ -139,8 +129,7 @@ internal unsafe partial class Module1 {
     /// Always returns E_NOTIMPL, so no object name is ever supplied for these entities.
     /// </summary>
     internal static int QueryObjectName(CTelrarexNodalSecantLeader* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        int result = -2147467263;
-        return result;
+        return -2147467263;
     }
 
     /// <summary>
@@ -150,8 +139,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetPropertyValue(CTelrarexNodalSecantLeader* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         if (pVarOut == null) {
-            int pointerError = -2147467261;
-            return pointerError;
+            return -2147467261;
         }
 
         int result;
@@ -188,12 +176,10 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetPropertyStrings(CTelrarexNodalSecantLeader* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if (pCaStringsOut != null && pCaCookiesOut != null) {
-            int notImplemented = -2147467263;
-            return notImplemented;
+            return -2147467263;
         }
         else {
-            int pointerError = -2147467261;
-            return pointerError;
+            return -2147467261;
         }
     }
 
@@ -338,8 +324,7 @@ internal unsafe partial class Module1 {
             return 0;
         }
 
-        int result = GetPropertyName((DispatchProvider*)t, dispId, propName);
-        return result;
+        return GetPropertyName((DispatchProvider*)t, dispId, propName);
     }
 
     /// <summary>
@@ -354,8 +339,7 @@ internal unsafe partial class Module1 {
             return 0;
         }
 
-        int result = GetPropertyCategoryName((DispatchProvider*)t, propcat, lcid, pbstrName);
-        return result;
+        return GetPropertyCategoryName((DispatchProvider*)t, propcat, lcid, pbstrName);
     }
 
     /// <summary>
@@ -393,8 +377,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static ATL.PoolSlot* AddRefPoolSlot(ATL.PoolSlot* t) {
         AddRefUnknown((IUnknown*)t);
-        ATL.PoolSlot* result = t;
-        return result;
+        return t;
     }
 
     /// <summary>
@@ -402,8 +385,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static ATL.RetryBackoffCell* AddRefRetryBackoffCell(ATL.RetryBackoffCell* t) {
         AddRefUnknown((IUnknown*)t);
-        ATL.RetryBackoffCell* result = t;
-        return result;
+        return t;
     }
 
     internal static void DestroySecantLeaderEntity(ATL.px* t) {
@@ -422,21 +404,14 @@ internal unsafe partial class Module1 {
     /// resource id must match the registry script for this class.
     /// </summary>
     internal static int RegisterNodeMark(int bRegister) {
-        int result;
-        ATL._ATL_REGMAP_ENTRY* replacements = null;
-        ATL.CAtlModule* module = atlModule;
-        int register = bRegister;
-        uint resourceId = 111;
-        result = RegisterAtlModule(module, resourceId, register, replacements);;
-        return result;
+        return RegisterAtlModule(atlModule, 111, bRegister, null);
     }
 
     /// <summary>
     /// Always reports S_OK.
     /// </summary>
     internal static int GetNodeMarkStatus(CTelrarexNodeMark* t) {
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal static void ClearNodeMarkState(CTelrarexNodeMark* t) {}
@@ -444,8 +419,7 @@ internal unsafe partial class Module1 {
     /// Returns the shared module handle used for resource lookup.
     /// </summary>
     internal static HINSTANCE__* GetNodeMarkModule(CTelrarexNodeMark* t) {
-        HINSTANCE__* instance = _hdllInstance;
-        return instance;
+        return _hdllInstance;
     }
 
     internal static void DestroyNodeMarkEntry(NativeRecord052* t) {
@@ -456,8 +430,7 @@ internal unsafe partial class Module1 {
     /// Always returns E_NOTIMPL; no name is supplied.
     /// </summary>
     internal static int QueryNodeMarkName(CTelrarexNodeMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        int result = -2147467263;
-        return result;
+        return -2147467263;
     }
 
     /// <summary>
@@ -466,8 +439,7 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetNodeMarkValue(CTelrarexNodeMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         if (pVarOut == null) {
-            int pointerError = -2147467261;
-            return pointerError;
+            return -2147467261;
         }
 
         int result;
@@ -502,12 +474,10 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetNodeMarkStrings(CTelrarexNodeMark* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if (pCaStringsOut != null && pCaCookiesOut != null) {
-            int notImplemented = -2147467263;
-            return notImplemented;
+            return -2147467263;
         }
         else {
-            int pointerError = -2147467261;
-            return pointerError;
+            return -2147467261;
         }
     }
 }

@@ -104,7 +104,7 @@ internal partial class Module1
 		}
 		// Unmatched ids, including the standard ones not listed above, are left to the base class.
 		// It decides the result code for unknown ids.
-		return GetBaseNodeMarkPropertyName((NodeMarkPropertyBase*)(void*)t, dispId, propName);
+		return GetBaseNodeMarkPropertyName((NodeMarkPropertyBase*)t, dispId, propName);
 	}
 
 	/// <summary>
@@ -119,7 +119,7 @@ internal partial class Module1
 	{
 		if (propcat != 1)
 		{
-			return GetBaseNodeMarkCategoryName((NodeMarkPropertyBase*)(void*)t, propcat, lcid, pbstrName);
+			return GetBaseNodeMarkCategoryName((NodeMarkPropertyBase*)t, propcat, lcid, pbstrName);
 		}
 		IntPtr intPtr = Marshal.StringToBSTR(Resources.TelrarexCategoryName);
 		*pbstrName = (char*)intPtr.ToPointer();
@@ -169,7 +169,7 @@ internal partial class Module1
 			*ppropcat = 1;
 			return 0;
 		}
-		return GetBaseNodeMarkPropertyCategory((NodeMarkPropertyBase*)(void*)t, dispid, ppropcat);
+		return GetBaseNodeMarkPropertyCategory((NodeMarkPropertyBase*)t, dispid, ppropcat);
 	}
 
 	/// <summary>
@@ -178,7 +178,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe QuotaRecord* AddRefComPointer(QuotaRecord* t)
 	{
-		AddRefUnknown((IUnknown*)(void*)t);
+		AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
@@ -188,13 +188,13 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe ViewportScaleCell* AddRefComInterface(ViewportScaleCell* t)
 	{
-		AddRefUnknown((IUnknown*)(void*)t);
+		AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
 	internal static unsafe void DisposeNodeMark(NodeMarkComObject* t)
 	{
-		DestroyNodeMark((CTelrarexNodeMark*)(void*)t);
+		DestroyNodeMark((CTelrarexNodeMark*)t);
 	}
 
 	internal static unsafe void InitializeDefaultHandle()
@@ -231,12 +231,12 @@ internal partial class Module1
 
 	internal static unsafe void FinalizeSettingsObject(NativeRecord053* t)
 	{
-		DestroyNativeRecord((NativeRecord086*)(void*)t);
+		DestroyNativeRecord((NativeRecord086*)t);
 	}
 
 	internal static unsafe void FinalizeDimensionStyle(DimensionStylePropertyImpl* t)
 	{
-		DestroyEntityStyle((EntityStyleObject*)(void*)t);
+		DestroyEntityStyle((EntityStyleObject*)t);
 	}
 
 	internal static unsafe int SetObjectKeyNotSupported(
@@ -270,7 +270,7 @@ internal partial class Module1
 			// The localized insertion-point name is passed as the base label for the three
 			// sub-entry strings.
 			IntPtr intPtr = Marshal.StringToBSTR(Resources.S_OrthogonalGridPlanInsertionPoint);
-			return GetCAStringsXYZ((char*)(void*)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
+			return GetCAStringsXYZ((char*)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
 		}
 		return -2147467261;
 	}
@@ -374,7 +374,7 @@ internal partial class Module1
 			*propName = (char*)intPtr.ToPointer();
 			return 0;
 		}
-		return GetBaseGridPlanPropertyName((GridPlanPropertyBase*)(void*)t, dispId, propName);
+		return GetBaseGridPlanPropertyName((GridPlanPropertyBase*)t, dispId, propName);
 	}
 
 	/// <summary>
@@ -389,7 +389,7 @@ internal partial class Module1
 	{
 		if (propcat != 1)
 		{
-			return GetBaseGridPlanCategoryName((GridPlanPropertyBase*)(void*)t, propcat, lcid, pbstrName);
+			return GetBaseGridPlanCategoryName((GridPlanPropertyBase*)t, propcat, lcid, pbstrName);
 		}
 		IntPtr intPtr = Marshal.StringToBSTR(Resources.TelrarexCategoryName);
 		*pbstrName = (char*)intPtr.ToPointer();
@@ -441,12 +441,12 @@ internal partial class Module1
 			*ppropcat = 1;
 			return 0;
 		}
-		return GetBaseGridPlanPropertyCategory((GridPlanPropertyBase*)(void*)t, dispid, ppropcat);
+		return GetBaseGridPlanPropertyCategory((GridPlanPropertyBase*)t, dispid, ppropcat);
 	}
 
 	internal static unsafe void FinalizeResource(ResourceHolder* t)
 	{
-		DestroyResourceRecord((ResourceRecord*)(void*)t);
+		DestroyResourceRecord((ResourceRecord*)t);
 	}
 
 	/// <summary>
@@ -455,7 +455,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe QueryCookie* AddRefComWrapper(QueryCookie* t)
 	{
-		AddRefUnknown((IUnknown*)(void*)t);
+		AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
@@ -465,13 +465,13 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe CheckpointCursorCell* AddRefCheckpointCursorCell(CheckpointCursorCell* t)
 	{
-		AddRefUnknown((IUnknown*)(void*)t);
+		AddRefUnknown((IUnknown*)t);
 		return t;
 	}
 
 	internal static unsafe void DisposeOrthogonalGridPlan(GridPlanComObject* t)
 	{
-		DestroyOrthogonalGridPlan((CTelrarexOrthogonalGridPlan*)(void*)t);
+		DestroyOrthogonalGridPlan((CTelrarexOrthogonalGridPlan*)t);
 	}
 
 	internal static unsafe void InitializeHandleTable()

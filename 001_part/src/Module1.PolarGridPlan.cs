@@ -11,7 +11,7 @@ internal unsafe partial class Module1
   /// </summary>
   internal static int RegisterPolarGridPlan(int bRegister)
   {
-    return (int)RegisterAtlModule(atlModule, 133, bRegister, null);
+    return RegisterAtlModule(atlModule, 133, bRegister, null);
   }
 
   /// <summary>

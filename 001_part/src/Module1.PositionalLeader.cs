@@ -42,7 +42,7 @@ internal unsafe partial class Module1
   /// </summary>
   internal static int RegisterPositionalLeader(int bRegister)
   {
-    return (int)RegisterAtlModule(atlModule, 124, bRegister, null);
+    return RegisterAtlModule(atlModule, 124, bRegister, null);
   }
 
   /// <summary>

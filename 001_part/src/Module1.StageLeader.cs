@@ -130,8 +130,7 @@ internal partial class Module1
     internal static unsafe int StageLeaderFinalConstruct(CTelrarexStageLeader* t)
     {
         // S_OK. No setup is needed after construction, so creation always succeeds.
-        int result = default;
-        return result;
+        return 0;
     }
 
     internal static unsafe void StageLeaderFinalRelease(CTelrarexStageLeader* t)
@@ -410,8 +409,7 @@ internal partial class Module1
 
     internal static unsafe int ViewFinalConstruct(CTelrarexView* t)
     {
-        int result = default;
-        return result;
+        return 0;
     }
 
     internal static unsafe void ViewFinalRelease(CTelrarexView* t)
@@ -453,15 +451,13 @@ internal partial class Module1
     {
         // Cookies 0, 1 and 2 are the X, Y and Z elements. Values at or above 3 are rejected as
         // invalid arguments, and valid ones are still not implemented.
-        int result = dwCookie < 3 ? -2147467263 : -2147024809;
-        return result;
+        return dwCookie < 3 ? -2147467263 : -2147024809;
     }
 
     internal static unsafe int ViewGetElementStrings(CTelrarexView* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
     {
         // This method never produces element strings. The palette always gets E_POINTER or
         // E_NOTIMPL from it.
-        int result = pCaStringsOut != null && pCaCookiesOut != null ? -2147467263 : -2147467261;
-        return result;
+        return pCaStringsOut != null && pCaCookiesOut != null ? -2147467263 : -2147467261;
     }
 }
