@@ -55,7 +55,7 @@ internal partial class Module1
     internal static unsafe int GetNamedKeyNotImplemented(CTelrarexAllocationRange* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // Named key lookup is not supported; this always returns E_NOTIMPL (0x80004001).
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int GetCategoryStrings(CTelrarexAllocationRange* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
@@ -69,14 +69,14 @@ internal partial class Module1
             // reports E_POINTER even for an unsupported dispID.
             if (dispID != 20)
             {
-                return -2147467263;
+                return E_NOTIMPL;
             }
             // The resource text is converted to a BSTR before being passed on as the base string
             // for the X, Y and Z entries.
             IntPtr insertionPoint = Marshal.StringToBSTR(Resources.S_AllocationRangeInsertionPoint);
             return GetCAStringsXYZ((char*)insertionPoint.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
         }
-        return -2147467261;
+        return E_POINTER;
     }
 
     internal static unsafe int GetEntityPropertyName(CTelrarexAllocationRange* t, int dispId, char** propName)
@@ -266,7 +266,7 @@ internal partial class Module1
     internal static unsafe int GetAreaMarkNamedKeyNotImplemented(CTelrarexAreaMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // Always returns E_NOTIMPL (0x80004001), the same as the allocation range version.
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int GetAreaMarkVariant(CTelrarexAreaMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -275,7 +275,7 @@ internal partial class Module1
         // examined, so a null pointer never gets E_INVALIDARG.
         if (pVarOut == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         int result;
         // Cookies 0 to 2 are treated as known entries that have no value support here, so they
@@ -283,11 +283,11 @@ internal partial class Module1
         // E_INVALIDARG (0x80070057).
         if (dwCookie < 3u)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -299,11 +299,11 @@ internal partial class Module1
         // The incoming value is never read.
         if (dwCookie < 3u)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -314,9 +314,9 @@ internal partial class Module1
         // and a null output array gives E_POINTER.
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 
     internal static unsafe int GetAreaMarkPropertyName(CTelrarexAreaMark* t, int dispId, char** propName)

@@ -96,7 +96,7 @@ internal partial class Module1
 	internal unsafe static int GetBasicInscriptionObjectId(CTelrarexBasicInscription* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
 		// Returns E_NOTIMPL, so the host handles the object-id lookup itself.
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal unsafe static int GetBasicInscriptionCaStrings(CTelrarexBasicInscription* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
@@ -109,14 +109,14 @@ internal partial class Module1
 			// returns E_NOTIMPL.
 			if (dispID != 20)
 			{
-				return -2147467263;
+				return E_NOTIMPL;
 			}
 			IntPtr intPtr = Marshal.StringToBSTR(global::Telrarex.Properties.Resources.S_BasicInscriptionPosition);
 			// The position caption is passed as a BSTR together with the count 2, and the native
 			// helper fills both output arrays.
 			return GetCAStringsXYZ((char*)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
 		}
-		return -2147467261;
+		return E_POINTER;
 	}
 
 	internal unsafe static int GetBasicInscriptionPropertyName(CTelrarexBasicInscription* t, int dispId, char** propName)
@@ -260,7 +260,7 @@ internal partial class Module1
 
 	internal unsafe static int GetBoundingFormObjectId(CTelrarexBoundingForm* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal unsafe static int GetBoundingFormVariant(CTelrarexBoundingForm* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -268,25 +268,25 @@ internal partial class Module1
 		// A null output pointer returns E_POINTER (0x80004003) before the cookie is checked.
 		if (pVarOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
 		// Cookies 0 to 2 are accepted but return E_NOTIMPL (0x80004001). Any cookie of 3 or more
 		// returns E_INVALIDARG (0x80070057), so the host can tell a known cookie from a bad one.
-		return dwCookie < 3u ? (-2147467263) : (-2147024809);
+		return dwCookie < 3u ? (E_NOTIMPL) : (E_INVALIDARG);
 	}
 
 	internal unsafe static int SetBoundingFormVariant(CTelrarexBoundingForm* t, int dispID, uint dwCookie, tagVARIANT VarIn)
 	{
 		// This uses the same cookie rule as the getter: 0 to 2 give E_NOTIMPL and 3 or more give
 		// E_INVALIDARG. VarIn is never read.
-		return dwCookie < 3u ? (-2147467263) : (-2147024809);
+		return dwCookie < 3u ? (E_NOTIMPL) : (E_INVALIDARG);
 	}
 
 	internal unsafe static int GetBoundingFormCaStrings(CTelrarexBoundingForm* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
 	{
 		// This class supplies no predefined strings for any dispid. Null outputs still return
 		// E_POINTER first, and everything else returns E_NOTIMPL.
-		return (pCaStringsOut != null && pCaCookiesOut != null) ? (-2147467263) : (-2147467261);
+		return (pCaStringsOut != null && pCaCookiesOut != null) ? (E_NOTIMPL) : (E_POINTER);
 	}
 
 	internal unsafe static int GetBoundingFormPropertyName(CTelrarexBoundingForm* t, int dispId, char** propName)
@@ -465,27 +465,27 @@ internal partial class Module1
 
 	internal unsafe static int GetBreakingObjectId(CTelrarexBreaking* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal unsafe static int GetBreakingVariant(CTelrarexBreaking* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
 	{
 		if (pVarOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
-		return dwCookie < 3u ? (-2147467263) : (-2147024809);
+		return dwCookie < 3u ? (E_NOTIMPL) : (E_INVALIDARG);
 	}
 
 	internal unsafe static int SetBreakingVariant(CTelrarexBreaking* t, int dispID, uint dwCookie, tagVARIANT VarIn)
 	{
-		return dwCookie < 3u ? (-2147467263) : (-2147024809);
+		return dwCookie < 3u ? (E_NOTIMPL) : (E_INVALIDARG);
 	}
 
 	internal unsafe static int GetBreakingCaStrings(CTelrarexBreaking* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
 	{
 		// The rule is the same as for the bounding form: null outputs return E_POINTER, anything
 		// else returns E_NOTIMPL.
-		return (pCaStringsOut != null && pCaCookiesOut != null) ? (-2147467263) : (-2147467261);
+		return (pCaStringsOut != null && pCaCookiesOut != null) ? (E_NOTIMPL) : (E_POINTER);
 	}
 }

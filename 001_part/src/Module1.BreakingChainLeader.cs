@@ -220,7 +220,7 @@ internal partial class Module1
 	{
 		// Returns E_NOTIMPL (0x80004001) for every request, so no key request is ever handled for
 		// chain leaders.
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	/// <summary>
@@ -233,12 +233,12 @@ internal partial class Module1
 		// before the ID check, so a null pointer is reported even for an unsupported ID.
 		if (pCaStringsOut == null || pCaCookiesOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
 		if (dispID != 62)
 		{
 			// Any other ID returns E_NOTIMPL, so the palette offers no predefined list for it.
-			return -2147467263;
+			return E_NOTIMPL;
 		}
 		// Fills both output arrays from the resource string, passing 2 as the count argument. The
 		// HRESULT of this call is the method's result.
@@ -431,7 +431,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int RejectCrestedLeaderKeyRequest(CTelrarexCrestedLeader* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	/// <summary>
@@ -442,11 +442,11 @@ internal partial class Module1
 	{
 		if (pCaStringsOut == null || pCaCookiesOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
 		if (dispID != 62)
 		{
-			return -2147467263;
+			return E_NOTIMPL;
 		}
 		return GetCAStringsXYZ((char*)Marshal.StringToBSTR(Resources.S_CrestedLeaderContentsPosition).ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
 	}

@@ -129,7 +129,7 @@ internal partial class Module1 {
     /// Always returns E_NOTIMPL; no object link is made.
     /// </summary>
     internal static unsafe int LinkEndMarkerObject(CTelrarexEndMarker* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        return -2147467263;
+        return E_NOTIMPL;
     }
     
     /// <summary>
@@ -140,15 +140,15 @@ internal partial class Module1 {
     internal static unsafe int GetEndMarkerVariant(CTelrarexEndMarker* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         // The null check comes first, so a null pVarOut gives E_POINTER whatever the cookie is.
         if ((pVarOut == null)) {
-            return -2147467261;
+            return E_POINTER;
         }
         // Cookies 0, 1 and 2 are accepted as valid but not implemented; every other cookie is
         // rejected as an invalid argument.
         if ((dwCookie < 3)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147024809;
+            return E_INVALIDARG;
         }
     }
     
@@ -158,10 +158,10 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int SetEndMarkerVariant(CTelrarexEndMarker* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
         if ((dwCookie < 3)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147024809;
+            return E_INVALIDARG;
         }
     }
     
@@ -171,9 +171,9 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int GetEndMarkerStrings(CTelrarexEndMarker* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if ((pCaStringsOut != null && pCaCookiesOut != null)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
     
     /// <summary>
@@ -390,7 +390,7 @@ internal partial class Module1 {
     /// Always returns E_NOTIMPL for formats.
     /// </summary>
     internal static unsafe int LinkFormatObject(CTelrarexFormat* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        return -2147467263;
+        return E_NOTIMPL;
     }
     
     /// <summary>
@@ -399,13 +399,13 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int GetFormatVariant(CTelrarexFormat* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         if ((pVarOut == null)) {
-            return -2147467261;
+            return E_POINTER;
         }
         if ((dwCookie < 3)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147024809;
+            return E_INVALIDARG;
         }
     }
     
@@ -414,10 +414,10 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int SetFormatVariant(CTelrarexFormat* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
         if ((dwCookie < 3)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147024809;
+            return E_INVALIDARG;
         }
     }
     
@@ -426,8 +426,8 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe int GetFormatStrings(CTelrarexFormat* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if ((pCaStringsOut != null && pCaCookiesOut != null)) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 }

@@ -179,7 +179,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int MapObjectIdNotImplemented(CTelrarexFragmentKey* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int ReadFragmentVariant(CTelrarexFragmentKey* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -188,7 +188,7 @@ internal partial class Module1
         // A null output pointer yields E_POINTER before the cookie is checked.
         if (pVarOut == null)
         {
-            obj = -2147467261;
+            obj = E_POINTER;
         }
         else
         {
@@ -196,11 +196,11 @@ internal partial class Module1
             // higher cookie is outside the range this object hands out and yields E_INVALIDARG.
             if (dwCookie < 3)
             {
-                obj = -2147467263;
+                obj = E_NOTIMPL;
             }
             else
             {
-                obj = -2147024809;
+                obj = E_INVALIDARG;
             }
         }
         return obj;
@@ -213,11 +213,11 @@ internal partial class Module1
         // E_INVALIDARG.
         if (dwCookie < 3)
         {
-            obj = -2147467263;
+            obj = E_NOTIMPL;
         }
         else
         {
-            obj = -2147024809;
+            obj = E_INVALIDARG;
         }
         return obj;
     }
@@ -229,11 +229,11 @@ internal partial class Module1
         // so no predefined string list is offered.
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            obj = -2147467263;
+            obj = E_NOTIMPL;
         }
         else
         {
-            obj = -2147467261;
+            obj = E_POINTER;
         }
         return obj;
     }

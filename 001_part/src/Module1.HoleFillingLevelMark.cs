@@ -37,7 +37,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int HoleFillingAddToDb(CTelrarexHoleFilling* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ internal partial class Module1
             // every other property.
             if (dispID != 21)
             {
-                return -2147467263;
+                return E_NOTIMPL;
             }
             
             // The localized position title goes to GetCAStringsXYZ, which fills the X/Y/Z strings
@@ -61,7 +61,7 @@ internal partial class Module1
             return GetCAStringsXYZ((char *)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
         }
         // E_POINTER, the COM result for a null out-pointer.
-        return -2147467261;
+        return E_POINTER;
     }
 
     /// <summary>
@@ -313,7 +313,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int LevelMarkAddToDb(CTelrarexLevelMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -327,13 +327,13 @@ internal partial class Module1
             // Any other property returns E_NOTIMPL, so the palette offers no list for it.
             if (dispID != 30)
             {
-                return -2147467263;
+                return E_NOTIMPL;
             }
             IntPtr intPtr = Marshal.StringToBSTR(Resources.S_LevelMarkBasePointPosition);
             return GetCAStringsXYZ((char *)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
         }
         // E_POINTER when either output array is null.
-        return -2147467261;
+        return E_POINTER;
     }
 
     /// <summary>

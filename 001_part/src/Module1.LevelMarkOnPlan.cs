@@ -118,7 +118,7 @@ internal unsafe partial class Module1
     internal static int GetLevelMarkOnPlanObjectOwner(CTelrarexLevelMarkOnPlan* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
     	// 0x80004001 is E_NOTIMPL, so the palette is told that owner lookup is not offered for
     	// this object.
-    	return unchecked((int)0x80004001);
+    	return E_NOTIMPL;
     }
     /// <summary>
     /// Reports every cookie-based value request as unsupported. A null out pointer returns
@@ -127,19 +127,19 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int GetLevelMarkOnPlanVariant(CTelrarexLevelMarkOnPlan* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
     	if (pVarOut == null) {
-    		return unchecked((int)0x80004003);
+    		return E_POINTER;
     	}
     	if (dwCookie < 3u) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80070057);
+    	return E_INVALIDARG;
     }
     internal static int SetLevelMarkOnPlanVariant(CTelrarexLevelMarkOnPlan* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
     	// Unlike the getter, this has no pointer check, because VarIn is passed by value.
     	if (dwCookie < 3u) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80070057);
+    	return E_INVALIDARG;
     }
     /// <summary>
     /// If either array pointer is null this returns E_POINTER. If both are present it still returns
@@ -147,9 +147,9 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int GetLevelMarkOnPlanStringCookies(CTelrarexLevelMarkOnPlan* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
     	if (pCaStringsOut != null && pCaCookiesOut != null) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80004003);
+    	return E_POINTER;
     }
     /// <summary>
     /// Each name is handed out as a new BSTR through *propName, and the caller then owns it and
@@ -300,27 +300,27 @@ internal unsafe partial class Module1
         ReleaseHandle((NativeRecord082*)t);
     }
     internal static int GetLineConstructionMarkObjectOwner(CTelrarexLineConstructionMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-    	return unchecked((int)0x80004001);
+    	return E_NOTIMPL;
     }
     internal static int GetLineConstructionMarkVariant(CTelrarexLineConstructionMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
     	if (pVarOut == null) {
-    		return unchecked((int)0x80004003);
+    		return E_POINTER;
     	}
     	if (dwCookie < 3u) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80070057);
+    	return E_INVALIDARG;
     }
     internal static int SetLineConstructionMarkVariant(CTelrarexLineConstructionMark* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
     	if (dwCookie < 3u) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80070057);
+    	return E_INVALIDARG;
     }
     internal static int GetLineConstructionMarkStringCookies(CTelrarexLineConstructionMark* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
     	if (pCaStringsOut != null && pCaCookiesOut != null) {
-    		return unchecked((int)0x80004001);
+    		return E_NOTIMPL;
     	}
-    	return unchecked((int)0x80004003);
+    	return E_POINTER;
     }
 }

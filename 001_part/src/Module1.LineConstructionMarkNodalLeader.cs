@@ -351,7 +351,7 @@ internal partial class Module1
         /// </summary>
         internal static unsafe int NotImplementedKeyName(CTelrarexNodalLeader* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
         {
-            return unchecked((int)(0x80004001));
+            return E_NOTIMPL;
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ internal partial class Module1
                         {
                             // E_NOTIMPL (0x80004001) tells the caller that this dispID has no
                             // predefined strings. It is not a failure of the call itself.
-                            return unchecked((int)(0x80004001));
+                            return E_NOTIMPL;
                         }
                 }
             }
@@ -388,7 +388,7 @@ internal partial class Module1
             {
                 // Reached only when pCaStringsOut or pCaCookiesOut is null. Nothing has been
                 // written, so the caller has nothing to free.
-                return unchecked((int)(0x80004003));
+                return E_POINTER;
             }
         }
 

@@ -129,7 +129,7 @@ internal unsafe partial class Module1 {
     /// Always returns E_NOTIMPL, so no object name is ever supplied for these entities.
     /// </summary>
     internal static int QueryObjectName(CTelrarexNodalSecantLeader* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -139,15 +139,15 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetPropertyValue(CTelrarexNodalSecantLeader* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         if (pVarOut == null) {
-            return -2147467261;
+            return E_POINTER;
         }
 
         int result;
         if (dwCookie < 3) {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
 
         return result;
@@ -160,10 +160,10 @@ internal unsafe partial class Module1 {
     internal static int SetPropertyValue(CTelrarexNodalSecantLeader* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
         int result;
         if (dwCookie < 3) {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
 
         return result;
@@ -176,10 +176,10 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetPropertyStrings(CTelrarexNodalSecantLeader* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if (pCaStringsOut != null && pCaCookiesOut != null) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147467261;
+            return E_POINTER;
         }
     }
 
@@ -430,7 +430,7 @@ internal unsafe partial class Module1 {
     /// Always returns E_NOTIMPL; no name is supplied.
     /// </summary>
     internal static int QueryNodeMarkName(CTelrarexNodeMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName) {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -439,15 +439,15 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetNodeMarkValue(CTelrarexNodeMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut) {
         if (pVarOut == null) {
-            return -2147467261;
+            return E_POINTER;
         }
 
         int result;
         if (dwCookie < 3) {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
 
         return result;
@@ -459,10 +459,10 @@ internal unsafe partial class Module1 {
     internal static int SetNodeMarkValue(CTelrarexNodeMark* t, int dispID, uint dwCookie, tagVARIANT VarIn) {
         int result;
         if (dwCookie < 3) {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
 
         return result;
@@ -474,10 +474,10 @@ internal unsafe partial class Module1 {
     /// </summary>
     internal static int GetNodeMarkStrings(CTelrarexNodeMark* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut) {
         if (pCaStringsOut != null && pCaCookiesOut != null) {
-            return -2147467263;
+            return E_NOTIMPL;
         }
         else {
-            return -2147467261;
+            return E_POINTER;
         }
     }
 }

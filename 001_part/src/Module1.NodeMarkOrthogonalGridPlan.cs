@@ -247,7 +247,7 @@ internal partial class Module1
 	{
 		// Always returns E_NOTIMPL (0x80004001). Object keys are never assigned for a grid plan,
 		// whatever ids or key name are passed.
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal static unsafe int GetInsertionPointStrings(
@@ -265,14 +265,14 @@ internal partial class Module1
 			// entry.
 			if (dispID != 11)
 			{
-				return -2147467263;
+				return E_NOTIMPL;
 			}
 			// The localized insertion-point name is passed as the base label for the three
 			// sub-entry strings.
 			IntPtr intPtr = Marshal.StringToBSTR(Resources.S_OrthogonalGridPlanInsertionPoint);
 			return GetCAStringsXYZ((char*)intPtr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
 		}
-		return -2147467261;
+		return E_POINTER;
 	}
 
 	/// <summary>

@@ -45,7 +45,7 @@ internal unsafe partial class Module1
   /// </summary>
   internal static int MapPolarGridPlanKey(CTelrarexPolarGridPlan *t, AcDbObjectId *objId, AcDbObjectId *ownerId, char *keyName)
   {
-    return -2147467263;
+    return E_NOTIMPL;
   }
 
   /// <summary>
@@ -59,7 +59,7 @@ internal unsafe partial class Module1
       // Any other property has no coordinate labels and gets E_NOTIMPL.
       if (dispID != 11)
       {
-        return -2147467263;
+        return E_NOTIMPL;
       }
       // The label text is the insertion point's display name, so the palette shows it beside each
       // coordinate.
@@ -67,7 +67,7 @@ internal unsafe partial class Module1
       return GetCAStringsXYZ((char*)ptrBstr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
     }
 
-    return unchecked((int)0x80004003);
+    return E_POINTER;
   }
 
   /// <summary>

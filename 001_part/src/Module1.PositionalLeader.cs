@@ -72,7 +72,7 @@ internal unsafe partial class Module1
   /// </summary>
   internal static int MapPositionalLeaderKey(CTelrarexPositionalLeader *t, AcDbObjectId *objId, AcDbObjectId *ownerId, char *keyName)
   {
-    return -2147467263;
+    return E_NOTIMPL;
   }
 
   /// <summary>
@@ -85,13 +85,13 @@ internal unsafe partial class Module1
     {
       if (dispID != 62)
       {
-        return -2147467263;
+        return E_NOTIMPL;
       }
       IntPtr ptrBstr = Marshal.StringToBSTR(Resources.S_PositionalLeaderContentsPosition);
       return GetCAStringsXYZ((char*)ptrBstr.ToPointer(), 2, pCaStringsOut, pCaCookiesOut);
     }
 
-    return unchecked((int)0x80004003);
+    return E_POINTER;
   }
 
   /// <summary>

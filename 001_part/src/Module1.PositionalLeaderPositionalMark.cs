@@ -189,7 +189,7 @@ internal partial class Module1
     {
         // Named-property lookup is not supported and always answers E_NOTIMPL, whatever the
         // arguments are.
-        return unchecked((int)0x80004001);
+        return E_NOTIMPL;
     }
 
     internal static unsafe int PositionalMarkGetPredefinedValue(CTelrarexPositionalMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -197,21 +197,21 @@ internal partial class Module1
         // Checks run in order: a null out pointer gives E_POINTER (0x80004003), cookies 0..2 give
         // E_NOTIMPL (0x80004001), and any cookie of 3 or more gives E_INVALIDARG (0x80070057). So
         // cookie 2 gives E_NOTIMPL and cookie 3 gives E_INVALIDARG.
-        return pVarOut != null ? dwCookie < 3U ? unchecked((int)0x80004001) : unchecked((int)0x80070057) : unchecked((int)0x80004003);
+        return pVarOut != null ? dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG : E_POINTER;
     }
 
     internal static unsafe int PositionalMarkSetPredefinedValue(CTelrarexPositionalMark* t, int dispID, uint dwCookie, tagVARIANT VarIn)
     {
         // VarIn is passed by value, so there is no pointer to test. The cookie range alone picks
         // between E_NOTIMPL for cookies 0..2 and E_INVALIDARG for cookie 3 or more.
-        return dwCookie < 3U ? unchecked((int)0x80004001) : unchecked((int)0x80070057);
+        return dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG;
     }
 
     internal static unsafe int PositionalMarkGetPredefinedStrings(CTelrarexPositionalMark* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
     {
         // Both out arrays must be non-null. Otherwise the call returns E_POINTER before E_NOTIMPL,
         // so a caller can tell a bad argument from an unsupported feature.
-        return pCaStringsOut != null && pCaCookiesOut != null ? unchecked((int)0x80004001) : unchecked((int)0x80004003);
+        return pCaStringsOut != null && pCaCookiesOut != null ? E_NOTIMPL : E_POINTER;
     }
 
     /// <summary>
@@ -456,27 +456,27 @@ internal partial class Module1
     internal static unsafe int RevisionMarkGetNamedProperty(CTelrarexRevisionMark* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // Always returns E_NOTIMPL, so the palette falls back to default handling.
-        return unchecked((int)0x80004001);
+        return E_NOTIMPL;
     }
 
     internal static unsafe int RevisionMarkGetPredefinedValue(CTelrarexRevisionMark* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
     {
         // Same order as the positional mark version: a null out pointer gives E_POINTER, cookies
         // below 3 give E_NOTIMPL, and higher cookies give E_INVALIDARG.
-        return pVarOut != null ? dwCookie < 3U ? unchecked((int)0x80004001) : unchecked((int)0x80070057) : unchecked((int)0x80004003);
+        return pVarOut != null ? dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG : E_POINTER;
     }
 
     internal static unsafe int RevisionMarkSetPredefinedValue(CTelrarexRevisionMark* t, int dispID, uint dwCookie, tagVARIANT VarIn)
     {
         // Uses the same cookie rule as the getter, without the null check, because the value
         // arrives by value.
-        return dwCookie < 3U ? unchecked((int)0x80004001) : unchecked((int)0x80070057);
+        return dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG;
     }
 
     internal static unsafe int RevisionMarkGetPredefinedStrings(CTelrarexRevisionMark* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
     {
         // Both out arrays must be non-null. Otherwise the call returns E_POINTER, and when both
         // are present it returns E_NOTIMPL.
-        return pCaStringsOut != null && pCaCookiesOut != null ? unchecked((int)0x80004001) : unchecked((int)0x80004003);
+        return pCaStringsOut != null && pCaCookiesOut != null ? E_NOTIMPL : E_POINTER;
     }
 }

@@ -185,7 +185,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe int GetSectionKeyName(CTelrarexSection* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
   {
-    return -2147467263;
+    return E_NOTIMPL;
   }
 
   /// <summary>
@@ -196,13 +196,13 @@ internal partial class Module1
   internal static unsafe int InvokeSectionGet(CTelrarexSection* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
   {
     if (pVarOut == null)
-      return -2147467261;
-    return dwCookie < 3U ? -2147467263 : -2147024809;
+      return E_POINTER;
+    return dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG;
   }
 
   internal static unsafe int InvokeSectionSet(CTelrarexSection* t, int dispID, uint dwCookie, tagVARIANT VarIn)
   {
-    return dwCookie < 3U ? -2147467263 : -2147024809;
+    return dwCookie < 3U ? E_NOTIMPL : E_INVALIDARG;
   }
 
   /// <summary>
@@ -212,8 +212,8 @@ internal partial class Module1
   internal static unsafe int AdviseSection(CTelrarexSection* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
   {
     if (pCaStringsOut != null && pCaCookiesOut != null)
-      return -2147467263;
-    return -2147467261;
+      return E_NOTIMPL;
+    return E_POINTER;
   }
 
   internal static unsafe int GetSectionPropertyName(CTelrarexSection* t, int dispId, char** propName)

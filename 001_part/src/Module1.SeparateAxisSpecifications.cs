@@ -74,7 +74,7 @@ internal partial class Module1
 	internal unsafe static int FindObjectByKey(CTelrarexSeparateAxis* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
 		// Lookup by key is not supported, so the result is always E_NOTIMPL.
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal unsafe static int GetPropertyOutput(CTelrarexSeparateAxis* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -82,18 +82,18 @@ internal partial class Module1
 		// A null output pointer is rejected with E_POINTER before the cookie is checked.
 		if (pVarOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
 		// A cookie of 3 or more gives E_INVALIDARG; any lower cookie gives E_NOTIMPL. No value is
 		// ever read or written here.
-		return (dwCookie >= 3L) ? -2147024809 : -2147467263;
+		return (dwCookie >= 3L) ? E_INVALIDARG : E_NOTIMPL;
 	}
 
 	internal unsafe static int SetPropertyValue(CTelrarexSeparateAxis* t, int dispID, uint dwCookie, tagVARIANT VarIn)
 	{
 		// This uses the same cookie rule as the getter, so reads and writes fail the same way for
 		// a given cookie.
-		return (dwCookie >= 3L) ? -2147024809 : -2147467263;
+		return (dwCookie >= 3L) ? E_INVALIDARG : E_NOTIMPL;
 	}
 
 	internal unsafe static int GetPropertyNameList(CTelrarexSeparateAxis* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
@@ -102,9 +102,9 @@ internal partial class Module1
 		// result is E_POINTER, so a caller can tell a bad call from an unsupported one.
 		if (pCaStringsOut != null && pCaCookiesOut != null)
 		{
-			return -2147467263;
+			return E_NOTIMPL;
 		}
-		return -2147467261;
+		return E_POINTER;
 	}
 
 	internal unsafe static int GetPropertyName(CTelrarexSeparateAxis* t, int dispId, char** propName)
@@ -344,7 +344,7 @@ internal partial class Module1
 	internal unsafe static int FindSpecificationByKey(CTelrarexSpecifications* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
 	{
 		// Lookup by key is not supported, so the result is always E_NOTIMPL.
-		return -2147467263;
+		return E_NOTIMPL;
 	}
 
 	internal unsafe static int GetSpecificationPropertyOutput(CTelrarexSpecifications* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -352,18 +352,18 @@ internal partial class Module1
 		// A null output pointer is rejected with E_POINTER before the cookie is checked.
 		if (pVarOut == null)
 		{
-			return -2147467261;
+			return E_POINTER;
 		}
 		// A cookie of 3 or more gives E_INVALIDARG; any lower cookie gives E_NOTIMPL. No value is
 		// ever read or written here.
-		return (dwCookie >= 3L) ? -2147024809 : -2147467263;
+		return (dwCookie >= 3L) ? E_INVALIDARG : E_NOTIMPL;
 	}
 
 	internal unsafe static int SetSpecificationPropertyValue(CTelrarexSpecifications* t, int dispID, uint dwCookie, tagVARIANT VarIn)
 	{
 		// This uses the same cookie rule as the getter, so reads and writes fail the same way for
 		// a given cookie.
-		return (dwCookie >= 3L) ? -2147024809 : -2147467263;
+		return (dwCookie >= 3L) ? E_INVALIDARG : E_NOTIMPL;
 	}
 
 	internal unsafe static int GetSpecificationPropertyNameList(CTelrarexSpecifications* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
@@ -372,9 +372,9 @@ internal partial class Module1
 		// result is E_POINTER, so a caller can tell a bad call from an unsupported one.
 		if (pCaStringsOut != null && pCaCookiesOut != null)
 		{
-			return -2147467263;
+			return E_NOTIMPL;
 		}
-		return -2147467261;
+		return E_POINTER;
 	}
 
 	internal unsafe static int GetSpecificationPropertyName(CTelrarexSpecifications* t, int dispId, char** propName)

@@ -151,7 +151,7 @@ internal partial class Module1
     internal static unsafe int StageLeaderLookupObjectId(CTelrarexStageLeader* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // E_NOTIMPL. No object-id lookup by key is offered for stage leaders.
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int StageLeaderGetElementStrings(CTelrarexStageLeader* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
@@ -182,14 +182,14 @@ internal partial class Module1
                 default:
                     // Other dispids return E_NOTIMPL, so the palette does not treat them as point
                     // properties.
-                    result = -2147467263;
+                    result = E_NOTIMPL;
                     break;
             }
         }
         else
         {
             // A missing output array gives E_POINTER, and nothing is written.
-            result = -2147467261;
+            result = E_POINTER;
         }
 
         return result;
@@ -429,7 +429,7 @@ internal partial class Module1
     internal static unsafe int ViewLookupObjectId(CTelrarexView* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // E_NOTIMPL. This matches the stage leader, so views have no key lookup either.
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int ViewGetElementValue(CTelrarexView* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -438,11 +438,11 @@ internal partial class Module1
         // The checks run in order: a null output gives E_POINTER, a cookie outside 0 to 2 gives
         // E_INVALIDARG, and a valid cookie gives E_NOTIMPL. No element value is ever returned.
         if (pVarOut == null)
-            result = -2147467261;
+            result = E_POINTER;
         else if (dwCookie >= 3u)
-            result = -2147024809;
+            result = E_INVALIDARG;
         else
-            result = -2147467263;
+            result = E_NOTIMPL;
 
         return result;
     }
@@ -451,13 +451,13 @@ internal partial class Module1
     {
         // Cookies 0, 1 and 2 are the X, Y and Z elements. Values at or above 3 are rejected as
         // invalid arguments, and valid ones are still not implemented.
-        return dwCookie < 3 ? -2147467263 : -2147024809;
+        return dwCookie < 3 ? E_NOTIMPL : E_INVALIDARG;
     }
 
     internal static unsafe int ViewGetElementStrings(CTelrarexView* t, int dispID, tagOPMLPOLESTR* pCaStringsOut, tagOPMDWORD* pCaCookiesOut)
     {
         // This method never produces element strings. The palette always gets E_POINTER or
         // E_NOTIMPL from it.
-        return pCaStringsOut != null && pCaCookiesOut != null ? -2147467263 : -2147467261;
+        return pCaStringsOut != null && pCaCookiesOut != null ? E_NOTIMPL : E_POINTER;
     }
 }

@@ -289,7 +289,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int RejectObjectIdQuery(CTelrarexViewLabel* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -301,13 +301,13 @@ internal partial class Module1
     {
         if (pVarOut == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         if (dwCookie >= 3)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -318,9 +318,9 @@ internal partial class Module1
     {
         if (dwCookie >= 3)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     /// <summary>
@@ -331,9 +331,9 @@ internal partial class Module1
     {
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 
     /// <summary>

@@ -81,7 +81,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int TryGetWeldAssemblyObjectLink(CTelrarexWeldAssembly* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int GetWeldAssemblyVariant(CTelrarexWeldAssembly* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -90,18 +90,18 @@ internal partial class Module1
         // at.
         if (pVarOut == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         int result;
         // Cookies 0 to 2 answer E_NOTIMPL (0x80004001), so the caller can fall back to its own
         // handling. Any larger cookie is rejected as E_INVALIDARG (0x80070057).
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -113,11 +113,11 @@ internal partial class Module1
         // is never read, so no value is applied.
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -128,9 +128,9 @@ internal partial class Module1
         // both present the answer is E_NOTIMPL.
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 
     /// <summary>
@@ -281,7 +281,7 @@ internal partial class Module1
 
     internal static unsafe int TryGetWeldJointObjectLink(CTelrarexWeldJoint* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int GetWeldJointVariant(CTelrarexWeldJoint* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -289,17 +289,17 @@ internal partial class Module1
         // Null output is checked first and gives E_POINTER, as for the assembly.
         if (pVarOut == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         int result;
         // Cookies below 3 give E_NOTIMPL, all others give E_INVALIDARG.
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -310,11 +310,11 @@ internal partial class Module1
         // Same split as the getter; the incoming variant is not applied.
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -324,9 +324,9 @@ internal partial class Module1
         // E_POINTER unless both arrays are present; otherwise E_NOTIMPL.
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 
     /// <summary>
@@ -516,7 +516,7 @@ internal partial class Module1
     internal static unsafe int TryGetWeldLegObjectLink(CTelrarexWeldLeg* t, AcDbObjectId* objId, AcDbObjectId* ownerId, char* keyName)
     {
         // Not implemented for weld legs (E_NOTIMPL).
-        return -2147467263;
+        return E_NOTIMPL;
     }
 
     internal static unsafe int GetWeldLegVariant(CTelrarexWeldLeg* t, int dispID, uint dwCookie, tagVARIANT* pVarOut)
@@ -524,17 +524,17 @@ internal partial class Module1
         // Null output gives E_POINTER before the cookie is examined.
         if (pVarOut == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         int result;
         // Cookies below 3 give E_NOTIMPL, all others give E_INVALIDARG.
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -545,11 +545,11 @@ internal partial class Module1
         // Same split as GetWeldLegVariant; VarIn is ignored.
         if (dwCookie < 3)
         {
-            result = -2147467263;
+            result = E_NOTIMPL;
         }
         else
         {
-            result = -2147024809;
+            result = E_INVALIDARG;
         }
         return result;
     }
@@ -559,8 +559,8 @@ internal partial class Module1
         // Both arrays are required, or the result is E_POINTER; with both present it is E_NOTIMPL.
         if (pCaStringsOut != null && pCaCookiesOut != null)
         {
-            return -2147467263;
+            return E_NOTIMPL;
         }
-        return -2147467261;
+        return E_POINTER;
     }
 }
