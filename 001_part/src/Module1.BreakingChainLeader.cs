@@ -184,9 +184,9 @@ internal partial class Module1
 
 	/// <summary>
 	/// Forwards the register or unregister flag to the shared ATL module, together with a fixed
-	/// resource number for break lines.
+	/// resource number for chain leaders.
 	/// </summary>
-	internal unsafe static int RegisterBreakingServer(int bRegister)
+	internal unsafe static int RegisterChainLeaderServer(int bRegister)
 	{
         return RegisterAtlModule(atlModule, 117U, bRegister, null);
     }
@@ -399,10 +399,10 @@ internal partial class Module1
     }
 
 	/// <summary>
-	/// This is the same as RegisterBreakingServer, but uses a different fixed number for chain
+	/// This is the same as RegisterChainLeaderServer, but uses a different fixed number for crested
 	/// leaders.
 	/// </summary>
-	internal unsafe static int RegisterChainLeaderServer(int bRegister)
+	internal unsafe static int RegisterCrestedLeaderServer(int bRegister)
 	{
         return RegisterAtlModule(atlModule, 108U, bRegister, null);
     }

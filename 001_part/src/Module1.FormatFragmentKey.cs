@@ -143,9 +143,9 @@ internal partial class Module1
         DestroyFormatBase((FormatBase*)t);
     }
 
-    internal static unsafe int SetFormatRegistration(int bRegister)
+    internal static unsafe int SetFragmentKeyRegistration(int bRegister)
     {
-        // The resource id passed here selects the registration script for the format object;
+        // The resource id passed here selects the registration script for the fragment key;
         // bRegister picks registering or unregistering.
         return RegisterAtlModule(atlModule, 125u, bRegister, null);
     }
@@ -367,9 +367,9 @@ internal partial class Module1
         ekz = pph(null);
     }
 
-    internal static unsafe int SetFragmentRegistration(int bRegister)
+    internal static unsafe int SetHoleFillingRegistration(int bRegister)
     {
-        // Same registration path as the format object, with the fragment-mark script resource id.
+        // Same registration path as the fragment key, with the hole-filling script resource id.
         return RegisterAtlModule(atlModule, 105u, bRegister, null);
     }
 

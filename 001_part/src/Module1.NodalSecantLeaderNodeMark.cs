@@ -87,7 +87,7 @@ internal unsafe partial class Module1 {
         return t;
     }
 
-    internal static void DestroySecantLeader(ATL.pk* t) {
+    internal static void DestroyNodalLeaderEntity(ATL.pk* t) {
         DestroyNodalLeader((CTelrarexNodalLeader*)t);
     }
 
