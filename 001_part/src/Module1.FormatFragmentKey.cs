@@ -128,7 +128,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe void ReleaseFormat(ObjectLn* t)
+    internal static unsafe void ReleaseFormat(FormatComObject* t)
     {
         DestroyFormat((CTelrarexFormat*)t);
     }
@@ -357,7 +357,7 @@ internal partial class Module1
         return t;
     }
 
-    internal static unsafe void ReleaseFragmentKeyHandle(ObjectMg* t)
+    internal static unsafe void ReleaseFragmentKeyHandle(FragmentKeyComObject* t)
     {
         DestroyFragmentKey((CTelrarexFragmentKey*)t);
     }

@@ -87,7 +87,7 @@ internal unsafe partial class Module1 {
         return t;
     }
 
-    internal static void DestroyNodalLeaderEntity(ATL.pk* t) {
+    internal static void DestroyNodalLeaderEntity(ATL.NodalLeaderComObject* t) {
         DestroyNodalLeader((CTelrarexNodalLeader*)t);
     }
 
@@ -388,7 +388,7 @@ internal unsafe partial class Module1 {
         return t;
     }
 
-    internal static void DestroySecantLeaderEntity(ATL.px* t) {
+    internal static void DestroySecantLeaderEntity(ATL.NodalSecantLeaderComObject* t) {
         DestroyNodalSecantLeader((CTelrarexNodalSecantLeader*)t);
     }
 
