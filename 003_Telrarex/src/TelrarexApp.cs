@@ -43,7 +43,7 @@ namespace Telrarex
         
         #endregion
 
-        #region IPenExtensionApplication interface 
+        #region IExtensionApplication interface 
 
         public void Initialize()
         {
