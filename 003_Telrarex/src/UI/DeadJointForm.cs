@@ -6,8 +6,8 @@ using System.Windows.Forms;
 using Telrarex.Entities;
 
 using Binding = System.Windows.Forms.Binding;
-using Intellect = Telrarex.Common.TechnicalDictionary.TechnicalDictionary;
-using IntellectView = Telrarex.Common.TechnicalDictionary.TechnicalDictionaryView;
+using TechnicalDictionary = Telrarex.Common.TechnicalDictionary.TechnicalDictionary;
+using TechnicalDictionaryView = Telrarex.Common.TechnicalDictionary.TechnicalDictionaryView;
 using Node = Telrarex.Common.TechnicalDictionary.Node;
 using NodeType = Telrarex.Common.TechnicalDictionary.NodeType;
 
@@ -105,10 +105,10 @@ namespace Telrarex.UI
             
             // If the dictionary is null, the standard lists are left as they are rather than
             // cleared.
-            if (Intellect.Instance.DeadJointGOST != null)
+            if (TechnicalDictionary.Instance.DeadJointGOST != null)
             {
                 List<string> listText = new List<string>();
-                IntellectView docView = new IntellectView(Intellect.Instance.DeadJointGOST);
+                TechnicalDictionaryView docView = new TechnicalDictionaryView(TechnicalDictionary.Instance.DeadJointGOST);
                 foreach (Node categoryNode in docView.Categories)
                 {
                     // Every category with this exact name contributes, so items from duplicate
@@ -132,10 +132,10 @@ namespace Telrarex.UI
         void GetSolderingTypes()
         {
 
-            if (Intellect.Instance.DeadJointGOST != null)
+            if (TechnicalDictionary.Instance.DeadJointGOST != null)
             {
                 List<string> listText = new List<string>();
-                IntellectView docView = new IntellectView(Intellect.Instance.DeadJointGOST);
+                TechnicalDictionaryView docView = new TechnicalDictionaryView(TechnicalDictionary.Instance.DeadJointGOST);
                 foreach (Node categoryNode in docView.Categories)
                 {
                     if (Equals(categoryNode.Name, "Соединения пайкой"))
@@ -153,10 +153,10 @@ namespace Telrarex.UI
         void GetGluingTypes()
         {
 
-            if (Intellect.Instance.DeadJointGOST != null)
+            if (TechnicalDictionary.Instance.DeadJointGOST != null)
             {
                 List<string> listText = new List<string>();
-                IntellectView docView = new IntellectView(Intellect.Instance.DeadJointGOST);
+                TechnicalDictionaryView docView = new TechnicalDictionaryView(TechnicalDictionary.Instance.DeadJointGOST);
                 foreach (Node categoryNode in docView.Categories)
                 {
                     if (Equals(categoryNode.Name, "Соединения клеевые"))
@@ -174,10 +174,10 @@ namespace Telrarex.UI
         void GetStitchingTypes()
         {
 
-            if (Intellect.Instance.DeadJointGOST != null)
+            if (TechnicalDictionary.Instance.DeadJointGOST != null)
             {
                 List<string> listText = new List<string>();
-                IntellectView docView = new IntellectView(Intellect.Instance.DeadJointGOST);
+                TechnicalDictionaryView docView = new TechnicalDictionaryView(TechnicalDictionary.Instance.DeadJointGOST);
                 foreach (Node categoryNode in docView.Categories)
                 {
                     if (Equals(categoryNode.Name, "Соединения сшиванием"))
@@ -195,10 +195,10 @@ namespace Telrarex.UI
         void GetBracketsTypes()
         {
 
-            if (Intellect.Instance.DeadJointGOST != null)
+            if (TechnicalDictionary.Instance.DeadJointGOST != null)
             {
                 List<string> listText = new List<string>();
-                IntellectView docView = new IntellectView(Intellect.Instance.DeadJointGOST);
+                TechnicalDictionaryView docView = new TechnicalDictionaryView(TechnicalDictionary.Instance.DeadJointGOST);
                 foreach (Node categoryNode in docView.Categories)
                 {
                     if (Equals(categoryNode.Name, "Соединения скобками"))
