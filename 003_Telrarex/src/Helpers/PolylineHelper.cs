@@ -157,7 +157,7 @@ namespace Telrarex.Helpers
             h.SetPropertiesFrom(pline);
 
             //Хэтч назначается на полилинию до верного определения значений шага и угла штриховки. Поэтому устанавливаем свойства в try-catch блоке
-            bool isPatternSet = false;
+            bool firstAttemptFailed = false;
             try
             {
                 h.PatternScale = step;
@@ -166,14 +166,14 @@ namespace Telrarex.Helpers
             }
             catch
             {
-                // Despite its name, this flag is set when the first attempt failed. It triggers a
+                // This flag is set when the first attempt failed. It triggers a
                 // retry that sets the pattern before the scale and angle.
-                isPatternSet = true;
+                firstAttemptFailed = true;
             }
 
             try
             {
-                if (isPatternSet)
+                if (firstAttemptFailed)
                 {
                     h.SetHatchPattern(HatchPatternType.PreDefined, hatchPattern);
                     h.PatternScale = step;
