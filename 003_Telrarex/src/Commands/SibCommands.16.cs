@@ -354,7 +354,7 @@ namespace Telrarex.Commands
                     { 
                         _nextAxisValue = (i + 1).ToString();
                     }
-                    else if(IsStringGomo(_nextAxisValue))
+                    else if(IsOneRepeatedChar(_nextAxisValue))
                     {
                         // Repeated-letter labels advance by the first letter and keep the
                         // repetition count: "BB" gives "CC". When the alphabet wraps, GetNextSym
@@ -617,7 +617,7 @@ namespace Telrarex.Commands
                 // Empty and integer strings skip the letter checks and are accepted.
                 if (!string.IsNullOrEmpty(s) && !int.TryParse(s, out i))
                 {
-                    if (IsStringGomo(s))
+                    if (IsOneRepeatedChar(s))
                     {
                         int a = (int)'a', z = (int)'z', 
                             А = (int)'а', Я = (int)'я', 
@@ -650,7 +650,7 @@ namespace Telrarex.Commands
             /// <summary>
             /// True only for a non-empty string made of one repeated character.
             /// </summary>
-            private static bool IsStringGomo(string s)
+            private static bool IsOneRepeatedChar(string s)
             {
                 if (string.IsNullOrEmpty(s))
                 {
