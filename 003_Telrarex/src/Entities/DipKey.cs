@@ -60,8 +60,8 @@ namespace Telrarex.Entities
         {
           // With no leader line, the whole text is shifted by the distance from its left
           // connection point to the requested position.
-          Point3d bidon = BaseEntity.ConnectionPoint(new Vector3d(BaseEntity.GetPlane(), -Vector2d.XAxis));
-          BaseEntity.TextLocation += (value - bidon);
+          Point3d connectionPoint = BaseEntity.ConnectionPoint(new Vector3d(BaseEntity.GetPlane(), -Vector2d.XAxis));
+          BaseEntity.TextLocation += (value - connectionPoint);
         }
       }
     }

@@ -624,13 +624,13 @@ namespace Telrarex.Entities
             get
             {
                 Point3d point = BaseEntity.GetPoint3dAt(0);
-                Point3d stile = UpperArrowHeadPoint;
+                Point3d arrowHead = UpperArrowHeadPoint;
                 // When the head coincides with vertex 0 the shelf is degenerate and has no
                 // direction, so the head doubles as the tail.
-                if ((stile - point).Length <= double.Epsilon)
-                    return stile;
+                if ((arrowHead - point).Length <= double.Epsilon)
+                    return arrowHead;
 
-                return GetArrowTail(TopSegment, stile);
+                return GetArrowTail(TopSegment, arrowHead);
             }
         }
 
@@ -659,11 +659,11 @@ namespace Telrarex.Entities
             {
                 // Assumes at least one vertex; callers reach this only after vertex checks.
                 Point3d point = BaseEntity.GetPoint3dAt(BaseEntity.NumberOfVertices - 1);
-                Point3d stile = BottomArrowHeadPoint;
-                if ((stile - point).Length <= double.Epsilon)
-                    return stile;
+                Point3d arrowHead = BottomArrowHeadPoint;
+                if ((arrowHead - point).Length <= double.Epsilon)
+                    return arrowHead;
 
-                return GetArrowTail(BottomSegment, stile);
+                return GetArrowTail(BottomSegment, arrowHead);
             }
         }
 
