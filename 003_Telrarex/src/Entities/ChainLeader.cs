@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Telrarex.Common;
-using SCUI = Telrarex.UI.SnapManager;
+using SnapManager = Telrarex.UI.SnapManager;
 using Telrarex.GripPoints;
 using Base = Telrarex.Entities;
 using SCStyles = Telrarex.Styles;
@@ -413,7 +413,7 @@ namespace Telrarex.Entities
                             // the snap manager; an unsaved entity skips that.
                             var iNewLine = mld.AddLeaderLine(grip.GripPoint + offset);
                             if (!mld.ObjectId.IsNull)
-                                SCUI.UpdateAssociation(mld, iNewLine, SCUI.PointRef);
+                                SnapManager.UpdateAssociation(mld, iNewLine, SnapManager.PointRef);
                         }
                         break;
                     default:

@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.Runtime;
 using Telrarex.Common;
 using Telrarex.GripPoints;
 using Telrarex.Helpers;
-using SSP = Telrarex.Common.List_of_Guids;
 using Telrarex.Properties;
 using System;
 using System.Collections;
@@ -925,7 +924,7 @@ namespace Telrarex.Entities
 
 		public override Guid GetClassID()
 		{
-			return new Guid(SSP.StageLeaderGuid);
+			return new Guid(List_of_Guids.StageLeaderGuid);
 		}
 
 		public override void TransformBy(Matrix3d transform)
