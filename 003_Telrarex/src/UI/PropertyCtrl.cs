@@ -1,5 +1,5 @@
 using System;
-using AcadApp = Autodesk.AutoCAD.ApplicationServices;
+using AcAp = Autodesk.AutoCAD.ApplicationServices;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Design;
@@ -345,7 +345,7 @@ namespace Telrarex.UI
                 try
                 {
                     // Обновление всех надписей
-                    AcadApp.Document acadDoc = AcadApp.Core.Application.DocumentManager.MdiActiveDocument;
+                    AcAp.Document acadDoc = AcAp.Core.Application.DocumentManager.MdiActiveDocument;
                     // The redraw is queued to the active document's command line rather than run
                     // in place; the flags are activate = true, wrapUpInactiveDoc = false,
                     // echoCommand = true. With no active document the call throws and the error is
