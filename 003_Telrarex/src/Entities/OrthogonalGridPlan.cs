@@ -1790,7 +1790,7 @@ namespace Telrarex.Entities
 	/// </summary>
 	public void CreateNewData()
 	{
-	    _binaryBuffer = new byte[15748];
+	    _binaryBuffer = new byte[BUFFERSIZE];
 	    _dt = new OrthogonalGridPlanData(BinaryBuffer);
 	}
 
@@ -1839,7 +1839,7 @@ namespace Telrarex.Entities
 	    double textHeight;
 	    Int16 markAxesOrientationX;
 	    Int16 markAxesOrientationY;
-	    byte[] binArray = new byte[15748];
+	    byte[] binArray = new byte[BUFFERSIZE];
 	    Style style = null;
 	    ObjectId dimStyle = ObjectId.Null;
 	    ObjectId textStyle = ObjectId.Null;
@@ -2699,7 +2699,7 @@ namespace Telrarex.Entities
 	    double textHeight;
 	    Int16 markerDimOrientationX;
 	    Int16 markerDimOrientationY;
-	    byte[] binArray = new byte[15748];
+	    byte[] binArray = new byte[BUFFERSIZE];
 	    Style style = null;
 	    ObjectId dimStyle = ObjectId.Null;
 	    ObjectId textStyle = ObjectId.Null;

@@ -1853,7 +1853,7 @@ namespace Telrarex.Entities
             ResultBuffer rb = this._acadEnt.GetXDataForApplication(TelrarexApp.AppName);
             double scale;
             short dimensionsModifier;
-            byte[] buffer = new byte[15748];
+            byte[] buffer = new byte[BUFFERSIZE];
             Style sty = null;
             ObjectId dsId = ObjectId.Null;
             ObjectId msId = ObjectId.Null;
@@ -2135,7 +2135,7 @@ namespace Telrarex.Entities
         /// </summary>
         public void CreateNewData()
         {
-            _binaryBuffer = new byte[15748];
+            _binaryBuffer = new byte[BUFFERSIZE];
             _dt = new PolarGridPlanData(BinaryBuffer);
         }
 
@@ -2144,7 +2144,7 @@ namespace Telrarex.Entities
             ResultBuffer rb = this._acadEnt.GetXDataForApplication(TelrarexApp.AppName);
             double scale;
             short dimensionsModifier;
-            byte[] buffer = new byte[15748];
+            byte[] buffer = new byte[BUFFERSIZE];
             Style sty = null;
             ObjectId dsId = ObjectId.Null;
             ObjectId msId = ObjectId.Null;
