@@ -781,7 +781,7 @@ namespace Telrarex.Entities
             Curve2d segment;
             // GetSegment is called only to get the index of the first segment. The curve it
             // returns is not used.
-            int i1 = BaseEntity.GetSegment((int)0, out segment);
+            int i1 = BaseEntity.GetSegment(0, out segment);
 
             if (i1 >= BaseEntity.GetSegmentsNumber())
             {
@@ -840,7 +840,7 @@ namespace Telrarex.Entities
                         }
                         // только чтобы получить сегмент
                         Curve2d segment1;
-                        int i1 = BaseEntity.GetSegment((int)0, out segment1);
+                        int i1 = BaseEntity.GetSegment(0, out segment1);
 
                         if (i1 >= BaseEntity.GetSegmentsNumber())
                         {

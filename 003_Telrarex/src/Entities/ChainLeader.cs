@@ -25,7 +25,7 @@ namespace Telrarex.Entities
         public ChainLeader(Autodesk.AutoCAD.DatabaseServices.Entity acadEnt) : base(acadEnt) { }
         internal ChainLeader(Autodesk.AutoCAD.DatabaseServices.Entity acadEnt, Autodesk.AutoCAD.Runtime.Overrule overrule) : base (acadEnt, overrule) { }
 
-        [global::Telrarex.XProperty((short)1071, ArrowHeadType.ViewType1)]
+        [global::Telrarex.XProperty(1071, ArrowHeadType.ViewType1)]
         public ArrowHeadType ArrowHeadType { get { OnProperty(); return _arrowType; } set { OnProperty(); ArrowHelper.SetArrowHeadTypeImpl(BaseEntity, ref _arrowType, value); } }
         /// <summary>
         /// The stored size is the base arrow size divided by a per-type scale factor. Zero or

@@ -70,7 +70,7 @@ namespace Telrarex.Entities
             }
         }
 
-        [XPropertyAttribute((short)1040, 2.5)]
+        [XPropertyAttribute(1040, 2.5)]
         public double TextHeightSmall
         {
             get

@@ -83,7 +83,7 @@ namespace Telrarex.Entities
 			UpdateCurrentScale(1.0);
 		}
 
-		[XProperty((short)DxfCode.ExtendedDataInteger32, (object)ArrowHeadType.ViewType1)]
+		[XProperty((short)DxfCode.ExtendedDataInteger32, ArrowHeadType.ViewType1)]
 		public ArrowHeadType ArrowHeadType
 		{
 			get
@@ -122,7 +122,7 @@ namespace Telrarex.Entities
 			}
 		}
 
-		[XProperty((short)DxfCode.ExtendedDataInteger32, (object)ContentAttachmentType.Last)]
+		[XProperty((short)DxfCode.ExtendedDataInteger32, ContentAttachmentType.Last)]
 		public ContentAttachmentType ContentAttachment
 		{
 			get
@@ -149,7 +149,7 @@ namespace Telrarex.Entities
 			}
 		}
 
-		[XProperty((short)DxfCode.ExtendedDataInteger32, (object)false)]
+		[XProperty((short)DxfCode.ExtendedDataInteger32, false)]
 		public bool ShowFirstRowBoundary
 		{
 			get
