@@ -409,8 +409,7 @@ namespace Telrarex.Entities
 				int firstLeaderLineIndex = GetFirstLeaderLineIndex();
 				if (firstLeaderLineIndex >= 0)
 				{
-					Point3d leaderHead = BaseEntity.GetLastVertex(firstLeaderLineIndex);
-					return leaderHead;
+					return BaseEntity.GetLastVertex(firstLeaderLineIndex);
 				}
 				else
 				{

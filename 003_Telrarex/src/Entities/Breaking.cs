@@ -97,8 +97,7 @@ namespace Telrarex.Entities
         /// </summary>
         private Plane GetBreakingPlane()
         {
-            var plane = new Plane(BaseEntity.Orientation.Origin, BaseEntity.Orientation.Zaxis.GetNormal());
-            return plane;
+            return new Plane(BaseEntity.Orientation.Origin, BaseEntity.Orientation.Zaxis.GetNormal());
         }
 
         /// <summary>

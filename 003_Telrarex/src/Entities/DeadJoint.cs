@@ -446,8 +446,7 @@ namespace Telrarex.Entities
             // param = (P - A)·d / |d|². Example: tip (0,0,0), corner (10,0,0), point (4,3,0) gives
             // 40/100 = 0.4 and projection (4,0,0).
             double param = ((ptPoint.X - ptArrowHead.X) * delta.X + (ptPoint.Y - ptArrowHead.Y) * delta.Y + (ptPoint.Z - ptArrowHead.Z) * delta.Z) / lengthSquared;
-            Point3d ptProjection = new Point3d(ptArrowHead.X + delta.X * param, ptArrowHead.Y + delta.Y * param, ptArrowHead.Z + delta.Z * param);
-            return ptProjection;
+            return new Point3d(ptArrowHead.X + delta.X * param, ptArrowHead.Y + delta.Y * param, ptArrowHead.Z + delta.Z * param);
         }
 
         protected override void AdjustTextLocation()
@@ -514,8 +513,7 @@ namespace Telrarex.Entities
             // weld changes how they are packed.
             get
             {
-                int nonTextFieldsValue = m_deadJointFields.JoinNonTextFields((this.JointType == DeadJointType.Welding));
-                return nonTextFieldsValue;
+                return m_deadJointFields.JoinNonTextFields((this.JointType == DeadJointType.Welding));
             }
             set
             {
@@ -992,8 +990,7 @@ namespace Telrarex.Entities
                     return new Point3d();
                 }
 
-                Point3d pt0 = leader.GetVertex(0/*line index*/, 0);
-                return pt0;
+                return leader.GetVertex(0/*line index*/, 0);
             }
         }
 
@@ -1013,12 +1010,10 @@ namespace Telrarex.Entities
                     {
                         return new Point3d();
                     }
-                    Point3d pt0 = leader.GetVertex(0/*line index*/, 0);
-                    return pt0;
+                    return leader.GetVertex(0/*line index*/, 0);
                 }
 
-                Point3d pt1 = leader.GetVertex(0/*line index*/, 1);
-                return pt1;
+                return leader.GetVertex(0/*line index*/, 1);
             }
         }
 
@@ -1038,12 +1033,10 @@ namespace Telrarex.Entities
                     {
                         return new Point3d();
                     }
-                    Point3d pt = leader.GetVertex(0/*line index*/, iCount - 1);
-                    return pt;
+                    return leader.GetVertex(0/*line index*/, iCount - 1);
                 }
 
-                Point3d pt2 = leader.GetVertex(0/*line index*/, 2);
-                return pt2;
+                return leader.GetVertex(0/*line index*/, 2);
             }
         }
 
@@ -2189,8 +2182,7 @@ namespace Telrarex.Entities
             if (text.Bounds.HasValue)
             {
                 Extents3d bBox = text.Bounds.Value;
-                double length = bBox.MaxPoint.X;
-                return length;
+                return bBox.MaxPoint.X;
             }
 
             return 0.0;

@@ -24,8 +24,7 @@ namespace Telrarex.Entities
                 // "Telrarex.Format4.Landscape", while multiplicity 3 gives
                 // "Telrarex.Format4.Landscape.3". ByShortSide and Surname never enter the key.
                 var indexMult = $"{(Multiplicity == 1 ? "" : "." + Multiplicity)}";
-                var str = $"Telrarex.Format{Number}{orient}{indexMult}";
-                return str;
+                return $"Telrarex.Format{Number}{orient}{indexMult}";
             }
         }
 
@@ -39,8 +38,7 @@ namespace Telrarex.Entities
                 // Mirrors the style key: multiplicity 1 gives "Формат А4", and 3 gives "Формат
                 // А4x3". Orientation is not shown in this label.
                 var mult = $"{(Multiplicity == 1 ? "" : "x" + Multiplicity)}";
-                var str = "Формат А" + Number + mult;
-                return str;
+                return "Формат А" + Number + mult;
             }
         }
 

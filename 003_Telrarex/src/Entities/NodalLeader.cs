@@ -277,8 +277,7 @@ namespace Telrarex.Entities
 
         public override Guid GetClassID()
         {
-            Guid NodeXDataGuid = new Guid(List_of_Guids.NodalLeaderGuid);
-            return NodeXDataGuid;
+            return new Guid(List_of_Guids.NodalLeaderGuid);
         }
 
         internal static Polyline GetNodeGeometry(Plane P, Point3d ptCenter, double dXRadius, double dYRadius)

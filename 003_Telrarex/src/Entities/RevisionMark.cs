@@ -397,8 +397,7 @@ namespace Telrarex.Entities
                 var direction = GetLeaderDirection(i);
                 var unit = new Vector3d(BaseEntity.GetPlane(), directions[direction]).GetNormal();
                 var firstVertex = BaseEntity.GetFirstVertex(i);
-                var projectedPoint = firstVertex + unit * ((point - firstVertex).DotProduct(unit));
-                return projectedPoint;
+                return firstVertex + unit * ((point - firstVertex).DotProduct(unit));
             }
 
             return point;

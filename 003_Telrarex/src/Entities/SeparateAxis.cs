@@ -590,8 +590,7 @@ namespace Telrarex.Entities
                     // example, h = 5 and b = 0.5 gives 5·1.25/1 = 6.25.
                     double halfChord = FirstPoint.GetVectorTo(SecondPoint).Length / 2;
                     double bulge = Bulge;
-                    double rad = System.Math.Abs(halfChord * (1 + bulge * bulge) / (2 * bulge));
-                    return rad;
+                    return System.Math.Abs(halfChord * (1 + bulge * bulge) / (2 * bulge));
                 }
             }
             // Inverse of the getter: b = (r ± √(r²−h²))/h. The "+" root is the major arc (|b| > 1)
@@ -1796,8 +1795,7 @@ namespace Telrarex.Entities
             // side of the chord for both arc directions.
             double x = halfLength * (1 - bulge * bulge) / (2 * bulge);
 			
-            Point3d center = midPoint + normalFirst * x;
-			return center;
+            return midPoint + normalFirst * x;
         }
 
         public override void GetObjectSnapPoints(ObjectSnapModes snapMode, IntPtr gsSelectionMark, Point3d pickPoint, Point3d lastPoint, Matrix3d viewTransform, Point3dCollection snapPoints, IntegerCollection geometryIds)
@@ -1860,8 +1858,7 @@ namespace Telrarex.Entities
             // The marker centre is the end point moved outward by MarkerOffset, the break offset
             // and one radius, so the circle edge sits at the end of the leader. It is then moved
             // sideways by the skew, and everything is scaled.
-            Point3d newPoint = FirstPoint + (tangent * (style.MarkerOffset + FirstFractureOffset + style.MarkerRadius)+ normal * MarkerFirstSkew) * OverallScale * scale2d;
-            return newPoint;
+            return FirstPoint + (tangent * (style.MarkerOffset + FirstFractureOffset + style.MarkerRadius)+ normal * MarkerFirstSkew) * OverallScale * scale2d;
         }
 
         private Point3d GetSecondMarkerPoint()
@@ -1872,8 +1869,7 @@ namespace Telrarex.Entities
 
             Vector3d tangent = GetSecondPointTangent();
             Vector3d normal = tangent.RotateBy(-Math.PI / 2, plane.Normal);
-            Point3d newPoint = SecondPoint + (tangent * (style.MarkerOffset + SecondFractureOffset + style.MarkerRadius) + normal * MarkerSecondSkew) * OverallScale * scale2d;
-            return newPoint;
+            return SecondPoint + (tangent * (style.MarkerOffset + SecondFractureOffset + style.MarkerRadius) + normal * MarkerSecondSkew) * OverallScale * scale2d;
         }
 
 

@@ -710,8 +710,7 @@ namespace Telrarex.Entities
 
 			Plane noSFblockPlane = new Plane(blockPlane.PointOnPlane, blockPlane.Normal);
 			Vector3d scrDir = new Vector3d(noSFblockPlane, Vector2d.XAxis.RotateBy(contentRotation)).GetNormal();
-			Vector3d xDir = scrDir * w;
-			return xDir;
+			return scrDir * w;
 		}
 
 		private void ExplodeTextBlock(DBObjectCollection entitySet)

@@ -206,8 +206,7 @@ namespace Telrarex.Entities
         {
             // добавить стрелку выноски
             Int32 iLNext = BaseEntity.AddLeader();
-            Int32 iLLNext = BaseEntity.AddLeaderLine(iLNext);
-            return iLLNext;
+            return BaseEntity.AddLeaderLine(iLNext);
         }
 
         /// <summary>

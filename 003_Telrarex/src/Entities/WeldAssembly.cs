@@ -1407,8 +1407,7 @@ namespace Telrarex.Entities
             }
             else if (picked is Circle)
             {
-                Circle circle = (picked as Circle);
-                return circle;
+                return picked as Circle;
             }
             return null;
         }
