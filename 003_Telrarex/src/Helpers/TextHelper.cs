@@ -32,8 +32,7 @@ namespace Telrarex.Helpers
         }
         static internal string[] ParseAllTextLines(string sRawText)
         {
-            string[] TextLines = sRawText.Split(new string[] { TextHelper.MTextParagraphChars }, StringSplitOptions.None);
-            return TextLines;
+            return sRawText.Split(new string[] { TextHelper.MTextParagraphChars }, StringSplitOptions.None);
         }
         static internal string EscapeString(string s)
         {

@@ -475,8 +475,7 @@ namespace Telrarex.Styles
 			{
 				// Predefined styles are subclasses of their group type, so the group is the base
 				// type; clones are created as that base type, which makes them editable.
-				Type groupType = this.IsPredefined ? this.GetType().BaseType : this.GetType();
-				return groupType;
+				return this.IsPredefined ? this.GetType().BaseType : this.GetType();
 			}
 		}
 
@@ -962,8 +961,7 @@ namespace Telrarex.Styles
 				sb.Append(hex);
 			}
 
-			string str = sb.ToString();
-			return str;
+			return sb.ToString();
 		}
 
 		internal string GetHierarchy()
@@ -998,8 +996,7 @@ namespace Telrarex.Styles
 			// Returns null when no such type exists.
 			string entityName = name.Substring(0, name.Length - "Style".Length);
 
-			Type entityType = curType.Assembly.GetType("Telrarex.Entities." + entityName);
-			return entityType;
+			return curType.Assembly.GetType("Telrarex.Entities." + entityName);
 		}
 
 		internal static int GetNameSuffix(string name)

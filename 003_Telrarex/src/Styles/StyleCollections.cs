@@ -1201,8 +1201,7 @@ namespace Telrarex.Styles
             {
                 // Expects the template at Template\DWGTemplates.dwg in the folder of this
                 // assembly.
-                string directory = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Template\\DWGTemplates.dwg";
-                return directory;
+                return System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Template\\DWGTemplates.dwg";
             }
         }
         /// <summary>

@@ -363,8 +363,7 @@ namespace Telrarex.Styles
             {
                 return null;
             }
-            Style s = cache.GetStyle(guid);
-            return s;
+            return cache.GetStyle(guid);
         }
 
         /// <summary>
@@ -378,8 +377,7 @@ namespace Telrarex.Styles
             {
                 return null;
             }
-            Style s = cache.UseStyle(guid, null, true);
-            return s;
+            return cache.UseStyle(guid, null, true);
         }
 
         /// <summary>
@@ -393,8 +391,7 @@ namespace Telrarex.Styles
             {
                 return null;
             }
-            Style s = cache.UseStyle(SNew.Id, SNew, true);
-            return s;
+            return cache.UseStyle(SNew.Id, SNew, true);
         }
 
         /// <summary>

@@ -409,8 +409,7 @@ namespace Telrarex.Styles
 			{
 				return null;
 			}
-			string value = reader.Value;
-			return value;
+			return reader.Value;
 		}
 		private static bool IsSimpleType(Type type)
 		{
