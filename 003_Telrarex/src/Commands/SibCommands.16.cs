@@ -518,8 +518,7 @@ namespace Telrarex.Commands
                 // The marker sits past the end point along the axis direction, one offset plus one
                 // radius away, so the circle clears the line. If start and end coincide the
                 // direction is undefined.
-                Point3d markerPoint = this._endPoint + (this._style.MarkerOffset + this._style.MarkerRadius) * norm;
-                return markerPoint;
+                return this._endPoint + (this._style.MarkerOffset + this._style.MarkerRadius) * norm;
             }
 
             /// <summary>
@@ -681,8 +680,7 @@ namespace Telrarex.Commands
                         var d = _centerPoint.GetVectorTo(_endPoint).GetNormal() * a.Length;
                         _endPoint = _centerPoint + d;
                     }
-                    var mL = GetBaseMLeader(_startPoint, _endPoint, markerPoint, AxisPrefix + "\\P" + AxisNextValue + "\\P" + AxisSuffix, dashDotStyle, _plane);
-                    return mL;
+                    return GetBaseMLeader(_startPoint, _endPoint, markerPoint, AxisPrefix + "\\P" + AxisNextValue + "\\P" + AxisSuffix, dashDotStyle, _plane);
                 }
             }
 
@@ -697,8 +695,7 @@ namespace Telrarex.Commands
             {
                 // The polyline bulge is tan(angle/4): a half circle (pi) gives 1. _totalAngle is
                 // set only by WorldDraw while drawing an arc.
-                var bulge = Math.Tan(_totalAngle * 0.25);
-                return bulge;
+                return Math.Tan(_totalAngle * 0.25);
             }
 
             protected override bool WorldDraw(WorldDraw draw)

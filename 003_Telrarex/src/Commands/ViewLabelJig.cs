@@ -65,8 +65,7 @@ namespace Telrarex.Commands
             get
             {
                 // Each read builds a new wrapper over the same jig entity.
-                SpdsEntities.ViewLabel label = new SpdsEntities.ViewLabel(Entity);
-                return label;
+                return new SpdsEntities.ViewLabel(Entity);
             }
         }
     }

@@ -56,8 +56,7 @@ namespace Telrarex.Common
         string programDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 
         string dirName = programDataFolder + "\\Autodesk\\SPDS Extension";
-        string fileName = dirName + "\\Options.xml";
-        return fileName;
+        return dirName + "\\Options.xml";
       }
     }
 

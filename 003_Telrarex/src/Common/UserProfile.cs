@@ -31,8 +31,7 @@ namespace Telrarex.Common
         string programDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
 
         string dirName = programDataFolder + "\\Autodesk\\SPDS Extension";
-        string fileName = dirName + "\\UserProfile.xml";
-        return fileName;
+        return dirName + "\\UserProfile.xml";
       }
     }
 

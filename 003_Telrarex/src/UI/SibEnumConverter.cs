@@ -53,8 +53,7 @@ namespace Telrarex.UI
             string realName;
             if ( value is string && m_map.TryGetValue((string)value, out realName) )
             {
-                object oRes = Enum.Parse( m_enumType, realName);
-                return oRes;
+                return Enum.Parse( m_enumType, realName);
             }
             return base.ConvertFrom(context, culture, value);
         }

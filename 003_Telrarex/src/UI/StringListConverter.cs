@@ -23,8 +23,7 @@ namespace Telrarex.UI
     {
       // Rebuilt on every call, so the drop-down reflects the current styles each time it opens.
       var lst = GetStringList(context);
-      var col = new  SC.TypeConverter.StandardValuesCollection(lst);
-      return col;
+      return new  SC.TypeConverter.StandardValuesCollection(lst);
     }
 
     public override bool GetStandardValuesSupported(SC.ITypeDescriptorContext context)

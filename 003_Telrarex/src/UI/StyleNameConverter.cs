@@ -51,8 +51,7 @@ namespace Telrarex.UI
           {
             // Throws on text that isn't a Guid. The catch lets it fall through to the base
             // conversion.
-            var guid = new Guid(strName);
-            return guid;
+            return new Guid(strName);
           }
           catch
           {
@@ -161,8 +160,7 @@ namespace Telrarex.UI
           }
           try
           {
-            var guid = new Guid(strName);
-            return guid;
+            return new Guid(strName);
           }
           catch
           {

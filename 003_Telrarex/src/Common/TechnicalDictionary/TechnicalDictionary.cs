@@ -55,8 +55,7 @@ namespace Telrarex.Common.TechnicalDictionary
             {
                 // Shipped dictionary in a Template folder next to the add-in assembly; Merge reads
                 // it as the source of default entries.
-                var path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Template\dictionary.xml";
-                return path;
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Template\dictionary.xml";
             }
         }
 
@@ -65,8 +64,7 @@ namespace Telrarex.Common.TechnicalDictionary
         {
             get
             {
-                var path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Autodesk\SPDS Extension\dictionary.xml";
-                return path;
+                return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Autodesk\SPDS Extension\dictionary.xml";
             }
         }
 

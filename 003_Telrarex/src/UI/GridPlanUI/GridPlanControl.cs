@@ -137,8 +137,7 @@ namespace Telrarex.UI.GridPlanUI
             get 
             {
                 // Excludes the new-row placeholder, so this is the number of real axes.
-                int count = dataGridPlan.Rows.Cast<DataGridViewRow>().Count((r) => { return !r.IsNewRow; });
-                return count;
+                return dataGridPlan.Rows.Cast<DataGridViewRow>().Count((r) => { return !r.IsNewRow; });
             }
         }
       
