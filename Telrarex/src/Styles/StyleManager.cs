@@ -1576,7 +1576,7 @@ namespace Telrarex.Styles
             {
                 return new Style[0];
             }
-            return collection.GetStyles().Where(s => s.EntityType == entityType).ToArray();
+            return collection.GetStyles(entityType);
         }
 
         internal TypedStyleGroup GetStyleGroup(Type entityType)
