@@ -31,12 +31,8 @@ namespace Telrarex
         {
             // The native side receives the id's OldIdPtr. If the native call returns a null
             // pointer, the marshaled result is null.
-            return Marshal.PtrToStringUni(globalArrowNamePtr(id.OldIdPtr));            
+            return Marshal.PtrToStringUni(globalArrowName(id.OldIdPtr));            
         }
-
-        [DllImport(acdb, CallingConvention = CallingConvention.StdCall, EntryPoint = "?globalArrowName@AcDmUtil@@YAPEB_WVAcDbObjectId@@@Z")]
-        private static extern IntPtr globalArrowNamePtr(
-                 IntPtr pObjectId);
 
 
         /// <summary>
@@ -45,8 +41,7 @@ namespace Telrarex
         /// EntryPointNotFoundException.
         /// </summary>
         [DllImport(acdb, CallingConvention = CallingConvention.StdCall, EntryPoint = "?globalArrowName@AcDmUtil@@YAPEB_WVAcDbObjectId@@@Z")]
-        [return: MarshalAs(UnmanagedType.LPWStr)]
-        private static extern string globalArrowName(
+        private static extern IntPtr globalArrowName(
                  IntPtr pObjectId);
 
         /// <summary>
