@@ -180,7 +180,8 @@ namespace Telrarex.Tests
             // Past the last axis the command ends, and the rest of the line is taken as commands.
             var output = AddIn.Continue($"SELECT\n{line}\nsibOGPEdit\nSELECT\n{h0}\nsibOGPEdit\nH\nS\n99\n02\n2\n" +
                 $"SELECT\n{h1}\nsibPGPEdit\nP\nS\n99\n02\n2\n" +
-                $"SELECT\n{h1}\nsibPGPOrientationMarkerEdit\nR\nS\n99\n04\nSELECT\n{line}\nsibPGPOrientationMarkerEdit\nR\nS\n1\n04\n");
+                $"SELECT\n{h1}\nsibPGPOrientationMarkerEdit\nR\nS\n99\n04\nSELECT\n{line}\nsibPGPOrientationMarkerEdit\nR\nS\n1\n04\n" +
+                $"SELECT\n{h0}\nsibOGPOrientationMarkerEdit\nH\nS\n99\n04\nSELECT\n{line}\nsibOGPOrientationMarkerEdit\nH\nS\n1\n04\n");
             Assert.DoesNotContain("; error", output);
             var ps = Plans();
             Assert.Equal(before[0].Positions(AxisOrientation.Horizontal), ps[0].Positions(AxisOrientation.Horizontal));

@@ -520,8 +520,8 @@ namespace Telrarex.Commands
                 throw new EditCommandBreakException();
             }
 
-            // The axis number is passed to GetAxis and SetAxis as entered; this method itself
-            // applies no range check to it.
+            // The axis number is passed to GetAxis and SetAxis as entered, once it is checked
+            // against the grid's axis count below.
             index= pir.Value;
 
             // The grid is taken from the implied (pre-picked) selection. When nothing was selected
@@ -543,6 +543,13 @@ namespace Telrarex.Commands
                 {
                     ed.WriteMessage(Properties.Resources.OGPSelectOneEntity);
                     throw new EditCommandBreakException();
+                }
+
+                using (Transaction tran = db.TransactionManager.StartOpenCloseTransaction())
+                {
+                    var grid = tran.GetObject(idGrid, OpenMode.ForRead) as BlockReference;
+                    if ((grid == null) || (index < 0) || (index >= new OrthogonalGridPlan(grid).Data.GetAxisCount(ax)))
+                        throw new EditCommandBreakException();
                 }
 
                 // Each marker edit below opens its own transaction, builds a fresh
