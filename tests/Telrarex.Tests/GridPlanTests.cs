@@ -137,9 +137,9 @@ namespace Telrarex.Tests
         [Fact]
         public void RowsTypedInTheDialogBuildThePlanOnceItsChecksPass()
         {
-            // An empty name, then a zero step, is refused with a message (shown twice under Mono) and the dialog stays open.
-            AddIn.Run("sibOrthogonalGridPlan\ngridPlanHorizontal[1,Name]=;checkBoxOnScreen=0;ok\nok\nok\n" +
-                      "gridPlanHorizontal[1,Name]=Ж;gridPlanHorizontal[1,Step]=0;ok\nok\nok\ngridPlanHorizontal[1,Step]=75;ok\n");
+            // An empty name, then a zero step, is refused with a message and the dialog stays open.
+            AddIn.Run("sibOrthogonalGridPlan\ngridPlanHorizontal[1,Name]=;checkBoxOnScreen=0;ok\nok\n" +
+                      "gridPlanHorizontal[1,Name]=Ж;gridPlanHorizontal[1,Step]=0;ok\nok\ngridPlanHorizontal[1,Step]=75;ok\n");
             var axes = Plans().Single().Wrapper.Data();
             Assert.Equal("Ж", axes.GetAxis(AxisOrientation.Horizontal, 1).Name1);
             Assert.Equal(75, axes.GetAxis(AxisOrientation.Horizontal, 1).Position - axes.GetAxis(AxisOrientation.Horizontal, 0).Position);
@@ -237,8 +237,8 @@ namespace Telrarex.Tests
             int hCount = before[0].Names(AxisOrientation.Horizontal).Length, pCount = before[1].Names(AxisOrientation.Polar).Length;
             // Each dialog gets one more row in its first tab.
             AddIn.Continue($"SELECT\n{h0}\nsibBEDIT\ntoolAdd;ok\nSELECT\n{h1}\nsibBEDIT\ntoolAdd;ok\n" +
-                           // An axis left without a name: the dialog refuses OK with a message (shown twice under Mono), then is cancelled.
-                           $"SELECT\n{h0}\nsibOGPEdit\nV\nS\n1\n07\n\n\nSELECT\n{h0}\nsibBEDIT\ntoolAdd;ok\nok\nok\ncancel\n");
+                           // An axis left without a name: the dialog refuses OK with a message, then is cancelled.
+                           $"SELECT\n{h0}\nsibOGPEdit\nV\nS\n1\n07\n\n\nSELECT\n{h0}\nsibBEDIT\ntoolAdd;ok\nok\ncancel\n");
             var ps = Plans();
             Assert.Equal(hCount + 1, ps[0].Names(AxisOrientation.Horizontal).Length);
             Assert.Equal(before[0].Axes.Length + 1, ps[0].Axes.Length);

@@ -76,6 +76,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 return form.IsDisposed ? DialogResult.None : form.DialogResult;
             }
             form.StartPosition = FormStartPosition.CenterScreen;
+            // As in .NET, a closing that a handler cancels leaves the dialog open with no result.
+            form.FormClosing += (s, e) => { if (e.Cancel) form.DialogResult = DialogResult.None; };
             Watch();
             return form.ShowDialog();
         }
@@ -102,9 +104,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
             form.DialogResult = DialogResult.None;
             var button = (ok != false ? form.AcceptButton : form.CancelButton)
                 ?? All(form).OfType<Button>().FirstOrDefault(b => Plain(b.Text).Equals(ok != false ? "OK" : "Cancel", StringComparison.OrdinalIgnoreCase));
-            if (button != null) { (button as Control)?.Select(); button.PerformClick(); }
+            bool refused = false;
+            if (button != null) refused = Click(form, button);
             else form.DialogResult = ok != false ? DialogResult.OK : DialogResult.Cancel;
-            if (ok == false && !form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None) form.DialogResult = DialogResult.Cancel;
+            if (ok == false && !refused && !form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None) form.DialogResult = DialogResult.Cancel;
             return !form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None;
         }
 
@@ -143,6 +146,36 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         static string Plain(string text) => (text ?? "").Replace("&", "");
 
+        /// <summary>
+        /// Presses a button as .NET does: on a modal form its DialogResult is only stored, its Click handlers run, and the
+        /// form closes once after them unless they closed it (Mono's setter raises the closing at once, and again on
+        /// Close). True when a closing was cancelled.
+        /// </summary>
+        static bool Click(Form form, IButtonControl button)
+        {
+            bool refused = false, clicked = false;
+            FormClosingEventHandler kept = (s, e) => refused |= e.Cancel;
+            EventHandler click = (s, e) => clicked = true;
+            form.FormClosing += kept;
+            ((Control)button).Click += click;
+            var result = button.DialogResult;
+            var field = typeof(Form).GetField("dialog_result", BindingFlags.Instance | BindingFlags.NonPublic);
+            bool deferred = form.Modal && result != DialogResult.None;
+            if (deferred)
+            {
+                button.DialogResult = DialogResult.None;
+                field.SetValue(form, result);
+            }
+            ((Control)button).Select(); button.PerformClick();
+            button.DialogResult = result;
+            // A click that validation refused sets no result.
+            if (deferred && !clicked && !form.IsDisposed) field.SetValue(form, DialogResult.None);
+            else if (deferred && !refused && !form.IsDisposed && form.Visible && form.DialogResult != DialogResult.None) form.DialogResult = form.DialogResult;
+            ((Control)button).Click -= click;
+            form.FormClosing -= kept;
+            return refused;
+        }
+
         /// <summary>Presses the button (a control of that name, or a button showing that text) or clicks the tool strip item of that name.</summary>
         static bool Press(Form form, string name)
         {
@@ -150,7 +183,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 ?? All(form).OfType<Button>().FirstOrDefault(b => Plain(b.Text).Equals(name, StringComparison.OrdinalIgnoreCase));
             if (button != null)
             {
-                button.Select(); button.PerformClick();
+                Click(form, button);
                 // A context menu the button showed with Show(button, x, y) has it as its SourceControl, as in .NET (Mono doesn't set it).
                 foreach (var menu in Strips(form).OfType<ContextMenuStrip>().Where(m => m.Visible && m.SourceControl == null))
                     typeof(ContextMenuStrip).GetField("source_control", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(menu, button);
