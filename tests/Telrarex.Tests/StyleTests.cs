@@ -42,6 +42,13 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void StylesDialogKeptOpenAtTheSaveQuestionAsksAgainAtTheNextClose()
+        {
+            AddIn.Run("sibStyles\ntreeView=" + PredefinedMark + ";toolStripButton_New\nName=Kept mark;TextHeight=6;cancel\ncancel\ncancel\nyes\n");
+            Assert.Equal(6, ((NodeMarkStyle)StyleManager.Instance.GetStyles(typeof(NodeMark)).Single(s => s.Name == "Kept mark")).TextHeight);
+        }
+
+        [Fact]
         public void PurgeStylesRemovesTheDrawingsUnusedStyles()
         {
             AddIn.Run("sibNodeMark\n10,10\n\n");

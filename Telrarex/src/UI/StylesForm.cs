@@ -36,14 +36,14 @@ namespace Telrarex.UI
                 // May prompt the user about unsaved style changes. Cancel keeps the form open and
                 // skips saving.
                 DialogResult res = stylesCtrl.CheckForStyleChanges();
-                // Released before the cancel check, so it is cleared even when the form stays
-                // open.
-                stylesCtrl.CurrentStyleChanger = null;
                 if (res == DialogResult.Cancel)
                 {
                     e.Cancel = true;
                     return;
                 }
+                // Released only when the form really closes, so the edits stay pending when it
+                // stays open.
+                stylesCtrl.CurrentStyleChanger = null;
                 // Serialize all parameters before exit
                 UserProfile.Default.SaveByCurrentPath(StyleManager.Instance);
 
