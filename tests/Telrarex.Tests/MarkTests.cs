@@ -208,12 +208,14 @@ namespace Telrarex.Tests
         {
             AddIn.Run("");
             AxisJig.AxisNextValue = "1";
-            AddIn.Continue("sibSeparateAxis\nL\n0,0\n0,50\n20,0\n20,50\n\nsibSeparateAxis\nR\n0,0\n50,0\n0,50\n\n");
+            // The radial axis ends off its circle: the end is pulled onto it, and its text sits at the marker beyond it.
+            AddIn.Continue("sibSeparateAxis\nL\n0,0\n0,50\n20,0\n20,50\n\nsibSeparateAxis\nR\n0,0\n50,0\n0,30\n\n");
             var axes = Wrappers<MLeader, SeparateAxis>();
             Assert.Equal(new[] { "1", "2", "3" }, axes.Select(a => a.AxisName1));
             AssertPoint(20, 50, axes[1].SecondPoint);
             Assert.Equal(Math.Tan(Math.PI / 8), axes[2].Bulge, 6);
             Assert.Equal(50, axes[2].Radius, 6);
+            Assert.True(axes[2].MarkerPoint.IsEqualTo(((MLeader)axes[2].BaseEntity).TextLocation));
         }
 
         [Fact]

@@ -671,15 +671,16 @@ namespace Telrarex.Commands
             {
                 get
                 {
-                    var markerPoint = this.GetMarkerPoint();
                     // For a radial axis the end point is pulled onto the circle through the start
-                    // point, keeping its direction from the centre.
+                    // point, keeping its direction from the centre, before the marker is placed
+                    // beyond it.
                     if (_isRadial)
                     {
                         var a = _centerPoint.GetVectorTo(_startPoint);
                         var d = _centerPoint.GetVectorTo(_endPoint).GetNormal() * a.Length;
                         _endPoint = _centerPoint + d;
                     }
+                    var markerPoint = this.GetMarkerPoint();
                     return GetBaseMLeader(_startPoint, _endPoint, markerPoint, AxisPrefix + "\\P" + AxisNextValue + "\\P" + AxisSuffix, dashDotStyle, _plane);
                 }
             }
