@@ -49,6 +49,17 @@ namespace Telrarex.Tests
         }
 
         [Fact]
+        public void AViewWithOpenArrowsExplodesIntoTheLinesItIsDrawnWith()
+        {
+            // The view stays selected after the palette, so EXPLODE takes it.
+            AddIn.Run("sibView\n0,0\n20,0\n0,30\nsibProperties\nSELECT\nlast\nPALETTE\nArrowHeadType=View type 2;button_Save\nPALETTE\ncancel\nEXPLODE\n");
+            var pieces = AddIn.ModelSpace<Entity>();
+            Assert.Empty(pieces.OfType<Solid>());
+            // Each arrow: its shaft and the two sides of its head.
+            Assert.Equal(6, pieces.OfType<Line>().Count());
+        }
+
+        [Fact]
         public void ViewPlacesTwoParallelArrowsOrOneWithTheNextLetter()
         {
             // A view cancelled at its first point is dropped.

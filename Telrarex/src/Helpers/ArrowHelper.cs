@@ -314,8 +314,9 @@ namespace Telrarex.Helpers
 				br = null;
 			}
 
-			// Exploded polygons become a Solid, which keeps the fill of the drawn head.
-			if (aPolygon != null)
+			// A filled head explodes into a Solid, which keeps its fill. An unfilled one becomes
+			// the lines it is drawn with, without the closing edge for ViewType2.
+			if (aPolygon != null && ArrowFillType == FillType.FillAlways)
 			{
 				Solid solid = DrawHelper.CreateSolid(aPolygon);
 				if (Owner != null)
@@ -323,6 +324,19 @@ namespace Telrarex.Helpers
 					solid.SetPropertiesFrom(Owner);
 				}
 				entitySet.Add(solid);
+			}
+			else if (aPolygon != null)
+			{
+				int edges = ArrowType == ArrowHeadType.ViewType2 ? aPolygon.Length - 1 : aPolygon.Length;
+				for (int i = 0; i < edges; i++)
+				{
+					Line edge = new Line(aPolygon[i], aPolygon[(i + 1) % aPolygon.Length]);
+					if (Owner != null)
+					{
+						edge.SetPropertiesFrom(Owner);
+					}
+					entitySet.Add(edge);
+				}
 			}
 		}
 
