@@ -534,8 +534,7 @@ namespace Telrarex.UI.GridViewModel
                     foreach (GridAxis polarAxis in this.MajorAxes.List)
                     {
                         // Each edited axis must wrap a GridPlan.AxisProps. Any other object makes
-                        // the cast throw, and the rest of the update is skipped, but the
-                        // transaction still commits.
+                        // the cast throw, and the whole update is rolled back.
                         GridPlan.AxisProps polAxes = (GridPlan.AxisProps)polarAxis.AxisObject;
                         oldPgpData.Data.AppendAxis(AxisOrientation.Polar, polAxes);
                     }
@@ -570,13 +569,13 @@ namespace Telrarex.UI.GridViewModel
                     
                     // Сохраняем свойства в блоке
                     oldPgpData.SaveXProp();
+                    // The commit runs only when the whole rebuild got through; after an exception
+                    // the transaction is aborted and the block stays as it was.
+                    tr.Commit();
                 }
                 catch (System.Exception)
                 {
                 }
-                // The commit runs even after an exception, so any steps done before the failure
-                // stay in the drawing.
-                tr.Commit();
             }
         }
 
@@ -654,11 +653,11 @@ namespace Telrarex.UI.GridViewModel
 
                     // Сохраняем свойства в блоке
                     oldOgpData.SaveXProp();
+                    tr.Commit();
                 }
                 catch (System.Exception)
                 {
                 }
-                tr.Commit();
             }
         }
 
