@@ -1008,14 +1008,14 @@ namespace Telrarex.Entities
                 TextHeight = TextHeight / scaleLocal;
                 Overhang = 0;
 
-                // A non-zero legacy flag maps to Hide and zero maps to End.
+                // A non-zero legacy flag maps to End and zero maps to Hide.
                 if (showMarkers)
                 {
-                    ShowMarkers = SAShowMarkersType.Hide;
+                    ShowMarkers = SAShowMarkersType.End;
                 }
                 else
                 {
-                    ShowMarkers = SAShowMarkersType.End;
+                    ShowMarkers = SAShowMarkersType.Hide;
                 }
                 MaskBackground = maskBackground;
 
