@@ -42,8 +42,6 @@ namespace Telrarex.Entities
     /// </summary>
     public static int GOSTIndex(HatchPattern ht)
     {
-      // Enum order is Ansi31..ArB816 but indexes jump from 8 to 9 over no gap, so ArConc at 9 hits
-      // the separator row in GOSTHatches.
       switch (ht)
       {
         case HatchPattern.Ansi31:
@@ -63,19 +61,19 @@ namespace Telrarex.Entities
         case HatchPattern.Angle:
           return (8);
         case HatchPattern.ArConc:
-          return (9);
-        case HatchPattern.ArSand:
           return (10);
-        case HatchPattern.ArHbone:
+        case HatchPattern.ArSand:
           return (11);
-        case HatchPattern.Earth:
+        case HatchPattern.ArHbone:
           return (12);
-        case HatchPattern.GOSTGround:
+        case HatchPattern.Earth:
           return (13);
-        case HatchPattern.Gravel:
+        case HatchPattern.GOSTGround:
           return (14);
-        case HatchPattern.ArB816:
+        case HatchPattern.Gravel:
           return (15);
+        case HatchPattern.ArB816:
+          return (16);
         // Unknown values fall back to index 6, the NET row.
         default:
           return (6);
@@ -96,13 +94,13 @@ namespace Telrarex.Entities
     "сплошной (SOLID)",//+7
     "полоски под 45 (ANGLE)",//+8
     "-- ArcAD 1.153.015 ------------ ",
-    "бетон (AR-CONC)",//+9
-    "песок (AR-SAND)",//+10
-    "бетонный блок (AR-HBONE)",//+11
-    "земля -- штыковая лопата (EARTH)",//+12
-    "земля -- ANSI38 (gost_ground)",//+13
-    "грунт (gravel)",//+14
-      "сетка арматуры (AR-B816) -- требуется масштабирование по высоте в 8-10 раз"//+15  
+    "бетон (AR-CONC)",//+10
+    "песок (AR-SAND)",//+11
+    "бетонный блок (AR-HBONE)",//+12
+    "земля -- штыковая лопата (EARTH)",//+13
+    "земля -- ANSI38 (gost_ground)",//+14
+    "грунт (gravel)",//+15
+      "сетка арматуры (AR-B816) -- требуется масштабирование по высоте в 8-10 раз"//+16  
   };
   }
 }
