@@ -230,11 +230,11 @@ namespace Telrarex
             private static extern ErrorStatus acdbGetAdsNameEx([Out] long[] adsName, ObjectId id);
 
             /// <summary>
-            /// The first argument receives the ads name produced by acdbGetAdsName. mode is passed
-            /// through unchanged.
+            /// The first argument is the whole two-element ads name, as acdbGetAdsNameEx fills it.
+            /// mode is passed through unchanged.
             /// </summary>
             [DllImport("accore.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "acedRedraw")]
-            internal static extern int acedRedraw(out long adsName, int mode);
+            internal static extern int acedRedraw([In] long[] adsName, int mode);
 
         }
     }
